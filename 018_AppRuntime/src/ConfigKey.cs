@@ -1,0 +1,44 @@
+using System;
+
+namespace App.Runtime
+{
+    internal sealed class ConfigKey : NamedText
+    {
+        public static readonly ConfigKey SettingsFlag = ConfigKey.Create(StringTable.GetString(2023));
+
+        public static readonly ConfigKey SettingsPath = ConfigKey.Create(StringTable.GetString(2034));
+
+        public static readonly ConfigKey LogPath = ConfigKey.Create(StringTable.GetString(2049));
+
+        public static readonly ConfigKey LogName = ConfigKey.Create(StringTable.GetString(2054));
+
+        public ConfigKey(String name) : base(name) { }
+
+        public static ConfigKey Create(String name)
+        {
+            return new ConfigKey(name);
+        }
+
+        public static String KeyName(ConfigKey key)
+        {
+            return key.text;
+        }
+
+        public override Boolean Equals(Object obj)
+        {
+            var equals = base.Equals(obj);
+            var h = obj as ConfigKey;
+            if (h != null)
+            {
+                return String.Equals(ConfigKey.KeyName(this), ConfigKey.KeyName(h), StringComparison.Ordinal);
+            }
+
+            return equals;
+        }
+
+        public override int GetHashCode()
+        {
+            return (GetType() + ConfigKey.KeyName(this)).GetHashCode();
+        }
+    }
+}

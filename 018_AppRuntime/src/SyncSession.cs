@@ -1,0 +1,476 @@
+/*
+ * Copies diagnostic files into a FileCache at fixed points in the host's life. Opening the gate
+ * starts a background thread that stores two startup logs, raises SyncCompleted and then starts a
+ * SessionEventRouter. Each router event then runs one Process handler. The handler raises its
+ * start event, stores one file, raises StageCompleted, stores the rest and ends with
+ * SyncCompleted. Every handler takes the same lock, so stages never interleave. The handlers share
+ * appDir, startupArguments, exclusionFolder and UserData, which earlier events set. Closing
+ * finishes only after the router reports Closed and the cache's watchers are empty.
+ */
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace App.Runtime
+{
+    internal sealed class SyncSession : SignalGate, ISyncEvents, ISyncSession, IDisposable
+    {
+        // fired when done dumping logs
+        public event EventHandler SyncCompleted;
+        /// <summary>
+        /// Raised after the first file of a handler's set is stored, before the remaining ones.
+        /// </summary>
+        public event EventHandler StageCompleted;
+        // fired when xsplit has started
+        public event EventHandler SessionStarting;
+        // fired when user has logged in
+        public event EventHandler<UserDataEventArgs> UserChanged;
+        // fired when user has logged out
+        public event EventHandler HostStarted;
+        // fired when xsplit is exiting
+        public event EventHandler LoggedOut;
+        // app dir
+        private string appDir;
+        // exclusion folder
+        private string exclusionFolder;
+        // startup arguments that xsplit was started with
+        private string startupArguments;
+        /// <summary>
+        /// Held by every Process handler, so one stage's dumps finish before the next handler reads
+        /// or changes the shared fields.
+        /// </summary>
+        private readonly object syncRoot = new object();
+        // logged in user data
+        private UserDataEventArgs userData;
+        /// <summary>
+        /// Null until the first sign-in. A dump that reads it before then throws
+        /// NullReferenceException, and the dump's own catch block logs that exception.
+        /// </summary>
+        private UserDataEventArgs UserData { get { return userData; } set { userData = value; } }
+        private readonly FileCache cache;
+        // for receiving XSplit session events
+        private readonly SessionEventRouter router;
+
+        /// <summary>
+        /// The router's SessionStarted and SignedIn events run the handlers of like name, its
+        /// HostStarted event runs ProcessLoggedOut, its LoggedOut event runs ProcessExiting, and
+        /// Closed ends the session.
+        /// </summary>
+        public SyncSession(FileCache cache)
+        {
+            router = new SessionEventRouter();
+            router.SessionStarted += ProcessHostStarted;
+            router.SignedIn += ProcessSignedIn;
+            router.HostStarted += ProcessLoggedOut;
+            router.LoggedOut += ProcessExiting;
+
+            router.Closed += OnNamedPipeServerShutdown;
+
+            this.cache = cache;
+        }
+
+        /// <summary>
+        /// Process runs on a background thread, so opening returns at once and that thread does not
+        /// keep the process alive at exit.
+        /// </summary>
+        protected override void RequestOpen()
+        {
+            Thread t = new Thread(Process)
+            {
+                IsBackground = true
+            };
+
+            t.Start();
+        }
+
+        protected override void RequestClose() { router.EnsureClosed(); }
+
+        private void Process()
+        {
+            IsOpen = true;
+
+            // The startup logs are stored before the router is opened, so no session event can be
+            // handled until they are in the cache.
+            DumpAppDirLog();
+            DumpGDPLog();
+            Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+
+            router.EnsureOpen();
+        }
+
+        private void OnNamedPipeServerShutdown(object sender, EventArgs e)
+        {
+            // Blocks until the cache's WatchersEmpty handle is signalled, so IsOpen stays true
+            // while watches such as the one made in DumpGDPLog are still registered.
+            var emptied = cache.WatchersEmpty.WaitOne();
+
+            IsOpen = false;
+        }
+
+        private void ProcessHostStarted(object sender, LaunchEventArgs e)
+        {
+            lock (syncRoot)
+            {
+                // Kept for later stages: ProcessExiting reads appDir again through
+                // DumpMediaComExtFile.
+                appDir = e.Path;
+                startupArguments = e.StartupArguments;
+
+                Diagnostics2.U(SessionStarting, this, EventArgs.Empty);
+
+                DumpMediaComFile();
+
+                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+
+                DumpAppDirFileList();
+                DumpMediaComExtFile();
+                DumpSharedDataFile();
+                DumpStartupArguments();
+
+                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+            }
+        }
+
+        private void ProcessSignedIn(object sender, SignInEventArgs e)
+        {
+            lock (syncRoot)
+            {
+                try
+                {
+                    // Stored before the hash is computed, so DumpExclusionFolder sees the new
+                    // folder even if the rest of this block fails.
+                    exclusionFolder = e.ExclusionPath;
+
+                    string endpointHash = null;
+                    try
+                    {
+                        // A failure here only logs and leaves the hash null, and sign-in handling
+                        // goes on. The second input is the cache path for EmailKey.
+                        endpointHash = Diagnostics2.M(Diagnostics2.D(e.Id, cache.GetPath(SettingNames.EmailKey)), e.Email);
+                    }
+                    catch (Exception)
+                    {
+                        Diagnostics2.GQ(StringTable.GetString(6376));
+                    }
+                    UserData = new UserDataEventArgs(e.Email, e.Username, e.Id, endpointHash);
+                }
+                finally
+                {
+                    // Placed in finally so UserChanged is raised even if building the user data
+                    // throws; in that case handlers get the previous UserData, or null before any
+                    // sign-in.
+                    Diagnostics2.U(UserChanged, this, UserData);
+                }
+
+                // Uses the UserData just set, so the per-user file for the new id is stored.
+                DumpUserData();
+                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+
+                DumpExclusionFolder();
+                DumpUserMyRecordingsFolder();
+
+                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Stores the recordings-folder file and the per-user file of the last signed-in user, plus
+        /// the shared data file. It raises this class's HostStarted event first.
+        /// </summary>
+        private void ProcessLoggedOut(object sender, EventArgs e)
+        {
+            lock (syncRoot)
+            {
+                Diagnostics2.U(HostStarted, this, EventArgs.Empty);
+
+                DumpUserMyRecordingsFolder();
+                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+
+                DumpUserData();
+                DumpSharedDataFile();
+
+                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Last stage: stores the media extension file again from the saved appDir and starts
+        /// another watch on the GDP log. After that the router is closed from inside the handler.
+        /// </summary>
+        private void ProcessExiting(object sender, EventArgs e)
+        {
+            lock (syncRoot)
+            {
+                Diagnostics2.U(LoggedOut, this, EventArgs.Empty);
+
+                DumpMediaComExtFile();
+                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+
+                DumpGDPLog();
+
+                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+
+                // we don't receive any more events from here
+                router.EnsureClosed();
+            }
+        }
+
+        /// <summary>
+        /// A missing file is skipped silently. Any exception is logged with the key and not
+        /// rethrown, as in every Dump method here.
+        /// </summary>
+        private void DumpAppDirLog()
+        {
+            var key = SettingNames.GameSourceKey;
+
+            try
+            {
+                var path = System.IO.Path.Combine(SyncPaths.C, SyncPaths.S[key]);
+
+                if (System.IO.File.Exists(path))
+                {
+                    var stored = cache.StoreFile(path, key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpGDPLog()
+        {
+            // The watch is registered on the calling thread before the worker is queued. Run goes
+            // to the thread pool, so the handler and its lock do not wait for it.
+            var worker = new SyncWorker();
+            worker.owner = this;
+            worker.key = SettingNames.MultiWriterKey;
+            worker.result = cache.Watch(worker.key);
+
+            bool queued = ThreadPool.QueueUserWorkItem(worker.Run);
+            Diagnostics2.Y(worker.result);
+        }
+
+        private void DumpStartupArguments()
+        {
+            var key = SettingNames.UserIdKey;
+
+            try
+            {
+                var stored = cache.StoreText(startupArguments, key);
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpMediaComFile()
+        {
+            var key = SettingNames.MediaComKey;
+
+            try
+            {
+                // Path.Combine throws ArgumentNullException while appDir is null, that is, before
+                // any host-start event has supplied it; the catch logs that exception.
+                var path = System.IO.Path.Combine(appDir, SyncPaths.S[key]);
+
+                if (System.IO.File.Exists(path))
+                {
+                    var stored = cache.StoreFile(path, key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpAppDirFileList()
+        {
+            string key = SettingNames.UsernameKey;
+
+            try
+            {
+                // Results for each pattern in SyncPaths.K are appended in order and searched
+                // recursively. A file that matches several patterns appears once per match.
+                var files = new List<string>();
+                foreach (var pattern in SyncPaths.K)
+                {
+                    files.AddRange(System.IO.Directory.GetFiles(appDir, pattern, System.IO.SearchOption.AllDirectories));
+                }
+
+                // Stored as text under UsernameKey. If any search throws, nothing is stored on
+                // this run.
+                cache.StoreText(Diagnostics2.W(files), key);
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpMediaComExtFile()
+        {
+            var key = SettingNames.MediaComExtKey;
+
+            try
+            {
+                if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.S[key])))
+                {
+                    var stored = cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.S[key]), key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpSharedDataFile()
+        {
+            var key = SettingNames.EmailKey;
+
+            try
+            {
+                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.S[key]);
+
+                if (System.IO.File.Exists(path))
+                {
+                    var stored = cache.StoreFile(path, key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpUserData()
+        {
+            var key = SettingNames.UserFileKey;
+
+            try
+            {
+                // Thrown on purpose, so a missing id is logged the same way as an I/O failure.
+                if (string.IsNullOrEmpty(UserData.UserId)) throw new InvalidOperationException(StringTable.GetString(6431));
+
+                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.N(UserData.UserId));
+
+                if (System.IO.File.Exists(path))
+                {
+                    var stored = cache.StoreFile(path, key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpExclusionFolder()
+        {
+            try
+            {
+                // A missing folder is logged once through the outer catch rather than once per
+                // key.
+                if (string.IsNullOrEmpty(exclusionFolder))
+                {
+                    throw new InvalidOperationException(StringTable.GetString(6476));
+                }
+
+                foreach (string key in SettingNames.FolderKeys)
+                {
+                    // A per-key try lets the remaining FolderKeys still be stored when one of them
+                    // fails.
+                    try
+                    {
+                        string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.S[key]);
+                        if (System.IO.File.Exists(path))
+                        {
+                            var stored = cache.StoreFile(path, key);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                        Diagnostics2.YQ(ex);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(6535));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        private void DumpUserMyRecordingsFolder()
+        {
+            var key = SettingNames.StartupArgsKey;
+
+            try
+            {
+                // The email is checked because it is passed to SyncPaths.G to get the folder.
+                if (string.IsNullOrEmpty(UserData.Email)) throw new InvalidOperationException(StringTable.GetString(6610));
+
+                var path = System.IO.Path.Combine(SyncPaths.G(UserData.Email), SyncPaths.S[key]);
+
+                if (System.IO.File.Exists(path))
+                {
+                    cache.StoreFile(path, key);
+                }
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics2.YQ(ex);
+            }
+        }
+
+        protected void Release(bool disposing) { }
+
+        public void Dispose()
+        {
+            Release(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Carries the key and the value returned by cache.Watch into a thread-pool callback, along
+        /// with the owning session so the callback can reach its cache.
+        /// </summary>
+        private sealed class SyncWorker
+        {
+            public string result;
+            public string key;
+            public SyncSession owner;
+
+            internal void Run(object state)
+            {
+                try
+                {
+                    Diagnostics2.VQ(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057));
+                }
+                catch (Exception ex)
+                {
+                    Diagnostics2.GQ(StringTable.GetString(3140) + this.key + StringTable.GetString(3183));
+                    Diagnostics2.YQ(ex);
+
+                    // Removes the watch registered in DumpGDPLog so it does not stay in the cache
+                    // after Run fails, then rethrows.
+                    this.owner.cache.StopWatching(this.key);
+
+                    throw;
+                }
+            }
+        }
+    }
+}
