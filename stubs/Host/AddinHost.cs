@@ -1,0 +1,162 @@
+/*
+ * STAND-IN for the host program's add-in side (see README): finds the add-ins' properties forms,
+ * builds them the way the host does, and keeps channels and add-in data in one file under the
+ * user's application-data folder.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web.Script.Serialization;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+
+namespace Host
+{
+    /// <summary>A stored channel and the properties form (add-in type) it belongs to.</summary>
+    public class StoredChannel
+    {
+        public string Addin { get; set; }
+        public Channel Channel { get; set; }
+    }
+
+    public class HostData
+    {
+        public List<StoredChannel> Channels { get; set; } = new List<StoredChannel>();
+        public Dictionary<string, string> ShareData { get; set; } = new Dictionary<string, string>();
+    }
+
+    public class AddinHost : IAddinHost
+    {
+        private readonly string _dataPath;
+        private readonly HostData _data;
+
+        /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
+        public static string DefaultDataPath
+        {
+            get
+            {
+                return StaticClass.CheckConfig("HOSTSDK_DATA", "datafile",
+                    Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BroadcastHost", "host-data.json"));
+            }
+        }
+
+        public AddinHost(string dataPath)
+        {
+            _dataPath = dataPath;
+            _data = File.Exists(dataPath) ? new JavaScriptSerializer().Deserialize<HostData>(File.ReadAllText(dataPath)) : new HostData();
+        }
+
+        public List<StoredChannel> Channels { get { return _data.Channels; } }
+
+        public void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_dataPath)));
+            File.WriteAllText(_dataPath, new JavaScriptSerializer().Serialize(_data));
+        }
+
+        #region IAddinHost
+
+        public bool HasLicense()
+        {
+            return false;
+        }
+
+        public string LoadShareServiceData(string key)
+        {
+            string data;
+            return _data.ShareData.TryGetValue(key, out data) ? data : null;
+        }
+
+        public void StoreShareServiceData(string key, string data)
+        {
+            _data.ShareData[key] = data;
+            Save();
+        }
+
+        #endregion
+
+        #region Add-ins
+
+        /// <summary>Every properties form with a public static ServiceName in the assemblies of a folder.</summary>
+        public static List<Type> FindAddins(string folder)
+        {
+            var addins = new List<Type>();
+            foreach (var file in Directory.GetFiles(folder, "*.dll"))
+            {
+                Type[] types;
+                try
+                {
+                    types = Assembly.LoadFrom(file).GetTypes();
+                }
+                catch (Exception ex) when (ex is ReflectionTypeLoadException || ex is BadImageFormatException || ex is FileLoadException)
+                {
+                    continue;
+                }
+                addins.AddRange(types.Where(t => typeof(ChannelProps).IsAssignableFrom(t) && !t.IsAbstract
+                    && t.GetField("ServiceName", BindingFlags.Public | BindingFlags.Static) != null));
+            }
+            return addins.OrderBy(MenuName).ToList();
+        }
+
+        public static string MenuName(Type addin)
+        {
+            var field = addin.GetField("MenuName", BindingFlags.Public | BindingFlags.Static) ?? addin.GetField("ServiceName", BindingFlags.Public | BindingFlags.Static);
+            return (string)field.GetValue(null);
+        }
+
+        public static System.Drawing.Bitmap ServiceIcon(Type addin)
+        {
+            var field = addin.GetField("ServiceIcon", BindingFlags.Public | BindingFlags.Static);
+            return field != null ? field.GetValue(null) as System.Drawing.Bitmap : null;
+        }
+
+        /// <summary>
+        /// Builds a properties form with (ChannelPropsArgs), else (IAddinHost), else (), and gives it
+        /// this host and the channel. Null when the add-in cancels in its constructor.
+        /// </summary>
+        public ChannelProps CreateForm(Type addin, Channel channel)
+        {
+            ChannelProps form;
+            try
+            {
+                if (addin.GetConstructor(new[] { typeof(ChannelPropsArgs) }) != null)
+                    form = (ChannelProps)Activator.CreateInstance(addin, new ChannelPropsArgs { AddinHost = this, Channel = channel, ShowWizardOnLoad = channel == null });
+                else if (addin.GetConstructor(new[] { typeof(IAddinHost) }) != null)
+                    form = (ChannelProps)Activator.CreateInstance(addin, (IAddinHost)this);
+                else
+                    form = (ChannelProps)Activator.CreateInstance(addin);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is ChannelPropsCanceledException)
+            {
+                return null;
+            }
+            if (form.Host == null)
+                form.Host = this;
+            if (form.Channel == null && channel != null)
+                form.Channel = channel;
+            return form;
+        }
+
+        /// <summary>
+        /// Adds (stored null) or edits a channel in the add-in's properties form. The form works on a
+        /// copy; after OK the channel is stored. True when saved.
+        /// </summary>
+        public bool EditChannel(IWin32Window owner, Type addin, StoredChannel stored)
+        {
+            using (var form = CreateForm(addin, stored != null ? stored.Channel.Clone() : null))
+            {
+                if (form == null || form.ShowDialog(owner) != DialogResult.OK)
+                    return false;
+                if (stored == null)
+                    Channels.Add(stored = new StoredChannel { Addin = addin.FullName });
+                stored.Channel = form.Channel;
+                Save();
+                return true;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,193 @@
+/*
+ * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
+ * through the add-ins' properties forms, and Start/Stop of a broadcast with its RTMP target, share
+ * link and viewer count.
+ */
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+
+namespace Host
+{
+    public class MainForm : Form
+    {
+        private readonly AddinHost _host;
+        private readonly List<Type> _addins;
+        private Broadcast _broadcast;
+        private ChannelProps _broadcastForm;
+
+        private ListBox lstChannels;
+        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop;
+        private ContextMenuStrip mnuAddins;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers;
+
+        public MainForm(AddinHost host, List<Type> addins)
+        {
+            _host = host;
+            _addins = addins;
+            InitializeComponent();
+            foreach (var addin in addins)
+            {
+                var type = addin;
+                mnuAddins.Items.Add(AddinHost.MenuName(type), AddinHost.ServiceIcon(type), (s, e) => AddChannel(type));
+            }
+            RefreshChannels();
+        }
+
+        private Type AddinOf(StoredChannel stored)
+        {
+            return _addins.FirstOrDefault(t => t.FullName == stored.Addin);
+        }
+
+        private StoredChannel Selected
+        {
+            get { return lstChannels.SelectedItem is ChannelItem ? ((ChannelItem)lstChannels.SelectedItem).Stored : null; }
+        }
+
+        private void RefreshChannels()
+        {
+            lstChannels.Items.Clear();
+            foreach (var stored in _host.Channels.Where(c => AddinOf(c) != null))
+                lstChannels.Items.Add(new ChannelItem { Stored = stored });
+            UpdateButtons();
+        }
+
+        private void UpdateButtons()
+        {
+            var live = _broadcast != null;
+            btnAdd.Enabled = !live;
+            btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = !live && Selected != null;
+            btnStop.Enabled = live;
+        }
+
+        private void AddChannel(Type addin)
+        {
+            if (_host.EditChannel(this, addin, null))
+                RefreshChannels();
+        }
+
+        private void btnEdit_Click(object sender, EventArgs e)
+        {
+            if (_host.EditChannel(this, AddinOf(Selected), Selected))
+                RefreshChannels();
+        }
+
+        private void btnDelete_Click(object sender, EventArgs e)
+        {
+            _host.Channels.Remove(Selected);
+            _host.Save();
+            RefreshChannels();
+        }
+
+        private void btnStart_Click(object sender, EventArgs e)
+        {
+            var stored = Selected;
+            _broadcastForm = _host.CreateForm(AddinOf(stored), stored.Channel);
+            var broadcast = _broadcast = new Broadcast(_broadcastForm, stored.Channel);
+            broadcast.Polled += b => BeginInvoke(new Action(ShowViewers));
+            lblStatus.Text = "Starting...";
+            UpdateButtons();
+            Broadcast.RunOnWorker(() =>
+            {
+                var started = broadcast.Start();
+                BeginInvoke(new Action(() => Started(started)));
+            });
+        }
+
+        private void Started(bool started)
+        {
+            if (!started)
+            {
+                lblStatus.Text = "Not started";
+                if (_broadcast.Error != null)
+                    MessageBox.Show(this, _broadcast.Error, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                EndBroadcast();
+                return;
+            }
+            _host.Save();
+            var args = _broadcast.Args;
+            lblStatus.Text = "Live (no video is sent by this example host)";
+            lblRtmpUrl.Text = "RTMP URL: " + args.RtmpUrl;
+            lblStreamName.Text = "Stream name: " + args.StreamName;
+            lblShareLink.Text = "Share link: " + (args.ShareLink ?? "");
+            ShowViewers();
+        }
+
+        private void ShowViewers()
+        {
+            var monitor = _broadcast != null ? _broadcast.Monitor : null;
+            lblViewers.Text = monitor == null || !monitor.SupportViewerCount ? "Viewers: -"
+                : string.Format("Viewers: {0} (peak {1}, total {2})", monitor.Viewers, monitor.MaxViewers, monitor.TotalViewers);
+        }
+
+        private void btnStop_Click(object sender, EventArgs e)
+        {
+            var broadcast = _broadcast;
+            btnStop.Enabled = false;
+            lblStatus.Text = "Stopping...";
+            Broadcast.RunOnWorker(() =>
+            {
+                broadcast.Stop();
+                BeginInvoke(new Action(() =>
+                {
+                    lblStatus.Text = "Stopped";
+                    EndBroadcast();
+                }));
+            });
+        }
+
+        private void EndBroadcast()
+        {
+            _broadcastForm.Dispose();
+            _broadcastForm = null;
+            _broadcast = null;
+            UpdateButtons();
+        }
+
+        private class ChannelItem
+        {
+            public StoredChannel Stored;
+
+            public override string ToString()
+            {
+                var channel = Stored.Channel;
+                return !string.IsNullOrEmpty(channel.DisplayName) ? channel.DisplayName : channel.Name;
+            }
+        }
+
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.lstChannels = new ListBox { Location = new Point(12, 12), Size = new Size(360, 300) };
+            this.mnuAddins = new ContextMenuStrip();
+            this.btnAdd = new Button { Location = new Point(384, 12), Size = new Size(100, 28), Text = "Add..." };
+            this.btnEdit = new Button { Location = new Point(384, 46), Size = new Size(100, 28), Text = "Properties" };
+            this.btnDelete = new Button { Location = new Point(384, 80), Size = new Size(100, 28), Text = "Delete" };
+            this.btnStart = new Button { Location = new Point(384, 136), Size = new Size(100, 28), Text = "Start" };
+            this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
+            this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
+            this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20) };
+            this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
+            this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20) };
+            this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
+            this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
+            this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
+            this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
+            this.btnEdit.Click += new EventHandler(this.btnEdit_Click);
+            this.btnDelete.Click += new EventHandler(this.btnDelete_Click);
+            this.btnStart.Click += new EventHandler(this.btnStart_Click);
+            this.btnStop.Click += new EventHandler(this.btnStop_Click);
+            this.ClientSize = new Size(500, 440);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.Text = "Broadcast host (example)";
+        }
+
+        #endregion
+    }
+}

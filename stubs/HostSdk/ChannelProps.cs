@@ -1,0 +1,541 @@
+/*
+ * STAND-IN for the host's channel properties form (see README): the base every add-in's properties
+ * form derives from. It runs the load, validate and save flow, fills the channel list through the
+ * add-in's StreamAuth, and opens the video encoding dialog. The host persists the channel after OK.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Resources;
+using System.Windows.Forms;
+using BriviRa.StreamingSdk;
+using XSplit.ControlLibrary;
+
+namespace BriviRa.Quamelix.AddinFramework
+{
+    public partial class ChannelProps : Form
+    {
+        #region Declarations
+
+        private static readonly ResourceManager BuiltInStrings = new ResourceManager("HostSdk.Strings", typeof(ChannelProps).Assembly);
+
+        private Channel _channel;
+        private StreamAuth _streamAuth;
+        private Channel _channelDefaults2 = new Channel
+        {
+            MaxBitrate = "2500k",
+            BufferSize = "5000k",
+            CBR = "1",
+            KeyInt = "default",
+            VCodec = "x264",
+            ACodec = "aac",
+            ABitRate = "128",
+            AudioFormat = "44100 Hz stereo"
+        };
+        private ServicePropertiesList _serviceProfiles;
+
+        protected string _serviceName;
+        protected OAuth _oAuth;
+        protected string _cbrmode = "1";
+        protected decimal MaxBitrateToBufferSizeMultiplier = 2;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        protected List<ResourceManager> ResMgrs;
+        protected ResourceManager _resourceManager;
+
+        #endregion
+
+        #region Constructor
+
+        public ChannelProps()
+        {
+            FetchChannelsOnUsernameInput = true;
+            InitializeBaseComponent();
+
+            btnOK.Click += (s, e) => btnOK_Click(s, e);
+            txtUsername.Validated += txtUsername_Validated;
+            txtUsername.TextChanged += txtUsername_TextChanged;
+            pnlNConfigure.Click += pnlNConfigure_Click;
+            foreach (Control c in pnlNConfigure.Controls)
+                c.Click += pnlNConfigure_Click;
+            lnkSignUpHere.LinkClicked += lnkSignUpHere_LinkClicked;
+
+            CreateHandle();
+        }
+
+        #endregion
+
+        #region Properties
+
+        public virtual Guid _serviceId { get { return Guid.Empty; } }
+        public Guid ServiceId { get { return _serviceId; } }
+        public IAddinHost Host { get; set; }
+
+        public virtual Channel Channel
+        {
+            get { return _channel; }
+            set
+            {
+                _channel = value;
+                if (StreamAuth != null)
+                    StreamAuth.Channel = value;
+            }
+        }
+
+        public StreamAuth StreamAuth
+        {
+            get { return _streamAuth ?? _oAuth; }
+            set
+            {
+                _streamAuth = value;
+                _oAuth = value as OAuth;
+                if (value != null && Channel != null)
+                    value.Channel = Channel;
+            }
+        }
+
+        protected virtual Channel ChannelDefaults2
+        {
+            get { return _channelDefaults2; }
+            set { _channelDefaults2 = value; }
+        }
+
+        public ServicePropertiesList ServiceProfiles
+        {
+            get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
+        }
+
+        /// <summary>Checks that login and stream channel are filled in before saving.</summary>
+        public bool RequiresLogin { get; set; }
+        /// <summary>Shows the user-agent box of the custom channel group.</summary>
+        public bool SelectFlashUserAgent { get; set; }
+        /// <summary>Refetches the channel list when the user name is validated.</summary>
+        public bool FetchChannelsOnUsernameInput { get; set; }
+        public string SignUpLinkText { get; set; }
+        public string SignUpLinkUrl { get; set; }
+
+        protected virtual string ChannelNameOverride { get { return null; } }
+        protected virtual bool UseKbitAudioRate { get { return false; } }
+
+        public virtual IStreamStat CreateStreamMonitor(string channelName)
+        {
+            return null;
+        }
+
+        #endregion
+
+        #region Localization
+
+        protected virtual void LoadResourceManagers()
+        {
+            ResMgrs = new List<ResourceManager>();
+            _resourceManager = new ResourceManager(GetType().Namespace + ".Properties.Resources", GetType().Assembly);
+        }
+
+        public string GetLocalizedText(string key)
+        {
+            return GetLocalizedText(key, null);
+        }
+
+        /// <summary>
+        /// Never null: the add-in's managers (last first), its own resources, the host's built-in
+        /// English table, then defaultText, then the key itself.
+        /// </summary>
+        public string GetLocalizedText(string key, string defaultText)
+        {
+            if (ResMgrs == null)
+                LoadResourceManagers();
+            var managers = Enumerable.Reverse(ResMgrs).Concat(new[] { _resourceManager, BuiltInStrings });
+            foreach (var manager in managers.Where(m => m != null))
+            {
+                try
+                {
+                    var text = manager.GetString(key);
+                    if (text != null)
+                        return text;
+                }
+                catch (MissingManifestResourceException)
+                {
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
+            return defaultText ?? key;
+        }
+
+        #endregion
+
+        #region Load
+
+        protected override void OnLoad(EventArgs e)
+        {
+            if (ResMgrs == null)
+                LoadResourceManagers();
+            isAdding = Channel == null;
+            isEditing = !isAdding;
+            FixChannelSettings(isEditing);
+
+            var oldChangeValue = programmaticChange;
+            programmaticChange = true;
+            FillStaticLists();
+            if (!string.IsNullOrEmpty(SignUpLinkText))
+                lnkSignUpHere.Text = SignUpLinkText;
+            lblFlashUserAgent2.Visible = cboFlashUserAgent2.Visible = SelectFlashUserAgent;
+            lblVersion.Text = "v" + GetType().Assembly.GetName().Version;
+            SetChannelToUi();
+            programmaticChange = oldChangeValue;
+
+            PositionVESTable();
+            base.OnLoad(e);
+        }
+
+        /// <summary>Gives a missing channel the defaults and fills its empty encoder fields from them.</summary>
+        public void FixChannelSettings(bool isEditing)
+        {
+            OnBeforeFixChannelSettings(isEditing);
+            if (Channel == null)
+                Channel = ChannelDefaults2.Clone();
+            var d = ChannelDefaults2;
+            if (string.IsNullOrEmpty(Channel.MaxBitrate)) Channel.MaxBitrate = d.MaxBitrate;
+            if (string.IsNullOrEmpty(Channel.BufferSize)) Channel.BufferSize = d.BufferSize;
+            if (string.IsNullOrEmpty(Channel.CBR)) Channel.CBR = d.CBR;
+            if (string.IsNullOrEmpty(Channel.KeyInt)) Channel.KeyInt = d.KeyInt;
+            if (string.IsNullOrEmpty(Channel.VCodec)) Channel.VCodec = d.VCodec;
+            if (string.IsNullOrEmpty(Channel.ACodec)) Channel.ACodec = d.ACodec;
+            if (string.IsNullOrEmpty(Channel.ABitRate)) Channel.ABitRate = d.ABitRate;
+            if (string.IsNullOrEmpty(Channel.AudioFormat)) Channel.AudioFormat = d.AudioFormat;
+            OnAfterFixChannelSettings(isEditing);
+        }
+
+        protected virtual void OnBeforeFixChannelSettings(bool isEditing)
+        {
+        }
+
+        protected virtual void OnAfterFixChannelSettings(bool isEditing)
+        {
+        }
+
+        private void FillStaticLists()
+        {
+            Fill(cboCodec1, "x264");
+            Fill(cboCodec, "x264");
+            Fill(cboMode, "cbr", "vbr");
+            Fill(cboAudioCodec, "aac", "mp3");
+            Fill(cboAudioBitrate, "64", "96", "128", "160", "192", "256", "320");
+            Fill(cboAudioFormat, "44100 Hz stereo", "48000 Hz stereo", "44100 Hz mono", "48000 Hz mono");
+        }
+
+        private static void Fill(ComboBox combo, params string[] items)
+        {
+            combo.Items.Clear();
+            combo.Items.AddRange(items);
+        }
+
+        /// <summary>Fills the controls and the StreamAuth from Channel, then the channel list when stale.</summary>
+        protected internal virtual void SetChannelToUi()
+        {
+            txtUsername.Text = Channel.Username;
+            txtPassword.Text = Channel.Password;
+            if (StreamAuth != null)
+            {
+                StreamAuth.Channel = Channel;
+                StreamAuth.Username = Channel.Username;
+                StreamAuth.Password = Channel.Password;
+                StreamAuth.StreamChannel = Channel.StreamChannel;
+
+                cboIngest.DataSource = null;
+                cboIngest.DisplayMember = "Key";
+                cboIngest.ValueMember = "Value";
+                cboIngest.DataSource = new BindingSource { DataSource = StreamAuth.GetRtmpTargets() };
+                if (!string.IsNullOrEmpty(Channel.PreferredRtmpUrl))
+                    cboIngest.SelectedValue = Channel.PreferredRtmpUrl;
+
+                if (fetchChannels)
+                {
+                    try
+                    {
+                        FetchChannels();
+                    }
+                    catch (Exception ex)
+                    {
+                        ShowError(ex);
+                    }
+                }
+            }
+            cboStreamChannel.Text = Channel.StreamChannel;
+            if (!string.IsNullOrEmpty(Channel.StreamChannel) && cboStreamChannel.DataSource != null)
+                cboStreamChannel.SelectedValue = Channel.StreamChannel;
+
+            numMaxBitrate.Value = numMaxBitrate2.Value = VideoEncodingConfig.ParseKbit(Channel.MaxBitrate);
+            _cbrmode = Channel.CBR;
+            cboMode.SelectedItem = _cbrmode == "0" ? "vbr" : "cbr";
+            cboCodec1.SelectedItem = cboCodec.SelectedItem = Channel.VCodec;
+            cboAudioCodec.SelectedItem = Channel.ACodec;
+            var audioBitrate = VideoEncodingConfig.ParseKbit(Channel.ABitRate);
+            cboAudioBitrate.SelectedItem = (audioBitrate > 1000 ? audioBitrate / 1000 : audioBitrate).ToString();
+            cboAudioFormat.SelectedItem = Channel.AudioFormat;
+            chkStreamDelay.Checked = Channel.Delay > 0;
+            numStreamDelay.Value = Math.Min(Channel.Delay, numStreamDelay.Maximum);
+            ResetVesTable();
+        }
+
+        /// <summary>The trimmed controls into Channel.</summary>
+        protected internal virtual void SetChannelFromUi()
+        {
+            Channel.Username = txtUsername.Text.Trim();
+            Channel.Password = txtPassword.Text;
+            Channel.StreamChannel = StreamChannelValue;
+            if (cboIngest.SelectedValue is string)
+                Channel.PreferredRtmpUrl = (string)cboIngest.SelectedValue;
+            Channel.MaxBitrate = numMaxBitrate2.Value + "k";
+            if ((string)cboMode.SelectedItem == "vbr")
+                _cbrmode = "0";
+            else if (_cbrmode == "0")
+                _cbrmode = "1";
+            Channel.CBR = _cbrmode;
+            Channel.VCodec = cboCodec1.Text;
+            Channel.ACodec = cboAudioCodec.Text;
+            Channel.ABitRate = UseKbitAudioRate ? cboAudioBitrate.Text : cboAudioBitrate.Text + "000";
+            Channel.AudioFormat = cboAudioFormat.Text;
+            Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
+        }
+
+        private string StreamChannelValue
+        {
+            get { return (cboStreamChannel.SelectedValue as string ?? cboStreamChannel.Text).Trim(); }
+        }
+
+        #endregion
+
+        #region Channel list
+
+        protected void txtUsername_Validated(object sender, EventArgs e)
+        {
+            txtUsername.Text = txtUsername.Text.Trim();
+            fetchChannels = true;
+            if (!FetchChannelsOnUsernameInput)
+                return;
+            try
+            {
+                FetchChannels();
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+
+        protected void txtUsername_TextChanged(object sender, EventArgs e)
+        {
+            if (!programmaticChange)
+                fetchChannels = true;
+        }
+
+        internal virtual void FetchChannels()
+        {
+            FetchChannels2();
+        }
+
+        /// <summary>Lists StreamAuth.GetChannels() (name -> id) in the channel combo. Exceptions propagate.</summary>
+        protected virtual void FetchChannels2()
+        {
+            StreamAuth.Username = txtUsername.Text.Trim();
+            StreamAuth.Password = txtPassword.Text;
+            var channels = StreamAuth.GetChannels();
+
+            cboStreamChannel.DataSource = null;
+            cboStreamChannel.DisplayMember = "Key";
+            cboStreamChannel.ValueMember = "Value";
+            cboStreamChannel.DataSource = new BindingSource { DataSource = channels };
+            if (Channel != null && channels.ContainsValue(Channel.StreamChannel))
+                cboStreamChannel.SelectedValue = Channel.StreamChannel;
+            fetchChannels = false;
+        }
+
+        private void ShowError(Exception ex)
+        {
+            Utils.LogException(ex);
+            frmMessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+
+        #endregion
+
+        #region OK: validate and save
+
+        internal virtual void btnOK_Click(object sender, EventArgs e)
+        {
+            if (!OnBeforeValidate(false) || !ChannelIsValid() || !OnAfterValidate())
+                return;
+            OnBeforeSave();
+            Save();
+            OnAfterSave();
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+
+        protected virtual bool OnBeforeValidate(bool isBwTesting)
+        {
+            return OnBeforeValidate();
+        }
+
+        /// <summary>With RequiresLogin: user name, password and stream channel must be filled in.</summary>
+        protected virtual bool OnBeforeValidate()
+        {
+            if (!RequiresLogin)
+                return true;
+            if (txtUsername.Text.Trim().Length == 0)
+                return Invalid("UsernameIsEmpty", txtUsername);
+            if (txtPassword.Text.Length == 0)
+                return Invalid("PasswordIsEmpty", txtPassword);
+            if (StreamChannelValue.Length == 0)
+                return Invalid("StreamChannelIsEmpty", cboStreamChannel);
+            return true;
+        }
+
+        private bool Invalid(string key, Control control)
+        {
+            frmMessageBox.Show(this, string.Format(GetLocalizedText(key), _serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            control.Focus();
+            return false;
+        }
+
+        internal virtual bool ChannelIsValid()
+        {
+            return ChannelIsValid2(false);
+        }
+
+        protected virtual bool ChannelIsValid2(bool isBwTesting)
+        {
+            return ChannelIsValid2();
+        }
+
+        protected virtual bool ChannelIsValid2()
+        {
+            return true;
+        }
+
+        protected virtual bool OnAfterValidate()
+        {
+            return true;
+        }
+
+        protected virtual void OnBeforeSave()
+        {
+        }
+
+        /// <summary>Controls into Channel, then its name. The host stores the channel after OK.</summary>
+        protected internal virtual void Save()
+        {
+            SetChannelFromUi();
+            var name = ChannelNameOverride;
+            if (!string.IsNullOrEmpty(name))
+                Channel.Name = name;
+            else if (string.IsNullOrEmpty(Channel.Name))
+                Channel.Name = MenuName + " - " + Channel.Username;
+        }
+
+        protected virtual void OnAfterSave()
+        {
+        }
+
+        /// <summary>The add-in's static MenuName.</summary>
+        private string MenuName
+        {
+            get
+            {
+                var field = GetType().GetField("MenuName", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy);
+                return field != null ? (string)field.GetValue(null) : _serviceName;
+            }
+        }
+
+        public void SetChannelDisplayName(Channel channel)
+        {
+            SetChannelDisplayName(MenuName, channel, false);
+        }
+
+        public virtual void SetChannelDisplayName(string menuName, Channel channel, bool escapeAmpersand)
+        {
+            channel.DisplayName = menuName + " - " + (!string.IsNullOrEmpty(channel.Name) ? channel.Name : channel.Username);
+            if (escapeAmpersand)
+                channel.DisplayName = channel.DisplayName.Replace("&", "&&");
+        }
+
+        #endregion
+
+        #region Video encoding
+
+        protected virtual VideoEncodingConfig GetVideoEncodingConfigDialog()
+        {
+            return new VideoEncodingConfig();
+        }
+
+        protected virtual void OnVideoEncodingConfigBeforeShowDialog(VideoEncodingConfig vec)
+        {
+        }
+
+        protected virtual void OnVideoEncodingConfigAfterShowDialog(VideoEncodingConfig vec)
+        {
+        }
+
+        private void pnlNConfigure_Click(object sender, EventArgs e)
+        {
+            using (var vec = GetVideoEncodingConfigDialog())
+            {
+                vec.keyint = Channel.KeyInt;
+                vec.d_keyint = ChannelDefaults2.KeyInt;
+                vec.buffer = Channel.BufferSize;
+                vec.d_buffer = ChannelDefaults2.BufferSize;
+                vec.cbr = _cbrmode == "2";
+                vec.txtExtra.Text = Channel.CodecCommands;
+                OnVideoEncodingConfigBeforeShowDialog(vec);
+
+                if (vec.ShowDialog(this) == DialogResult.OK)
+                {
+                    Channel.KeyInt = vec.keyint;
+                    Channel.BufferSize = vec.buffer;
+                    Channel.CodecCommands = vec.txtExtra.Text.Trim();
+                    _cbrmode = vec.cbr ? "2" : ((string)cboMode.SelectedItem == "vbr" ? "0" : "1");
+                }
+                OnVideoEncodingConfigAfterShowDialog(vec);
+            }
+            ResetVesTable();
+            PositionVESTable();
+        }
+
+        /// <summary>Refills the summary cells from Channel.</summary>
+        private void ResetVesTable()
+        {
+            lblNVBuffer.Text = Channel.BufferSize;
+            lblNVKeyint.Text = Channel.KeyInt;
+            lblVStrictCBR.Text = _cbrmode == "2" ? "On" : "Off";
+            lblNVExtra.Text = string.IsNullOrEmpty(Channel.CodecCommands) ? "None" : Channel.CodecCommands;
+        }
+
+        /// <summary>Lays the summary cells out in one row, left to right.</summary>
+        protected void PositionVESTable()
+        {
+            var x = 9;
+            foreach (var cell in _cells)
+            {
+                cell.Location = new System.Drawing.Point(x, 46);
+                x += cell.Width + 2;
+            }
+        }
+
+        #endregion
+
+        private void lnkSignUpHere_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            try
+            {
+                Process.Start(SignUpLinkUrl ?? (string)lnkSignUpHere.Tag);
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+            }
+        }
+    }
+}

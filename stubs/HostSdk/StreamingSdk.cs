@@ -1,0 +1,212 @@
+/*
+ * STAND-IN for the host's streaming SDK (see README): the stream-auth base every add-in's sign-in
+ * class derives from, the properties-form base the add-ins name, and the viewer-count monitor.
+ * The host's encoder and RTMP output are not rebuilt.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BriviRa.Quamelix.AddinFramework;
+
+namespace BriviRa.StreamingSdk
+{
+    public class ChannelPropsForm1 : ChannelProps
+    {
+    }
+
+    public class PingThread
+    {
+        public class GetBestLocationArgs
+        {
+            public Action<GetBestLocationArgs> Callback;
+            public StartStreamArgs Args;
+        }
+    }
+
+    public class StreamAuth : OAuthBase
+    {
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string StreamChannel { get; set; }
+        public virtual string ShareLink { get; set; }
+        public Channel Channel { get; set; }
+
+        /// <summary>True when GetRtmp(out, out) gives both an URL and a stream name.</summary>
+        public virtual bool CheckRtmp()
+        {
+            string rtmpUrl, streamName;
+            return GetRtmp(out rtmpUrl, out streamName);
+        }
+
+        /// <summary>The stream channel alone, when one is set.</summary>
+        public virtual Dictionary<string, string> GetChannels()
+        {
+            var channels = new Dictionary<string, string>();
+            if (!string.IsNullOrEmpty(StreamChannel))
+                channels[StreamChannel] = StreamChannel;
+            return channels;
+        }
+
+        public virtual Dictionary<string, string> GetRtmpTargets()
+        {
+            return new Dictionary<string, string>();
+        }
+
+        /// <summary>"Stream key only": the channel's own URL and stream name.</summary>
+        public virtual bool GetRtmp(out string rtmpUrl, out string streamName)
+        {
+            rtmpUrl = Channel != null ? Channel.RtmpUrl : null;
+            streamName = Channel != null ? Channel.StreamName : null;
+            return !string.IsNullOrEmpty(rtmpUrl) && !string.IsNullOrEmpty(streamName);
+        }
+
+        public virtual bool GetRtmp(StartStreamArgs args)
+        {
+            if (args.Channel != null)
+                Channel = args.Channel;
+
+            string rtmpUrl, streamName;
+            if (!GetRtmp(out rtmpUrl, out streamName))
+            {
+                if (args.Exception == null)
+                    args.Exception = new ShowMessageException("No RTMP URL or stream name for this channel.");
+                return false;
+            }
+
+            args.RtmpUrl = !string.IsNullOrEmpty(Channel.PreferredRtmpUrl) ? Channel.PreferredRtmpUrl : rtmpUrl;
+            args.StreamName = streamName;
+            Channel.RtmpUrl = rtmpUrl;
+            Channel.StreamName = streamName;
+            return true;
+        }
+
+        public virtual bool IsAutoSelectLocation(StartStreamArgs args)
+        {
+            return !args.xsplitbwtest;
+        }
+
+        public virtual void OnBeforeGetBestLocationAsync(StartStreamArgs args)
+        {
+        }
+
+        /// <summary>
+        /// Times a TCP connect to each ingest on this machine (no other address is contacted; those
+        /// keep their listed order) and picks the fastest.
+        /// </summary>
+        public virtual void OnGetBestLocation(PingThread.GetBestLocationArgs args)
+        {
+            var best = long.MaxValue;
+            var order = 0;
+            foreach (var ingest in args.Args.Ingests.Where(i => !string.IsNullOrEmpty(i.Value)).ToList())
+            {
+                var time = 10000L + order++;
+                Uri uri;
+                if (Uri.TryCreate(ingest.Value, UriKind.Absolute, out uri) && (uri.IsLoopback || uri.Host == "localhost"))
+                {
+                    var watch = Stopwatch.StartNew();
+                    try
+                    {
+                        using (var client = new TcpClient())
+                            if (client.ConnectAsync(uri.Host, uri.Port > 0 ? uri.Port : 1935).Wait(2000))
+                                time = watch.ElapsedMilliseconds;
+                    }
+                    catch (AggregateException)
+                    {
+                    }
+                }
+                if (time < best)
+                {
+                    best = time;
+                    args.Args.AutoIngestName = ingest.Key;
+                    args.Args.AutoIngestUrl = ingest.Value;
+                }
+            }
+            args.Callback(args);
+        }
+
+        public virtual void OnAfterGetBestLocationAsync(ref StartStreamArgs args)
+        {
+        }
+
+        public virtual void OnBeforeStreamStop(StartStreamArgs args)
+        {
+        }
+
+        public virtual void OnAfterStreamStop(StartStreamArgs args)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Polls the add-in's handler every Interval ms (first at once) on a worker thread while a
+    /// broadcast runs; the host reads the viewer counts after each poll.
+    /// </summary>
+    public class StreamMonitor : IStreamStat
+    {
+        private Action _fetchChannelMetrics;
+        private Timer _timer;
+        private Action<bool> _polled;
+
+        protected int _viewers, _maxViewers, _totalViewers;
+
+        public int Interval { get; set; } = 15000;
+        public int Viewers { get { return _viewers; } }
+        public int MaxViewers { get { return _maxViewers; } }
+        public int TotalViewers { get { return _totalViewers; } }
+        public virtual bool SupportViewerCount { get { return true; } }
+
+        public void SetFetchChannelMetricsHandler(Action handler)
+        {
+            _fetchChannelMetrics = handler;
+        }
+
+        public virtual void CheckStreamStatus(out bool stopStream)
+        {
+            stopStream = false;
+        }
+
+        /// <summary>Starts polling; polled gets true when the monitor asks to stop the broadcast.</summary>
+        public void Start(Action<bool> polled)
+        {
+            _polled = polled;
+            _timer = new Timer(Poll, null, 0, Timeout.Infinite);
+        }
+
+        public void Stop()
+        {
+            var timer = Interlocked.Exchange(ref _timer, null);
+            if (timer != null)
+                timer.Dispose();
+        }
+
+        private void Poll(object state)
+        {
+            var stopStream = false;
+            try
+            {
+                if (_fetchChannelMetrics != null)
+                    _fetchChannelMetrics();
+                CheckStreamStatus(out stopStream);
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+            }
+            var timer = _timer;
+            if (timer == null)
+                return;
+            _polled(stopStream);
+            try
+            {
+                timer.Change(Interval, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+    }
+}
