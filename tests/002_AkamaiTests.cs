@@ -105,20 +105,8 @@ namespace Tests
             using (var form = (AkamaiProps)NewHost().CreateForm(typeof(AkamaiProps), StoredChannel()))
             {
                 form.Show();
-                Get<NumericUpDown>(form, "numMaxBitrate2").Value = 3000;
-                decimal buffer = 0, buffer2 = 0;
-                WhenShown<VideoEncodingConfig>(vec =>
-                {
-                    vec.btnReset.PerformClick();
-                    buffer = vec.numBuffer.Value;
-                    buffer2 = vec.numBuffer2.Value;
-                    vec.btnOK.PerformClick();
-                });
 
-                Click(form, "pnlNConfigure");
-
-                Assert.Equal(6000, buffer);
-                Assert.Equal(6000, buffer2);
+                Assert.Equal(new decimal[] { 6000, 6000 }, BuffersAfterReset(form, 3000));
                 Assert.Equal("6000k", form.Channel.BufferSize);
             }
         }

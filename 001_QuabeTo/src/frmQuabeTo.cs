@@ -13,6 +13,7 @@ using BriviRa.StreamingSdk;
 using BriviRa.Quamelix.AddinFramework;
 using System.Linq;
 using XSplit.ControlLibrary;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 
 namespace QuabeTo
@@ -120,13 +121,14 @@ namespace QuabeTo
         }
 
         /// <summary>
-        /// Puts the token into oauth, adds one new account entry, writes the whole serialized
-        /// profile list under the per-user key, and returns whether oauth now reports itself
-        /// authorized.
+        /// Puts the token into oauth, replaces this user's account entry, writes the whole
+        /// serialized profile list under the per-user key, and returns whether oauth now reports
+        /// itself authorized.
         /// </summary>
         public bool SaveTokenCredentials(AccessTokenJson json)
         {
             oauth.AccessTokenJson = json;
+            ServiceProfiles.RemoveAll(p => string.Equals(p.GetStringProperty("username"), oauth.Username));
             ServiceProfiles.Add(oauth.CreateNewAccount());
 
             Host.StoreShareServiceData(ServiceId + oauth.Username, ServiceProfiles.Serialize());

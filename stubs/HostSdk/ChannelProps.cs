@@ -264,9 +264,8 @@ namespace BriviRa.Quamelix.AddinFramework
                     }
                 }
             }
-            cboStreamChannel.Text = Channel.StreamChannel;
-            if (!string.IsNullOrEmpty(Channel.StreamChannel) && cboStreamChannel.DataSource != null)
-                cboStreamChannel.SelectedValue = Channel.StreamChannel;
+            if (cboStreamChannel.DataSource == null)
+                cboStreamChannel.Text = Channel.StreamChannel;
 
             numMaxBitrate.Value = numMaxBitrate2.Value = VideoEncodingConfig.ParseKbit(Channel.MaxBitrate);
             _cbrmode = Channel.CBR;

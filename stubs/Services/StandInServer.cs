@@ -1,0 +1,142 @@
+/*
+ * STAND-IN for the streaming sites' web APIs (see README): one HttpListener on 127.0.0.1 that hands
+ * each request to the site its first path segment names (/<site>/...), or, for the stand-in's own
+ * routes, its second (/_admin/<site>/...). Every answer comes from the site's state and the request.
+ */
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Web.Script.Serialization;
+
+namespace Services
+{
+    public class Request
+    {
+        public Request(HttpListenerRequest request)
+        {
+            Method = request.HttpMethod;
+            Host = request.Url.Host;
+            Query = request.QueryString;
+        }
+
+        public string Method { get; private set; }
+        public string Host { get; private set; }
+        public NameValueCollection Query { get; private set; }
+    }
+
+    public class Reply
+    {
+        public int Status = 200;
+        public object Body;
+
+        public static Reply Ok(object body)
+        {
+            return new Reply { Body = body };
+        }
+
+        public static Reply Error(int status, string error, string message)
+        {
+            return new Reply { Status = status, Body = new { error, message } };
+        }
+    }
+
+    /// <summary>One site: its API routes and the stand-in's admin routes, called one at a time.</summary>
+    public abstract class Site
+    {
+        public abstract Reply Handle(string path, Request request);
+        public abstract Reply Admin(string path, Request request);
+    }
+
+    public class StandInServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Dictionary<string, Site> _sites;
+
+        public StandInServer(int port)
+        {
+            Port = port;
+            var data = AppDomain.CurrentDomain.BaseDirectory;
+            _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
+            {
+                { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) }
+            };
+            _listener.Prefixes.Add(BaseUrl);
+            _listener.Start();
+            new Thread(Listen) { IsBackground = true }.Start();
+        }
+
+        public int Port { get; private set; }
+        public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private void Listen()
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException || ex is InvalidOperationException)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(state => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            var admin = segments[0] == "_admin";
+            var rest = segments.Skip(admin ? 1 : 0).ToArray();
+            Site site;
+            Reply reply;
+            if (rest.Length < 2 || !_sites.TryGetValue(rest[0], out site))
+            {
+                reply = Reply.Error(404, "not_found", "No such route.");
+            }
+            else
+            {
+                var path = string.Join("/", rest.Skip(1));
+                var request = new Request(context.Request);
+                lock (site)
+                    reply = admin ? site.Admin(path, request) : site.Handle(path, request);
+            }
+
+            var body = Encoding.UTF8.GetBytes(new JavaScriptSerializer().Serialize(reply.Body));
+            try
+            {
+                context.Response.StatusCode = reply.Status;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = body.Length;
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+            catch (Exception ex) when (ex is ObjectDisposedException || ex is HttpListenerException)
+            {
+                // The listener already answered (a POST without a length) or the client went away.
+            }
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+    }
+}
