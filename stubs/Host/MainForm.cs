@@ -107,7 +107,6 @@ namespace Host
                 EndBroadcast();
                 return;
             }
-            _host.Save();
             var args = _broadcast.Args;
             lblStatus.Text = "Live (no video is sent by this example host)";
             lblRtmpUrl.Text = "RTMP URL: " + args.RtmpUrl;

@@ -206,7 +206,7 @@ namespace BriviRa.Quamelix.AddinFramework
     public static class StaticClass
     {
         /// <summary>The host's config file: HOSTSDK_CONFIG, else host.config in the host's data folder.</summary>
-        public static string ConfigPath
+        private static string ConfigPath
         {
             get
             {

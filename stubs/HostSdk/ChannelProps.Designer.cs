@@ -63,7 +63,8 @@ namespace BriviRa.Quamelix.AddinFramework
             this.chkRecordStream = new CheckBox { Location = new Point(91, 348), Size = new Size(300, 24), Text = "Record the stream locally" };
             this.lblVersion = new Label { Location = new Point(637, 348), Size = new Size(150, 20), TextAlign = ContentAlignment.MiddleRight };
             this.lnkSignUpHere = new LinkLabel { Location = new Point(93, 405), Size = new Size(400, 17), Text = "No account? Sign up here." };
-            this.btnDeleteChannel = new Button { Location = new Point(93, 439), Size = new Size(100, 30), Text = "Delete" };
+            // Hidden: the example host deletes channels from its main window.
+            this.btnDeleteChannel = new Button { Location = new Point(93, 439), Size = new Size(100, 30), Text = "Delete", Visible = false };
             this.btnOK = new Button { Location = new Point(579, 439), Size = new Size(100, 30), Text = "OK" };
             this.btnCancel = new Button { Location = new Point(687, 439), Size = new Size(100, 30), Text = "Cancel", DialogResult = DialogResult.Cancel };
 
