@@ -175,14 +175,13 @@ namespace QuabeTo
             }
             catch (WebException ex) when (ex.Response != null)
             {
-                ErrorJson error;
+                ErrorJson error = null;
                 try
                 {
                     error = new JavaScriptSerializer().Deserialize<ErrorJson>(ReadBody(ex.Response));
                 }
                 catch (ArgumentException)
                 {
-                    throw ex;
                 }
                 if (error == null || string.IsNullOrEmpty(error.message))
                     throw;
