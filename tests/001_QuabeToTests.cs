@@ -1,39 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
 using Host;
 using QuabeTo;
-using Services;
 using XSplit.ControlLibrary;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The stand-in web APIs, started once for all tests, with the add-ins' settings pointing at it.</summary>
-    public static class StandIn
-    {
-        public static readonly StandInServer Server = Start();
-
-        private static StandInServer Start()
-        {
-            var server = new StandInServer(StandInServer.FreePort());
-            Environment.SetEnvironmentVariable("QUABETOAPIURL", server.BaseUrl + "quabeto/api/");
-            Environment.SetEnvironmentVariable("QUABETOCLIENTID", "local-client");
-            Environment.SetEnvironmentVariable("QUABETOCLIENTSECRET", "local-secret");
-            return server;
-        }
-
-        public static void Post(string path)
-        {
-            using (var client = new WebClient())
-                client.UploadString(Server.BaseUrl + path, "");
-        }
-    }
-
     public class QuabeToTests : TestSupport
     {
         private readonly AddinHost host;

@@ -17,6 +17,7 @@ using XSplit.ControlLibrary;
 using Evdenex.Properties;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using ChannelPropsForm1 = BriviRa.StreamingSdk.ChannelPropsForm1;
 
 namespace Evdenex
@@ -312,7 +313,7 @@ namespace Evdenex
             if (isValid)
             {
                 // An empty RtmpUrl fails the channel even when the base checks pass.
-                isValid = (Channel.RtmpUrl != string.Empty);
+                isValid = !string.IsNullOrEmpty(Channel.RtmpUrl);
             }
 
             // Bandwidth tests skip the bitrate check, so no confirmation prompt appears during a
@@ -322,6 +323,18 @@ namespace Evdenex
                 //Match sure we are using the right desired source value
                 numMaxBitrate2.AutoInput = true;
                 numMaxBitrate.Value = numMaxBitrate2.Value;
+
+                // The rule compares with the mixer's size and nearest supported frame rate and the
+                // audio rate rounded up to ten.
+                var outRes = Host.GetProperty("resolution").Split(',');
+                mixerWidth = Convert.ToInt32(outRes[0]);
+                mixerHeight = Convert.ToInt32(outRes[1]);
+                mixerFps = Convert.ToDecimal(Host.GetProperty("framerate"), CultureInfo.InvariantCulture);
+                closestFps = SupportedFps.Aggregate((n1, n2) => Math.Abs(n1 - mixerFps) < Math.Abs(n2 - mixerFps) ? n1 : n2);
+                float kbitAudioRate;
+                float.TryParse(cboAudioBitrate.Text, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out kbitAudioRate);
+                if (kbitAudioRate > 1000 && UseKbitAudioRate) kbitAudioRate /= 1000;
+                kbitAudioRateRounded = (float)Math.Ceiling(kbitAudioRate / 10d) * 10;
 
                 int[] maxiValues;
                 decimal newBitrate = EvdenexAuth.GetNewMaxBitrate(mixerWidth, mixerHeight, numMaxBitrate2.Value, (decimal)kbitAudioRateRounded, false, true, closestFps, out maxiValues);

@@ -63,6 +63,24 @@ namespace Host
             return false;
         }
 
+        /// <summary>
+        /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
+        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.
+        /// </summary>
+        public string GetProperty(string name)
+        {
+            switch (name.ToLowerInvariant())
+            {
+                case "resolution":
+                    return "1280,720";
+                case "framerate":
+                    return "30";
+            }
+            if (name.StartsWith("resolution:maxallowed(", StringComparison.OrdinalIgnoreCase))
+                return StaticClass.CheckConfig<string>("HOSTSDK_MAXALLOWED_RESOLUTION", "maxallowedresolution", null);
+            return null;
+        }
+
         public string LoadShareServiceData(string key)
         {
             string data;
@@ -112,6 +130,14 @@ namespace Host
             return field != null ? field.GetValue(null) as System.Drawing.Bitmap : null;
         }
 
+        /// <summary>An add-in that declares a static SetChannelDisplayName names its saved channels.</summary>
+        private static void SetChannelDisplayName(Type addin, Channel channel)
+        {
+            var method = addin.GetMethod("SetChannelDisplayName", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string), typeof(Channel), typeof(bool) }, null);
+            if (method != null)
+                method.Invoke(null, new object[] { MenuName(addin), channel, false });
+        }
+
         /// <summary>
         /// Builds a properties form with (ChannelPropsArgs), else (IAddinHost), else (), and gives it
         /// this host and the channel. Null when the add-in cancels in its constructor.
@@ -152,6 +178,7 @@ namespace Host
                 if (stored == null)
                     Channels.Add(stored = new StoredChannel { Addin = addin.FullName });
                 stored.Channel = form.Channel;
+                SetChannelDisplayName(addin, form.Channel);
                 Save();
                 return true;
             }

@@ -31,6 +31,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string PreferredRtmpUrl { get; set; } = "";
         public string Name { get; set; } = "";
         public string DisplayName { get; set; } = "";
+        public string Link { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
         public string CBR { get; set; } = "";
@@ -39,7 +40,10 @@ namespace BriviRa.Quamelix.AddinFramework
         public string ACodec { get; set; } = "";
         public string ABitRate { get; set; } = "";
         public string AudioFormat { get; set; } = "";
+        public string AudioFormat2 { get; set; } = "";
         public string CodecCommands { get; set; } = "";
+        public int VideoWidth { get; set; }
+        public int VideoHeight { get; set; }
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
 
@@ -68,7 +72,7 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         /// <summary>
-        /// Copies the encoder, audio and RTMP settings; names, login, stream channel and URLs stay.
+        /// Copies the encoder, audio, video and RTMP settings; names, login, stream channel and URLs stay.
         /// </summary>
         public void CopyFrom2(Channel other)
         {
@@ -80,6 +84,9 @@ namespace BriviRa.Quamelix.AddinFramework
             ACodec = other.ACodec;
             ABitRate = other.ABitRate;
             AudioFormat = other.AudioFormat;
+            AudioFormat2 = other.AudioFormat2;
+            VideoWidth = other.VideoWidth;
+            VideoHeight = other.VideoHeight;
             CodecCommands = other.CodecCommands;
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
@@ -129,6 +136,8 @@ namespace BriviRa.Quamelix.AddinFramework
     public interface IAddinHost
     {
         bool HasLicense();
+        /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
+        string GetProperty(string name);
         string LoadShareServiceData(string key);
         void StoreShareServiceData(string key, string data);
     }
@@ -336,4 +345,12 @@ namespace BriviRa.Quamelix.AddinFramework
     }
 
     #endregion
+}
+
+namespace BriviRa.Quamelix.AddinFramework.Classes
+{
+    /// <summary>The host's Base64 helpers; imported by the add-ins.</summary>
+    public static class Base64
+    {
+    }
 }

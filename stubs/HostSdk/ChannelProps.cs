@@ -32,7 +32,9 @@ namespace BriviRa.Quamelix.AddinFramework
             VCodec = "x264",
             ACodec = "aac",
             ABitRate = "128",
-            AudioFormat = "44100 Hz stereo"
+            AudioFormat = "44100 Hz stereo",
+            VideoWidth = 1280,
+            VideoHeight = 720
         };
         private ServicePropertiesList _serviceProfiles;
 
@@ -297,7 +299,8 @@ namespace BriviRa.Quamelix.AddinFramework
             Channel.VCodec = cboCodec1.Text;
             Channel.ACodec = cboAudioCodec.Text;
             Channel.ABitRate = UseKbitAudioRate ? cboAudioBitrate.Text : cboAudioBitrate.Text + "000";
-            Channel.AudioFormat = cboAudioFormat.Text;
+            if (cboAudioFormat.SelectedItem != null)
+                Channel.AudioFormat = cboAudioFormat.Text;
             Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
         }
 
@@ -459,6 +462,19 @@ namespace BriviRa.Quamelix.AddinFramework
             channel.DisplayName = menuName + " - " + (!string.IsNullOrEmpty(channel.Name) ? channel.Name : channel.Username);
             if (escapeAmpersand)
                 channel.DisplayName = channel.DisplayName.Replace("&", "&&");
+        }
+
+        /// <summary>
+        /// No network I/O: port 443 counts as open unless the setting HOSTSDK_PORT443 is false;
+        /// then the user is told when asked, and the answer is false.
+        /// </summary>
+        protected bool CheckPort443(bool showPromptIfClosed)
+        {
+            if (StaticClass.CheckConfig("HOSTSDK_PORT443", "hostsdk_port443", true))
+                return true;
+            if (showPromptIfClosed)
+                frmMessageBox.Show(this, string.Format(GetLocalizedText("msgPort443Blocked"), _serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            return false;
         }
 
         #endregion

@@ -22,6 +22,9 @@ namespace XSplit.ControlLibrary
         {
             Maximum = 1000000;
         }
+
+        /// <summary>Set when the value was typed in rather than set by code.</summary>
+        public bool AutoInput { get; set; }
     }
 
     public class FlowLayoutPanelEx : FlowLayoutPanel, ISupportInitialize

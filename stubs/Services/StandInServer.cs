@@ -64,7 +64,8 @@ namespace Services
             var data = AppDomain.CurrentDomain.BaseDirectory;
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
-                { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) }
+                { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
