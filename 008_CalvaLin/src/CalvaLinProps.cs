@@ -316,8 +316,8 @@ namespace CalvaLin
             try
             {
                 _rtmpUrl = null;
-                FlashProxy.Call("StartAuthentication2", _pushFmsUrl, Channel.Username, Channel.Password, 3);
                 waiting = true;
+                FlashProxy.Call("StartAuthentication2", _pushFmsUrl, Channel.Username, Channel.Password, 3);
                 Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             }
             catch (Exception ex)

@@ -81,6 +81,12 @@ namespace Host
             return null;
         }
 
+        /// <summary>The host program's own folder: language files sit beside it.</summary>
+        public string LocalizationPath
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
         public string LoadShareServiceData(string key)
         {
             string data;

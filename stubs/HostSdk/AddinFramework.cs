@@ -13,6 +13,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -32,6 +33,9 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Name { get; set; } = "";
         public string DisplayName { get; set; } = "";
         public string Link { get; set; } = "";
+        public string ServiceName { get; set; } = "";
+        /// <summary>The add-in's own settings as XML text, e.g. &lt;extra&gt;&lt;params .../&gt;&lt;/extra&gt;.</summary>
+        public string ExtraPropsXml { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
         public string CBR { get; set; } = "";
@@ -138,6 +142,8 @@ namespace BriviRa.Quamelix.AddinFramework
         bool HasLicense();
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
+        /// <summary>The folder of the host's language files; never null.</summary>
+        string LocalizationPath { get; }
         string LoadShareServiceData(string key);
         void StoreShareServiceData(string key, string data);
     }
@@ -306,6 +312,25 @@ namespace BriviRa.Quamelix.AddinFramework
             Trace.WriteLine(message);
         }
 
+        /// <summary>The attribute's value; def when the node or the attribute is missing.</summary>
+        public static string GetXmlValueDef(XmlNode node, string attr, string def)
+        {
+            var attribute = node != null && node.Attributes != null ? node.Attributes[attr] : null;
+            return attribute != null ? attribute.Value : def;
+        }
+
+        /// <summary>Sets the attribute; a null value removes it.</summary>
+        public static void SetAttribute(XmlDocument doc, XmlNode node, string name, string value)
+        {
+            if (value == null)
+            {
+                node.Attributes.RemoveNamedItem(name);
+                return;
+            }
+            var attribute = node.Attributes[name] ?? node.Attributes.Append(doc.CreateAttribute(name));
+            attribute.Value = value;
+        }
+
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");
@@ -342,6 +367,19 @@ namespace BriviRa.Quamelix.AddinFramework
     /// <summary>Base of the add-ins' own sign-in classes; the form's _oAuth holds one.</summary>
     public class OAuth : BriviRa.StreamingSdk.StreamAuth
     {
+        /// <summary>
+        /// The attribute attr of the node at xpath in the add-in's config file (its assembly's path
+        /// with .config.xml), else def.
+        /// </summary>
+        public string GetConfig(string xpath, string attr, string def)
+        {
+            var file = Path.ChangeExtension(GetType().Assembly.Location, ".config.xml");
+            if (!File.Exists(file))
+                return def;
+            var doc = new XmlDocument();
+            doc.Load(file);
+            return Utils.GetXmlValueDef(doc.SelectSingleNode(xpath), attr, def);
+        }
     }
 
     #endregion

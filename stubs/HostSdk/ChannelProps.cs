@@ -37,6 +37,8 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoHeight = 720
         };
         private ServicePropertiesList _serviceProfiles;
+        /// <summary>How many controls the custom channel group holds before the add-in's designer runs.</summary>
+        private readonly int _customGroupSize;
 
         protected string _serviceName;
         protected OAuth _oAuth;
@@ -54,6 +56,7 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             FetchChannelsOnUsernameInput = true;
             InitializeBaseComponent();
+            _customGroupSize = grpChannelCustom.Controls.Count;
 
             btnOK.Click += (s, e) => btnOK_Click(s, e);
             txtUsername.Validated += txtUsername_Validated;
@@ -185,6 +188,12 @@ namespace BriviRa.Quamelix.AddinFramework
             if (!string.IsNullOrEmpty(SignUpLinkText))
                 lnkSignUpHere.Text = SignUpLinkText;
             lblFlashUserAgent2.Visible = cboFlashUserAgent2.Visible = SelectFlashUserAgent;
+            // An add-in whose designer adds its fields to the custom group gets it in place of the channel group.
+            if (grpChannelCustom.Controls.Count > _customGroupSize)
+            {
+                grpChannelCustom.Visible = true;
+                grpChannel.Visible = false;
+            }
             lblVersion.Text = "v" + GetType().Assembly.GetName().Version;
             SetChannelToUi();
             programmaticChange = oldChangeValue;

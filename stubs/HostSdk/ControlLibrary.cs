@@ -38,6 +38,14 @@ namespace XSplit.ControlLibrary
         }
     }
 
+    public static class Utils
+    {
+        public static void WriteToDebugView(string message)
+        {
+            BriviRa.Quamelix.AddinFramework.Utils.WriteToDebugView(message);
+        }
+    }
+
     /// <summary>The host's message box: a real dialog, or TestAnswer's answer where a test sets it.</summary>
     public static class frmMessageBox
     {
