@@ -26,11 +26,6 @@ namespace Tests
             return ((Auth)form.StreamAuth).AccessTokenJson.access_token;
         }
 
-        private static List<string> ListedChannels(ChannelProps form)
-        {
-            return Get<ComboBox>(form, "cboStreamChannel").Items.Cast<KeyValuePair<string, string>>().Select(i => i.Key).ToList();
-        }
-
         /// <summary>Types user and password into the form and leaves the password box.</summary>
         private static void SignIn(ChannelProps form, string password)
         {

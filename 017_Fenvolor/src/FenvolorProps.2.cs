@@ -1,6 +1,6 @@
 /*
  * Customises the base channel properties form for this service. Construction hides the stream
- * delay, defers the API timeout setting and installs a FenvolorAuth as the stream authenticator,
+ * delay, sets the API timeout and installs a FenvolorAuth as the stream authenticator,
  * whose allowed qualities later trim the video encoding dialog. When that dialog opens, it is kept
  * in custVec for OnAfterInitFields, which sizes the buffer. Validation and bandwidth testing run a
  * port check first.
@@ -45,10 +45,7 @@ namespace Fenvolor
             Refresh();
             _serviceName = ServiceName;
 
-            // BeginInvoke queues the timeout change to run later on the UI thread, not during
-            // construction.
-            BeginInvoke(
-                new Action(() => { SetPluginDefaults(); }));
+            SetPluginDefaults();
 
             OAuth = new FenvolorAuth(this);
             if (!DesignMode)

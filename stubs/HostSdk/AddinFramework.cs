@@ -42,6 +42,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string AudioFormat { get; set; } = "";
         public string AudioFormat2 { get; set; } = "";
         public string CodecCommands { get; set; } = "";
+        public string Quality { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
         public int Delay { get; set; }
@@ -88,6 +89,7 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoWidth = other.VideoWidth;
             VideoHeight = other.VideoHeight;
             CodecCommands = other.CodecCommands;
+            Quality = other.Quality;
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
         }

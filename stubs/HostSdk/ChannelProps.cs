@@ -58,6 +58,10 @@ namespace BriviRa.Quamelix.AddinFramework
             btnOK.Click += (s, e) => btnOK_Click(s, e);
             txtUsername.Validated += txtUsername_Validated;
             txtUsername.TextChanged += txtUsername_TextChanged;
+            // A new password makes the channel list stale too.
+            txtPassword.TextChanged += txtUsername_TextChanged;
+            cboStreamChannel.DropDown += cboStreamChannel_DropDown;
+            lblTestBW.Click += lblTestBW_Click;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -73,6 +77,11 @@ namespace BriviRa.Quamelix.AddinFramework
         public virtual Guid _serviceId { get { return Guid.Empty; } }
         public Guid ServiceId { get { return _serviceId; } }
         public IAddinHost Host { get; set; }
+
+        protected bool IsDesignerHosted
+        {
+            get { return LicenseManager.UsageMode == LicenseUsageMode.Designtime; }
+        }
 
         public virtual Channel Channel
         {
@@ -335,6 +344,21 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
+        /// <summary>Opening the channel list fetches it again when it is stale.</summary>
+        private void cboStreamChannel_DropDown(object sender, EventArgs e)
+        {
+            if (!fetchChannels)
+                return;
+            try
+            {
+                FetchChannels();
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+
         internal virtual void FetchChannels()
         {
             FetchChannels2();
@@ -479,6 +503,41 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Bandwidth test
+
+        protected virtual bool OnBeforeTestBandwidth2()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Checks the channel as OK does, then asks the add-in for the RTMP target of a test
+        /// stream, as the host does before it measures. No video is sent, so no speed is measured.
+        /// </summary>
+        private void lblTestBW_Click(object sender, EventArgs e)
+        {
+            if (!OnBeforeTestBandwidth2() || !OnBeforeValidate(true) || !ChannelIsValid2(true))
+                return;
+            SetChannelFromUi();
+            var args = new StartStreamArgs { Channel = Channel, xsplitbwtest = true };
+            try
+            {
+                StreamAuth.Username = Channel.Username;
+                StreamAuth.Password = Channel.Password;
+                StreamAuth.StreamChannel = Channel.StreamChannel;
+                using (new WaitCursor())
+                    if (!StreamAuth.GetRtmp(args))
+                        throw args.Exception ?? new ShowMessageException(GetLocalizedText("msgGeneralWebApiError"));
+                frmMessageBox.Show(this, string.Format(GetLocalizedText("msgBwTestReached"), args.RtmpUrl), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+
+        #endregion
+
         #region Video encoding
 
         protected virtual VideoEncodingConfig GetVideoEncodingConfigDialog()
@@ -504,6 +563,7 @@ namespace BriviRa.Quamelix.AddinFramework
                 vec.d_buffer = ChannelDefaults2.BufferSize;
                 vec.cbr = _cbrmode == "2";
                 vec.txtExtra.Text = Channel.CodecCommands;
+                vec.quality = Channel.Quality;
                 OnVideoEncodingConfigBeforeShowDialog(vec);
 
                 if (vec.ShowDialog(this) == DialogResult.OK)
@@ -511,6 +571,7 @@ namespace BriviRa.Quamelix.AddinFramework
                     Channel.KeyInt = vec.keyint;
                     Channel.BufferSize = vec.buffer;
                     Channel.CodecCommands = vec.txtExtra.Text.Trim();
+                    Channel.Quality = vec.quality;
                     _cbrmode = vec.cbr ? "2" : ((string)cboMode.SelectedItem == "vbr" ? "0" : "1");
                 }
                 OnVideoEncodingConfigAfterShowDialog(vec);

@@ -1,6 +1,6 @@
 /*
- * STAND-IN for the host's video encoding dialog (see README): key interval, buffer, strict CBR and
- * extra parameters, with Reset to the defaults the properties form hands it.
+ * STAND-IN for the host's video encoding dialog (see README): key interval, buffer, strict CBR,
+ * extra parameters and quality, with Reset to the defaults the properties form hands it.
  */
 using System;
 using System.Drawing;
@@ -13,11 +13,12 @@ namespace XSplit.ControlLibrary
         /// <summary>Called with false after the fields are filled, with true after Reset.</summary>
         public Action<bool> AfterInitFields;
 
-        public string keyint, d_keyint, buffer, d_buffer;
+        public string keyint, d_keyint, buffer, d_buffer, d_param, quality;
         public bool cbr;
 
         public NumericUpDownEx numBuffer, numBuffer2;
         public CheckBox chkCBR;
+        public ComboBox cboQuality;
         public TextBox txtExtra;
         public TextBox txtKeyint;
         public Button btnReset, btnOK, btnCancel;
@@ -30,6 +31,7 @@ namespace XSplit.ControlLibrary
         protected override void OnLoad(EventArgs e)
         {
             InitFields(keyint, buffer);
+            cboQuality.SelectedItem = quality;
             if (AfterInitFields != null)
                 AfterInitFields(false);
             base.OnLoad(e);
@@ -53,7 +55,7 @@ namespace XSplit.ControlLibrary
         {
             InitFields(d_keyint, d_buffer);
             chkCBR.Checked = false;
-            txtExtra.Text = "";
+            txtExtra.Text = d_param ?? "";
             if (AfterInitFields != null)
                 AfterInitFields(true);
         }
@@ -63,6 +65,7 @@ namespace XSplit.ControlLibrary
             keyint = txtKeyint.Text.Trim();
             buffer = numBuffer.Value + "k";
             cbr = chkCBR.Checked;
+            quality = cboQuality.Text;
             DialogResult = DialogResult.OK;
         }
 
@@ -75,6 +78,7 @@ namespace XSplit.ControlLibrary
             this.numBuffer2 = new NumericUpDownEx();
             this.chkCBR = new CheckBox();
             this.txtExtra = new TextBox();
+            this.cboQuality = new ComboBox();
             this.btnReset = new Button();
             this.btnOK = new Button();
             this.btnCancel = new Button();
@@ -82,6 +86,7 @@ namespace XSplit.ControlLibrary
             var lblBuffer = new Label { Text = "Buffer (kbit):", Location = new Point(12, 45), Size = new Size(130, 20) };
             var lblBuffer2 = new Label { Text = "HW buffer (kbit):", Location = new Point(12, 75), Size = new Size(130, 20) };
             var lblExtra = new Label { Text = "Extra parameters:", Location = new Point(12, 135), Size = new Size(130, 20) };
+            var lblQuality = new Label { Text = "Quality:", Location = new Point(12, 165), Size = new Size(130, 20) };
             this.SuspendLayout();
             this.txtKeyint.Location = new Point(150, 12);
             this.txtKeyint.Size = new Size(120, 22);
@@ -94,19 +99,23 @@ namespace XSplit.ControlLibrary
             this.chkCBR.Text = "Strict CBR";
             this.txtExtra.Location = new Point(150, 132);
             this.txtExtra.Size = new Size(220, 22);
-            this.btnReset.Location = new Point(12, 175);
+            this.cboQuality.Location = new Point(150, 162);
+            this.cboQuality.Size = new Size(120, 22);
+            this.cboQuality.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cboQuality.Items.AddRange(new object[] { "Low", "Medium", "Standard", "High", "Very High" });
+            this.btnReset.Location = new Point(12, 205);
             this.btnReset.Text = "Reset";
             this.btnReset.Click += new EventHandler(this.btnReset_Click);
-            this.btnOK.Location = new Point(214, 175);
+            this.btnOK.Location = new Point(214, 205);
             this.btnOK.Text = "OK";
             this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            this.btnCancel.Location = new Point(295, 175);
+            this.btnCancel.Location = new Point(295, 205);
             this.btnCancel.Text = "Cancel";
             this.btnCancel.DialogResult = DialogResult.Cancel;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new Size(384, 210);
-            this.Controls.AddRange(new Control[] { lblKeyint, this.txtKeyint, lblBuffer, this.numBuffer, lblBuffer2, this.numBuffer2, this.chkCBR, lblExtra, this.txtExtra, this.btnReset, this.btnOK, this.btnCancel });
+            this.ClientSize = new Size(384, 240);
+            this.Controls.AddRange(new Control[] { lblKeyint, this.txtKeyint, lblBuffer, this.numBuffer, lblBuffer2, this.numBuffer2, this.chkCBR, lblExtra, this.txtExtra, lblQuality, this.cboQuality, this.btnReset, this.btnOK, this.btnCancel });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "Video Encoding";

@@ -12,6 +12,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace Services
@@ -23,11 +24,14 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
+            Form = HttpUtility.ParseQueryString(request.HasEntityBody ? new StreamReader(request.InputStream).ReadToEnd() : "");
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The form fields of a POST body.</summary>
+        public NameValueCollection Form { get; private set; }
     }
 
     public class Reply
@@ -65,7 +69,8 @@ namespace Services
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
