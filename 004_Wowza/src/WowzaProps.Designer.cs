@@ -6,6 +6,7 @@ using BriviRa.Quamelix.AddinFramework;
 using System.Drawing;
 using System.Reflection;
 using System.ComponentModel;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 namespace Wowza
 {
     public class WowzaProps : ChannelPropsForm1
@@ -29,7 +30,7 @@ namespace Wowza
 
         public string ProfileId
         {
-            get { return ServiceId + (auth != null ? this.Channel.StreamName : null); }
+            get { return ServiceId + (this.Channel != null ? this.Channel.StreamName : null); }
         }
 
         internal string ProfileIdOld
@@ -208,7 +209,10 @@ namespace Wowza
         {
 
             FieldInfo f1 = typeof(Control).GetField("EventClick",
+                BindingFlags.Static | BindingFlags.NonPublic) ?? typeof(Control).GetField("ClickEvent",
                 BindingFlags.Static | BindingFlags.NonPublic);
+            if (f1 == null)
+                return;
 
             object obj = f1.GetValue(b);
             PropertyInfo pi = b.GetType().GetProperty("Events",
@@ -346,7 +350,6 @@ namespace Wowza
             this.pnlStrictCBR.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numMaxBitrate2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.flpStreamDelay)).BeginInit();
             this.flpStreamDelay.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.numStreamDelay)).BeginInit();
             this.pnlNFPS.SuspendLayout();
@@ -631,7 +634,6 @@ namespace Wowza
             this.pnlStrictCBR.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.numMaxBitrate2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.flpStreamDelay)).EndInit();
             this.flpStreamDelay.ResumeLayout(false);
             this.flpStreamDelay.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.numStreamDelay)).EndInit();

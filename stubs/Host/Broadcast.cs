@@ -28,6 +28,8 @@ namespace Host
         public string Error { get; private set; }
         /// <summary>Called on the monitor's thread after each poll.</summary>
         public event Action<Broadcast> Polled;
+        /// <summary>Called on the monitor's thread when the add-in's monitor has stopped the broadcast.</summary>
+        public event Action<Broadcast> StoppedByMonitor;
 
         /// <summary>Runs an action on a new STA worker thread, as the host runs the add-ins' stream hooks.</summary>
         public static void RunOnWorker(Action action)
@@ -85,7 +87,11 @@ namespace Host
                     if (Polled != null)
                         Polled(this);
                     if (stopStream)
+                    {
                         Stop();
+                        if (StoppedByMonitor != null)
+                            StoppedByMonitor(this);
+                    }
                 });
             return true;
         }

@@ -88,6 +88,11 @@ namespace Host
             _broadcastForm = _host.CreateForm(AddinOf(stored), stored.Channel);
             var broadcast = _broadcast = new Broadcast(_broadcastForm, stored.Channel);
             broadcast.Polled += b => BeginInvoke(new Action(ShowViewers));
+            broadcast.StoppedByMonitor += b => BeginInvoke(new Action(() =>
+            {
+                lblStatus.Text = "Stopped by the add-in's monitor";
+                EndBroadcast();
+            }));
             lblStatus.Text = "Starting...";
             UpdateButtons();
             Broadcast.RunOnWorker(() =>

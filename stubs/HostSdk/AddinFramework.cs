@@ -354,3 +354,18 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
     {
     }
 }
+
+namespace BriviRa.Quamelix.AddinFramework.Properties
+{
+    /// <summary>The host's images the add-ins use: blank placeholders.</summary>
+    public static class Resources
+    {
+        private static readonly System.Resources.ResourceManager Images = new System.Resources.ResourceManager("HostSdk.Resources", typeof(Resources).Assembly);
+
+        /// <summary>The background of the host's buttons.</summary>
+        public static System.Drawing.Bitmap button_bg
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("button_bg"); }
+        }
+    }
+}

@@ -108,6 +108,22 @@ namespace BriviRa.Quamelix.AddinFramework
             get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
         }
 
+        public string UserName
+        {
+            get { return Channel != null ? Channel.Username : ""; }
+        }
+
+        /// <summary>The key of the add-in's profile data in the host's store.</summary>
+        public virtual string ProfileId
+        {
+            get { return ServiceId + UserName; }
+        }
+
+        public virtual string ProfileId2
+        {
+            get { return ProfileId; }
+        }
+
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
         public bool RequiresLogin { get; set; }
         /// <summary>Shows the user-agent box of the custom channel group.</summary>
@@ -119,6 +135,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual string ChannelNameOverride { get { return null; } }
         protected virtual bool UseKbitAudioRate { get { return false; } }
+        /// <summary>The RTMP user agent the add-in asks for; null: the host's own.</summary>
+        protected internal virtual string FlashUserAgent { get { return null; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
@@ -537,6 +555,58 @@ namespace BriviRa.Quamelix.AddinFramework
                 cell.Location = new System.Drawing.Point(x, 46);
                 x += cell.Width + 2;
             }
+        }
+
+        #endregion
+
+        #region Label buttons
+
+        private Control _hotButton;
+        private bool _pressed;
+
+        /// <summary>Marks the control the mouse is over (pressed or not) and repaints both.</summary>
+        private void SetHotButton(Control control, bool pressed)
+        {
+            var previous = _hotButton;
+            _hotButton = control;
+            _pressed = pressed;
+            if (previous != null)
+                previous.Invalidate();
+            if (control != null)
+                control.Invalidate();
+        }
+
+        protected void lbl_MouseDown(object sender, MouseEventArgs e)
+        {
+            SetHotButton((Control)sender, e.Button == MouseButtons.Left);
+        }
+
+        protected void lbl_MouseUp(object sender, MouseEventArgs e)
+        {
+            SetHotButton((Control)sender, false);
+        }
+
+        protected void lbl_MouseHover(object sender, EventArgs e)
+        {
+            SetHotButton((Control)sender, _pressed);
+        }
+
+        protected void lbl_Leave(object sender, EventArgs e)
+        {
+            SetHotButton(null, false);
+        }
+
+        protected void lbl_MouseLeave(object sender, EventArgs e)
+        {
+            SetHotButton(null, false);
+        }
+
+        /// <summary>Draws the hover frame, sunken while pressed.</summary>
+        protected void lbl_Paint(object sender, PaintEventArgs e)
+        {
+            var control = (Control)sender;
+            if (control == _hotButton)
+                ControlPaint.DrawBorder(e.Graphics, control.ClientRectangle, System.Drawing.Color.White, _pressed ? ButtonBorderStyle.Inset : ButtonBorderStyle.Solid);
         }
 
         #endregion

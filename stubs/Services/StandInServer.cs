@@ -23,11 +23,13 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
+            Headers = request.Headers;
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        public NameValueCollection Headers { get; private set; }
     }
 
     public class Reply
@@ -65,7 +67,8 @@ namespace Services
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
