@@ -25,6 +25,7 @@ namespace Services
             Host = request.Url.Host;
             Query = request.QueryString;
             Form = HttpUtility.ParseQueryString(request.HasEntityBody ? new StreamReader(request.InputStream).ReadToEnd() : "");
+            Headers = request.Headers;
         }
 
         public string Method { get; private set; }
@@ -32,6 +33,7 @@ namespace Services
         public NameValueCollection Query { get; private set; }
         /// <summary>The form fields of a POST body.</summary>
         public NameValueCollection Form { get; private set; }
+        public NameValueCollection Headers { get; private set; }
     }
 
     public class Reply
@@ -70,7 +72,8 @@ namespace Services
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
-                { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) }
+                { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
+                { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
