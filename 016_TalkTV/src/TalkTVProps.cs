@@ -17,6 +17,7 @@ using BriviRa.Quamelix.AddinFramework;
 using XSplit.ControlLibrary;
 using BriviRa.StreamingSdk;
 using System.Web;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace TalkTV
 {
@@ -232,8 +233,8 @@ namespace TalkTV
                     }
                     else
                     {
-                        // Shows the service's own message, titled with the parent form's text.
-                        frmMessageBox.Show(this, response.msg, this.Parent.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        // Shows the service's own message, titled with the form's text.
+                        frmMessageBox.Show(this, response.msg, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                 }
                 catch (HttpParseException)

@@ -158,11 +158,64 @@ namespace BriviRa.Quamelix.AddinFramework
 
     #endregion
 
+    #region Social channel form
+
+    /// <summary>
+    /// A properties form that also offers the host's announce button: the host shows the panel of
+    /// CreateSocialConfigurationGUI(channel) and posts with UpdateChannel().
+    /// </summary>
+    public class SocialChannel1 : BriviRa.StreamingSdk.ChannelPropsForm1
+    {
+        public virtual System.Drawing.Bitmap GetSocialButtonImage32x32()
+        {
+            return null;
+        }
+
+        /// <summary>The intro is skipped when the account's first profile holds dontShowAgain = 1.</summary>
+        public virtual Control CreateSocialConfigurationGUI(Channel channel)
+        {
+            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + channel.Username));
+            var skipIntro = profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
+            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
+        }
+
+        public virtual Control CreateSocialConfigurationGUI(Channel channel, bool skipIntro, string userName)
+        {
+            return new Panel();
+        }
+
+        public virtual bool UpdateChannel()
+        {
+            return false;
+        }
+
+        /// <summary>While true the add-in refuses to post.</summary>
+        protected virtual bool IsShowingChannelIntro
+        {
+            get { return false; }
+        }
+    }
+
+    #endregion
+
     #region Service profiles
 
     public class ServiceProperties
     {
+        public Dictionary<string, int> IntegerProperties { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, string> StringProperties { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>0 when absent.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            int value;
+            return IntegerProperties.TryGetValue(name, out value) ? value : 0;
+        }
+
+        public void SetIntegerProperty(string name, int value)
+        {
+            IntegerProperties[name] = value;
+        }
 
         public string GetStringProperty(string name)
         {
@@ -309,6 +362,13 @@ namespace BriviRa.Quamelix.AddinFramework
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");
+        }
+
+        /// <summary>Managed: the handle of the control's first child (the top of its z-order), else zero.</summary>
+        public static IntPtr GetTopWindow(IntPtr hWnd)
+        {
+            var control = Control.FromHandle(hWnd);
+            return control != null && control.Controls.Count > 0 ? control.Controls[0].Handle : IntPtr.Zero;
         }
     }
 

@@ -18,6 +18,10 @@ namespace BriviRa.StreamingSdk
     {
     }
 
+    public class SocialChannelProps1 : SocialChannel1
+    {
+    }
+
     public class PingThread
     {
         public class GetBestLocationArgs
