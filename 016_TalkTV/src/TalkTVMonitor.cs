@@ -16,6 +16,10 @@ namespace TalkTV
         private readonly TalkTVProps parent;
         private int oldViewers;
 
+        /// <summary>
+        /// Reads the channel the host started (the form's StreamAuth.Channel), whose id the stats
+        /// are kept under; the user and channel names are not needed for that.
+        /// </summary>
         public TalkTVMonitor(TalkTVProps parent, string username, string channelName)
         {
             this.parent = parent;
