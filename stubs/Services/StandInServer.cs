@@ -24,14 +24,15 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
-            Form = HttpUtility.ParseQueryString(request.HasEntityBody ? new StreamReader(request.InputStream).ReadToEnd() : "");
+            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
             Headers = request.Headers;
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
-        /// <summary>The form fields of a POST body.</summary>
+        /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
         public NameValueCollection Headers { get; private set; }
     }
@@ -73,7 +74,8 @@ namespace Services
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
                 { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
-                { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) }
+                { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) },
+                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
