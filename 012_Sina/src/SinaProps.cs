@@ -206,6 +206,7 @@ namespace Sina
                 if (OAuth.HasSavedAuthentication)
                 {
                     OAuth.RefreshProfileData();
+                    RefreshUIAuthorizedState();
                 }
             }
         }

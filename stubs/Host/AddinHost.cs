@@ -63,6 +63,17 @@ namespace Host
             return false;
         }
 
+        /// <summary>The window that owns the add-ins' dialogs; the example host sets its main window.</summary>
+        public Form MainWindow { get; set; }
+
+        /// <summary>"getmainform": the main window, else a hidden owner form. Other functions: null.</summary>
+        public object CallFunction2(string function, params object[] args)
+        {
+            if (string.Equals(function, "getmainform", StringComparison.OrdinalIgnoreCase))
+                return MainWindow ?? (MainWindow = new Form());
+            return null;
+        }
+
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
         /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.

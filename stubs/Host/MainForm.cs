@@ -28,6 +28,7 @@ namespace Host
         {
             _host = host;
             _addins = addins;
+            _host.MainWindow = this;
             InitializeComponent();
             foreach (var addin in addins)
             {

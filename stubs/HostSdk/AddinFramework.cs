@@ -32,6 +32,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Name { get; set; } = "";
         public string DisplayName { get; set; } = "";
         public string Link { get; set; } = "";
+        public string Description { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
         public string CBR { get; set; } = "";
@@ -44,6 +45,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string CodecCommands { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
+        public bool DontUseDefaultMixerResolution { get; set; }
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
 
@@ -136,6 +138,8 @@ namespace BriviRa.Quamelix.AddinFramework
     public interface IAddinHost
     {
         bool HasLicense();
+        /// <summary>A host function by name ("getmainform", ...); null when unknown.</summary>
+        object CallFunction2(string function, params object[] args);
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
         string LoadShareServiceData(string key);
@@ -176,6 +180,23 @@ namespace BriviRa.Quamelix.AddinFramework
                 StringProperties.Remove(name);
             else
                 StringProperties[name] = value;
+        }
+
+        /// <summary>Binary profile data, Base64 so that the list serializes as text.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
         }
     }
 
@@ -345,6 +366,25 @@ namespace BriviRa.Quamelix.AddinFramework
     }
 
     #endregion
+}
+
+namespace BriviRa.Quamelix.AddinFramework.Properties
+{
+    /// <summary>The host's images the add-ins use: blank placeholders of the sizes they are shown at.</summary>
+    public static class Resources
+    {
+        /// <summary>Background of the add-ins' label buttons.</summary>
+        public static System.Drawing.Bitmap button_bg
+        {
+            get { return new System.Drawing.Bitmap(121, 25); }
+        }
+
+        /// <summary>The loading animation.</summary>
+        public static System.Drawing.Bitmap download
+        {
+            get { return new System.Drawing.Bitmap(32, 32); }
+        }
+    }
 }
 
 namespace BriviRa.Quamelix.AddinFramework.Classes

@@ -7,8 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
@@ -36,7 +38,7 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoWidth = 1280,
             VideoHeight = 720
         };
-        private ServicePropertiesList _serviceProfiles;
+        protected ServicePropertiesList _serviceProfiles;
 
         protected string _serviceName;
         protected OAuth _oAuth;
@@ -62,6 +64,8 @@ namespace BriviRa.Quamelix.AddinFramework
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
             lnkSignUpHere.LinkClicked += lnkSignUpHere_LinkClicked;
+            cboAudioBitrate.SelectedIndexChanged += (s, e) => OnAudioBitrateChanged(s, new CancelEventArgs());
+            cboAudioFormat.SelectedIndexChanged += (s, e) => OnAudioFormatChanged(s, new CancelEventArgs());
 
             CreateHandle();
         }
@@ -114,7 +118,18 @@ namespace BriviRa.Quamelix.AddinFramework
         public bool SelectFlashUserAgent { get; set; }
         /// <summary>Refetches the channel list when the user name is validated.</summary>
         public bool FetchChannelsOnUsernameInput { get; set; }
-        public string SignUpLinkText { get; set; }
+        /// <summary>The sign-up link's text, shown at once when set.</summary>
+        public string SignUpLinkText
+        {
+            get { return _signUpLinkText; }
+            set
+            {
+                _signUpLinkText = value;
+                if (!string.IsNullOrEmpty(value))
+                    lnkSignUpHere.Text = value;
+            }
+        }
+        private string _signUpLinkText;
         public string SignUpLinkUrl { get; set; }
 
         protected virtual string ChannelNameOverride { get { return null; } }
@@ -233,6 +248,16 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             combo.Items.Clear();
             combo.Items.AddRange(items);
+        }
+
+        /// <summary>After the audio bitrate combo (the sender) changed; the base ignores Cancel.</summary>
+        protected virtual void OnAudioBitrateChanged(object sender, CancelEventArgs e)
+        {
+        }
+
+        /// <summary>After the audio format combo (the sender) changed; the base ignores Cancel.</summary>
+        protected virtual void OnAudioFormatChanged(object sender, CancelEventArgs e)
+        {
         }
 
         /// <summary>Fills the controls and the StreamAuth from Channel, then the channel list when stale.</summary>
@@ -364,6 +389,43 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Profile data
+
+        /// <summary>The profiles stored by the host under profileId; one empty profile when none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId ?? ""));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        /// <summary>Stores value (null removes it) as name in the first profile of profileId, and the host keeps it.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            profileId = profileId ?? "";
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != profileId)
+                LoadServiceProfile(profileId);
+            byte[] bytes = null;
+            if (value != null)
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    bytes = stream.ToArray();
+                }
+            _serviceProfiles[0].SetDataProperty(name, bytes);
+            Host.StoreShareServiceData(profileId, _serviceProfiles.Serialize());
+        }
+
+        /// <summary>Decodes what SetProfileData stored.</summary>
+        public static object BytesToObject(byte[] bytes)
+        {
+            using (var stream = new MemoryStream(bytes))
+                return new BinaryFormatter().Deserialize(stream);
+        }
+
+        #endregion
+
         #region OK: validate and save
 
         internal virtual void btnOK_Click(object sender, EventArgs e)
@@ -382,16 +444,19 @@ namespace BriviRa.Quamelix.AddinFramework
             return OnBeforeValidate();
         }
 
-        /// <summary>With RequiresLogin: user name, password and stream channel must be filled in.</summary>
+        /// <summary>
+        /// With RequiresLogin: user name, password and stream channel must be filled in where the
+        /// user sees their boxes; hidden ones are the add-in's to fill.
+        /// </summary>
         protected virtual bool OnBeforeValidate()
         {
             if (!RequiresLogin)
                 return true;
-            if (txtUsername.Text.Trim().Length == 0)
+            if (txtUsername.Visible && txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
-            if (txtPassword.Text.Length == 0)
+            if (txtPassword.Visible && txtPassword.Text.Length == 0)
                 return Invalid("PasswordIsEmpty", txtPassword);
-            if (StreamChannelValue.Length == 0)
+            if (cboStreamChannel.Visible && StreamChannelValue.Length == 0)
                 return Invalid("StreamChannelIsEmpty", cboStreamChannel);
             return true;
         }
@@ -473,8 +538,19 @@ namespace BriviRa.Quamelix.AddinFramework
             if (StaticClass.CheckConfig("HOSTSDK_PORT443", "hostsdk_port443", true))
                 return true;
             if (showPromptIfClosed)
-                frmMessageBox.Show(this, string.Format(GetLocalizedText("msgPort443Blocked"), _serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                ShowPrompt_Port443Blocked(this, _serviceName);
             return false;
+        }
+
+        protected void ShowPrompt_Port443Blocked(IWin32Window owner, string serviceName)
+        {
+            frmMessageBox.Show(owner, string.Format(GetLocalizedText("msgPort443Blocked"), serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+
+        /// <summary>Tells the user that a feature needs a licence; nothing is unlocked here.</summary>
+        protected void PromptLicenseOffer(string feature, string extra = null)
+        {
+            frmMessageBox.Show(this, string.Format(GetLocalizedText("msgLicenseOffer"), feature) + (extra != null ? " " + extra : ""), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         #endregion
@@ -537,6 +613,59 @@ namespace BriviRa.Quamelix.AddinFramework
                 cell.Location = new System.Drawing.Point(x, 46);
                 x += cell.Width + 2;
             }
+        }
+
+        #endregion
+
+        #region Bandwidth test
+
+        /// <summary>Before a bandwidth test changes the channel.</summary>
+        protected virtual void OnBeforeTestBandwidth()
+        {
+        }
+
+        /// <summary>After a bandwidth test, also a failed one.</summary>
+        protected virtual void OnAfterTestBandwidth()
+        {
+        }
+
+        #endregion
+
+        #region Label buttons
+
+        /// <summary>
+        /// The look of the add-ins' label buttons: darker while pressed, lighter while the mouse
+        /// rests on them, a frame around the centred text.
+        /// </summary>
+        protected void lbl_MouseDown(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).BackColor = System.Drawing.Color.FromArgb(64, 0, 0, 0);
+        }
+
+        protected void lbl_MouseUp(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+        }
+
+        protected void lbl_MouseHover(object sender, EventArgs e)
+        {
+            ((Control)sender).BackColor = System.Drawing.Color.FromArgb(48, 255, 255, 255);
+        }
+
+        protected void lbl_Leave(object sender, EventArgs e)
+        {
+            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+        }
+
+        protected void lbl_MouseLeave(object sender, EventArgs e)
+        {
+            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+        }
+
+        protected void lbl_Paint(object sender, PaintEventArgs e)
+        {
+            var label = (Control)sender;
+            e.Graphics.DrawRectangle(System.Drawing.Pens.Gray, 0, 0, label.Width - 1, label.Height - 1);
         }
 
         #endregion

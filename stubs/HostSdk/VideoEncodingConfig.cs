@@ -15,6 +15,8 @@ namespace XSplit.ControlLibrary
 
         public string keyint, d_keyint, buffer, d_buffer;
         public bool cbr;
+        /// <summary>Strict CBR after Reset.</summary>
+        public bool d_cbr;
 
         public NumericUpDownEx numBuffer, numBuffer2;
         public CheckBox chkCBR;
@@ -52,7 +54,7 @@ namespace XSplit.ControlLibrary
         private void btnReset_Click(object sender, EventArgs e)
         {
             InitFields(d_keyint, d_buffer);
-            chkCBR.Checked = false;
+            chkCBR.Checked = d_cbr;
             txtExtra.Text = "";
             if (AfterInitFields != null)
                 AfterInitFields(true);

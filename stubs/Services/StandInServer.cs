@@ -12,6 +12,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace Services
@@ -22,18 +23,28 @@ namespace Services
         {
             Method = request.HttpMethod;
             Host = request.Url.Host;
+            Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
+            Form = HttpUtility.ParseQueryString("");
+            if (request.HasEntityBody)
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                    Form = HttpUtility.ParseQueryString(reader.ReadToEnd());
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
+        /// <summary>"http://host:port" of the request.</summary>
+        public string Authority { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The fields of a form body (application/x-www-form-urlencoded).</summary>
+        public NameValueCollection Form { get; private set; }
     }
 
     public class Reply
     {
         public int Status = 200;
         public object Body;
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -43,6 +54,12 @@ namespace Services
         public static Reply Error(int status, string error, string message)
         {
             return new Reply { Status = status, Body = new { error, message } };
+        }
+
+        /// <summary>Sends the client to location (302).</summary>
+        public static Reply Redirect(string location)
+        {
+            return new Reply { Status = 302, Location = location, Body = new { location } };
         }
     }
 
@@ -65,7 +82,8 @@ namespace Services
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -124,6 +142,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
