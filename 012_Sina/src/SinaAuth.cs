@@ -87,8 +87,9 @@ namespace Sina
             uid = parent.GetProfileDataUpdatable<string>(ProfileId, UidKey);
             username = parent.GetProfileDataUpdatable<string>(ProfileId, UsernameKey);
             channelPageUrl = parent.GetProfileDataUpdatable<string>(ProfileId, ChannelPageKey);
-            hasSavedProfile = parent.GetProfileDataUpdatable<object>(ProfileId, SetDetailsKey) != null;
-            setDetailsBeforeStreaming = parent.GetProfileDataUpdatable<bool>(ProfileId, SetDetailsKey);
+            var setDetails = parent.GetProfileDataUpdatable<object>(ProfileId, SetDetailsKey);
+            hasSavedProfile = setDetails != null;
+            setDetailsBeforeStreaming = setDetails is bool && (bool)setDetails;
         }
 
         public void SaveProfileData()

@@ -373,10 +373,16 @@ namespace BriviRa.Quamelix.AddinFramework.Properties
     /// <summary>The host's images the add-ins use: blank placeholders of the sizes they are shown at.</summary>
     public static class Resources
     {
-        /// <summary>Background of the add-ins' label buttons.</summary>
+        /// <summary>Background of the add-ins' label buttons: plain dark grey, under their white text.</summary>
         public static System.Drawing.Bitmap button_bg
         {
-            get { return new System.Drawing.Bitmap(121, 25); }
+            get
+            {
+                var image = new System.Drawing.Bitmap(121, 25);
+                using (var graphics = System.Drawing.Graphics.FromImage(image))
+                    graphics.Clear(System.Drawing.Color.DimGray);
+                return image;
+            }
         }
 
         /// <summary>The loading animation.</summary>
