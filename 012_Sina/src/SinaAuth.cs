@@ -268,14 +268,14 @@ namespace Sina
 
         /// <summary>
         /// Announces the channel's game and description, or those the user gives now when they are
-        /// set before every broadcast; cancelling that cancels the start. A failure at the site
-        /// goes to args.Exception.
+        /// set before every broadcast (a bandwidth test asks nothing); cancelling that cancels the
+        /// start. A failure at the site goes to args.Exception.
         /// </summary>
         public override bool GetRtmp(StartStreamArgs args)
         {
             if (args.Channel != null) Channel = args.Channel;
             details = new StreamDetails { GameName = Channel.StreamChannel, Description = Channel.Description };
-            if (SetDetailsBeforeStreaming && !AskStreamDetails(details))
+            if (SetDetailsBeforeStreaming && !args.xsplitbwtest && !AskStreamDetails(details))
             {
                 args.Cancel = true;
                 args.Exception = new HandledException("No broadcast details were given.");

@@ -27,12 +27,12 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Password { get; set; } = "";
         public string StreamName { get; set; } = "";
         public string StreamChannel { get; set; } = "";
+        public string Description { get; set; } = "";
         public string RtmpUrl { get; set; } = "";
         public string PreferredRtmpUrl { get; set; } = "";
         public string Name { get; set; } = "";
         public string DisplayName { get; set; } = "";
         public string Link { get; set; } = "";
-        public string Description { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
         public string CBR { get; set; } = "";
@@ -368,35 +368,31 @@ namespace BriviRa.Quamelix.AddinFramework
     #endregion
 }
 
-namespace BriviRa.Quamelix.AddinFramework.Properties
-{
-    /// <summary>The host's images the add-ins use: blank placeholders of the sizes they are shown at.</summary>
-    public static class Resources
-    {
-        /// <summary>Background of the add-ins' label buttons: plain dark grey, under their white text.</summary>
-        public static System.Drawing.Bitmap button_bg
-        {
-            get
-            {
-                var image = new System.Drawing.Bitmap(121, 25);
-                using (var graphics = System.Drawing.Graphics.FromImage(image))
-                    graphics.Clear(System.Drawing.Color.DimGray);
-                return image;
-            }
-        }
-
-        /// <summary>The loading animation.</summary>
-        public static System.Drawing.Bitmap download
-        {
-            get { return new System.Drawing.Bitmap(32, 32); }
-        }
-    }
-}
-
 namespace BriviRa.Quamelix.AddinFramework.Classes
 {
     /// <summary>The host's Base64 helpers; imported by the add-ins.</summary>
     public static class Base64
     {
+    }
+}
+
+namespace BriviRa.Quamelix.AddinFramework.Properties
+{
+    /// <summary>The host's images the add-ins use: blank placeholders.</summary>
+    public static class Resources
+    {
+        private static readonly System.Resources.ResourceManager Images = new System.Resources.ResourceManager("HostSdk.Resources", typeof(Resources).Assembly);
+
+        /// <summary>The background of the host's buttons.</summary>
+        public static System.Drawing.Bitmap button_bg
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("button_bg"); }
+        }
+
+        /// <summary>The loading animation.</summary>
+        public static System.Drawing.Bitmap download
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("download"); }
+        }
     }
 }

@@ -555,6 +555,20 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Bandwidth test
+
+        /// <summary>Before a bandwidth test changes the channel.</summary>
+        protected virtual void OnBeforeTestBandwidth()
+        {
+        }
+
+        /// <summary>After a bandwidth test, also a failed one.</summary>
+        protected virtual void OnAfterTestBandwidth()
+        {
+        }
+
+        #endregion
+
         #region Video encoding
 
         protected virtual VideoEncodingConfig GetVideoEncodingConfigDialog()
@@ -617,55 +631,54 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
-        #region Bandwidth test
-
-        /// <summary>Before a bandwidth test changes the channel.</summary>
-        protected virtual void OnBeforeTestBandwidth()
-        {
-        }
-
-        /// <summary>After a bandwidth test, also a failed one.</summary>
-        protected virtual void OnAfterTestBandwidth()
-        {
-        }
-
-        #endregion
-
         #region Label buttons
 
-        /// <summary>
-        /// The look of the add-ins' label buttons: darker while pressed, lighter while the mouse
-        /// rests on them, a frame around the centred text.
-        /// </summary>
+        private Control _hotButton;
+        private bool _pressed;
+
+        /// <summary>Marks the control the mouse is over (pressed or not) and repaints both.</summary>
+        private void SetHotButton(Control control, bool pressed)
+        {
+            var previous = _hotButton;
+            _hotButton = control;
+            _pressed = pressed;
+            if (previous != null)
+                previous.Invalidate();
+            if (control != null)
+                control.Invalidate();
+        }
+
         protected void lbl_MouseDown(object sender, MouseEventArgs e)
         {
-            ((Control)sender).BackColor = System.Drawing.Color.FromArgb(64, 0, 0, 0);
+            SetHotButton((Control)sender, e.Button == MouseButtons.Left);
         }
 
         protected void lbl_MouseUp(object sender, MouseEventArgs e)
         {
-            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+            SetHotButton((Control)sender, false);
         }
 
         protected void lbl_MouseHover(object sender, EventArgs e)
         {
-            ((Control)sender).BackColor = System.Drawing.Color.FromArgb(48, 255, 255, 255);
+            SetHotButton((Control)sender, _pressed);
         }
 
         protected void lbl_Leave(object sender, EventArgs e)
         {
-            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+            SetHotButton(null, false);
         }
 
         protected void lbl_MouseLeave(object sender, EventArgs e)
         {
-            ((Control)sender).BackColor = System.Drawing.Color.Transparent;
+            SetHotButton(null, false);
         }
 
+        /// <summary>Draws the hover frame, sunken while pressed.</summary>
         protected void lbl_Paint(object sender, PaintEventArgs e)
         {
-            var label = (Control)sender;
-            e.Graphics.DrawRectangle(System.Drawing.Pens.Gray, 0, 0, label.Width - 1, label.Height - 1);
+            var control = (Control)sender;
+            if (control == _hotButton)
+                ControlPaint.DrawBorder(e.Graphics, control.ClientRectangle, System.Drawing.Color.White, _pressed ? ButtonBorderStyle.Inset : ButtonBorderStyle.Solid);
         }
 
         #endregion

@@ -25,10 +25,8 @@ namespace Services
             Host = request.Url.Host;
             Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
-            Form = HttpUtility.ParseQueryString("");
-            if (request.HasEntityBody)
-                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                    Form = HttpUtility.ParseQueryString(reader.ReadToEnd());
+            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
         }
 
         public string Method { get; private set; }
@@ -36,7 +34,7 @@ namespace Services
         /// <summary>"http://host:port" of the request.</summary>
         public string Authority { get; private set; }
         public NameValueCollection Query { get; private set; }
-        /// <summary>The fields of a form body (application/x-www-form-urlencoded).</summary>
+        /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
     }
 
