@@ -28,6 +28,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Password { get; set; } = "";
         public string StreamName { get; set; } = "";
         public string StreamChannel { get; set; } = "";
+        public string Description { get; set; } = "";
         public string RtmpUrl { get; set; } = "";
         public string PreferredRtmpUrl { get; set; } = "";
         public string Name { get; set; } = "";
@@ -49,6 +50,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Quality { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
+        public bool DontUseDefaultMixerResolution { get; set; }
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
 
@@ -142,6 +144,8 @@ namespace BriviRa.Quamelix.AddinFramework
     public interface IAddinHost
     {
         bool HasLicense();
+        /// <summary>A host function by name ("getmainform", ...); null when unknown.</summary>
+        object CallFunction2(string function, params object[] args);
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
         /// <summary>The folder of the host's language files; never null.</summary>
@@ -237,6 +241,23 @@ namespace BriviRa.Quamelix.AddinFramework
                 StringProperties.Remove(name);
             else
                 StringProperties[name] = value;
+        }
+
+        /// <summary>Binary profile data, Base64 so that the list serializes as text.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
         }
     }
 
@@ -466,6 +487,12 @@ namespace BriviRa.Quamelix.AddinFramework.Properties
         public static System.Drawing.Bitmap button_bg
         {
             get { return (System.Drawing.Bitmap)Images.GetObject("button_bg"); }
+        }
+
+        /// <summary>The loading animation.</summary>
+        public static System.Drawing.Bitmap download
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("download"); }
         }
     }
 }

@@ -23,6 +23,7 @@ namespace Services
         {
             Method = request.HttpMethod;
             Host = request.Url.Host;
+            Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                 Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
@@ -31,6 +32,8 @@ namespace Services
 
         public string Method { get; private set; }
         public string Host { get; private set; }
+        /// <summary>"http://host:port" of the request.</summary>
+        public string Authority { get; private set; }
         public NameValueCollection Query { get; private set; }
         /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
@@ -41,6 +44,7 @@ namespace Services
     {
         public int Status = 200;
         public object Body;
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -50,6 +54,12 @@ namespace Services
         public static Reply Error(int status, string error, string message)
         {
             return new Reply { Status = status, Body = new { error, message } };
+        }
+
+        /// <summary>Sends the client to location (302).</summary>
+        public static Reply Redirect(string location)
+        {
+            return new Reply { Status = 302, Location = location, Body = new { location } };
         }
     }
 
@@ -75,7 +85,8 @@ namespace Services
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
                 { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
                 { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) },
-                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) }
+                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) },
+                { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -134,6 +145,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
