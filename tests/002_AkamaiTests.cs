@@ -6,6 +6,7 @@ using BriviRa.StreamingSdk;
 using Host;
 using XSplit.ControlLibrary;
 using Xunit;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace Tests
 {

@@ -205,8 +205,9 @@ namespace BriviRa.Quamelix.AddIn
             set 
             {
                // Every assignment, including the one made from btnOK_Click, copies the new
-               // channel's buffer time and resolution into the OAuth object.
+               // channel's user name, buffer time and resolution into the OAuth object.
                base.Channel = value;
+               if (!(_oAuth is null)) _oAuth.Username = value?.Username;
                SetBufferTime();
                SetResolution();
             }

@@ -93,6 +93,12 @@ namespace Host
             Save();
         }
 
+        /// <summary>The host's program folder: no string files of the add-ins are installed.</summary>
+        public string LocalizationPath
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
         #endregion
 
         #region Add-ins

@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
- * through the add-ins' properties forms, and Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count.
+ * through the add-ins' properties forms, Start/Stop of a broadcast with its RTMP target, share
+ * link and viewer count, and the announce window of add-ins that offer one.
  */
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace Host
         private ChannelProps _broadcastForm;
 
         private ListBox lstChannels;
-        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop;
+        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
         private ContextMenuStrip mnuAddins;
         private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers;
 
@@ -61,6 +61,7 @@ namespace Host
             btnAdd.Enabled = !live;
             btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = !live && Selected != null;
             btnStop.Enabled = live;
+            btnAnnounce.Enabled = Selected != null && typeof(SocialChannel1).IsAssignableFrom(AddinOf(Selected));
         }
 
         private void AddChannel(Type addin)
@@ -122,6 +123,15 @@ namespace Host
                 : string.Format("Viewers: {0} (peak {1}, total {2})", monitor.Viewers, monitor.MaxViewers, monitor.TotalViewers);
         }
 
+        /// <summary>The channel's announce window, on a properties form of its own.</summary>
+        private void btnAnnounce_Click(object sender, EventArgs e)
+        {
+            var stored = Selected;
+            using (var form = (SocialChannel1)_host.CreateForm(AddinOf(stored), stored.Channel))
+            using (var window = new AnnounceWindow(form, stored.Channel))
+                window.ShowDialog(this);
+        }
+
         private void btnStop_Click(object sender, EventArgs e)
         {
             var broadcast = _broadcast;
@@ -168,6 +178,7 @@ namespace Host
             this.btnDelete = new Button { Location = new Point(384, 80), Size = new Size(100, 28), Text = "Delete" };
             this.btnStart = new Button { Location = new Point(384, 136), Size = new Size(100, 28), Text = "Start" };
             this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
+            this.btnAnnounce = new Button { Location = new Point(384, 226), Size = new Size(100, 28), Text = "Announce..." };
             this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
             this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20) };
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
@@ -180,8 +191,9 @@ namespace Host
             this.btnDelete.Click += new EventHandler(this.btnDelete_Click);
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
+            this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
             this.ClientSize = new Size(500, 440);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

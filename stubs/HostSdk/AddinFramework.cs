@@ -34,6 +34,8 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Link { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
+        /// <summary>Flash buffer time in seconds (006).</summary>
+        public string BufferTime { get; set; } = "";
         public string CBR { get; set; } = "";
         public string KeyInt { get; set; } = "";
         public string VCodec { get; set; } = "";
@@ -140,6 +142,8 @@ namespace BriviRa.Quamelix.AddinFramework
         string GetProperty(string name);
         string LoadShareServiceData(string key);
         void StoreShareServiceData(string key, string data);
+        /// <summary>The folder of the add-ins' file-based string resources; never null.</summary>
+        string LocalizationPath { get; }
     }
 
     /// <summary>What the host hands a properties form that takes it in its constructor.</summary>
@@ -162,7 +166,20 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public class ServiceProperties
     {
+        public Dictionary<string, int> IntegerProperties { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, string> StringProperties { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>0 when absent.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            int value;
+            return IntegerProperties.TryGetValue(name, out value) ? value : 0;
+        }
+
+        public void SetIntegerProperty(string name, int value)
+        {
+            IntegerProperties[name] = value;
+        }
 
         public string GetStringProperty(string name)
         {
@@ -310,6 +327,22 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             Trace.WriteLine(ex.ToString(), "Exception");
         }
+
+        /// <summary>The handle of the control's top child in z-order, else zero.</summary>
+        public static IntPtr GetTopWindow(IntPtr handle)
+        {
+            var control = Control.FromHandle(handle);
+            return control != null && control.Controls.Count > 0 ? control.Controls[0].Handle : IntPtr.Zero;
+        }
+    }
+
+    /// <summary>The colours of a properties form's sign-up link.</summary>
+    public class LinkColors
+    {
+        public System.Drawing.Color ActiveLinkColor { get; set; }
+        public System.Drawing.Color LinkColor { get; set; }
+        public System.Drawing.Color DisabledLinkColor { get; set; }
+        public System.Drawing.Color VisitedLinkColor { get; set; }
     }
 
     /// <summary>Shows the wait cursor until disposed.</summary>

@@ -56,6 +56,9 @@ namespace BriviRa.Quamelix.AddinFramework
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterParent;
+            // The host's forms are dark; add-ins draw white and grey text on them.
+            this.BackColor = Color.FromArgb(45, 45, 48);
+            this.ForeColor = Color.Gainsboro;
 
             this.pictureBox1 = new PictureBox { Location = new Point(4, 12), Size = new Size(83, 185), SizeMode = PictureBoxSizeMode.Zoom };
             this.pictureBox2 = new PictureBox { Location = new Point(4, 440), Size = new Size(16, 16), Visible = false };

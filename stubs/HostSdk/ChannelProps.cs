@@ -9,9 +9,13 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Resources;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
+
+// Add-ins that override the form's internal members.
+[assembly: InternalsVisibleTo("LivestreamAddin")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -36,13 +40,14 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoWidth = 1280,
             VideoHeight = 720
         };
-        private ServicePropertiesList _serviceProfiles;
+        protected ServicePropertiesList _serviceProfiles;
+        private LinkColors _linkColors;
 
         protected string _serviceName;
         protected OAuth _oAuth;
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
-        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -58,6 +63,8 @@ namespace BriviRa.Quamelix.AddinFramework
             btnOK.Click += (s, e) => btnOK_Click(s, e);
             txtUsername.Validated += txtUsername_Validated;
             txtUsername.TextChanged += txtUsername_TextChanged;
+            txtPassword.TextChanged += txtUsername_TextChanged;
+            cboStreamChannel.Enter += cboStreamChannel_Enter;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -97,6 +104,11 @@ namespace BriviRa.Quamelix.AddinFramework
             }
         }
 
+        public OAuth OAuth
+        {
+            get { return _oAuth; }
+        }
+
         protected virtual Channel ChannelDefaults2
         {
             get { return _channelDefaults2; }
@@ -106,6 +118,20 @@ namespace BriviRa.Quamelix.AddinFramework
         public ServicePropertiesList ServiceProfiles
         {
             get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
+        }
+
+        /// <summary>The sign-up link's colours.</summary>
+        public LinkColors LinkColors
+        {
+            get { return _linkColors; }
+            set
+            {
+                _linkColors = value;
+                lnkSignUpHere.ActiveLinkColor = value.ActiveLinkColor;
+                lnkSignUpHere.LinkColor = value.LinkColor;
+                lnkSignUpHere.DisabledLinkColor = value.DisabledLinkColor;
+                lnkSignUpHere.VisitedLinkColor = value.VisitedLinkColor;
+            }
         }
 
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
@@ -119,6 +145,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual string ChannelNameOverride { get { return null; } }
         protected virtual bool UseKbitAudioRate { get { return false; } }
+        /// <summary>The RTMP user agent the add-in asks for; null: the host's own.</summary>
+        protected internal virtual string FlashUserAgent { get { return null; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
@@ -128,6 +156,14 @@ namespace BriviRa.Quamelix.AddinFramework
         #endregion
 
         #region Localization
+
+        /// <summary>Attaches the host, then loads the resource managers once.</summary>
+        protected void OnActivate(IAddinHost host)
+        {
+            Host = host;
+            if (ResMgrs == null)
+                LoadResourceManagers();
+        }
 
         protected virtual void LoadResourceManagers()
         {
@@ -335,6 +371,21 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
+        /// <summary>A stale channel list is fetched again when the user goes to it.</summary>
+        private void cboStreamChannel_Enter(object sender, EventArgs e)
+        {
+            if (!fetchChannels)
+                return;
+            try
+            {
+                FetchChannels();
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+
         internal virtual void FetchChannels()
         {
             FetchChannels2();
@@ -526,17 +577,30 @@ namespace BriviRa.Quamelix.AddinFramework
             lblNVKeyint.Text = Channel.KeyInt;
             lblVStrictCBR.Text = _cbrmode == "2" ? "On" : "Off";
             lblNVExtra.Text = string.IsNullOrEmpty(Channel.CodecCommands) ? "None" : Channel.CodecCommands;
+            OnAfterResetVesTable();
         }
 
-        /// <summary>Lays the summary cells out in one row, left to right.</summary>
+        protected virtual void OnAfterResetVesTable()
+        {
+        }
+
+        /// <summary>
+        /// Lays the summary cells out in one row, left to right, borders overlapping by a pixel; an
+        /// add-in's own pnlN* cells come last.
+        /// </summary>
         protected void PositionVESTable()
         {
             var x = 9;
-            foreach (var cell in _cells)
+            foreach (var cell in _cells.Concat(grpVideoEncoding.Controls.OfType<Panel>().Where(p => p.Name.StartsWith("pnlN") && !_cells.Contains(p))))
             {
                 cell.Location = new System.Drawing.Point(x, 46);
-                x += cell.Width + 2;
+                x += cell.Width - 1;
             }
+            OnAfterPositionVesTable();
+        }
+
+        protected virtual void OnAfterPositionVesTable()
+        {
         }
 
         #endregion

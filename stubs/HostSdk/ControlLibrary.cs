@@ -38,6 +38,12 @@ namespace XSplit.ControlLibrary
         }
     }
 
+    public static class Utils
+    {
+        /// <summary>The display's horizontal scale; this stand-in draws at 100 percent.</summary>
+        public static float DpiScaleX { get { return 1f; } }
+    }
+
     /// <summary>The host's message box: a real dialog, or TestAnswer's answer where a test sets it.</summary>
     public static class frmMessageBox
     {

@@ -12,6 +12,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace Services
@@ -23,11 +24,15 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
+            using (var reader = new StreamReader(request.InputStream))
+                Form = HttpUtility.ParseQueryString(reader.ReadToEnd());
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The fields of a form body (empty without one).</summary>
+        public NameValueCollection Form { get; private set; }
     }
 
     public class Reply
@@ -65,7 +70,8 @@ namespace Services
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();

@@ -1,0 +1,58 @@
+/*
+ * STAND-IN for the host program's announce window (see README): the announce panel of a social
+ * add-in's properties form for one channel, and the form's button (AnnounceText and its image)
+ * that posts the announcement through the form's UpdateChannel.
+ */
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using BriviRa.Quamelix.AddinFramework;
+
+namespace Host
+{
+    public class AnnounceWindow : Form
+    {
+        private readonly SocialChannel1 _form;
+        private Button btnAnnounce;
+
+        /// <summary>Builds the form's announce panel for the channel, as the host does before any post.</summary>
+        public AnnounceWindow(SocialChannel1 form, Channel channel)
+        {
+            _form = form;
+            Panel = form.CreateSocialConfigurationGUI(channel);
+            InitializeComponent();
+            Text = "Announce - " + channel.Name;
+        }
+
+        public Control Panel { get; private set; }
+
+        private void btnAnnounce_Click(object sender, EventArgs e)
+        {
+            _form.UpdateChannel();
+        }
+
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.btnAnnounce = new Button
+            {
+                Location = new Point(Panel.Width - 182, Panel.Height + 6),
+                Size = new Size(170, 44),
+                Text = _form.AnnounceText,
+                Image = _form.GetSocialButtonImage32x32(),
+                TextImageRelation = TextImageRelation.ImageBeforeText
+            };
+            this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
+            this.Panel.Location = new Point(0, 0);
+            this.ClientSize = new Size(Panel.Width, Panel.Height + 56);
+            this.Controls.AddRange(new Control[] { this.Panel, this.btnAnnounce });
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.StartPosition = FormStartPosition.CenterParent;
+        }
+
+        #endregion
+    }
+}

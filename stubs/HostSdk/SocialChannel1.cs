@@ -1,0 +1,47 @@
+/*
+ * STAND-IN for the host's social properties form (see README): a properties form whose channel can
+ * be announced. The host shows the form's announce panel in a window whose button (AnnounceText,
+ * GetSocialButtonImage32x32) calls UpdateChannel.
+ */
+using System.Drawing;
+using System.Windows.Forms;
+using BriviRa.StreamingSdk;
+
+namespace BriviRa.Quamelix.AddinFramework
+{
+    public class SocialChannel1 : ChannelPropsForm1
+    {
+        public virtual string AnnounceText
+        {
+            get { return GetLocalizedText("btnUpdateChannel", "Update Channel"); }
+        }
+
+        public virtual Bitmap GetSocialButtonImage32x32()
+        {
+            return null;
+        }
+
+        /// <summary>Skips the intro when the profile says "don't show again".</summary>
+        public virtual Control CreateSocialConfigurationGUI(Channel channel)
+        {
+            var skipIntro = ServiceProfiles.Count > 0 && ServiceProfiles[0].GetIntegerProperty("dontShowAgain") == 1;
+            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
+        }
+
+        public virtual Control CreateSocialConfigurationGUI(Channel channel, bool skipIntro, string userName)
+        {
+            return new Panel { Size = new Size(300, 100) };
+        }
+
+        /// <summary>Posts the announcement; true when it was posted.</summary>
+        public virtual bool UpdateChannel()
+        {
+            return false;
+        }
+
+        protected virtual bool IsShowingChannelIntro
+        {
+            get { return false; }
+        }
+    }
+}
