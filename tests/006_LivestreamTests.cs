@@ -154,7 +154,7 @@ namespace Tests
             if (error != null)
                 return;
             Assert.Equal("rtmp://127.0.0.1/livestream/anna-talks", broadcast.Args.RtmpUrl);
-            Assert.Matches("^anna-talks-[0-9a-f]{32}\\?bufferTime=2.5&resolution=1280x720&autoVOD=1$", broadcast.Args.StreamName);
+            Assert.Matches("^anna-talks-[0-9a-f]{8}\\?bufferTime=2.5&resolution=1280x720&autoVOD=1$", broadcast.Args.StreamName);
             broadcast.Stop();
         }
 

@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the host program's announce window (see README): the announce panel of a social
  * add-in's properties form for one channel, and the form's button (AnnounceText and its image)
- * that posts the announcement through the form's UpdateChannel.
+ * that posts the announcement through the form's UpdateChannel; Close closes it.
  */
 using System;
 using System.Drawing;
@@ -13,7 +13,7 @@ namespace Host
     public class AnnounceWindow : Form
     {
         private readonly SocialChannel1 _form;
-        private Button btnAnnounce;
+        private Button btnAnnounce, btnClose;
 
         /// <summary>Builds the form's announce panel for the channel, as the host does before any post.</summary>
         public AnnounceWindow(SocialChannel1 form, Channel channel)
@@ -44,9 +44,11 @@ namespace Host
                 TextImageRelation = TextImageRelation.ImageBeforeText
             };
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
+            this.btnClose = new Button { Location = new Point(12, Panel.Height + 6), Size = new Size(100, 44), Text = "Close", DialogResult = DialogResult.Cancel };
             this.Panel.Location = new Point(0, 0);
             this.ClientSize = new Size(Panel.Width, Panel.Height + 56);
-            this.Controls.AddRange(new Control[] { this.Panel, this.btnAnnounce });
+            this.Controls.AddRange(new Control[] { this.Panel, this.btnAnnounce, this.btnClose });
+            this.CancelButton = this.btnClose;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -180,9 +180,9 @@ namespace Host
             this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
             this.btnAnnounce = new Button { Location = new Point(384, 226), Size = new Size(100, 28), Text = "Announce..." };
             this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
-            this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20) };
-            this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
-            this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20) };
+            this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20), UseMnemonic = false };
+            this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20), UseMnemonic = false };
+            this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20), UseMnemonic = false };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };

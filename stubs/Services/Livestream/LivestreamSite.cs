@@ -71,7 +71,7 @@ namespace Services
                 case "publish":
                     string key;
                     if (!_streamKeys.TryGetValue(channel.id, out key))
-                        _streamKeys[channel.id] = key = channel.id + "-" + Guid.NewGuid().ToString("N");
+                        _streamKeys[channel.id] = key = channel.id + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
                     var query = request.Query;
                     return Reply.Ok(new
                     {
