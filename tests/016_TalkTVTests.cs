@@ -65,11 +65,6 @@ namespace Tests
             return window;
         }
 
-        private static Control Panel(AnnounceWindow window)
-        {
-            return Get<Control>(window, "pnlAnnounce");
-        }
-
         private static string Stats(string channelId)
         {
             using (var client = new WebClient())
@@ -166,14 +161,14 @@ namespace Tests
         {
             using (var window = Announce(new Channel { Username = "boris", Password = "boris-pass", StreamChannel = "401" }))
             {
-                var panel = Panel(window);
+                var panel = window.Panel;
                 Assert.Equal("pnlIntro", panel.Controls[0].Name);
                 Click(panel, "btnContinue");
                 var games = Get<ComboBox>(panel, "cmbGame");
                 Assert.Equal(new[] { "Alpha Raid", "Chess Masters", "Mine World", "Racing Stars", "Tank Battle" }, Listed(games));
 
                 games.SelectedItem = "Racing Stars";
-                Click(window, "btnUpdate");
+                Click(window, "btnAnnounce");
 
                 Assert.Contains("\"game\":\"Racing Stars\"", Stats("401"));
                 Assert.Equal("Channel updated.", Get<Label>(window, "lblResult").Text);
@@ -189,12 +184,12 @@ namespace Tests
             var channel = new Channel { Username = "anna", Password = "anna-pass", StreamChannel = "301" };
             using (var window = Announce(channel))
             {
-                Get<CheckBox>(Panel(window), "chkDontShowAgain").Checked = dontShowAgain;
-                Click(Panel(window), "btnContinue");
+                Get<CheckBox>(window.Panel, "chkDontShowAgain").Checked = dontShowAgain;
+                Click(window.Panel, "btnContinue");
             }
 
             using (var window = Announce(channel))
-                Assert.Equal(topPanel, Panel(window).Controls[0].Name);
+                Assert.Equal(topPanel, window.Panel.Controls[0].Name);
         }
 
         [Theory]
@@ -205,8 +200,8 @@ namespace Tests
             using (var window = Announce(new Channel { Username = "anna", Password = password, StreamChannel = "301" }))
             {
                 if (continued)
-                    Click(Panel(window), "btnContinue");
-                Click(window, "btnUpdate");
+                    Click(window.Panel, "btnContinue");
+                Click(window, "btnAnnounce");
 
                 var expected = messageKey == null ? "Please click \"Continue\"." : new TalkTVProps().GetLocalizedText(messageKey);
                 Assert.Equal(new[] { expected }, Messages);
@@ -222,7 +217,7 @@ namespace Tests
             using (var window = Announce(new Channel { Username = "anna", Password = "anna-pass", StreamChannel = "301" }))
             {
                 Assert.Equal(new[] { "The game list is being updated." }, Messages);
-                Assert.Empty(Listed(Get<ComboBox>(Panel(window), "cmbGame")));
+                Assert.Empty(Listed(Get<ComboBox>(window.Panel, "cmbGame")));
             }
         }
     }

@@ -1,6 +1,8 @@
 /*
- * STAND-IN for the host program's announce window (see README): shows the announce panel of a
- * social channel's properties form and posts it through the form's UpdateChannel().
+ * STAND-IN for the host program's announce window (see README): the announce panel of a social
+ * add-in's properties form for one channel, and the form's button (AnnounceText and its image)
+ * that posts the announcement through the form's UpdateChannel and shows whether it was posted;
+ * Close closes it.
  */
 using System;
 using System.Drawing;
@@ -12,21 +14,21 @@ namespace Host
     public class AnnounceWindow : Form
     {
         private readonly SocialChannel1 _form;
-
-        private Control pnlAnnounce;
-        private Button btnUpdate, btnClose;
+        private Button btnAnnounce, btnClose;
         private Label lblResult;
 
-        /// <summary>The form builds its panel for the channel (CreateSocialConfigurationGUI(channel)).</summary>
+        /// <summary>Builds the form's announce panel for the channel, as the host does before any post.</summary>
         public AnnounceWindow(SocialChannel1 form, Channel channel)
         {
             _form = form;
-            pnlAnnounce = form.CreateSocialConfigurationGUI(channel);
+            Panel = form.CreateSocialConfigurationGUI(channel);
             InitializeComponent();
-            btnUpdate.Image = form.GetSocialButtonImage32x32();
+            Text = "Announce - " + channel.Name;
         }
 
-        private void btnUpdate_Click(object sender, EventArgs e)
+        public Control Panel { get; private set; }
+
+        private void btnAnnounce_Click(object sender, EventArgs e)
         {
             lblResult.Text = _form.UpdateChannel() ? "Channel updated." : "Not updated.";
         }
@@ -35,19 +37,26 @@ namespace Host
 
         private void InitializeComponent()
         {
-            var bottom = 12 + pnlAnnounce.Height + 12;
-            this.pnlAnnounce.Location = new Point(12, 12);
-            this.btnUpdate = new Button { Location = new Point(12, bottom), Size = new Size(140, 36), Text = "Update channel", TextImageRelation = TextImageRelation.ImageBeforeText };
-            this.btnClose = new Button { Location = new Point(160, bottom), Size = new Size(90, 36), Text = "Close", DialogResult = DialogResult.Cancel };
-            this.lblResult = new Label { Location = new Point(258, bottom + 10), Size = new Size(Math.Max(120, pnlAnnounce.Width - 246), 20) };
-            this.btnUpdate.Click += new EventHandler(this.btnUpdate_Click);
-            this.ClientSize = new Size(Math.Max(380, pnlAnnounce.Width) + 24, bottom + 48);
-            this.Controls.AddRange(new Control[] { this.pnlAnnounce, this.btnUpdate, this.btnClose, this.lblResult });
+            var width = Math.Max(380, Panel.Width);
+            this.btnAnnounce = new Button
+            {
+                Location = new Point(width - 182, Panel.Height + 6),
+                Size = new Size(170, 44),
+                Text = _form.AnnounceText,
+                Image = _form.GetSocialButtonImage32x32(),
+                TextImageRelation = TextImageRelation.ImageBeforeText
+            };
+            this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
+            this.btnClose = new Button { Location = new Point(12, Panel.Height + 6), Size = new Size(100, 44), Text = "Close", DialogResult = DialogResult.Cancel };
+            this.lblResult = new Label { Location = new Point(120, Panel.Height + 18), Size = new Size(width - 310, 20) };
+            this.Panel.Location = new Point(0, 0);
+            this.ClientSize = new Size(width, Panel.Height + 56);
+            this.Controls.AddRange(new Control[] { this.Panel, this.btnAnnounce, this.btnClose, this.lblResult });
             this.CancelButton = this.btnClose;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = this.MinimizeBox = false;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Announce - " + _form.Text;
         }
 
         #endregion

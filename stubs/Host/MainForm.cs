@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
- * through the add-ins' properties forms, and Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, and the announce window of a social channel.
+ * through the add-ins' properties forms, Start/Stop of a broadcast with its RTMP target, share
+ * link and viewer count, and the announce window of add-ins that offer one.
  */
 using System;
 using System.Collections.Generic;
@@ -190,9 +190,9 @@ namespace Host
             this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
             this.btnAnnounce = new Button { Location = new Point(384, 226), Size = new Size(100, 28), Text = "Announce..." };
             this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
-            this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20) };
-            this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
-            this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20) };
+            this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20), UseMnemonic = false };
+            this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20), UseMnemonic = false };
+            this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20), UseMnemonic = false };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };

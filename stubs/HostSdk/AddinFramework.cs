@@ -39,6 +39,8 @@ namespace BriviRa.Quamelix.AddinFramework
         public string ExtraPropsXml { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
+        /// <summary>Flash buffer time in seconds (006).</summary>
+        public string BufferTime { get; set; } = "";
         public string CBR { get; set; } = "";
         public string KeyInt { get; set; } = "";
         public string VCodec { get; set; } = "";
@@ -166,46 +168,6 @@ namespace BriviRa.Quamelix.AddinFramework
     public class ChannelPropsCanceledException : Exception
     {
         public ChannelPropsCanceledException(string message) : base(message) { }
-    }
-
-    #endregion
-
-    #region Social channel form
-
-    /// <summary>
-    /// A properties form that also offers the host's announce button: the host shows the panel of
-    /// CreateSocialConfigurationGUI(channel) and posts with UpdateChannel().
-    /// </summary>
-    public class SocialChannel1 : BriviRa.StreamingSdk.ChannelPropsForm1
-    {
-        public virtual System.Drawing.Bitmap GetSocialButtonImage32x32()
-        {
-            return null;
-        }
-
-        /// <summary>The intro is skipped when the account's first profile holds dontShowAgain = 1.</summary>
-        public virtual Control CreateSocialConfigurationGUI(Channel channel)
-        {
-            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + channel.Username));
-            var skipIntro = profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
-            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
-        }
-
-        public virtual Control CreateSocialConfigurationGUI(Channel channel, bool skipIntro, string userName)
-        {
-            return new Panel();
-        }
-
-        public virtual bool UpdateChannel()
-        {
-            return false;
-        }
-
-        /// <summary>While true the add-in refuses to post.</summary>
-        protected virtual bool IsShowingChannelIntro
-        {
-            get { return false; }
-        }
     }
 
     #endregion
@@ -418,6 +380,15 @@ namespace BriviRa.Quamelix.AddinFramework
             var control = Control.FromHandle(hWnd);
             return control != null && control.Controls.Count > 0 ? control.Controls[0].Handle : IntPtr.Zero;
         }
+    }
+
+    /// <summary>The colours of a properties form's sign-up link.</summary>
+    public class LinkColors
+    {
+        public System.Drawing.Color ActiveLinkColor { get; set; }
+        public System.Drawing.Color LinkColor { get; set; }
+        public System.Drawing.Color DisabledLinkColor { get; set; }
+        public System.Drawing.Color VisitedLinkColor { get; set; }
     }
 
     /// <summary>Shows the wait cursor until disposed.</summary>

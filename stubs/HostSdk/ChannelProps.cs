@@ -11,9 +11,13 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
+
+// Add-ins that override the form's internal members.
+[assembly: InternalsVisibleTo("LivestreamAddin")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -41,12 +45,13 @@ namespace BriviRa.Quamelix.AddinFramework
         protected ServicePropertiesList _serviceProfiles;
         /// <summary>How many controls the custom channel group holds before the add-in's designer runs.</summary>
         private readonly int _customGroupSize;
+        private LinkColors _linkColors;
 
         protected string _serviceName;
         protected OAuth _oAuth;
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
-        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -67,6 +72,7 @@ namespace BriviRa.Quamelix.AddinFramework
             txtPassword.TextChanged += txtUsername_TextChanged;
             cboStreamChannel.DropDown += cboStreamChannel_DropDown;
             lblTestBW.Click += lblTestBW_Click;
+            cboStreamChannel.Enter += cboStreamChannel_DropDown;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -113,6 +119,11 @@ namespace BriviRa.Quamelix.AddinFramework
             }
         }
 
+        public OAuth OAuth
+        {
+            get { return _oAuth; }
+        }
+
         protected virtual Channel ChannelDefaults2
         {
             get { return _channelDefaults2; }
@@ -138,6 +149,20 @@ namespace BriviRa.Quamelix.AddinFramework
         public virtual string ProfileId2
         {
             get { return ProfileId; }
+        }
+
+        /// <summary>The sign-up link's colours.</summary>
+        public LinkColors LinkColors
+        {
+            get { return _linkColors; }
+            set
+            {
+                _linkColors = value;
+                lnkSignUpHere.ActiveLinkColor = value.ActiveLinkColor;
+                lnkSignUpHere.LinkColor = value.LinkColor;
+                lnkSignUpHere.DisabledLinkColor = value.DisabledLinkColor;
+                lnkSignUpHere.VisitedLinkColor = value.VisitedLinkColor;
+            }
         }
 
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
@@ -173,6 +198,14 @@ namespace BriviRa.Quamelix.AddinFramework
         #endregion
 
         #region Localization
+
+        /// <summary>Attaches the host, then loads the resource managers once.</summary>
+        protected void OnActivate(IAddinHost host)
+        {
+            Host = host;
+            if (ResMgrs == null)
+                LoadResourceManagers();
+        }
 
         protected virtual void LoadResourceManagers()
         {
@@ -396,7 +429,7 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
-        /// <summary>Opening the channel list fetches it again when it is stale.</summary>
+        /// <summary>Opening or entering the channel list fetches it again when it is stale.</summary>
         private void cboStreamChannel_DropDown(object sender, EventArgs e)
         {
             if (!fetchChannels)
@@ -713,17 +746,30 @@ namespace BriviRa.Quamelix.AddinFramework
             lblNVKeyint.Text = Channel.KeyInt;
             lblVStrictCBR.Text = _cbrmode == "2" ? "On" : "Off";
             lblNVExtra.Text = string.IsNullOrEmpty(Channel.CodecCommands) ? "None" : Channel.CodecCommands;
+            OnAfterResetVesTable();
         }
 
-        /// <summary>Lays the summary cells out in one row, left to right.</summary>
+        protected virtual void OnAfterResetVesTable()
+        {
+        }
+
+        /// <summary>
+        /// Lays the summary cells out in one row, left to right, borders overlapping by a pixel; an
+        /// add-in's own pnlN* cells come last.
+        /// </summary>
         protected void PositionVESTable()
         {
             var x = 9;
-            foreach (var cell in _cells)
+            foreach (var cell in _cells.Concat(grpVideoEncoding.Controls.OfType<Panel>().Where(p => p.Name.StartsWith("pnlN") && !_cells.Contains(p))))
             {
                 cell.Location = new System.Drawing.Point(x, 46);
-                x += cell.Width + 2;
+                x += cell.Width - 1;
             }
+            OnAfterPositionVesTable();
+        }
+
+        protected virtual void OnAfterPositionVesTable()
+        {
         }
 
         #endregion

@@ -44,6 +44,9 @@ namespace XSplit.ControlLibrary
         {
             BriviRa.Quamelix.AddinFramework.Utils.WriteToDebugView(message);
         }
+
+        /// <summary>The display's horizontal scale; this stand-in draws at 100 percent.</summary>
+        public static float DpiScaleX { get { return 1f; } }
     }
 
     /// <summary>The host's message box: a real dialog, or TestAnswer's answer where a test sets it.</summary>

@@ -86,7 +86,8 @@ namespace Services
                 { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
                 { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) },
                 { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) },
-                { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) }
+                { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) },
+                { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
