@@ -96,7 +96,7 @@ namespace ZENRATEC
                 }
 
                 txtName.Text = this.oauth.Address ?? string.Empty;
-                txtPort.Text = this.oauth.Port ?? string.Empty;
+                txtPort.Text = string.IsNullOrEmpty(this.oauth.Port) ? txtPort.Text : this.oauth.Port;
 
                 if (!string.IsNullOrEmpty(this.oauth.Address) && !string.IsNullOrEmpty(this.oauth.Port)
                     && !string.IsNullOrEmpty(this.oauth.Username) && !string.IsNullOrEmpty(this.oauth.Password))
@@ -225,7 +225,7 @@ namespace ZENRATEC
             try
             {
                 System.Net.WebRequest request = System.Net.WebRequest.Create(url);
-                System.Net.WebResponse response = request.GetResponse();
+                using (System.Net.WebResponse response = request.GetResponse()) { }
             }
             catch (Exception ex)
             {
@@ -310,7 +310,7 @@ namespace ZENRATEC
                 try
                 {
                     at = Api.GetAccessToken(url, username, pass);
-                    System.Diagnostics.Process.Start(string.Format("{0}/apps/DJ2/#/setting?token={1}", url, at.data.token));
+                    BriviRa.Quamelix.AddinFramework.Utils.OpenLinkInBrowser(string.Format("{0}/apps/DJ2/#/setting?token={1}", url, at.data.token));
                 }
                 catch (Exception)
                 {

@@ -177,6 +177,24 @@ namespace BriviRa.Quamelix.AddinFramework
             else
                 StringProperties[name] = value;
         }
+
+        /// <summary>Profile data (base64 text of the bytes), kept public so the host can store it.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        /// <summary>Null removes the entry.</summary>
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
+        }
     }
 
     public class ServicePropertiesList : List<ServiceProperties>
@@ -304,6 +322,20 @@ namespace BriviRa.Quamelix.AddinFramework
         public static void WriteToDebugView(string message)
         {
             Trace.WriteLine(message);
+        }
+
+        /// <summary>Logs the link, then opens it; no program to open it is only logged.</summary>
+        public static void OpenLinkInBrowser(string url)
+        {
+            WriteToDebugView("Opening " + url);
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Exception ex)
+            {
+                WriteToDebugView("No program opens links here: " + ex.Message);
+            }
         }
 
         public static void LogException(Exception ex)

@@ -7,8 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
@@ -108,6 +110,17 @@ namespace BriviRa.Quamelix.AddinFramework
             get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
         }
 
+        public string UserName
+        {
+            get { return Channel != null ? Channel.Username : ""; }
+        }
+
+        /// <summary>The key of the channel's profile data.</summary>
+        public virtual string ProfileId
+        {
+            get { return ServiceId + UserName; }
+        }
+
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
         public bool RequiresLogin { get; set; }
         /// <summary>Shows the user-agent box of the custom channel group.</summary>
@@ -165,6 +178,58 @@ namespace BriviRa.Quamelix.AddinFramework
                 }
             }
             return defaultText ?? key;
+        }
+
+        #endregion
+
+        #region Profile data
+
+        /// <summary>A value SetProfileData stored in the profile profileId; default(T) when none.</summary>
+        public T GetProfileData<T>(string profileId, string name)
+        {
+            var obj = BytesToObject(Profile(profileId).GetDataProperty(name));
+            return obj == null ? default(T) : (T)Convert.ChangeType(obj, typeof(T));
+        }
+
+        /// <summary>Stores a value (null removes it) in the profile profileId; the host keeps it at once.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            Profile(profileId).SetDataProperty(name, value == null ? null : ObjectToBytes(value));
+            Host.StoreShareServiceData(profileId ?? "", _serviceProfiles.Serialize());
+        }
+
+        private ServiceProperties Profile(string profileId)
+        {
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != (profileId ?? ""))
+                LoadServiceProfile(profileId ?? "");
+            return _serviceProfiles[0];
+        }
+
+        /// <summary>The host's data of profileId; one empty profile when there is none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        private static byte[] ObjectToBytes(object value)
+        {
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, value);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>Decodes what SetProfileData stored; null for none.</summary>
+        public static object BytesToObject(byte[] bytes)
+        {
+            if (bytes == null)
+                return null;
+            using (var stream = new MemoryStream(bytes))
+                return new BinaryFormatter().Deserialize(stream);
         }
 
         #endregion

@@ -15,6 +15,7 @@ namespace Services
             using (var server = new StandInServer(port))
             {
                 Console.WriteLine("Stand-in web APIs listening on " + server.BaseUrl);
+                Console.WriteLine("Stand-in ZENRATEC device on http://127.0.0.1:" + server.DevicePort + "/");
                 Thread.Sleep(Timeout.Infinite);
             }
         }

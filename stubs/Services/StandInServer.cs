@@ -1,7 +1,9 @@
 /*
  * STAND-IN for the streaming sites' web APIs (see README): one HttpListener on 127.0.0.1 that hands
  * each request to the site its first path segment names (/<site>/...), or, for the stand-in's own
- * routes, its second (/_admin/<site>/...). Every answer comes from the site's state and the request.
+ * routes, its second (/_admin/<site>/...). The ZENRATEC device answers at the root of a second
+ * port, DevicePort (the server's port + 1000), as a device on the network does. Every answer comes
+ * from the site's state and the request.
  */
 using System;
 using System.Collections.Generic;
@@ -12,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace Services
@@ -23,11 +26,15 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
+            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                Form = HttpUtility.ParseQueryString(reader.ReadToEnd());
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The form-encoded body.</summary>
+        public NameValueCollection Form { get; private set; }
     }
 
     public class Reply
@@ -61,18 +68,22 @@ namespace Services
         public StandInServer(int port)
         {
             Port = port;
+            DevicePort = port + 1000;
             var data = AppDomain.CurrentDomain.BaseDirectory;
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
+            _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
             _listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public int Port { get; private set; }
+        public int DevicePort { get; private set; }
         public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
         public static int FreePort()
@@ -104,8 +115,9 @@ namespace Services
         private void Answer(HttpListenerContext context)
         {
             var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-            var admin = segments[0] == "_admin";
-            var rest = segments.Skip(admin ? 1 : 0).ToArray();
+            var device = context.Request.Url.Port == DevicePort;
+            var admin = !device && segments[0] == "_admin";
+            var rest = device ? new[] { "zenratec" }.Concat(segments).ToArray() : segments.Skip(admin ? 1 : 0).ToArray();
             Site site;
             Reply reply;
             if (rest.Length < 2 || !_sites.TryGetValue(rest[0], out site))
