@@ -369,6 +369,20 @@ namespace BriviRa.Quamelix.AddinFramework
             attribute.Value = value;
         }
 
+        /// <summary>Logs the link, then opens it; no program to open it is only logged.</summary>
+        public static void OpenLinkInBrowser(string url)
+        {
+            WriteToDebugView("Opening " + url);
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Exception ex)
+            {
+                WriteToDebugView("No program opens links here: " + ex.Message);
+            }
+        }
+
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");

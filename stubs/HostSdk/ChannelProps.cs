@@ -247,6 +247,58 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Profile data
+
+        /// <summary>A value SetProfileData stored in the profile profileId; default(T) when none.</summary>
+        public T GetProfileData<T>(string profileId, string name)
+        {
+            var obj = BytesToObject(Profile(profileId).GetDataProperty(name));
+            return obj == null ? default(T) : (T)Convert.ChangeType(obj, typeof(T));
+        }
+
+        /// <summary>Stores a value (null removes it) in the profile profileId; the host keeps it at once.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            Profile(profileId).SetDataProperty(name, value == null ? null : ObjectToBytes(value));
+            Host.StoreShareServiceData(profileId ?? "", _serviceProfiles.Serialize());
+        }
+
+        private ServiceProperties Profile(string profileId)
+        {
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != (profileId ?? ""))
+                LoadServiceProfile(profileId ?? "");
+            return _serviceProfiles[0];
+        }
+
+        /// <summary>The host's data of profileId; one empty profile when there is none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        private static byte[] ObjectToBytes(object value)
+        {
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, value);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>Decodes what SetProfileData stored; null for none.</summary>
+        public static object BytesToObject(byte[] bytes)
+        {
+            if (bytes == null)
+                return null;
+            using (var stream = new MemoryStream(bytes))
+                return new BinaryFormatter().Deserialize(stream);
+        }
+
+        #endregion
+
         #region Load
 
         protected override void OnLoad(EventArgs e)
@@ -469,43 +521,6 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             Utils.LogException(ex);
             frmMessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-        }
-
-        #endregion
-
-        #region Profile data
-
-        /// <summary>The profiles stored by the host under profileId; one empty profile when none.</summary>
-        protected void LoadServiceProfile(string profileId)
-        {
-            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId ?? ""));
-            _serviceProfiles.Id = profileId;
-            if (_serviceProfiles.Count == 0)
-                _serviceProfiles.Add(new ServiceProperties());
-        }
-
-        /// <summary>Stores value (null removes it) as name in the first profile of profileId, and the host keeps it.</summary>
-        public void SetProfileData(string profileId, string name, object value)
-        {
-            profileId = profileId ?? "";
-            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != profileId)
-                LoadServiceProfile(profileId);
-            byte[] bytes = null;
-            if (value != null)
-                using (var stream = new MemoryStream())
-                {
-                    new BinaryFormatter().Serialize(stream, value);
-                    bytes = stream.ToArray();
-                }
-            _serviceProfiles[0].SetDataProperty(name, bytes);
-            Host.StoreShareServiceData(profileId, _serviceProfiles.Serialize());
-        }
-
-        /// <summary>Decodes what SetProfileData stored.</summary>
-        public static object BytesToObject(byte[] bytes)
-        {
-            using (var stream = new MemoryStream(bytes))
-                return new BinaryFormatter().Deserialize(stream);
         }
 
         #endregion
