@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,6 +32,7 @@ namespace Host
     {
         private readonly string _dataPath;
         private readonly HostData _data;
+        private Form _hiddenOwner;
 
         /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
         public static string DefaultDataPath
@@ -50,6 +52,12 @@ namespace Host
 
         public List<StoredChannel> Channels { get { return _data.Channels; } }
 
+        /// <summary>The host's main window; add-ins own their dialogs with it.</summary>
+        public Form MainWindow { get; set; }
+
+        /// <summary>The social sign-in token an add-in handed over ("setsocialtoken").</summary>
+        public string SocialToken { get; private set; }
+
         public void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_dataPath)));
@@ -65,7 +73,7 @@ namespace Host
 
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
-        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.
+        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none; no social sign-in tokens.
         /// </summary>
         public string GetProperty(string name)
         {
@@ -75,10 +83,42 @@ namespace Host
                     return "1280,720";
                 case "framerate":
                     return "30";
+                case "sociallogintokens":
+                    return "";
             }
             if (name.StartsWith("resolution:maxallowed(", StringComparison.OrdinalIgnoreCase))
                 return StaticClass.CheckConfig<string>("HOSTSDK_MAXALLOWED_RESOLUTION", "maxallowedresolution", null);
             return null;
+        }
+
+        /// <summary>
+        /// The host's functions: its main window (or a hidden owner) and the window's bounds (the
+        /// mixer's area too), no game, no language file for pages, no hot keys; a social token is
+        /// kept. Unknown names give null.
+        /// </summary>
+        public object CallFunction2(string function, params object[] args)
+        {
+            switch (function.ToLowerInvariant())
+            {
+                case "getmainform":
+                    return MainWindow ?? _hiddenOwner ?? (_hiddenOwner = new Form { ShowInTaskbar = false });
+                case "getmainformrect":
+                    return MainWindow != null ? MainWindow.Bounds : Rectangle.Empty;
+                case "getmixerrect":
+                    return MainWindow != null ? MainWindow.RectangleToScreen(MainWindow.ClientRectangle) : Rectangle.Empty;
+                case "getgamexml":
+                case "getlanguage":
+                    return "";
+                case "setsocialtoken":
+                    SocialToken = (string)args[0];
+                    return null;
+            }
+            return null;
+        }
+
+        public WeiScore GetWeiScore()
+        {
+            return new WeiScore();
         }
 
         /// <summary>The host program's own folder: language files sit beside it.</summary>

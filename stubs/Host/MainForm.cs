@@ -29,6 +29,7 @@ namespace Host
             _host = host;
             _addins = addins;
             InitializeComponent();
+            host.MainWindow = this;
             foreach (var addin in addins)
             {
                 var type = addin;

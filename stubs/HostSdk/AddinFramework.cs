@@ -6,6 +6,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -112,9 +114,25 @@ namespace BriviRa.Quamelix.AddinFramework
         public string AutoIngestName { get; set; }
         public string AutoIngestUrl { get; set; }
         public bool xsplitbwtest { get; set; }
+        /// <summary>An unattended start: the add-in shows no dialog.</summary>
+        public bool SuppressPrestreamDialog { get; set; }
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
+
+        public void IngestsRemove(string name)
+        {
+            if (name != null)
+                Ingests.Remove(name);
+        }
+
+        /// <summary>A member-wise copy with its own Ingests.</summary>
+        public StartStreamArgs Clone()
+        {
+            var clone = (StartStreamArgs)MemberwiseClone();
+            clone.Ingests = new Dictionary<string, string>(Ingests);
+            return clone;
+        }
     }
 
     /// <summary>Marks a stream monitor an add-in hands to the host.</summary>
@@ -144,6 +162,9 @@ namespace BriviRa.Quamelix.AddinFramework
         bool HasLicense();
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
+        /// <summary>A host function by name ("getmainform", ...); null when unknown.</summary>
+        object CallFunction2(string function, params object[] args);
+        WeiScore GetWeiScore();
         /// <summary>The folder of the host's language files; never null.</summary>
         string LocalizationPath { get; }
         string LoadShareServiceData(string key);
@@ -156,6 +177,22 @@ namespace BriviRa.Quamelix.AddinFramework
         public IAddinHost AddinHost { get; set; }
         public Channel Channel { get; set; }
         public bool ShowWizardOnLoad { get; set; }
+
+        /// <summary>The host's debug switches ("devDebug", "pvDebug"): 1 when the host's config sets them.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            return StaticClass.CheckConfig("", name, false) ? 1 : 0;
+        }
+    }
+
+    /// <summary>What the host knows of this computer's speed.</summary>
+    public class WeiScore
+    {
+        /// <summary>Whether this computer keeps up with the frame rate at the size; the stand-in assumes it does.</summary>
+        public bool IsFpsCapable(decimal fps, int width, int height)
+        {
+            return true;
+        }
     }
 
     /// <summary>Thrown by a properties form's constructor to cancel adding a channel.</summary>
@@ -171,6 +208,35 @@ namespace BriviRa.Quamelix.AddinFramework
     public class ServiceProperties
     {
         public Dictionary<string, string> StringProperties { get; set; } = new Dictionary<string, string>();
+        public Dictionary<string, int> IntegerProperties { get; set; } = new Dictionary<string, int>();
+        public Dictionary<string, DateTime> DateTimeProperties { get; set; } = new Dictionary<string, DateTime>();
+        /// <summary>Profile data (see ChannelProps.SetProfileData), Base64.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public void SetIntegerProperty(string name, int value)
+        {
+            IntegerProperties[name] = value;
+        }
+
+        public void SetDateTimeProperty(string name, DateTime value)
+        {
+            DateTimeProperties[name] = value;
+        }
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        /// <summary>Null removes the entry.</summary>
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
+        }
 
         public string GetStringProperty(string name)
         {
@@ -256,6 +322,28 @@ namespace BriviRa.Quamelix.AddinFramework
             return defaultValue;
         }
 
+        /// <summary>The same lookup; flag marks the host's debug switches.</summary>
+        public static T CheckConfig<T>(string envName, string configName, T defaultValue, bool flag)
+        {
+            return CheckConfig(envName, configName, defaultValue);
+        }
+
+        public static bool DevDebug
+        {
+            get { return CheckConfig("", "devdebug", false); }
+        }
+
+        /// <summary>Sign-in through the host's service API instead of the site's own page; off here.</summary>
+        public static bool UseFbXsAuthUrl
+        {
+            get { return false; }
+        }
+
+        public static bool FacebookScopeAsHeader
+        {
+            get { return false; }
+        }
+
         private static bool TryConvert<T>(string text, out T value)
         {
             value = default(T);
@@ -314,6 +402,43 @@ namespace BriviRa.Quamelix.AddinFramework
             Trace.WriteLine(message);
         }
 
+        public static void WriteToDebugView(string message, string category)
+        {
+            Trace.WriteLine(message, category);
+        }
+
+        /// <summary>Uri.EscapeDataString in pieces (it refuses long texts); null gives "".</summary>
+        public static string SafeEscapeDataString(string text)
+        {
+            const int chunk = 32000;
+            var result = new System.Text.StringBuilder();
+            for (var i = 0; text != null && i < text.Length; i += chunk)
+                result.Append(Uri.EscapeDataString(text.Substring(i, Math.Min(chunk, text.Length - i))));
+            return result.ToString();
+        }
+
+        public static string ToJson<T>(T value)
+        {
+            return new JavaScriptSerializer().Serialize(value);
+        }
+
+        /// <summary>The image as PNG.</summary>
+        public static byte[] ImageToBytes(Image image)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>The image file the user picks; null when cancelled.</summary>
+        public static string BrowseForImageFilename(IWin32Window owner, string title, string filter)
+        {
+            using (var dialog = new OpenFileDialog { Title = title, Filter = filter })
+                return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
+        }
+
         /// <summary>The attribute's value; def when the node or the attribute is missing.</summary>
         public static string GetXmlValueDef(XmlNode node, string attr, string def)
         {
@@ -344,14 +469,52 @@ namespace BriviRa.Quamelix.AddinFramework
     {
         private readonly Cursor _previous = Cursor.Current;
 
-        public WaitCursor()
+        public WaitCursor() : this(Cursors.WaitCursor)
         {
-            Cursor.Current = Cursors.WaitCursor;
+        }
+
+        protected WaitCursor(Cursor cursor)
+        {
+            Cursor.Current = cursor;
         }
 
         public void Dispose()
         {
             Cursor.Current = _previous;
+        }
+    }
+
+    /// <summary>Shows the working-in-background cursor until disposed.</summary>
+    public class WaitCursorBackground : WaitCursor
+    {
+        public WaitCursorBackground() : base(Cursors.AppStarting)
+        {
+        }
+    }
+
+    /// <summary>A channel's hot key as the host keeps it.</summary>
+    public class HotKey
+    {
+        public Keys Keys { get; set; }
+
+        public string ToDisplayString()
+        {
+            return new KeysConverter().ConvertToString(Keys);
+        }
+    }
+
+    /// <summary>The host's social sign-in of a user.</summary>
+    public class SocialInfo
+    {
+        public string id;
+    }
+
+    /// <summary>Window messages: nothing to send to under Mono, so every call answers zero.</summary>
+    public static class WinApi
+    {
+        public static IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
+        {
+            return IntPtr.Zero;
         }
     }
 
@@ -363,6 +526,12 @@ namespace BriviRa.Quamelix.AddinFramework
     {
         protected OAuthBase()
         {
+        }
+
+        /// <summary>The host's service API (setting SERVICEAPIURL).</summary>
+        public static string GetServiceAPIAuthUri()
+        {
+            return StaticClass.CheckConfig("SERVICEAPIURL", "serviceapiurl", "https://serviceapi.example/");
         }
     }
 
@@ -392,5 +561,23 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
     /// <summary>The host's Base64 helpers; imported by the add-ins.</summary>
     public static class Base64
     {
+        /// <summary>The image as PNG, in Base64.</summary>
+        public static string ToBase64String(Image image)
+        {
+            return Convert.ToBase64String(Utils.ImageToBytes(image));
+        }
+    }
+}
+
+namespace BriviRa.Quamelix.AddinFramework.Properties
+{
+    /// <summary>The host's images: blank placeholders of their sizes.</summary>
+    public static class Resources
+    {
+        /// <summary>The loading animation.</summary>
+        public static Bitmap download
+        {
+            get { return new Bitmap(32, 32); }
+        }
     }
 }

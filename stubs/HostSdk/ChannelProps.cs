@@ -7,8 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
@@ -44,7 +46,11 @@ namespace BriviRa.Quamelix.AddinFramework
         protected OAuth _oAuth;
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
-        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
+        protected internal bool devDebug, pvDebug;
+        /// <summary>The encoder's frame rate and output size as the add-in sets them; "" and 0: the mixer's.</summary>
+        protected string _framerate = "";
+        protected int _videoWidth, _videoHeight;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -65,6 +71,10 @@ namespace BriviRa.Quamelix.AddinFramework
             txtPassword.TextChanged += txtUsername_TextChanged;
             cboStreamChannel.DropDown += cboStreamChannel_DropDown;
             lblTestBW.Click += lblTestBW_Click;
+            cboAudioCodec.DrawMode = DrawMode.OwnerDrawFixed;
+            cboAudioCodec.DrawItem += PresetComboBox_DrawItem;
+            cboAudioCodec.DropDownClosed += PresetComboBox_DropDownClosed;
+            cboAudioBitrate.SelectedIndexChanged += (s, e) => OnAudioBitrateChanged(s, new CancelEventArgs());
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -131,10 +141,61 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual string ChannelNameOverride { get { return null; } }
         protected virtual bool UseKbitAudioRate { get { return false; } }
+        /// <summary>The highest max bitrate the form offers, kbit/s.</summary>
+        protected int DefaultMaxBitrate { get; set; } = 2500;
+        /// <summary>Whether the host offers an ad command while this channel is live.</summary>
+        public virtual bool SupportsAds { get { return false; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
             return null;
+        }
+
+        #endregion
+
+        #region Profile data
+
+        /// <summary>What SetProfileData stored under the name in the profile; default(T) when nothing is.</summary>
+        public T GetProfileData<T>(string profileId, string name)
+        {
+            LoadServiceProfileIfOther(profileId);
+            var bytes = _serviceProfiles[0].GetDataProperty(name);
+            if (bytes == null)
+                return default(T);
+            using (var stream = new MemoryStream(bytes))
+                return (T)Convert.ChangeType(new BinaryFormatter().Deserialize(stream), typeof(T));
+        }
+
+        /// <summary>Stores the value under the name in the profile (null removes it), through the host.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            LoadServiceProfileIfOther(profileId);
+            byte[] bytes = null;
+            if (value != null)
+            {
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    bytes = stream.ToArray();
+                }
+            }
+            _serviceProfiles[0].SetDataProperty(name, bytes);
+            Host.StoreShareServiceData(profileId ?? "", _serviceProfiles.Serialize());
+        }
+
+        private void LoadServiceProfileIfOther(string profileId)
+        {
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != (profileId ?? ""))
+                LoadServiceProfile(profileId ?? "");
+        }
+
+        /// <summary>The host's profiles stored under the id; one empty profile when there are none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
         }
 
         #endregion
@@ -353,10 +414,13 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
-        /// <summary>Opening the channel list fetches it again when it is stale.</summary>
+        /// <summary>
+        /// Opening the channel list fetches it again when it is stale, unless the add-in signs the
+        /// user in itself (its user-name box disabled) and fills the list itself.
+        /// </summary>
         private void cboStreamChannel_DropDown(object sender, EventArgs e)
         {
-            if (!fetchChannels)
+            if (!fetchChannels || !txtUsername.Enabled)
                 return;
             try
             {
@@ -389,6 +453,18 @@ namespace BriviRa.Quamelix.AddinFramework
             fetchChannels = false;
         }
 
+        /// <summary>A line of the host's test log (null: an empty line).</summary>
+        public void WriteLogLine(string line)
+        {
+            Trace.WriteLine(line ?? "");
+        }
+
+        /// <summary>Tells the user that a feature needs a licence.</summary>
+        protected void PromptLicenseOffer(string feature, string extra = null)
+        {
+            frmMessageBox.Show(this, string.Format(GetLocalizedText("msgLicenseOffer"), feature), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
         private void ShowError(Exception ex)
         {
             Utils.LogException(ex);
@@ -415,10 +491,13 @@ namespace BriviRa.Quamelix.AddinFramework
             return OnBeforeValidate();
         }
 
-        /// <summary>With RequiresLogin: user name, password and stream channel must be filled in.</summary>
+        /// <summary>
+        /// With RequiresLogin: user name, password and stream channel must be filled in. An add-in
+        /// that signs the user in itself (its user-name box disabled) checks the sign-in itself.
+        /// </summary>
         protected virtual bool OnBeforeValidate()
         {
-            if (!RequiresLogin)
+            if (!RequiresLogin || !txtUsername.Enabled)
                 return true;
             if (txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
@@ -519,18 +598,25 @@ namespace BriviRa.Quamelix.AddinFramework
             return true;
         }
 
+        protected virtual bool OnAfterTestBandwidth2()
+        {
+            return true;
+        }
+
         /// <summary>
         /// Checks the channel as OK does, then asks the add-in for the RTMP target of a test
         /// stream, as the host does before it measures. No video is sent, so no speed is measured.
         /// </summary>
         private void lblTestBW_Click(object sender, EventArgs e)
         {
-            if (!OnBeforeTestBandwidth2() || !OnBeforeValidate(true) || !ChannelIsValid2(true))
+            if (!OnBeforeTestBandwidth2())
                 return;
-            SetChannelFromUi();
             var args = new StartStreamArgs { Channel = Channel, xsplitbwtest = true };
             try
             {
+                if (!OnBeforeValidate(true) || !ChannelIsValid2(true))
+                    return;
+                SetChannelFromUi();
                 StreamAuth.Username = Channel.Username;
                 StreamAuth.Password = Channel.Password;
                 StreamAuth.StreamChannel = Channel.StreamChannel;
@@ -542,6 +628,10 @@ namespace BriviRa.Quamelix.AddinFramework
             catch (Exception ex)
             {
                 ShowError(ex);
+            }
+            finally
+            {
+                OnAfterTestBandwidth2();
             }
         }
 
@@ -560,6 +650,34 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual void OnVideoEncodingConfigAfterShowDialog(VideoEncodingConfig vec)
         {
+        }
+
+        /// <summary>Width and height of entry index of the encoding dialog's resolutions; -1 leaves them.</summary>
+        protected void GetResolutionValues(int index, ref int width, ref int height)
+        {
+            if (index < 0)
+                return;
+            var size = VideoEncodingConfig.Resolutions[index].Split('x');
+            width = int.Parse(size[0]);
+            height = int.Parse(size[1]);
+        }
+
+        protected virtual void OnAudioBitrateChanged(object sender, CancelEventArgs e)
+        {
+        }
+
+        /// <summary>The audio codec list's items, drawn as plain text.</summary>
+        protected void PresetComboBox_DrawItem(object sender, DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            if (e.Index >= 0)
+                TextRenderer.DrawText(e.Graphics, ((ComboBox)sender).GetItemText(((ComboBox)sender).Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.VerticalCenter);
+            e.DrawFocusRectangle();
+        }
+
+        protected void PresetComboBox_DropDownClosed(object sender, EventArgs e)
+        {
+            ((Control)sender).Invalidate();
         }
 
         private void pnlNConfigure_Click(object sender, EventArgs e)

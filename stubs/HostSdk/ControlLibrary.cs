@@ -1,9 +1,15 @@
 /*
- * STAND-IN for the host's control library (see README): the plain WinForms controls and the
- * message box the add-ins use.
+ * STAND-IN for the host's control library (see README): the plain WinForms controls, the message
+ * box, the settings tip window and the small helpers the add-ins use.
  */
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
 namespace XSplit.ControlLibrary
@@ -25,6 +31,9 @@ namespace XSplit.ControlLibrary
 
         /// <summary>Set when the value was typed in rather than set by code.</summary>
         public bool AutoInput { get; set; }
+
+        /// <summary>The lowest value the add-in accepts; below Minimum2 is allowed but warned about.</summary>
+        public decimal Minimum2 { get; set; }
     }
 
     public class FlowLayoutPanelEx : FlowLayoutPanel, ISupportInitialize
@@ -44,6 +53,141 @@ namespace XSplit.ControlLibrary
         {
             BriviRa.Quamelix.AddinFramework.Utils.WriteToDebugView(message);
         }
+
+        public static void WriteToDebugView(string message, string category)
+        {
+            BriviRa.Quamelix.AddinFramework.Utils.WriteToDebugView(message, category);
+        }
+
+        public static string SafeEscapeDataString(string text)
+        {
+            return BriviRa.Quamelix.AddinFramework.Utils.SafeEscapeDataString(text);
+        }
+
+        /// <summary>The display's scale: 1, no scaling here.</summary>
+        public static float DpiScaleX
+        {
+            get { return 1f; }
+        }
+
+        public static float DpiScaleY
+        {
+            get { return 1f; }
+        }
+
+        /// <summary>Handles the waiting window messages; true only while the program is exiting.</summary>
+        public static bool DoEvents()
+        {
+            Application.DoEvents();
+            return false;
+        }
+
+        public static int MakeDWord(int lo, int hi)
+        {
+            return (hi << 16) | (lo & 0xFFFF);
+        }
+    }
+
+    /// <summary>Window state read from the managed forms (no user32 under Mono).</summary>
+    public static class Win32
+    {
+        public static bool IsWindowTopMost(IntPtr hWnd)
+        {
+            var form = Control.FromHandle(hWnd) as Form;
+            return form != null && form.TopMost;
+        }
+
+        public static string GetWindowText(IntPtr hWnd)
+        {
+            var control = Control.FromHandle(hWnd);
+            return control != null ? control.Text : "";
+        }
+    }
+
+    public static class WindowWrapper
+    {
+        public static IntPtr GetActiveWindow()
+        {
+            var form = Form.ActiveForm;
+            return form != null ? form.Handle : IntPtr.Zero;
+        }
+    }
+
+    /// <summary>
+    /// The tip window beside a settings form: the site's name and the resolution, frame rate and
+    /// audio bitrate the form is set to.
+    /// </summary>
+    public class fBalloontip : Form
+    {
+        public BalloonTipView cBalloonTip;
+
+        /// <summary>Raised when the tip has shown its content, so the owner can take the focus back.</summary>
+        public event EventHandler BeforeNavigation;
+
+        /// <param name="resolutionsJson">The selected resolution, e.g. {"key":"720p", "size":"1280 x 720"}.</param>
+        public fBalloontip(string menuName, string resolutionsJson, int audioKbps, bool ableToPresent, decimal fps, Form owner)
+        {
+            cBalloonTip = new BalloonTipView(menuName, audioKbps, ableToPresent) { Dock = DockStyle.Fill };
+            cBalloonTip.SetSelectedResolution(resolutionsJson);
+            cBalloonTip.SetSelectedFramerate(fps);
+            Controls.Add(cBalloonTip);
+            FormBorderStyle = FormBorderStyle.None;
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.Manual;
+            ClientSize = new Size(260, 76);
+            Owner = owner;
+        }
+
+        protected override bool ShowWithoutActivation
+        {
+            get { return true; }
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            if (BeforeNavigation != null)
+                BeforeNavigation(this, EventArgs.Empty);
+        }
+    }
+
+    public class BalloonTipView : Label
+    {
+        private readonly string _menuName;
+        private readonly int _audioKbps;
+        private readonly bool _ableToPresent;
+        private string _resolution = "";
+        private decimal _fps;
+
+        public BalloonTipView(string menuName, int audioKbps, bool ableToPresent)
+        {
+            _menuName = menuName;
+            _audioKbps = audioKbps;
+            _ableToPresent = ableToPresent;
+            BackColor = SystemColors.Info;
+            BorderStyle = BorderStyle.FixedSingle;
+            Padding = new Padding(4);
+        }
+
+        /// <param name="resolutionJson">{"key":"720p", "size":"1280 x 720"}</param>
+        public void SetSelectedResolution(string resolutionJson)
+        {
+            var resolution = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(resolutionJson);
+            _resolution = resolution["key"] + " (" + resolution["size"] + ")";
+            ShowText();
+        }
+
+        public void SetSelectedFramerate(decimal fps)
+        {
+            _fps = fps;
+            ShowText();
+        }
+
+        private void ShowText()
+        {
+            Text = string.Format("Recommended for {0}:\nResolution {1} at {2:0.##} fps\nAudio {3} kbps{4}", _menuName, _resolution, _fps, _audioKbps,
+                _ableToPresent ? "" : "\nThis computer may not keep up with this frame rate.");
+        }
     }
 
     /// <summary>The host's message box: a real dialog, or TestAnswer's answer where a test sets it.</summary>
@@ -62,6 +206,124 @@ namespace XSplit.ControlLibrary
             if (TestAnswer != null)
                 return TestAnswer(text);
             return MessageBox.Show(owner, text, caption, buttons ?? MessageBoxButtons.OK, icon ?? MessageBoxIcon.None);
+        }
+
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+        {
+            if (TestAnswer != null)
+                return TestAnswer(text);
+            return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
+        }
+    }
+}
+
+namespace XSplit.ControlLibrary.Extensions
+{
+    /// <summary>Runs code on a control's UI thread.</summary>
+    public static class frmEx
+    {
+        /// <summary>Posts the action to the control's thread without waiting; there it runs at once.</summary>
+        public static void BeginInvokeIfRequired(Control control, Action action)
+        {
+            if (control.InvokeRequired)
+                control.BeginInvoke(action);
+            else
+                action();
+        }
+
+        public static void InvokeIfRequired(Control control, Action action)
+        {
+            if (control.InvokeRequired)
+                control.Invoke(action);
+            else
+                action();
+        }
+
+        /// <summary>As InvokeIfRequired, but a disposed control runs nothing.</summary>
+        public static void InvokeIfRequired2(Control control, Action action)
+        {
+            if (!control.IsDisposed)
+                InvokeIfRequired(control, action);
+        }
+    }
+
+    public static class ControlLibraryExtensions
+    {
+        /// <summary>A copy of the image at the size (keepAspect: within it, the proportions kept).</summary>
+        public static Image ResizeImage(this Image image, Size size, bool keepAspect)
+        {
+            if (keepAspect)
+            {
+                var scale = Math.Min((float)size.Width / image.Width, (float)size.Height / image.Height);
+                size = new Size(Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale)));
+            }
+            var result = new Bitmap(size.Width, size.Height);
+            using (var graphics = Graphics.FromImage(result))
+            {
+                graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                graphics.DrawImage(image, 0, 0, size.Width, size.Height);
+            }
+            return result;
+        }
+
+        /// <summary>The MIME type of the image's format; image/png for an image made in memory.</summary>
+        public static string GetMimeType(this Image image)
+        {
+            var codec = ImageCodecInfo.GetImageDecoders().FirstOrDefault(c => c.FormatID == image.RawFormat.Guid);
+            return codec != null ? codec.MimeType : "image/png";
+        }
+
+        public static void WriteToDebugView(this string message, string category)
+        {
+            Utils.WriteToDebugView(message, category);
+        }
+    }
+}
+
+namespace XSplit.ControlLibrary.CefLibrary
+{
+    /// <summary>Placeholder: the browser engine's library is not part of this stand-in.</summary>
+    public static class CefLibraryPlaceholder
+    {
+    }
+}
+
+namespace XSplit.Localization
+{
+    public static class Localize
+    {
+        private static readonly Localizer _localizer = new Localizer();
+
+        public static Localizer Localizer
+        {
+            get { return _localizer; }
+        }
+    }
+
+    /// <summary>The host's language: English here.</summary>
+    public class Localizer
+    {
+        /// <summary>The culture code the host's pages use.</summary>
+        public string CultureJS
+        {
+            get { return "en-US"; }
+        }
+    }
+}
+
+namespace XSplit.Localization.Extensions
+{
+    public static class LocalizationExtensions
+    {
+        /// <summary>e.g. "1 d 2 h 5 min", with seconds when asked ("2 h 5 min 30 s").</summary>
+        public static string ToLocalizedString(this TimeSpan time, Localizer localizer, bool withSeconds)
+        {
+            var parts = new List<string>();
+            if (time.Days != 0) parts.Add(time.Days + " d");
+            if (time.Hours != 0) parts.Add(time.Hours + " h");
+            if (time.Minutes != 0 || parts.Count == 0 && !withSeconds) parts.Add(time.Minutes + " min");
+            if (withSeconds) parts.Add(time.Seconds + " s");
+            return string.Join(" ", parts);
         }
     }
 }

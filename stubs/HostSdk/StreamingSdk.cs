@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Web;
 using BriviRa.Quamelix.AddinFramework;
 
 namespace BriviRa.StreamingSdk
@@ -34,6 +35,17 @@ namespace BriviRa.StreamingSdk
         public string StreamChannel { get; set; }
         public virtual string ShareLink { get; set; }
         public Channel Channel { get; set; }
+
+        /// <summary>The site's API host, for the host's port check; none by default.</summary>
+        public virtual string ApiDomain
+        {
+            get { return null; }
+        }
+
+        public string UrlEncode(string text)
+        {
+            return HttpUtility.UrlEncode(text);
+        }
 
         /// <summary>True when GetRtmp(out, out) gives both an URL and a stream name.</summary>
         public virtual bool CheckRtmp()
@@ -139,6 +151,13 @@ namespace BriviRa.StreamingSdk
         public virtual void OnAfterStreamStop(StartStreamArgs args)
         {
         }
+
+        /// <summary>The host's ad command; no ads by default (length 0).</summary>
+        public virtual bool ShowAds(Channel channel, ref ushort length, IStreamStat streamStat)
+        {
+            length = 0;
+            return false;
+        }
     }
 
     /// <summary>
@@ -152,12 +171,33 @@ namespace BriviRa.StreamingSdk
         private Action<bool> _polled;
 
         protected int _viewers, _maxViewers, _totalViewers;
+        private readonly ServiceProperties _properties = new ServiceProperties();
 
         public int Interval { get; set; } = 15000;
         public int Viewers { get { return _viewers; } }
         public int MaxViewers { get { return _maxViewers; } }
         public int TotalViewers { get { return _totalViewers; } }
         public virtual bool SupportViewerCount { get { return true; } }
+        /// <summary>Set by the add-in while an ad runs.</summary>
+        public bool IsAdsRunning { get; set; }
+
+        /// <summary>What the host shows beside the viewers (e.g. PropAdsStatus, PropAdsStatusCountdown, PropAdsStatusStartTime).</summary>
+        public ServiceProperties Properties
+        {
+            get { return _properties; }
+        }
+
+        /// <summary>Stores a string, int or DateTime into Properties.</summary>
+        public void SetProperty<T>(string name, T value)
+        {
+            object boxed = value;
+            if (boxed is int)
+                _properties.SetIntegerProperty(name, (int)boxed);
+            else if (boxed is DateTime)
+                _properties.SetDateTimeProperty(name, (DateTime)boxed);
+            else
+                _properties.SetStringProperty(name, boxed == null ? null : boxed.ToString());
+        }
 
         public void SetFetchChannelMetricsHandler(Action handler)
         {
@@ -208,5 +248,29 @@ namespace BriviRa.StreamingSdk
             {
             }
         }
+    }
+}
+
+namespace BriviRa.StreamingSdk.FacebookLiveIngestor
+{
+    /// <summary>Placeholder: the host's ingest helpers of this namespace are not part of this stand-in.</summary>
+    public static class FacebookLiveIngestorPlaceholder
+    {
+    }
+}
+
+namespace BriviRa.Quamelix.StreamingSdk
+{
+    /// <summary>Placeholder: imported by the add-ins, nothing of it used.</summary>
+    public static class StreamingSdkPlaceholder
+    {
+    }
+}
+
+namespace BriviRa.Quamelix.StreamingSdk.Classes
+{
+    /// <summary>Placeholder: imported by the add-ins, nothing of it used.</summary>
+    public static class StreamingSdkClassesPlaceholder
+    {
     }
 }

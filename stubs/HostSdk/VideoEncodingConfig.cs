@@ -1,6 +1,7 @@
 /*
  * STAND-IN for the host's video encoding dialog (see README): key interval, buffer, strict CBR,
- * extra parameters and quality, with Reset to the defaults the properties form hands it.
+ * extra parameters, quality, output resolution and frame rate, with Reset to the defaults the
+ * properties form hands it.
  */
 using System;
 using System.Drawing;
@@ -16,9 +17,12 @@ namespace XSplit.ControlLibrary
         public string keyint, d_keyint, buffer, d_buffer, d_param, quality;
         public bool cbr;
 
+        /// <summary>The output sizes cboResolution offers, "WxH".</summary>
+        public static readonly string[] Resolutions = { "1920x1080", "1280x720", "960x540", "854x480", "640x360", "426x240" };
+
         public NumericUpDownEx numBuffer, numBuffer2;
         public CheckBox chkCBR;
-        public ComboBox cboQuality;
+        public ComboBox cboQuality, cboResolution, cboFramerate;
         public TextBox txtExtra;
         public TextBox txtKeyint;
         public Button btnReset, btnOK, btnCancel;
@@ -51,6 +55,12 @@ namespace XSplit.ControlLibrary
             return decimal.TryParse((text ?? "").TrimEnd('k', 'K'), out value) ? value : 0;
         }
 
+        /// <summary>The chosen frame rate; "" for the mixer's.</summary>
+        public string GetFps()
+        {
+            return cboFramerate.Text;
+        }
+
         private void btnReset_Click(object sender, EventArgs e)
         {
             InitFields(d_keyint, d_buffer);
@@ -79,6 +89,8 @@ namespace XSplit.ControlLibrary
             this.chkCBR = new CheckBox();
             this.txtExtra = new TextBox();
             this.cboQuality = new ComboBox();
+            this.cboResolution = new ComboBox();
+            this.cboFramerate = new ComboBox();
             this.btnReset = new Button();
             this.btnOK = new Button();
             this.btnCancel = new Button();
@@ -87,6 +99,8 @@ namespace XSplit.ControlLibrary
             var lblBuffer2 = new Label { Text = "HW buffer (kbit):", Location = new Point(12, 75), Size = new Size(130, 20) };
             var lblExtra = new Label { Text = "Extra parameters:", Location = new Point(12, 135), Size = new Size(130, 20) };
             var lblQuality = new Label { Text = "Quality:", Location = new Point(12, 165), Size = new Size(130, 20) };
+            var lblResolution = new Label { Text = "Resolution:", Location = new Point(12, 195), Size = new Size(130, 20) };
+            var lblFramerate = new Label { Text = "Frame rate:", Location = new Point(12, 225), Size = new Size(130, 20) };
             this.SuspendLayout();
             this.txtKeyint.Location = new Point(150, 12);
             this.txtKeyint.Size = new Size(120, 22);
@@ -103,19 +117,27 @@ namespace XSplit.ControlLibrary
             this.cboQuality.Size = new Size(120, 22);
             this.cboQuality.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cboQuality.Items.AddRange(new object[] { "Low", "Medium", "Standard", "High", "Very High" });
-            this.btnReset.Location = new Point(12, 205);
+            this.cboResolution.Location = new Point(150, 192);
+            this.cboResolution.Size = new Size(120, 22);
+            this.cboResolution.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cboResolution.Items.AddRange(Resolutions);
+            this.cboFramerate.Location = new Point(150, 222);
+            this.cboFramerate.Size = new Size(120, 22);
+            this.cboFramerate.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cboFramerate.Items.AddRange(new object[] { "", "25", "30", "50", "60" });
+            this.btnReset.Location = new Point(12, 265);
             this.btnReset.Text = "Reset";
             this.btnReset.Click += new EventHandler(this.btnReset_Click);
-            this.btnOK.Location = new Point(214, 205);
+            this.btnOK.Location = new Point(214, 265);
             this.btnOK.Text = "OK";
             this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            this.btnCancel.Location = new Point(295, 205);
+            this.btnCancel.Location = new Point(295, 265);
             this.btnCancel.Text = "Cancel";
             this.btnCancel.DialogResult = DialogResult.Cancel;
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new Size(384, 240);
-            this.Controls.AddRange(new Control[] { lblKeyint, this.txtKeyint, lblBuffer, this.numBuffer, lblBuffer2, this.numBuffer2, this.chkCBR, lblExtra, this.txtExtra, lblQuality, this.cboQuality, this.btnReset, this.btnOK, this.btnCancel });
+            this.ClientSize = new Size(384, 300);
+            this.Controls.AddRange(new Control[] { lblKeyint, this.txtKeyint, lblBuffer, this.numBuffer, lblBuffer2, this.numBuffer2, this.chkCBR, lblExtra, this.txtExtra, lblQuality, this.cboQuality, lblResolution, this.cboResolution, lblFramerate, this.cboFramerate, this.btnReset, this.btnOK, this.btnCancel });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "Video Encoding";

@@ -1,0 +1,107 @@
+/*
+ * STAND-IN for the host's browser forms (see README). No browser engine runs here: a form's page
+ * is never loaded and runs no script. Navigate() reports the page as loaded at once, the page
+ * calls the form would get arrive through ProcessJSCall, and the callbacks the form sends to its
+ * page are recorded.
+ */
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace XSplit.ControlLibrary
+{
+    /// <summary>The browser surface of a form.</summary>
+    public class Overlay
+    {
+        private static SynchronizationContext _context;
+
+        /// <summary>The UI thread's context, taken on first use there.</summary>
+        public static SynchronizationContext Context
+        {
+            get { return _context ?? (_context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext()); }
+        }
+    }
+
+    public class CefForm : Form
+    {
+        private readonly Overlay _overlay = new Overlay();
+        private readonly List<KeyValuePair<string, string>> _callbacks = new List<KeyValuePair<string, string>>();
+
+        /// <summary>The page the form shows.</summary>
+        protected string _url;
+
+        public static bool DevDebug { get; set; }
+
+        /// <summary>Comma-separated names of the form's functions the page may call.</summary>
+        public string ExternalFunctions { get; set; }
+
+        /// <summary>The callbacks sent to the page so far (name, payload).</summary>
+        public List<KeyValuePair<string, string>> Callbacks
+        {
+            get { lock (_callbacks) return _callbacks.ToList(); }
+        }
+
+        /// <summary>Loads _url: with no engine, the page counts as loaded at once.</summary>
+        protected void Navigate()
+        {
+            OnLoadEnd(_overlay, _url);
+        }
+
+        protected virtual void OnLoadEnd(Overlay o, string url)
+        {
+        }
+
+        /// <summary>A call of the page: the method's name, the page's callback and a query string.</summary>
+        protected virtual void ProcessJSCall(string method, string callback, string param)
+        {
+        }
+
+        /// <summary>Sends a callback to the page; recorded, nothing after the form is closed.</summary>
+        public void ProcessJSCallback(string name, string payload, bool devDebug = false)
+        {
+            if (IsDisposed)
+                return;
+            lock (_callbacks)
+                _callbacks.Add(new KeyValuePair<string, string>(name, payload));
+        }
+
+        public virtual void SetInitSize(int clientWidth, int clientHeight)
+        {
+            ClientSize = new Size(clientWidth, clientHeight);
+        }
+
+        /// <summary>Resizes the browser surface to the form: nothing to resize here.</summary>
+        public void CefResize(int width, int height, bool a, bool b)
+        {
+        }
+    }
+
+    public static class CefControl
+    {
+        /// <summary>
+        /// The embedded resource whose name ends in name: its text, or with extract a file:// address
+        /// of a copy in the temporary folder; null when the assembly has none.
+        /// </summary>
+        public static string GetResourceFileContent(Assembly assembly, string name, bool extract)
+        {
+            var resource = assembly.GetManifestResourceNames().FirstOrDefault(r => r.EndsWith(name, StringComparison.OrdinalIgnoreCase));
+            if (resource == null)
+                return null;
+            using (var stream = assembly.GetManifestResourceStream(resource))
+            {
+                if (!extract)
+                    using (var reader = new StreamReader(stream))
+                        return reader.ReadToEnd();
+                var file = Path.Combine(Path.GetTempPath(), assembly.GetName().Name + "-" + name);
+                using (var copy = File.Create(file))
+                    stream.CopyTo(copy);
+                return new Uri(file).AbsoluteUri;
+            }
+        }
+    }
+}
