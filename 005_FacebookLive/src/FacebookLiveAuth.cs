@@ -40,7 +40,7 @@ namespace FacebookLive
     internal class FacebookLiveAuth : StreamAuth
     {
         /// <summary>
-        /// Builds a UriBuilder from the fixed Graph URL on first read and keeps only its host part,
+        /// Builds a UriBuilder from the Graph URL setting on first read and keeps only its host part,
         /// so callers get a bare host name with no scheme or path.
         /// </summary>
         public override string ApiDomain
@@ -49,7 +49,7 @@ namespace FacebookLive
             {
                 if (string.IsNullOrEmpty(_apiDomain))
                 {
-                    var builder = new UriBuilder("https://graph.facebook.com");
+                    var builder = new UriBuilder(Api.GraphUrl);
                     _apiDomain = builder.Host;
                 }
                 return _apiDomain;
@@ -805,7 +805,7 @@ namespace FacebookLive
                 // During a bandwidth test the dialog is not shown and pbparams stays null.
                 pbparams = ShowPreBroadcastDialog(streamArgs);
             }
-            if (streamArgs.Cancel || pbparams == null)
+            if (streamArgs.Cancel || pbparams == null && !streamArgs.xsplitbwtest)
             {
                 return false;
             }
@@ -1654,8 +1654,8 @@ namespace FacebookLive
 		}
 
 		/// <summary>
-		/// Parses "userId|target|postOn" and returns "userId|target" as the cache key; postAs must
-		/// not be null. For example, "111|222|PAGE_WALL" gives PAGE_WALL. The third field "1" or
+		/// Parses "userId|target|postOn" and returns "userId|target" as the cache key; a null postAs
+		/// (a new channel has none) reads as empty. For example, "111|222|PAGE_WALL" gives PAGE_WALL. The third field "1" or
 		/// "5" means EVENT, and any other enum name or number is parsed. A failed TryParse leaves
 		/// the enum's default value, which stands when either id is empty. When both ids are
 		/// present and the third field is missing or unreadable, the kind is worked out from the
@@ -1664,7 +1664,7 @@ namespace FacebookLive
 		internal string ReadPostAsValues(string postAs, out string userId, out PostOnEnum postOn, out string target)
 		{
 			string ids = null;
-			var sp = postAs.Split('|');
+			var sp = (postAs ?? "").Split('|');
 			userId = sp.Length > 0 ? sp[0] : "";
 			target = sp.Length > 1 ? sp[1] : "";
 			ids = userId + "|" + target;

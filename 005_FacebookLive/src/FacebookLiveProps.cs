@@ -32,7 +32,7 @@ namespace FacebookLive
         public static string MenuName = "Facebook Live";
         public static Bitmap ServiceIcon = Properties.Resources.fblive_16;
 
-        private Guid _serviceId;
+        public override Guid _serviceId { get { return ServiceId; } }
 
         #endregion
 
@@ -88,8 +88,6 @@ namespace FacebookLive
 
         public FacebookLiveProps()
         {
-            // Each instance keeps its own copy of the static ServiceId.
-            _serviceId = ServiceId;
             CurResJsonFlag = string.Empty;
             CurFpsJsonFlag = 0;
 

@@ -22,12 +22,15 @@ namespace Services
         public Request(HttpListenerRequest request)
         {
             Method = request.HttpMethod;
+            Url = request.Url;
             Host = request.Url.Host;
             Query = request.QueryString;
             Form = HttpUtility.ParseQueryString(request.HasEntityBody ? new StreamReader(request.InputStream).ReadToEnd() : "");
         }
 
         public string Method { get; private set; }
+        /// <summary>The address as the client asked for it.</summary>
+        public Uri Url { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
         /// <summary>The form fields of a POST body.</summary>
@@ -38,6 +41,8 @@ namespace Services
     {
         public int Status = 200;
         public object Body;
+        /// <summary>Where a redirect (Status 302) sends the client.</summary>
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -70,7 +75,8 @@ namespace Services
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
-                { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) }
+                { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
+                { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -129,6 +135,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
