@@ -64,29 +64,29 @@ namespace FacebookLive
         public static FacebookUser GetUser(string uid, string accessToken, bool withTargets)
         {
             var fields = withTargets ? "id,name,accounts{id,name,access_token,events},groups,events{id,name,is_page_owned,parent_group}" : "id,name";
-            return Get<FacebookUser>(Path(string.IsNullOrEmpty(uid) ? "me" : uid, accessToken, "fields=" + fields));
+            return Get<FacebookUser>(Url(string.IsNullOrEmpty(uid) ? "me" : uid, accessToken, "fields=" + fields));
         }
 
         public static FacebookPermissions GetPermissions(string uid, string accessToken)
         {
-            return Get<FacebookPermissions>(Path(uid + "/permissions", accessToken));
+            return Get<FacebookPermissions>(Url(uid + "/permissions", accessToken));
         }
 
         public static FacebookFriends GetFriendsCount(string uid, string accessToken)
         {
-            return Get<FriendsResponse>(Path(uid + "/friends", accessToken, "limit=0")).summary;
+            return Get<FriendsResponse>(Url(uid + "/friends", accessToken, "limit=0")).summary;
         }
 
         public static LiveVideos GetLiveVideos(string accessToken, string targetId)
         {
-            var videos = Get<LiveVideos>(Path(targetId + "/live_videos", accessToken, "fields=" + LiveVideoFields));
+            var videos = Get<LiveVideos>(Url(targetId + "/live_videos", accessToken, "fields=" + LiveVideoFields));
             videos.data.ForEach(SetContinuous);
             return videos;
         }
 
         public static LiveVideo GetLiveVideo(string accessToken, string id)
         {
-            var video = Get<LiveVideo>(Path(id, accessToken, "fields=" + LiveVideoFields));
+            var video = Get<LiveVideo>(Url(id, accessToken, "fields=" + LiveVideoFields));
             SetContinuous(video);
             return video;
         }
@@ -104,7 +104,7 @@ namespace FacebookLive
         /// </summary>
         public static FacebookUpdateAction UpdateFacebookObject(string accessToken, string id, string form)
         {
-            return Call<FacebookUpdateAction>("POST", Path(id, null), "access_token=" + Uri.EscapeDataString(accessToken) + form, "application/x-www-form-urlencoded");
+            return Call<FacebookUpdateAction>("POST", Url(id, null), "access_token=" + Uri.EscapeDataString(accessToken) + form, "application/x-www-form-urlencoded");
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace FacebookLive
         public static bool DeleteFacebookObject(string accessToken, string id, string what)
         {
             Utility.WriteToDebugView(string.Format("Deleting {0} {1}", what, id));
-            return Call<DeleteResponse>("DELETE", Path(id, accessToken), (byte[])null, null).success;
+            return Call<DeleteResponse>("DELETE", Url(id, accessToken), (byte[])null, null).success;
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace FacebookLive
         /// </summary>
         public static FacebookCountries GetCountriesBySearch(string accessToken, string q)
         {
-            return Get<FacebookCountries>(Path("search", accessToken, "type=adgeolocation&location_types=" + Uri.EscapeDataString("[\"country\"]") + "&limit=1000&q=" + Uri.EscapeDataString(q ?? "")));
+            return Get<FacebookCountries>(Url("search", accessToken, "type=adgeolocation&location_types=" + Uri.EscapeDataString("[\"country\"]") + "&limit=1000&q=" + Uri.EscapeDataString(q ?? "")));
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace FacebookLive
         /// </summary>
         public static FacebookSearchResults GetSearchResults(string accessToken, string type, string q)
         {
-            return Get<FacebookSearchResults>(Path("search", accessToken, "type=" + type + "&q=" + q));
+            return Get<FacebookSearchResults>(Url("search", accessToken, "type=" + type + "&q=" + q));
         }
 
         /// <summary>
@@ -143,12 +143,12 @@ namespace FacebookLive
         public static FacebookSearchResult GetSearchResultsById(string accessToken, string id, string type)
         {
             Utility.WriteToDebugView(string.Format("Looking up {0} {1}", type, id));
-            return Get<FacebookSearchResult>(Path(id, accessToken, "fields=id,name"));
+            return Get<FacebookSearchResult>(Url(id, accessToken, "fields=id,name"));
         }
 
         public static FacebookAdBreak GetAdBreak(string accessToken, string id)
         {
-            return Get<FacebookAdBreak>(Path(id, accessToken, "fields=ad_break_config,ad_break_failure_reason"));
+            return Get<FacebookAdBreak>(Url(id, accessToken, "fields=ad_break_config,ad_break_failure_reason"));
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace FacebookLive
                 video.seconds_left = int.MaxValue;
         }
 
-        private static string Path(string path, string accessToken, string query = null)
+        private static string Url(string path, string accessToken, string query = null)
         {
             var url = GraphUrl + FacebookVersion + "/" + path;
             var parameters = new[] { accessToken == null ? null : "access_token=" + Uri.EscapeDataString(accessToken), query }.Where(p => p != null);
@@ -218,10 +218,10 @@ namespace FacebookLive
             if (fields.Values.Any(v => v is MultipartFormPost.FileParameter))
             {
                 var boundary = "----------" + DateTime.Now.Ticks.ToString("x");
-                return Call<T>("POST", Path(path, null), MultipartFormPost.GetMultipartFormData(fields, boundary), "multipart/form-data; boundary=" + boundary);
+                return Call<T>("POST", Url(path, null), MultipartFormPost.GetMultipartFormData(fields, boundary), "multipart/form-data; boundary=" + boundary);
             }
             var form = string.Join("&", fields.Select(f => f.Key + "=" + Uri.EscapeDataString(Convert.ToString(f.Value, System.Globalization.CultureInfo.InvariantCulture))));
-            return Call<T>("POST", Path(path, null), form, "application/x-www-form-urlencoded");
+            return Call<T>("POST", Url(path, null), form, "application/x-www-form-urlencoded");
         }
 
         private static T Call<T>(string method, string url, string body, string contentType) where T : class

@@ -383,6 +383,15 @@ namespace BriviRa.Quamelix.AddinFramework
             Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
         }
 
+        /// <summary>
+        /// An add-in whose user-name box is disabled signs the user in itself (e.g. OAuth): it checks
+        /// the sign-in and fills the channel list itself.
+        /// </summary>
+        private bool SignsInItself
+        {
+            get { return !txtUsername.Enabled; }
+        }
+
         private string StreamChannelValue
         {
             get { return (cboStreamChannel.SelectedValue as string ?? cboStreamChannel.Text).Trim(); }
@@ -414,13 +423,10 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
-        /// <summary>
-        /// Opening the channel list fetches it again when it is stale, unless the add-in signs the
-        /// user in itself (its user-name box disabled) and fills the list itself.
-        /// </summary>
+        /// <summary>Opening the channel list fetches it again when it is stale, unless the add-in fills it itself.</summary>
         private void cboStreamChannel_DropDown(object sender, EventArgs e)
         {
-            if (!fetchChannels || !txtUsername.Enabled)
+            if (!fetchChannels || SignsInItself)
                 return;
             try
             {
@@ -492,12 +498,12 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         /// <summary>
-        /// With RequiresLogin: user name, password and stream channel must be filled in. An add-in
-        /// that signs the user in itself (its user-name box disabled) checks the sign-in itself.
+        /// With RequiresLogin: user name, password and stream channel must be filled in, unless the
+        /// add-in checks its sign-in itself.
         /// </summary>
         protected virtual bool OnBeforeValidate()
         {
-            if (!RequiresLogin || !txtUsername.Enabled)
+            if (!RequiresLogin || SignsInItself)
                 return true;
             if (txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
