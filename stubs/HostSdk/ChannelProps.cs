@@ -52,6 +52,10 @@ namespace BriviRa.Quamelix.AddinFramework
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
         protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
+        protected internal bool devDebug, pvDebug;
+        /// <summary>The encoder's frame rate and output size as the add-in sets them; "" and 0: the mixer's.</summary>
+        protected string _framerate = "";
+        protected int _videoWidth, _videoHeight;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -73,6 +77,9 @@ namespace BriviRa.Quamelix.AddinFramework
             cboStreamChannel.DropDown += cboStreamChannel_DropDown;
             lblTestBW.Click += lblTestBW_Click;
             cboStreamChannel.Enter += cboStreamChannel_DropDown;
+            cboAudioCodec.DrawMode = DrawMode.OwnerDrawFixed;
+            cboAudioCodec.DrawItem += PresetComboBox_DrawItem;
+            cboAudioCodec.DropDownClosed += PresetComboBox_DropDownClosed;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -189,6 +196,10 @@ namespace BriviRa.Quamelix.AddinFramework
         protected virtual bool UseKbitAudioRate { get { return false; } }
         /// <summary>The RTMP user agent the add-in asks for; null: the host's own.</summary>
         protected internal virtual string FlashUserAgent { get { return null; } }
+        /// <summary>The highest max bitrate the form offers, kbit/s.</summary>
+        protected int DefaultMaxBitrate { get; set; } = 2500;
+        /// <summary>Whether the host offers an ad command while this channel is live.</summary>
+        public virtual bool SupportsAds { get { return false; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
@@ -450,6 +461,15 @@ namespace BriviRa.Quamelix.AddinFramework
             Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
         }
 
+        /// <summary>
+        /// An add-in whose user-name box is disabled signs the user in itself (e.g. OAuth): it checks
+        /// the sign-in and fills the channel list itself.
+        /// </summary>
+        private bool SignsInItself
+        {
+            get { return !txtUsername.Enabled; }
+        }
+
         private string StreamChannelValue
         {
             get { return (cboStreamChannel.SelectedValue as string ?? cboStreamChannel.Text).Trim(); }
@@ -481,10 +501,10 @@ namespace BriviRa.Quamelix.AddinFramework
                 fetchChannels = true;
         }
 
-        /// <summary>Opening or entering the channel list fetches it again when it is stale.</summary>
+        /// <summary>Opening or entering the channel list fetches it again when it is stale, unless the add-in fills it itself.</summary>
         private void cboStreamChannel_DropDown(object sender, EventArgs e)
         {
-            if (!fetchChannels)
+            if (!fetchChannels || SignsInItself)
                 return;
             try
             {
@@ -517,6 +537,12 @@ namespace BriviRa.Quamelix.AddinFramework
             fetchChannels = false;
         }
 
+        /// <summary>A line of the host's test log (null: an empty line).</summary>
+        public void WriteLogLine(string line)
+        {
+            Trace.WriteLine(line ?? "");
+        }
+
         private void ShowError(Exception ex)
         {
             Utils.LogException(ex);
@@ -545,11 +571,12 @@ namespace BriviRa.Quamelix.AddinFramework
 
         /// <summary>
         /// With RequiresLogin: user name, password and stream channel must be filled in where the
-        /// user sees their boxes; hidden ones are the add-in's to fill.
+        /// user sees their boxes (hidden ones are the add-in's to fill), unless the add-in checks its
+        /// sign-in itself.
         /// </summary>
         protected virtual bool OnBeforeValidate()
         {
-            if (!RequiresLogin)
+            if (!RequiresLogin || SignsInItself)
                 return true;
             if (txtUsername.Visible && txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
@@ -671,6 +698,11 @@ namespace BriviRa.Quamelix.AddinFramework
             return true;
         }
 
+        protected virtual bool OnAfterTestBandwidth2()
+        {
+            return true;
+        }
+
         /// <summary>
         /// Checks the channel as OK does, then asks the add-in for the RTMP target of a test
         /// stream, as the host does before it measures. No video is sent, so no speed is measured.
@@ -690,12 +722,14 @@ namespace BriviRa.Quamelix.AddinFramework
 
         private void TestBandwidth()
         {
-            if (!OnBeforeTestBandwidth2() || !OnBeforeValidate(true) || !ChannelIsValid2(true))
+            if (!OnBeforeTestBandwidth2())
                 return;
-            SetChannelFromUi();
             var args = new StartStreamArgs { Channel = Channel, xsplitbwtest = true };
             try
             {
+                if (!OnBeforeValidate(true) || !ChannelIsValid2(true))
+                    return;
+                SetChannelFromUi();
                 StreamAuth.Username = Channel.Username;
                 StreamAuth.Password = Channel.Password;
                 StreamAuth.StreamChannel = Channel.StreamChannel;
@@ -707,6 +741,10 @@ namespace BriviRa.Quamelix.AddinFramework
             catch (Exception ex)
             {
                 ShowError(ex);
+            }
+            finally
+            {
+                OnAfterTestBandwidth2();
             }
         }
 
@@ -725,6 +763,30 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual void OnVideoEncodingConfigAfterShowDialog(VideoEncodingConfig vec)
         {
+        }
+
+        /// <summary>Width and height of entry index of the encoding dialog's resolutions; -1 leaves them.</summary>
+        protected void GetResolutionValues(int index, ref int width, ref int height)
+        {
+            if (index < 0)
+                return;
+            var size = VideoEncodingConfig.Resolutions[index].Split('x');
+            width = int.Parse(size[0]);
+            height = int.Parse(size[1]);
+        }
+
+        /// <summary>The audio codec list's items, drawn as plain text.</summary>
+        protected void PresetComboBox_DrawItem(object sender, DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            if (e.Index >= 0)
+                TextRenderer.DrawText(e.Graphics, ((ComboBox)sender).GetItemText(((ComboBox)sender).Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.VerticalCenter);
+            e.DrawFocusRectangle();
+        }
+
+        protected void PresetComboBox_DropDownClosed(object sender, EventArgs e)
+        {
+            ((Control)sender).Invalidate();
         }
 
         private void pnlNConfigure_Click(object sender, EventArgs e)

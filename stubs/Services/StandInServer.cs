@@ -24,6 +24,7 @@ namespace Services
         public Request(HttpListenerRequest request)
         {
             Method = request.HttpMethod;
+            Url = request.Url;
             Host = request.Url.Host;
             Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
@@ -33,6 +34,8 @@ namespace Services
         }
 
         public string Method { get; private set; }
+        /// <summary>The address as the client asked for it.</summary>
+        public Uri Url { get; private set; }
         public string Host { get; private set; }
         /// <summary>"http://host:port" of the request.</summary>
         public string Authority { get; private set; }
@@ -46,6 +49,7 @@ namespace Services
     {
         public int Status = 200;
         public object Body;
+        /// <summary>Where a redirect (Status 302) sends the client.</summary>
         public string Location;
 
         public static Reply Ok(object body)
@@ -91,7 +95,8 @@ namespace Services
                 { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) },
                 { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) },
                 { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) },
-                { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) }
+                { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) },
+                { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
