@@ -19,6 +19,7 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using XSplit.ControlLibrary;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace BeamFTL
 {
@@ -51,12 +52,12 @@ namespace BeamFTL
 
         public override string ApiDomain
         {
-            // Parses the host once from the fixed URL and caches it, so later reads do no parsing.
+            // Parses the host once from the base address and caches it, so later reads do no parsing.
             get
             {
                 if (string.IsNullOrEmpty(_apiDomain))
                 {
-                    var uri = new Uri("https://beam.pro");
+                    var uri = new Uri(Api.BaseUrl);
                     _apiDomain = uri.Host;
                 }
 
@@ -121,7 +122,7 @@ namespace BeamFTL
         /// </summary>
         private bool VerifyCertError(string url, HttpWebRequest request, out bool usesFailoverAuth)
         {
-            var result = url.StartsWith("https://beam.pro/oauth/token", StringComparison.InvariantCultureIgnoreCase);
+            var result = url.StartsWith(Api.BaseUrl + "/oauth/token", StringComparison.InvariantCultureIgnoreCase);
             usesFailoverAuth = result;
             return !result;
         }
@@ -135,12 +136,14 @@ namespace BeamFTL
         /// </summary>
         public override bool CheckRtmp()
         {
+            // A form the host did not load has not restored the stored tokens yet.
+            if (!HasSavedAuthorization && !string.IsNullOrEmpty(Username)) LoadTokenCredentials();
             return HasSavedAuthorization;
         }
 
         /// <summary>
         /// True only when a token object exists and its access token is not empty; Deauthorize
-        /// makes it false by setting the whole object to null.
+        /// makes it false by replacing the object with an empty one.
         /// </summary>
         internal bool HasSavedAuthorization
         {
@@ -352,7 +355,7 @@ namespace BeamFTL
             try
             {
                 // The ingest list is fetched without a token.
-                resultstr = Utils.GenerateHttpWebRequestResponse("https://beam.pro/api/v1/ingests", null, "GET");
+                resultstr = Utils.GenerateHttpWebRequestResponse(Api.BaseUrl + "/api/v1/ingests", null, "GET");
                 if (!string.IsNullOrEmpty(resultstr))
                 {
                     List<BeamIngest> r = Utils.FromJson<List<BeamIngest>>(resultstr);
@@ -413,12 +416,14 @@ namespace BeamFTL
         }
 
         /// <summary>
-        /// Clears the token and user fields, then saves, which writes null values under the profile
-        /// key.
+        /// Clears the token and user fields, then saves, which writes null values under the user's
+        /// profile key.
         /// </summary>
         internal void DeauthorizeAndSave()
         {
+            var u = Username;
             Deauthorize();
+            Username = u;
             SaveUserData();
             Username = null;
         }
@@ -429,7 +434,7 @@ namespace BeamFTL
         {
             // XCE-5270 Clear the data but don't actually delete the profile; 
             // so that we can continue working on the "Channel Services" page.
-            AccessTokenJson = null;
+            AccessTokenJson = new AuthToken();
             Username = null;
             UserId = null;
         }
@@ -470,7 +475,7 @@ namespace BeamFTL
                 }));
             });
 
-            using (oAuth2 authWindow = new oAuth2("https://beam.pro/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=YOUR_CLIENT_ID&redirect_uri=https://app.example", showParentMsgBox, Parent.GetLocalizedText("msgAPIError")))
+            using (oAuth2 authWindow = new oAuth2(Api.BaseUrl + "/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=" + Api.ClientId + "&redirect_uri=https://app.example", showParentMsgBox, Parent.GetLocalizedText("msgAPIError")))
             {
                 // Keeps the dialog above the parent when the parent window is topmost.
                 if (XSplit.ControlLibrary.Win32.IsWindowTopMost(this.Parent.Handle)) authWindow.TopMost = true;
@@ -530,7 +535,7 @@ namespace BeamFTL
 
                 // Sets the share link and the channel link together to the site address followed
                 // by the channel token.
-                this.ShareLink = Channel.Link = string.Format("{0}/{1}", "https://beam.pro", channel.token);
+                this.ShareLink = Channel.Link = string.Format("{0}/{1}", Api.BaseUrl, channel.token);
             }
             return !string.IsNullOrEmpty(rtmpUrl) && !string.IsNullOrEmpty(streamName);
         }

@@ -490,10 +490,11 @@ namespace BeamFTL
         {
             // ensure the final command is used in the Save operation
             string[] cp = _customPreset;
-            // The text box content is stored under the codec picker's current index and on the
-            // channel before base.Save reads them.
+            // The text box content is stored on the channel, and under the codec picker's current
+            // index when it has one, before base.Save reads them.
             int selectionIndex = cboCodec.SelectedIndex;
-            Channel.CodecCommandsCustom = _customPreset[selectionIndex] = txtCodecSettings.Text;
+            Channel.CodecCommandsCustom = txtCodecSettings.Text;
+            if (selectionIndex >= 0 && selectionIndex < _customPreset.Length) _customPreset[selectionIndex] = Channel.CodecCommandsCustom;
 
             // The host frame rate is read just before base.Save.
             _framerate = Host.GetProperty("framerate");
@@ -504,7 +505,7 @@ namespace BeamFTL
             // don't save if direct access to controls on parent form
             if (Channel != null)
             {
-                Channel.Link = string.Format("{0}/{1}", "https://beam.pro", UserName);
+                Channel.Link = string.Format("{0}/{1}", Api.BaseUrl, UserName);
                 SetChannelDisplayName(MenuName, Channel, true);
 
                 // Set ingest / rtmp url

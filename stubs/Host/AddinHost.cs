@@ -63,6 +63,12 @@ namespace Host
             return false;
         }
 
+        /// <summary>The example host runs no bandwidth test of its own.</summary>
+        public bool UseNewBWTest()
+        {
+            return false;
+        }
+
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
         /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.

@@ -9,8 +9,12 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Resources;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.Xml;
@@ -46,6 +50,15 @@ namespace BriviRa.Quamelix.AddinFramework
         public string AudioFormat { get; set; } = "";
         public string AudioFormat2 { get; set; } = "";
         public string CodecCommands { get; set; } = "";
+        /// <summary>The add-in's own encoder parameter text.</summary>
+        public string CodecCommandsCustom { get; set; } = "";
+        public string Preset { get; set; } = "";
+        public string[] X264Presets { get; set; }
+        public string Framerate { get; set; } = "";
+        /// <summary>Time per frame in 100 ns units ("333333" for 30 fps).</summary>
+        public string Frametime { get; set; } = "";
+        /// <summary>The container the host records or sends ("ftl" for an FTL ingest).</summary>
+        public string RecordingFileType { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
         public int Delay { get; set; }
@@ -72,7 +85,22 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             var clone = (Channel)MemberwiseClone();
             clone.RtmpConfig = new Dictionary<string, string>(RtmpConfig);
+            if (X264Presets != null)
+                clone.X264Presets = (string[])X264Presets.Clone();
             return clone;
+        }
+
+        /// <summary>
+        /// The channel as the host's encoder reads it: /channel/configuration/video/@codec is the
+        /// video codec followed by its parameters, "&amp;key:value" each (b and bufsize in bit/s).
+        /// </summary>
+        public string ToXml()
+        {
+            var doc = new XmlDocument();
+            var video = doc.AppendChild(doc.CreateElement("channel")).AppendChild(doc.CreateElement("configuration")).AppendChild(doc.CreateElement("video"));
+            Utils.SetAttribute(doc, video, "codec", VCodec + "&b:" + XSplit.ControlLibrary.VideoEncodingConfig.ParseKbit(MaxBitrate) * 1000
+                + "&bufsize:" + XSplit.ControlLibrary.VideoEncodingConfig.ParseKbit(BufferSize) * 1000);
+            return doc.OuterXml;
         }
 
         /// <summary>
@@ -113,6 +141,12 @@ namespace BriviRa.Quamelix.AddinFramework
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
+
+        public void IngestsRemove(string name)
+        {
+            if (name != null)
+                Ingests.Remove(name);
+        }
     }
 
     /// <summary>Marks a stream monitor an add-in hands to the host.</summary>
@@ -140,6 +174,8 @@ namespace BriviRa.Quamelix.AddinFramework
     public interface IAddinHost
     {
         bool HasLicense();
+        /// <summary>Whether the host runs its newer bandwidth test.</summary>
+        bool UseNewBWTest();
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
         /// <summary>The folder of the host's language files; never null.</summary>
@@ -154,6 +190,12 @@ namespace BriviRa.Quamelix.AddinFramework
         public IAddinHost AddinHost { get; set; }
         public Channel Channel { get; set; }
         public bool ShowWizardOnLoad { get; set; }
+
+        /// <summary>A host switch such as "devDebug" (1 = on): the host's config file, else 0.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            return StaticClass.CheckConfig("", name, 0);
+        }
     }
 
     /// <summary>Thrown by a properties form's constructor to cancel adding a channel.</summary>
@@ -182,6 +224,23 @@ namespace BriviRa.Quamelix.AddinFramework
                 StringProperties.Remove(name);
             else
                 StringProperties[name] = value;
+        }
+
+        /// <summary>Binary profile data, kept as Base64 text.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
         }
     }
 
@@ -312,6 +371,59 @@ namespace BriviRa.Quamelix.AddinFramework
             Trace.WriteLine(message);
         }
 
+        /// <summary>The response body of a plain request (data, if any, as a form body); throws the WebException.</summary>
+        public static string GenerateHttpWebRequestResponse(string url, string data, string method)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            if (data != null)
+            {
+                request.ContentType = "application/x-www-form-urlencoded";
+                var bytes = Encoding.UTF8.GetBytes(data);
+                using (var stream = request.GetRequestStream())
+                    stream.Write(bytes, 0, bytes.Length);
+            }
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return reader.ReadToEnd();
+        }
+
+        /// <summary>JSON into public fields and properties (names case-insensitive); throws on bad JSON.</summary>
+        public static T FromJson<T>(string json)
+        {
+            return new JavaScriptSerializer().Deserialize<T>(json);
+        }
+
+        /// <summary>The encoders take a GOP length in seconds.</summary>
+        public static bool IsGopSupported
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Reads encoder parameters "encoder&amp;key:value&amp;...": a part without ':' names the
+        /// encoder, the others split at their last ':' (keys such as "ex:fps" hold one).
+        /// </summary>
+        public static Dictionary<string, string> ParseEncoderParams(string text, ref string encoder)
+        {
+            var result = new Dictionary<string, string>();
+            foreach (var part in (text ?? "").Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var i = part.LastIndexOf(':');
+                if (i < 0)
+                    encoder = part;
+                else
+                    result[part.Substring(0, i)] = part.Substring(i + 1);
+            }
+            return result;
+        }
+
+        /// <summary>The keys in the order the encoders read them: b, bufsize, then the rest by name.</summary>
+        public static IEnumerable<string> GetSortedEncoderParamKeys(IDictionary<string, string> parameters, string encoder)
+        {
+            return parameters.Keys.OrderBy(k => k == "b" ? 0 : k == "bufsize" ? 1 : 2).ThenBy(k => k, StringComparer.Ordinal).ToList();
+        }
+
         /// <summary>The attribute's value; def when the node or the attribute is missing.</summary>
         public static string GetXmlValueDef(XmlNode node, string attr, string def)
         {
@@ -337,6 +449,20 @@ namespace BriviRa.Quamelix.AddinFramework
         }
     }
 
+    public static class Xml
+    {
+        public static string GetXmlValueDef(XmlNode node, string attr, string def)
+        {
+            return Utils.GetXmlValueDef(node, attr, def);
+        }
+    }
+
+    /// <summary>Where the user is, as the host learned it; AppDomain data "UserCountryData" when known.</summary>
+    public class CountryData
+    {
+        public string countryCode, continentCode, countryName;
+    }
+
     /// <summary>Shows the wait cursor until disposed.</summary>
     public class WaitCursor : IDisposable
     {
@@ -357,10 +483,30 @@ namespace BriviRa.Quamelix.AddinFramework
 
     #region Authentication bases
 
+    /// <summary>Asked on a certificate error; usesFailoverAuth = retry through the service API.</summary>
+    public delegate bool VerifyCertErrorHandler(string url, HttpWebRequest request, out bool usesFailoverAuth);
+    public delegate void ShowCertErrorHandler(string message, string title, string icon);
+
     public class OAuthBase
     {
         protected OAuthBase()
         {
+        }
+
+        /// <summary>Raised on certificate errors; never for the local HTTP servers the stand-ins talk to.</summary>
+        public static event VerifyCertErrorHandler VerifyCertErrorHandler2;
+        public static event ShowCertErrorHandler ShowCertErrorHandler2;
+
+        public static string GetServiceAPIAuthUri()
+        {
+            return StaticClass.CheckConfig("SERVICEAPIURL", "serviceapiurl", "https://serviceapi.example/");
+        }
+
+        /// <summary>Hex SHA-256 of "service:data".</summary>
+        public static string GenerateServiceAPIHash(string service, string data)
+        {
+            using (var sha = SHA256.Create())
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(service + ":" + data))).Replace("-", "").ToLowerInvariant();
         }
     }
 
@@ -390,5 +536,26 @@ namespace BriviRa.Quamelix.AddinFramework.Classes
     /// <summary>The host's Base64 helpers; imported by the add-ins.</summary>
     public static class Base64
     {
+    }
+}
+
+namespace BriviRa.Quamelix.AddinFramework.Properties
+{
+    /// <summary>The host's images: blank placeholders of the sizes the add-ins show them at.</summary>
+    public static class Resources
+    {
+        private static readonly ResourceManager Images = new ResourceManager("HostSdk.Images", typeof(Resources).Assembly);
+
+        /// <summary>Background of the add-ins' label buttons.</summary>
+        public static System.Drawing.Bitmap button_bg
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("button_bg"); }
+        }
+
+        /// <summary>The loading indicator.</summary>
+        public static System.Drawing.Bitmap download
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("download"); }
+        }
     }
 }

@@ -7,7 +7,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Resources;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
@@ -45,6 +47,13 @@ namespace BriviRa.Quamelix.AddinFramework
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
         protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        /// <summary>The host's debug switches, from the ChannelPropsArgs.</summary>
+        protected internal bool devDebug, pvDebug;
+        /// <summary>Encoder state: the chosen codec's key, custom commands per codec of the list.</summary>
+        protected string _framerate, _preset, _keyint, vCodecKey = "";
+        protected string[] _customPreset;
+        /// <summary>isDataBindingCodecList is true while the base fills the codec choice; no hardware encoder here.</summary>
+        protected bool isDataBindingCodecList, isHw, isNV2, isQS2, isVCE2, IsDefaultKeyInt;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -61,6 +70,7 @@ namespace BriviRa.Quamelix.AddinFramework
             btnOK.Click += (s, e) => btnOK_Click(s, e);
             txtUsername.Validated += txtUsername_Validated;
             txtUsername.TextChanged += txtUsername_TextChanged;
+            cboCodec1.SelectedIndexChanged += cboCodec1_CodecChanged;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -110,6 +120,16 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
         }
+
+        public string UserName
+        {
+            get { return Channel != null ? Channel.Username ?? "" : ""; }
+        }
+
+        /// <summary>The profile key of the add-in's list of custom encoder parameters; none by default.</summary>
+        protected virtual string CustomExtraParamsDataKey { get { return null; } }
+        /// <summary>The audio codecs offer Opus when true.</summary>
+        public virtual bool OpusEnabled { get; protected set; }
 
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
         public bool RequiresLogin { get; set; }
@@ -172,6 +192,56 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Profile data
+
+        /// <summary>Stores a value (null removes it) in the profile, which the host keeps under the profile id.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            LoadServiceProfileOnce(profileId);
+            byte[] bytes = null;
+            if (value != null)
+            {
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    bytes = stream.ToArray();
+                }
+            }
+            _serviceProfiles[0].SetDataProperty(name, bytes);
+            Host.StoreShareServiceData(profileId ?? "", _serviceProfiles.Serialize());
+        }
+
+        /// <summary>A value SetProfileData stored, as T; default(T) when there is none.</summary>
+        public T GetProfileData<T>(string profileId, string name)
+        {
+            LoadServiceProfileOnce(profileId);
+            var bytes = _serviceProfiles[0].GetDataProperty(name);
+            return bytes == null ? default(T) : (T)Convert.ChangeType(BytesToObject(bytes), typeof(T));
+        }
+
+        public static object BytesToObject(byte[] bytes)
+        {
+            using (var stream = new MemoryStream(bytes))
+                return new BinaryFormatter().Deserialize(stream);
+        }
+
+        private void LoadServiceProfileOnce(string profileId)
+        {
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != (profileId ?? ""))
+                LoadServiceProfile(profileId ?? "");
+        }
+
+        /// <summary>The host's profiles stored under the id; one empty profile when there are none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        #endregion
+
         #region Load
 
         protected override void OnLoad(EventArgs e)
@@ -230,10 +300,11 @@ namespace BriviRa.Quamelix.AddinFramework
 
         private void FillStaticLists()
         {
-            Fill(cboCodec1, "x264");
-            Fill(cboCodec, "x264");
+            Fill(cboCodec1, "x264", "openh264");
+            Fill(cboCodec, "x264", "openh264");
+            _customPreset = new string[cboCodec1.Items.Count];
             Fill(cboMode, "cbr", "vbr");
-            Fill(cboAudioCodec, "aac", "mp3");
+            Fill(cboAudioCodec, OpusEnabled ? new[] { "aac", "mp3", "libopus" } : new[] { "aac", "mp3" });
             Fill(cboAudioBitrate, "64", "96", "128", "160", "192", "256", "320");
             Fill(cboAudioFormat, "44100 Hz stereo", "48000 Hz stereo", "44100 Hz mono", "48000 Hz mono");
         }
@@ -281,7 +352,9 @@ namespace BriviRa.Quamelix.AddinFramework
             numMaxBitrate.Value = numMaxBitrate2.Value = VideoEncodingConfig.ParseKbit(Channel.MaxBitrate);
             _cbrmode = Channel.CBR;
             cboMode.SelectedItem = _cbrmode == "0" ? "vbr" : "cbr";
+            isDataBindingCodecList = true;
             cboCodec1.SelectedItem = cboCodec.SelectedItem = Channel.VCodec;
+            isDataBindingCodecList = false;
             cboAudioCodec.SelectedItem = Channel.ACodec;
             var audioBitrate = VideoEncodingConfig.ParseKbit(Channel.ABitRate);
             cboAudioBitrate.SelectedItem = (audioBitrate > 1000 ? audioBitrate / 1000 : audioBitrate).ToString();
@@ -316,6 +389,13 @@ namespace BriviRa.Quamelix.AddinFramework
         private string StreamChannelValue
         {
             get { return (cboStreamChannel.SelectedValue as string ?? cboStreamChannel.Text).Trim(); }
+        }
+
+        /// <summary>The hidden codec list follows the visible one; vCodecKey is the chosen codec.</summary>
+        private void cboCodec1_CodecChanged(object sender, EventArgs e)
+        {
+            cboCodec.SelectedIndex = cboCodec1.SelectedIndex;
+            vCodecKey = cboCodec1.Text;
         }
 
         #endregion
@@ -354,7 +434,7 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             StreamAuth.Username = txtUsername.Text.Trim();
             StreamAuth.Password = txtPassword.Text;
-            var channels = StreamAuth.GetChannels();
+            var channels = StreamAuth.GetChannels() ?? new Dictionary<string, string>();
 
             cboStreamChannel.DataSource = null;
             cboStreamChannel.DisplayMember = "Key";
@@ -546,6 +626,74 @@ namespace BriviRa.Quamelix.AddinFramework
                 cell.Location = new System.Drawing.Point(x, 46);
                 x += cell.Width + 2;
             }
+        }
+
+        #endregion
+
+        #region Bandwidth test
+
+        protected virtual bool OnBeforeTestBandwidth2()
+        {
+            return true;
+        }
+
+        protected virtual bool OnAfterTestBandwidth2()
+        {
+            return true;
+        }
+
+        /// <summary>A line of the host's test log; null writes an empty line.</summary>
+        public void WriteLogLine(string line)
+        {
+            Trace.WriteLine(line ?? "");
+        }
+
+        #endregion
+
+        #region Label buttons and preset lists
+
+        /// <summary>Pressed look: the text moves down until the button is let go.</summary>
+        protected void lbl_MouseDown(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).Padding = new Padding(0, 2, 0, 0);
+        }
+
+        protected void lbl_MouseUp(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        protected void lbl_Leave(object sender, EventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        protected void lbl_MouseHover(object sender, EventArgs e)
+        {
+            ((Control)sender).Cursor = Cursors.Hand;
+        }
+
+        protected void lbl_MouseLeave(object sender, EventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        /// <summary>The label draws its centred text itself.</summary>
+        protected void lbl_Paint(object sender, PaintEventArgs e)
+        {
+        }
+
+        /// <summary>An owner-drawn preset list draws each entry's text.</summary>
+        protected void PresetComboBox_DrawItem(object sender, DrawItemEventArgs e)
+        {
+            var combo = (ComboBox)sender;
+            e.DrawBackground();
+            if (e.Index >= 0)
+                TextRenderer.DrawText(e.Graphics, combo.GetItemText(combo.Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.Left);
+        }
+
+        protected void PresetComboBox_DropDownClosed(object sender, EventArgs e)
+        {
         }
 
         #endregion

@@ -35,6 +35,12 @@ namespace BriviRa.StreamingSdk
         public virtual string ShareLink { get; set; }
         public Channel Channel { get; set; }
 
+        /// <summary>The service's host name.</summary>
+        public virtual string ApiDomain
+        {
+            get { return null; }
+        }
+
         /// <summary>True when GetRtmp(out, out) gives both an URL and a stream name.</summary>
         public virtual bool CheckRtmp()
         {
@@ -79,6 +85,8 @@ namespace BriviRa.StreamingSdk
 
             args.RtmpUrl = !string.IsNullOrEmpty(Channel.PreferredRtmpUrl) ? Channel.PreferredRtmpUrl : rtmpUrl;
             args.StreamName = streamName;
+            if (args.ShareLink == null)
+                args.ShareLink = ShareLink;
             Channel.RtmpUrl = rtmpUrl;
             Channel.StreamName = streamName;
             return true;
@@ -95,7 +103,7 @@ namespace BriviRa.StreamingSdk
 
         /// <summary>
         /// Times a TCP connect to each ingest on this machine (no other address is contacted; those
-        /// keep their listed order) and picks the fastest.
+        /// keep their listed order) and picks the fastest. An entry that is no URL is skipped.
         /// </summary>
         public virtual void OnGetBestLocation(PingThread.GetBestLocationArgs args)
         {
@@ -103,9 +111,11 @@ namespace BriviRa.StreamingSdk
             var order = 0;
             foreach (var ingest in args.Args.Ingests.Where(i => !string.IsNullOrEmpty(i.Value)).ToList())
             {
-                var time = 10000L + order++;
                 Uri uri;
-                if (Uri.TryCreate(ingest.Value, UriKind.Absolute, out uri) && (uri.IsLoopback || uri.Host == "localhost"))
+                if (!Uri.TryCreate(ingest.Value, UriKind.Absolute, out uri))
+                    continue;
+                var time = 10000L + order++;
+                if (uri.IsLoopback || uri.Host == "localhost")
                 {
                     var watch = Stopwatch.StartNew();
                     try
