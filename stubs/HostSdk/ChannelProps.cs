@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Resources;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.CompilerServices;
@@ -51,11 +52,18 @@ namespace BriviRa.Quamelix.AddinFramework
         protected OAuth _oAuth;
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
-        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        /// <summary>The host's debug switches, from the ChannelPropsArgs.</summary>
         protected internal bool devDebug, pvDebug;
-        /// <summary>The encoder's frame rate and output size as the add-in sets them; "" and 0: the mixer's.</summary>
-        protected string _framerate = "";
+        /// <summary>
+        /// Encoder state as the add-in sets it ("" and 0: the mixer's frame rate and output size):
+        /// the chosen codec's key, custom commands per codec of the list.
+        /// </summary>
+        protected string _framerate = "", _preset, _keyint, vCodecKey = "";
+        protected string[] _customPreset;
         protected int _videoWidth, _videoHeight;
+        /// <summary>isDataBindingCodecList is true while the base fills the codec choice; no hardware encoder here.</summary>
+        protected bool isDataBindingCodecList, isHw, isNV2, isQS2, isVCE2, IsDefaultKeyInt;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
 
@@ -80,6 +88,7 @@ namespace BriviRa.Quamelix.AddinFramework
             cboAudioCodec.DrawMode = DrawMode.OwnerDrawFixed;
             cboAudioCodec.DrawItem += PresetComboBox_DrawItem;
             cboAudioCodec.DropDownClosed += PresetComboBox_DropDownClosed;
+            cboCodec1.SelectedIndexChanged += cboCodec1_CodecChanged;
             pnlNConfigure.Click += pnlNConfigure_Click;
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
@@ -171,6 +180,11 @@ namespace BriviRa.Quamelix.AddinFramework
                 lnkSignUpHere.VisitedLinkColor = value.VisitedLinkColor;
             }
         }
+
+        /// <summary>The profile key of the add-in's list of custom encoder parameters; none by default.</summary>
+        protected virtual string CustomExtraParamsDataKey { get { return null; } }
+        /// <summary>The audio codecs offer Opus when true.</summary>
+        public virtual bool OpusEnabled { get; protected set; }
 
         /// <summary>Checks that login and stream channel are filled in before saving.</summary>
         public bool RequiresLogin { get; set; }
@@ -368,10 +382,11 @@ namespace BriviRa.Quamelix.AddinFramework
 
         private void FillStaticLists()
         {
-            Fill(cboCodec1, "x264");
-            Fill(cboCodec, "x264");
+            Fill(cboCodec1, "x264", "openh264");
+            Fill(cboCodec, "x264", "openh264");
+            _customPreset = new string[cboCodec1.Items.Count];
             Fill(cboMode, "cbr", "vbr");
-            Fill(cboAudioCodec, "aac", "mp3");
+            Fill(cboAudioCodec, OpusEnabled ? new[] { "aac", "mp3", "libopus" } : new[] { "aac", "mp3" });
             Fill(cboAudioBitrate, "64", "96", "128", "160", "192", "256", "320");
             Fill(cboAudioFormat, "44100 Hz stereo", "48000 Hz stereo", "44100 Hz mono", "48000 Hz mono");
         }
@@ -429,7 +444,9 @@ namespace BriviRa.Quamelix.AddinFramework
             numMaxBitrate.Value = numMaxBitrate2.Value = VideoEncodingConfig.ParseKbit(Channel.MaxBitrate);
             _cbrmode = Channel.CBR;
             cboMode.SelectedItem = _cbrmode == "0" ? "vbr" : "cbr";
+            isDataBindingCodecList = true;
             cboCodec1.SelectedItem = cboCodec.SelectedItem = Channel.VCodec;
+            isDataBindingCodecList = false;
             cboAudioCodec.SelectedItem = Channel.ACodec;
             var audioBitrate = VideoEncodingConfig.ParseKbit(Channel.ABitRate);
             cboAudioBitrate.SelectedItem = (audioBitrate > 1000 ? audioBitrate / 1000 : audioBitrate).ToString();
@@ -473,6 +490,13 @@ namespace BriviRa.Quamelix.AddinFramework
         private string StreamChannelValue
         {
             get { return (cboStreamChannel.SelectedValue as string ?? cboStreamChannel.Text).Trim(); }
+        }
+
+        /// <summary>The hidden codec list follows the visible one; vCodecKey is the chosen codec.</summary>
+        private void cboCodec1_CodecChanged(object sender, EventArgs e)
+        {
+            cboCodec.SelectedIndex = cboCodec1.SelectedIndex;
+            vCodecKey = cboCodec1.Text;
         }
 
         #endregion
@@ -526,7 +550,7 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             StreamAuth.Username = txtUsername.Text.Trim();
             StreamAuth.Password = txtPassword.Text;
-            var channels = StreamAuth.GetChannels();
+            var channels = StreamAuth.GetChannels() ?? new Dictionary<string, string>();
 
             cboStreamChannel.DataSource = null;
             cboStreamChannel.DisplayMember = "Key";

@@ -31,6 +31,7 @@ namespace Services
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                 Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
             Headers = request.Headers;
+            Authorization = request.Headers["Authorization"];
         }
 
         public string Method { get; private set; }
@@ -43,6 +44,7 @@ namespace Services
         /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
         public NameValueCollection Headers { get; private set; }
+        public string Authorization { get; private set; }
     }
 
     public class Reply
@@ -96,7 +98,8 @@ namespace Services
                 { "sina", new SinaSite(Path.Combine(data, "Sina", "accounts.json")) },
                 { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) },
                 { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) },
-                { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) }
+                { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) },
+                { "beam", new BeamSite(Path.Combine(data, "Beam", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
