@@ -24,8 +24,8 @@ namespace YouTubeLive
         private bool isDefault;
         private bool isManualTransition;
         /// <summary>
-        /// Nothing here clears this flag, so once it is set, status checks and transitions stop and
-        /// every call polls viewers.
+        /// Once set, status checks and transitions stop and every call polls viewers, until Init
+        /// starts the next broadcast.
         /// </summary>
         private bool isLive = false;
         public bool Initialized = false;
@@ -47,6 +47,8 @@ namespace YouTubeLive
             this.enableMonitorStream = enableMonitorStream;
             this.isDefault = isDefault;
             this.isManualTransition = isManualTransition;
+            isLive = false;
+            oldViewers = 0;
             Initialized = true;
         }
 
@@ -144,7 +146,7 @@ namespace YouTubeLive
                     }
                 }
             }
-            else
+            else if (this.Initialized)
             {
                 // A null count becomes 0 and is recorded as the current count.
                 SetViewerCount((int?)this.ytClient.GetConcurrentViewers(this.broadcastId) ?? 0);

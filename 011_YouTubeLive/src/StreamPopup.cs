@@ -27,6 +27,7 @@ using XSplit.ControlLibrary;
 using BriviRa.Quamelix.AddinFramework;
 using Google.Apis.YouTube.v3;
 using Google.Apis.YouTube.v3.Data;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 #endregion
 
@@ -122,6 +123,27 @@ namespace YouTubeLive
 	    private CheckBox cbManualTransition;
 
 	    #endregion
+
+        /// <summary>
+        /// The dialog for the account of oauth, its texts through the parent form's localizer: the
+        /// category, privacy and duration lists, the account's events, the first one chosen. The
+        /// button skin follows once the window exists.
+        /// </summary>
+        public StreamPopup(oAuthYouTubeLive oauth, BriviRa.Quamelix.AddinFramework.Channel channel, frmYouTubeLive parent)
+        {
+            InitializeComponent();
+            this.oauth = oauth;
+            this.channel = channel;
+            _parent = this.parent = parent;
+            LocalizerFunction = (key, defaultText) => parent.GetLocalizedText(key, defaultText);
+            foreach (Control control in new Control[] { this, lblEvents, lblTitle, lblDescription, lblTags, lblCategory, lblPrivacy, lblDuration, lblHrs, lblMin, lblStartDate,
+                                                        cbAllowEmbed, cbEnableDvr, cbRecordFromStart, cbEnableLowLat, cbManualTransition, cbBackupServer, btnStartBroadcast, btnCancel })
+                control.Text = LocalizerFunction(control.Name, control.Text);
+            DefineCboValues();
+            LoadBroadcastEvents();
+            cboEvents.SelectedIndex = 0;
+            HandleCreated += (sender, e) => { if (_cButtonSkin == null) ApplyButtonTheme(); };
+        }
 
         /// <summary>
         /// Needs the form and button window handles, so it can only run once those handles exist.
@@ -435,7 +457,7 @@ namespace YouTubeLive
 		bool Valid()
 		{
             // User has selected a preset
-		    if (cboEvents.SelectedIndex > 1)
+		    if (cboEvents.SelectedIndex > (hasDefault ? 1 : 0))
                 return true;
 
 			// Checks run in a fixed order and stop at the first failure. Each failure shows a
@@ -566,9 +588,9 @@ namespace YouTubeLive
 
             // Runs on every selection, so durations the user picked earlier are discarded.
             resetDurationValues();
-            // The new-event entry carries a null value. Index 1 is where that entry sits when a
-            // default stream occupies index 0.
-            if (cboEvents.SelectedIndex == 1 || SelectedBroadcast == null) //set default values for a new live item
+            // The new-event entry carries a null value. It sits at index 1 when a default stream
+            // occupies index 0, else at index 0.
+            if (cboEvents.SelectedIndex == (hasDefault ? 1 : 0) || SelectedBroadcast == null) //set default values for a new live item
             {
                 try
                 {

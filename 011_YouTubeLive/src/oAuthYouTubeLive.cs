@@ -29,6 +29,7 @@ using XSplit.ControlLibrary;
 using LiveStreamCdnFormat = GoogleServicesAPI.YouTube.YouTubeClient.LiveStreamCdnFormat;
 using LiveStreamCdnResolution = GoogleServicesAPI.YouTube.YouTubeClient.LiveStreamCdnResolution;
 using LiveStreamCdnFrameRate = GoogleServicesAPI.YouTube.YouTubeClient.LiveStreamCdnFrameRate;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace YouTubeLive
 {
@@ -177,7 +178,7 @@ namespace YouTubeLive
 		/// </summary>
 		private bool VerifyCertError(string url, HttpWebRequest request, out bool usesFailoverAuth)
 		{
-			usesFailoverAuth = url.Equals("https://accounts.google.com/o/oauth2/token");
+			usesFailoverAuth = url.Equals(StaticClass.CheckConfig<string>("YTTOKENURL", "yttokenurl", "https://accounts.google.com/o/oauth2/token"));
 			return !usesFailoverAuth;
 		}
 
@@ -624,7 +625,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
                 watchApiCall(stopWatch, "GetDefaultLiveBroadcast", delegate()
                 {
                     liveBroadcast = YTClient.GetDefaultLiveBroadcast();
-                    privacyFlag = GetPrivacy(liveBroadcast.Status.PrivacyStatus);
+                    if (liveBroadcast != null) privacyFlag = (YouTubeClient.YouTubeVideoPrivacy)Enum.Parse(typeof(YouTubeClient.YouTubeVideoPrivacy), liveBroadcast.Status.PrivacyStatus, true);
                 });
             }
             catch (Exception lbException) { requestIssueExists = true; Utils.LogException(lbException, "", "", "retry later"); }
@@ -1099,7 +1100,7 @@ internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitra
 			resList[ri][5] = (int)((decimal)resList[ri][5] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][5]);
 		}
 
-	// Starts as all zeros, sized like a table row. It stays all zeros when every row is skipped.
+	// Starts as all zeros, sized like a table row.
 	ares = new int[frmYouTubeLive.ResList[0].Count];
 	int r = width * height;
 	// Scans from the last row to the first and takes the first row whose area fits within width
@@ -1113,7 +1114,7 @@ internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitra
 		if (r >= b || n == 0)
 		{
 //#2618
-if (closestFps < frmYouTubeLive.ResListByFps[a[0]])	// #3439
+if (Math.Max(closestFps, frmYouTubeLive.ResListByFps.Values.Min()) < frmYouTubeLive.ResListByFps[a[0]])	// #3439
 	continue;
 			if (getSuggested) newMaxBitrate = a[3] - kbitAudioRateRounded;
 			// #3468

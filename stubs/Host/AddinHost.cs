@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,6 +32,8 @@ namespace Host
     {
         private readonly string _dataPath;
         private readonly HostData _data;
+        private string _resolution = StaticClass.CheckConfig("HOSTSDK_RESOLUTION", "resolution", "1280,720");
+        private string _framerate = StaticClass.CheckConfig("HOSTSDK_FRAMERATE", "framerate", "30");
 
         /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
         public static string DefaultDataPath
@@ -49,6 +52,11 @@ namespace Host
         }
 
         public List<StoredChannel> Channels { get { return _data.Channels; } }
+        /// <summary>The window that owns the add-ins' dialogs.</summary>
+        public Form MainWindow { get; set; }
+        /// <summary>The last notice an add-in showed ("title: message").</summary>
+        public string LastNotice { get; private set; }
+        public event Action<string> NoticeShown;
 
         public void Save()
         {
@@ -64,20 +72,48 @@ namespace Host
         }
 
         /// <summary>
-        /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
-        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.
+        /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
+        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);
+        /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
+        /// else none.
         /// </summary>
         public string GetProperty(string name)
         {
             switch (name.ToLowerInvariant())
             {
                 case "resolution":
-                    return "1280,720";
+                    return _resolution;
                 case "framerate":
-                    return "30";
+                    return _framerate;
             }
             if (name.StartsWith("resolution:maxallowed(", StringComparison.OrdinalIgnoreCase))
                 return StaticClass.CheckConfig<string>("HOSTSDK_MAXALLOWED_RESOLUTION", "maxallowedresolution", null);
+            return null;
+        }
+
+        /// <summary>
+        /// "getmainform": the main window (without one, a hidden owner form); "setresolution"
+        /// ("w,h") and "setframerate": the mixer's; "showgrowlnotice" (message, title, icon): a
+        /// notice. Others: null.
+        /// </summary>
+        public object CallFunction2(string function, params object[] args)
+        {
+            switch (function.ToLowerInvariant())
+            {
+                case "getmainform":
+                    return MainWindow ?? (MainWindow = new Form { ShowInTaskbar = false });
+                case "setresolution":
+                    _resolution = (string)args[0];
+                    break;
+                case "setframerate":
+                    _framerate = Convert.ToString(args[0], CultureInfo.InvariantCulture);
+                    break;
+                case "showgrowlnotice":
+                    LastNotice = args[1] + ": " + args[0];
+                    if (NoticeShown != null)
+                        NoticeShown(LastNotice);
+                    break;
+            }
             return null;
         }
 

@@ -59,6 +59,8 @@ namespace Host
                 var args = Args = new StartStreamArgs { Channel = _channel, RtmpUrl = _channel.RtmpUrl, StreamName = _channel.StreamName };
                 if (!_auth.GetRtmp(args) || args.Cancel)
                     return Failed(args.Exception);
+                // A step that failed inside a start the add-in went on with is no failure of the start.
+                args.Exception = null;
 
                 if (_auth.IsAutoSelectLocation(args))
                 {
@@ -96,9 +98,10 @@ namespace Host
             return true;
         }
 
+        /// <summary>Nothing to show for a start the user cancelled or the add-in has reported.</summary>
         private bool Failed(Exception ex)
         {
-            Error = ex is HandledException ? null : ex is ShowMessageException ? ex.Message : "The broadcast could not start.";
+            Error = ex is HandledException || (ex == null && Args.Cancel) ? null : ex is ShowMessageException ? ex.Message : "The broadcast could not start.";
             return false;
         }
 

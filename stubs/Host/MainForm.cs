@@ -1,7 +1,8 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
  * through the add-ins' properties forms, and Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, and the announce window of a social channel.
+ * link and viewer count, the mixer's size and the add-ins' notices, and the announce window of a
+ * social channel.
  */
 using System;
 using System.Collections.Generic;
@@ -22,19 +23,28 @@ namespace Host
         private ListBox lstChannels;
         private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
         private ContextMenuStrip mnuAddins;
-        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblMixer, lblNotice;
 
         public MainForm(AddinHost host, List<Type> addins)
         {
             _host = host;
             _addins = addins;
             InitializeComponent();
+            host.MainWindow = this;
+            host.NoticeShown += text => BeginInvoke(new Action(() => lblNotice.Text = "Notice: " + text));
             foreach (var addin in addins)
             {
                 var type = addin;
                 mnuAddins.Items.Add(AddinHost.MenuName(type), AddinHost.ServiceIcon(type), (s, e) => AddChannel(type));
             }
             RefreshChannels();
+            ShowMixer();
+        }
+
+        /// <summary>The mixer's resolution and frame rate, which an add-in may change at a start.</summary>
+        private void ShowMixer()
+        {
+            lblMixer.Text = "Mixer: " + _host.GetProperty("resolution").Replace(",", "x") + " at " + _host.GetProperty("framerate") + " fps";
         }
 
         private Type AddinOf(StoredChannel stored)
@@ -118,6 +128,7 @@ namespace Host
 
         private void Started(bool started)
         {
+            ShowMixer();
             if (!started)
             {
                 lblStatus.Text = "Not started";
@@ -193,6 +204,8 @@ namespace Host
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
             this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20) };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
+            this.lblMixer = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
+            this.lblNotice = new Label { Location = new Point(12, 454), Size = new Size(480, 54) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
             this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
@@ -201,8 +214,8 @@ namespace Host
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
-            this.ClientSize = new Size(500, 440);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
+            this.ClientSize = new Size(500, 512);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblMixer, this.lblNotice });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

@@ -49,6 +49,11 @@ namespace BriviRa.Quamelix.AddinFramework
         public string Quality { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
+        /// <summary>True when the stream has its own output size (VideoWidth x VideoHeight), not the mixer's.</summary>
+        public bool DontUseDefaultMixerResolution { get; set; }
+        /// <summary>Frames per second, and the frame time in 100 ns units (10,000,000 / rate).</summary>
+        public string Framerate { get; set; } = "";
+        public string Frametime { get; set; } = "";
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
 
@@ -109,12 +114,35 @@ namespace BriviRa.Quamelix.AddinFramework
         public string RtmpUrl { get; set; }
         public string StreamName { get; set; }
         public string ShareLink { get; set; }
+        public string FlashUserAgent { get; set; }
         public string AutoIngestName { get; set; }
         public string AutoIngestUrl { get; set; }
         public bool xsplitbwtest { get; set; }
+        /// <summary>An unattended start: the add-in shows no dialog.</summary>
+        public bool SuppressPrestreamDialog { get; set; }
+        /// <summary>The user only copies the stream details; nothing is broadcast.</summary>
+        public bool CopyToClipboard { get; set; }
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
+
+        public void IngestsClear()
+        {
+            Ingests.Clear();
+        }
+
+        public void IngestsAdd(string name, string url)
+        {
+            Ingests[name] = url;
+        }
+
+        /// <summary>A copy with its own Ingests.</summary>
+        public StartStreamArgs Clone()
+        {
+            var clone = (StartStreamArgs)MemberwiseClone();
+            clone.Ingests = new Dictionary<string, string>(Ingests);
+            return clone;
+        }
     }
 
     /// <summary>Marks a stream monitor an add-in hands to the host.</summary>
@@ -142,6 +170,8 @@ namespace BriviRa.Quamelix.AddinFramework
     public interface IAddinHost
     {
         bool HasLicense();
+        /// <summary>A host function ("getmainform", "setresolution", ...); null when unknown.</summary>
+        object CallFunction2(string function, params object[] args);
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
         /// <summary>The folder of the host's language files; never null.</summary>
@@ -275,6 +305,12 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public static class StaticClass
     {
+        /// <summary>The main menu of this host has its old layout.</summary>
+        public static bool RestructureMainMenuForXbc5003
+        {
+            get { return false; }
+        }
+
         /// <summary>The host's config file: HOSTSDK_CONFIG, else host.config in the host's data folder.</summary>
         private static string ConfigPath
         {
@@ -362,9 +398,20 @@ namespace BriviRa.Quamelix.AddinFramework
             return url;
         }
 
+        /// <summary>The host's version, as the add-ins' user agents give it.</summary>
+        public static string CoreAssemblyFileVersion
+        {
+            get { return "1.0.0.0"; }
+        }
+
         public static void WriteToDebugView(string message)
         {
             Trace.WriteLine(message);
+        }
+
+        public static void WriteToDebugView(string message, string category)
+        {
+            Trace.WriteLine(message, category);
         }
 
         /// <summary>The attribute's value; def when the node or the attribute is missing.</summary>
@@ -389,6 +436,17 @@ namespace BriviRa.Quamelix.AddinFramework
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");
+        }
+
+        /// <summary>The exception (null allowed) with what was being done.</summary>
+        public static void LogException(Exception ex, string message)
+        {
+            Trace.WriteLine(message + ": " + ex, "Exception");
+        }
+
+        public static void LogException(Exception ex, string message, string detail, string advice)
+        {
+            Trace.WriteLine(string.Join(" ", message, detail, advice).Trim() + ": " + ex, "Exception");
         }
 
         /// <summary>Managed: the handle of the control's first child (the top of its z-order), else zero.</summary>
@@ -419,10 +477,35 @@ namespace BriviRa.Quamelix.AddinFramework
 
     #region Authentication bases
 
+    /// <summary>
+    /// Asked on a certificate error of the request to url; true goes on. usesFailoverAuth: the
+    /// request is to be sent again through the host's service API.
+    /// </summary>
+    public delegate bool VerifyCertErrorHandler(string url, System.Net.HttpWebRequest request, out bool usesFailoverAuth);
+
+    public delegate void ShowCertErrorHandler(string message, string title, string icon);
+
     public class OAuthBase
     {
         protected OAuthBase()
         {
+        }
+
+        /// <summary>Raised on certificate errors; the stand-ins' plain http addresses have none.</summary>
+        public static event VerifyCertErrorHandler VerifyCertErrorHandler2;
+        public static event ShowCertErrorHandler ShowCertErrorHandler2;
+
+        /// <summary>The host's service API, which relays sign-in requests: the setting SERVICEAPIURL.</summary>
+        public static string GetServiceAPIAuthUri()
+        {
+            return StaticClass.CheckConfig("SERVICEAPIURL", "serviceapiurl", "https://serviceapi.example/");
+        }
+
+        /// <summary>The hash the service API checks with a relayed request: hex SHA-256 of "service:data".</summary>
+        public static string GenerateServiceAPIHash(string service, string data)
+        {
+            using (var sha = System.Security.Cryptography.SHA256.Create())
+                return string.Concat(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(service + ":" + data)).Select(b => b.ToString("x2")));
         }
     }
 
@@ -466,6 +549,12 @@ namespace BriviRa.Quamelix.AddinFramework.Properties
         public static System.Drawing.Bitmap button_bg
         {
             get { return (System.Drawing.Bitmap)Images.GetObject("button_bg"); }
+        }
+
+        /// <summary>The skin of the host's command buttons.</summary>
+        public static System.Drawing.Bitmap command_button
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("command_button"); }
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * STAND-IN for the host's control library (see README): the plain WinForms controls and the
- * message box the add-ins use.
+ * message box the add-ins use, and the button skin.
  */
 using System;
 using System.ComponentModel;
@@ -38,6 +38,21 @@ namespace XSplit.ControlLibrary
         }
     }
 
+    /// <summary>A small tip window; no add-in of this project shows one.</summary>
+    public class fBalloontip : Form
+    {
+    }
+
+    /// <summary>Window helpers, managed: no user32 calls.</summary>
+    public static class Win32
+    {
+        public static bool IsWindowTopMost(IntPtr hWnd)
+        {
+            var form = Control.FromHandle(hWnd) as Form;
+            return form != null && form.TopMost;
+        }
+    }
+
     public static class Utils
     {
         public static void WriteToDebugView(string message)
@@ -63,5 +78,38 @@ namespace XSplit.ControlLibrary
                 return TestAnswer(text);
             return MessageBox.Show(owner, text, caption, buttons ?? MessageBoxButtons.OK, icon ?? MessageBoxIcon.None);
         }
+    }
+}
+
+namespace RCM
+{
+    /// <summary>The host's button skin: the buttons keep their plain look here.</summary>
+    public class cButton : IDisposable
+    {
+        public cButton(IntPtr owner)
+        {
+        }
+
+        public System.Drawing.Image PushbuttonGraphic { get; set; }
+
+        public void Add(IntPtr button)
+        {
+        }
+
+        public void Remove(IntPtr button)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace Xsplit.Interop.Broadcast
+{
+    /// <summary>The host's broadcast interop, imported by 011; nothing of it is used.</summary>
+    public static class InteropPlaceholder
+    {
     }
 }

@@ -39,6 +39,12 @@ namespace BriviRa.StreamingSdk
         public virtual string ShareLink { get; set; }
         public Channel Channel { get; set; }
 
+        /// <summary>The host the add-in's web calls go to, for the host's port check; null: none.</summary>
+        public virtual string ApiDomain
+        {
+            get { return null; }
+        }
+
         /// <summary>True when GetRtmp(out, out) gives both an URL and a stream name.</summary>
         public virtual bool CheckRtmp()
         {

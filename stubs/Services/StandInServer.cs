@@ -25,13 +25,16 @@ namespace Services
             Host = request.Url.Host;
             Query = request.QueryString;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
+                Body = request.HasEntityBody ? reader.ReadToEnd() : "";
+            Form = HttpUtility.ParseQueryString(Body);
             Headers = request.Headers;
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The body as it came (e.g. JSON); empty without one.</summary>
+        public string Body { get; private set; }
         /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
         public NameValueCollection Headers { get; private set; }
@@ -41,6 +44,8 @@ namespace Services
     {
         public int Status = 200;
         public object Body;
+        /// <summary>Where a redirect (302) sends the client.</summary>
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -75,7 +80,8 @@ namespace Services
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
                 { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
                 { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) },
-                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) }
+                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) },
+                { "youtube", new YouTubeSite(Path.Combine(data, "YouTube", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -134,6 +140,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
