@@ -32,8 +32,8 @@ namespace Host
     {
         private readonly string _dataPath;
         private readonly HostData _data;
-        private string _resolution = StaticClass.CheckConfig("HOSTSDK_RESOLUTION", "resolution", "1280,720");
-        private string _framerate = StaticClass.CheckConfig("HOSTSDK_FRAMERATE", "framerate", "30");
+        private string _resolution = StaticClass.CheckConfig("HOSTSDK_RESOLUTION", "mixerresolution", "1280,720");
+        private string _framerate = StaticClass.CheckConfig("HOSTSDK_FRAMERATE", "mixerframerate", "30");
 
         /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
         public static string DefaultDataPath

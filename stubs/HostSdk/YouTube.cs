@@ -370,6 +370,8 @@ namespace GoogleServicesAPI.YouTube
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
+            // A connection kept for the next of the monitor's polls, 15 s apart, may be closed by the server meanwhile.
+            request.KeepAlive = false;
             if (!string.IsNullOrEmpty(AccessToken))
                 request.Headers[HttpRequestHeader.Authorization] = "Bearer " + AccessToken;
             if (body != null)
