@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,6 +34,8 @@ namespace Host
         private readonly string _dataPath;
         private readonly HostData _data;
         private Form _hiddenOwner;
+        private string _resolution = StaticClass.CheckConfig("HOSTSDK_RESOLUTION", "mixerresolution", "1280,720");
+        private string _framerate = StaticClass.CheckConfig("HOSTSDK_FRAMERATE", "mixerframerate", "30");
 
         /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
         public static string DefaultDataPath
@@ -51,9 +54,11 @@ namespace Host
         }
 
         public List<StoredChannel> Channels { get { return _data.Channels; } }
-
-        /// <summary>The host's main window; add-ins own their dialogs with it.</summary>
+        /// <summary>The window that owns the add-ins' dialogs.</summary>
         public Form MainWindow { get; set; }
+        /// <summary>The last notice an add-in showed ("title: message").</summary>
+        public string LastNotice { get; private set; }
+        public event Action<string> NoticeShown;
 
         /// <summary>The social sign-in token an add-in handed over ("setsocialtoken").</summary>
         public string SocialToken { get; private set; }
@@ -78,17 +83,19 @@ namespace Host
         }
 
         /// <summary>
-        /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
-        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none; no social sign-in tokens.
+        /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
+        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);
+        /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
+        /// else none; no social sign-in tokens.
         /// </summary>
         public string GetProperty(string name)
         {
             switch (name.ToLowerInvariant())
             {
                 case "resolution":
-                    return "1280,720";
+                    return _resolution;
                 case "framerate":
-                    return "30";
+                    return _framerate;
                 case "sociallogintokens":
                     return "";
             }
@@ -100,7 +107,8 @@ namespace Host
         /// <summary>
         /// The host's functions: its main window (or a hidden owner) and the window's bounds (the
         /// mixer's area too), no game, no language file for pages, no hot keys; a social token is
-        /// kept. Unknown names give null.
+        /// kept; "setresolution" ("w,h") and "setframerate" set the mixer's; "showgrowlnotice"
+        /// (message, title, icon) shows a notice. Unknown names give null.
         /// </summary>
         public object CallFunction2(string function, params object[] args)
         {
@@ -118,6 +126,17 @@ namespace Host
                 case "setsocialtoken":
                     SocialToken = (string)args[0];
                     return null;
+                case "setresolution":
+                    _resolution = (string)args[0];
+                    break;
+                case "setframerate":
+                    _framerate = Convert.ToString(args[0], CultureInfo.InvariantCulture);
+                    break;
+                case "showgrowlnotice":
+                    LastNotice = args[1] + ": " + args[0];
+                    if (NoticeShown != null)
+                        NoticeShown(LastNotice);
+                    break;
             }
             return null;
         }

@@ -1,7 +1,8 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
  * through the add-ins' properties forms, Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, and the announce window of add-ins that offer one.
+ * link and viewer count, the mixer's size and the add-ins' notices, and the announce window of
+ * add-ins that offer one.
  */
 using System;
 using System.Collections.Generic;
@@ -22,7 +23,7 @@ namespace Host
         private ListBox lstChannels;
         private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
         private ContextMenuStrip mnuAddins;
-        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblMixer, lblNotice;
 
         public MainForm(AddinHost host, List<Type> addins)
         {
@@ -30,12 +31,21 @@ namespace Host
             _addins = addins;
             _host.MainWindow = this;
             InitializeComponent();
+            host.MainWindow = this;
+            host.NoticeShown += text => BeginInvoke(new Action(() => lblNotice.Text = "Notice: " + text));
             foreach (var addin in addins)
             {
                 var type = addin;
                 mnuAddins.Items.Add(AddinHost.MenuName(type), AddinHost.ServiceIcon(type), (s, e) => AddChannel(type));
             }
             RefreshChannels();
+            ShowMixer();
+        }
+
+        /// <summary>The mixer's resolution and frame rate, which an add-in may change at a start.</summary>
+        private void ShowMixer()
+        {
+            lblMixer.Text = "Mixer: " + _host.GetProperty("resolution").Replace(",", "x") + " at " + _host.GetProperty("framerate") + " fps";
         }
 
         private Type AddinOf(StoredChannel stored)
@@ -119,6 +129,7 @@ namespace Host
 
         private void Started(bool started)
         {
+            ShowMixer();
             if (!started)
             {
                 lblStatus.Text = "Not started";
@@ -194,6 +205,8 @@ namespace Host
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20), UseMnemonic = false };
             this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20), UseMnemonic = false };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
+            this.lblMixer = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
+            this.lblNotice = new Label { Location = new Point(12, 454), Size = new Size(480, 54) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
             this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
@@ -202,8 +215,8 @@ namespace Host
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
-            this.ClientSize = new Size(500, 440);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
+            this.ClientSize = new Size(500, 512);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblMixer, this.lblNotice });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

@@ -67,6 +67,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string RecordingFileType { get; set; } = "";
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
+        /// <summary>True when the stream has its own output size (VideoWidth x VideoHeight), not the mixer's.</summary>
         public bool DontUseDefaultMixerResolution { get; set; }
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
@@ -143,11 +144,14 @@ namespace BriviRa.Quamelix.AddinFramework
         public string RtmpUrl { get; set; }
         public string StreamName { get; set; }
         public string ShareLink { get; set; }
+        public string FlashUserAgent { get; set; }
         public string AutoIngestName { get; set; }
         public string AutoIngestUrl { get; set; }
         public bool xsplitbwtest { get; set; }
         /// <summary>An unattended start: the add-in shows no dialog.</summary>
         public bool SuppressPrestreamDialog { get; set; }
+        /// <summary>The user only copies the stream details; nothing is broadcast.</summary>
+        public bool CopyToClipboard { get; set; }
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
@@ -156,6 +160,16 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             if (name != null)
                 Ingests.Remove(name);
+        }
+
+        public void IngestsClear()
+        {
+            Ingests.Clear();
+        }
+
+        public void IngestsAdd(string name, string url)
+        {
+            Ingests[name] = url;
         }
 
         /// <summary>A member-wise copy with its own Ingests.</summary>
@@ -329,6 +343,12 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public static class StaticClass
     {
+        /// <summary>The main menu of this host has its old layout.</summary>
+        public static bool RestructureMainMenuForXbc5003
+        {
+            get { return false; }
+        }
+
         /// <summary>The host's config file: HOSTSDK_CONFIG, else host.config in the host's data folder.</summary>
         private static string ConfigPath
         {
@@ -436,6 +456,12 @@ namespace BriviRa.Quamelix.AddinFramework
             foreach (var item in query)
                 url += (url.Contains("?") ? "&" : "?") + item;
             return url;
+        }
+
+        /// <summary>The host's version, as the add-ins' user agents give it.</summary>
+        public static string CoreAssemblyFileVersion
+        {
+            get { return "1.0.0.0"; }
         }
 
         public static void WriteToDebugView(string message)
@@ -569,6 +595,17 @@ namespace BriviRa.Quamelix.AddinFramework
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");
+        }
+
+        /// <summary>The exception (null allowed) with what was being done.</summary>
+        public static void LogException(Exception ex, string message)
+        {
+            Trace.WriteLine(message + ": " + ex, "Exception");
+        }
+
+        public static void LogException(Exception ex, string message, string detail, string advice)
+        {
+            Trace.WriteLine(string.Join(" ", message, detail, advice).Trim() + ": " + ex, "Exception");
         }
 
         /// <summary>Managed: the handle of the control's first child (the top of its z-order), else zero.</summary>
@@ -739,6 +776,12 @@ namespace BriviRa.Quamelix.AddinFramework.Properties
         public static System.Drawing.Bitmap download
         {
             get { return (System.Drawing.Bitmap)Images.GetObject("download"); }
+        }
+
+        /// <summary>The skin of the host's command buttons.</summary>
+        public static System.Drawing.Bitmap command_button
+        {
+            get { return (System.Drawing.Bitmap)Images.GetObject("command_button"); }
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * STAND-IN for the host's control library (see README): the plain WinForms controls, the message
- * box, the settings tip window and the small helpers the add-ins use.
+ * box, the settings tip window, the button skin and the small helpers the add-ins use.
  */
 using System;
 using System.Collections.Generic;
@@ -396,5 +396,38 @@ namespace XSplit.Localization.Extensions
             if (withSeconds) parts.Add(time.Seconds + " s");
             return string.Join(" ", parts);
         }
+    }
+}
+
+namespace RCM
+{
+    /// <summary>The host's button skin: the buttons keep their plain look here.</summary>
+    public class cButton : IDisposable
+    {
+        public cButton(IntPtr owner)
+        {
+        }
+
+        public System.Drawing.Image PushbuttonGraphic { get; set; }
+
+        public void Add(IntPtr button)
+        {
+        }
+
+        public void Remove(IntPtr button)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace Xsplit.Interop.Broadcast
+{
+    /// <summary>The host's broadcast interop, imported by 011; nothing of it is used.</summary>
+    public static class InteropPlaceholder
+    {
     }
 }

@@ -29,7 +29,8 @@ namespace Services
             Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
+                Body = request.HasEntityBody ? reader.ReadToEnd() : "";
+            Form = HttpUtility.ParseQueryString(Body);
             Headers = request.Headers;
             Authorization = request.Headers["Authorization"];
         }
@@ -41,6 +42,8 @@ namespace Services
         /// <summary>"http://host:port" of the request.</summary>
         public string Authority { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The body as it came (e.g. JSON); empty without one.</summary>
+        public string Body { get; private set; }
         /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
         public NameValueCollection Headers { get; private set; }
@@ -99,7 +102,8 @@ namespace Services
                 { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) },
                 { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) },
                 { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) },
-                { "beam", new BeamSite(Path.Combine(data, "Beam", "accounts.json")) }
+                { "beam", new BeamSite(Path.Combine(data, "Beam", "accounts.json")) },
+                { "youtube", new YouTubeSite(Path.Combine(data, "YouTube", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
