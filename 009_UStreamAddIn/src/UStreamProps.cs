@@ -166,7 +166,7 @@ namespace UStreamAddIn
 
         public override IStreamStat CreateStreamMonitor(string channelName)
         {
-            return new UStreamStreamMonitor();
+            return new UStreamStreamMonitor(this, channelName);
         }
         #region ui event handlers
 

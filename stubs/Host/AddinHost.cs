@@ -63,6 +63,16 @@ namespace Host
             return false;
         }
 
+        private Form _hiddenOwner;
+
+        /// <summary>"getmainform": the main window, else a hidden owner form. Other functions: null.</summary>
+        public object CallFunction2(string function, params object[] args)
+        {
+            if (!string.Equals(function, "getmainform", StringComparison.OrdinalIgnoreCase))
+                return null;
+            return Application.OpenForms.OfType<MainForm>().FirstOrDefault() ?? _hiddenOwner ?? (_hiddenOwner = new Form { ShowInTaskbar = false });
+        }
+
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
         /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.

@@ -42,6 +42,9 @@ namespace BriviRa.Quamelix.AddinFramework
         public string AudioFormat { get; set; } = "";
         public string AudioFormat2 { get; set; } = "";
         public string CodecCommands { get; set; } = "";
+        public string Quality { get; set; } = "";
+        /// <summary>The x264 preset files; null when none.</summary>
+        public string[] X264Presets { get; set; }
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
         public int Delay { get; set; }
@@ -68,14 +71,26 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             var clone = (Channel)MemberwiseClone();
             clone.RtmpConfig = new Dictionary<string, string>(RtmpConfig);
+            if (X264Presets != null)
+                clone.X264Presets = (string[])X264Presets.Clone();
             return clone;
         }
 
         /// <summary>
-        /// Copies the encoder, audio, video and RTMP settings; names, login, stream channel and URLs stay.
+        /// Copies the encoder, audio, video and RTMP settings; names, login, stream channel and URLs
+        /// stay, and only those this channel has none of are taken from other.
         /// </summary>
         public void CopyFrom2(Channel other)
         {
+            Username = Keep(Username, other.Username);
+            Password = Keep(Password, other.Password);
+            StreamName = Keep(StreamName, other.StreamName);
+            StreamChannel = Keep(StreamChannel, other.StreamChannel);
+            RtmpUrl = Keep(RtmpUrl, other.RtmpUrl);
+            PreferredRtmpUrl = Keep(PreferredRtmpUrl, other.PreferredRtmpUrl);
+            Name = Keep(Name, other.Name);
+            DisplayName = Keep(DisplayName, other.DisplayName);
+            Link = Keep(Link, other.Link);
             MaxBitrate = other.MaxBitrate;
             BufferSize = other.BufferSize;
             CBR = other.CBR;
@@ -90,6 +105,11 @@ namespace BriviRa.Quamelix.AddinFramework
             CodecCommands = other.CodecCommands;
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
+        }
+
+        private static string Keep(string mine, string other)
+        {
+            return string.IsNullOrEmpty(mine) ? other : mine;
         }
     }
 
@@ -135,6 +155,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public interface IAddinHost
     {
+        /// <summary>A host function by name (case-insensitive): "getmainform" gives the main window, never null. Unknown: null.</summary>
+        object CallFunction2(string function, params object[] args);
         bool HasLicense();
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
@@ -148,6 +170,20 @@ namespace BriviRa.Quamelix.AddinFramework
         public IAddinHost AddinHost { get; set; }
         public Channel Channel { get; set; }
         public bool ShowWizardOnLoad { get; set; }
+        public Dictionary<string, int> IntegerProperties { get; set; } = new Dictionary<string, int>();
+
+        /// <summary>A host switch ("devDebug", "pvDebug"); 0 when absent.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            int value;
+            return IntegerProperties.TryGetValue(name, out value) ? value : 0;
+        }
+    }
+
+    /// <summary>What the host hands a properties form's bandwidth test result.</summary>
+    public class TestBandwidthEventArgs : EventArgs
+    {
+        public string BestLocationUrl { get; set; }
     }
 
     /// <summary>Thrown by a properties form's constructor to cancel adding a channel.</summary>
@@ -176,6 +212,23 @@ namespace BriviRa.Quamelix.AddinFramework
                 StringProperties.Remove(name);
             else
                 StringProperties[name] = value;
+        }
+
+        /// <summary>Binary values, kept as Base64 text.</summary>
+        public Dictionary<string, string> DataProperties { get; set; } = new Dictionary<string, string>();
+
+        public byte[] GetDataProperty(string name)
+        {
+            string value;
+            return DataProperties.TryGetValue(name, out value) ? Convert.FromBase64String(value) : null;
+        }
+
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = Convert.ToBase64String(value);
         }
     }
 
@@ -310,6 +363,15 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             Trace.WriteLine(ex.ToString(), "Exception");
         }
+    }
+
+    /// <summary>The colors of a link label.</summary>
+    public class LinkColors
+    {
+        public System.Drawing.Color ActiveLinkColor { get; set; }
+        public System.Drawing.Color LinkColor { get; set; }
+        public System.Drawing.Color DisabledLinkColor { get; set; }
+        public System.Drawing.Color VisitedLinkColor { get; set; }
     }
 
     /// <summary>Shows the wait cursor until disposed.</summary>

@@ -7,11 +7,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
+
+// The add-ins that override the base form's internal members.
+[assembly: InternalsVisibleTo("UStreamAddIn")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -36,7 +42,7 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoWidth = 1280,
             VideoHeight = 720
         };
-        private ServicePropertiesList _serviceProfiles;
+        protected ServicePropertiesList _serviceProfiles;
 
         protected string _serviceName;
         protected OAuth _oAuth;
@@ -45,6 +51,8 @@ namespace BriviRa.Quamelix.AddinFramework
         protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
+        protected internal bool devDebug, pvDebug, UseDefaultStageResolution;
+        protected internal string DefaultCodec = "x264";
 
         #endregion
 
@@ -62,6 +70,7 @@ namespace BriviRa.Quamelix.AddinFramework
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
             lnkSignUpHere.LinkClicked += lnkSignUpHere_LinkClicked;
+            lblTestBW.Click += lblTestBW_Click;
 
             CreateHandle();
         }
@@ -119,10 +128,52 @@ namespace BriviRa.Quamelix.AddinFramework
 
         protected virtual string ChannelNameOverride { get { return null; } }
         protected virtual bool UseKbitAudioRate { get { return false; } }
+        /// <summary>The RTMP user agent for this service; null: the host's own.</summary>
+        protected internal virtual string FlashUserAgent { get { return null; } }
+        protected internal virtual bool AacEnabled { get; internal set; }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
             return null;
+        }
+
+        #endregion
+
+        #region Profile data
+
+        /// <summary>The service profiles stored by the host under profileId; one empty entry when none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        /// <summary>Stores value (null erases it) in the first profile of profileId, then hands the profiles to the host.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            profileId = profileId ?? "";
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != profileId)
+                LoadServiceProfile(profileId);
+            byte[] bytes = null;
+            if (value != null)
+            {
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    bytes = stream.ToArray();
+                }
+            }
+            _serviceProfiles[0].SetDataProperty(name, bytes);
+            Host.StoreShareServiceData(profileId, _serviceProfiles.Serialize());
+        }
+
+        /// <summary>Decodes what SetProfileData stored.</summary>
+        public static object BytesToObject(byte[] bytes)
+        {
+            using (var stream = new MemoryStream(bytes))
+                return new BinaryFormatter().Deserialize(stream);
         }
 
         #endregion
@@ -382,16 +433,19 @@ namespace BriviRa.Quamelix.AddinFramework
             return OnBeforeValidate();
         }
 
-        /// <summary>With RequiresLogin: user name, password and stream channel must be filled in.</summary>
+        /// <summary>
+        /// With RequiresLogin: user name, password and stream channel must be filled in. A disabled
+        /// box is not checked: the add-in fills it itself.
+        /// </summary>
         protected virtual bool OnBeforeValidate()
         {
             if (!RequiresLogin)
                 return true;
-            if (txtUsername.Text.Trim().Length == 0)
+            if (txtUsername.Enabled && txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
-            if (txtPassword.Text.Length == 0)
+            if (txtPassword.Enabled && txtPassword.Text.Length == 0)
                 return Invalid("PasswordIsEmpty", txtPassword);
-            if (StreamChannelValue.Length == 0)
+            if (cboStreamChannel.Enabled && StreamChannelValue.Length == 0)
                 return Invalid("StreamChannelIsEmpty", cboStreamChannel);
             return true;
         }
@@ -479,6 +533,44 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
+        #region Bandwidth test
+
+        /// <summary>
+        /// Validates, asks the StreamAuth for the RTMP target as for a start (no video is sent) and
+        /// hands the location it would stream to, the best location when it picks one, to
+        /// OnTestBwSuccess.
+        /// </summary>
+        private void lblTestBW_Click(object sender, EventArgs e)
+        {
+            if (!OnBeforeValidate(true) || !ChannelIsValid2(true))
+                return;
+            SetChannelFromUi();
+            var args = new StartStreamArgs { Channel = Channel, xsplitbwtest = true };
+            try
+            {
+                if (!StreamAuth.GetRtmp(args))
+                    throw args.Exception;
+                if (StreamAuth.IsAutoSelectLocation(args))
+                {
+                    args.Ingests = new Dictionary<string, string>(StreamAuth.GetRtmpTargets());
+                    StreamAuth.OnGetBestLocation(new PingThread.GetBestLocationArgs { Args = args, Callback = a => { } });
+                    if (!string.IsNullOrEmpty(args.AutoIngestUrl))
+                        args.RtmpUrl = args.AutoIngestUrl;
+                }
+                OnTestBwSuccess(new TestBandwidthEventArgs { BestLocationUrl = args.RtmpUrl });
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+
+        protected virtual void OnTestBwSuccess(TestBandwidthEventArgs args)
+        {
+        }
+
+        #endregion
+
         #region Video encoding
 
         protected virtual VideoEncodingConfig GetVideoEncodingConfigDialog()
@@ -519,6 +611,24 @@ namespace BriviRa.Quamelix.AddinFramework
             PositionVESTable();
         }
 
+        /// <summary>The channel's x264 preset files (one "preset=" line each) and codec commands as one text.</summary>
+        protected string CombinePresetsAndCommandsFiles(Channel channel)
+        {
+            var lines = (channel.X264Presets ?? new string[0]).Select(p => "preset=" + p).ToList();
+            if (!string.IsNullOrEmpty(channel.CodecCommands))
+                lines.Add(channel.CodecCommands);
+            return string.Join("\n", lines);
+        }
+
+        /// <summary>Splits a CombinePresetsAndCommandsFiles text back into the channel's presets and commands.</summary>
+        protected void SplitPresetsAndCommandsFiles(string text, Channel channel)
+        {
+            var lines = (text ?? "").Split('\n');
+            var presets = lines.Where(l => l.StartsWith("preset=")).Select(l => l.Substring("preset=".Length)).ToArray();
+            channel.X264Presets = presets.Length > 0 ? presets : null;
+            channel.CodecCommands = string.Join("\n", lines.Where(l => !l.StartsWith("preset=")));
+        }
+
         /// <summary>Refills the summary cells from Channel.</summary>
         private void ResetVesTable()
         {
@@ -537,6 +647,41 @@ namespace BriviRa.Quamelix.AddinFramework
                 cell.Location = new System.Drawing.Point(x, 46);
                 x += cell.Width + 2;
             }
+        }
+
+        #endregion
+
+        #region Label buttons
+
+        // The add-ins wire these to their own labels that act as buttons: pressed and hover look.
+        protected void lbl_MouseDown(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).Padding = new Padding(1, 1, 0, 0);
+        }
+
+        protected void lbl_MouseUp(object sender, MouseEventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        protected void lbl_Leave(object sender, EventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        protected void lbl_MouseHover(object sender, EventArgs e)
+        {
+            ((Control)sender).Cursor = Cursors.Hand;
+        }
+
+        protected void lbl_MouseLeave(object sender, EventArgs e)
+        {
+            ((Control)sender).Padding = Padding.Empty;
+        }
+
+        /// <summary>The label draws its centred text itself.</summary>
+        protected void lbl_Paint(object sender, PaintEventArgs e)
+        {
         }
 
         #endregion

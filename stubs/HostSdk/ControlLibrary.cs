@@ -38,6 +38,16 @@ namespace XSplit.ControlLibrary
         }
     }
 
+    public static class Win32
+    {
+        /// <summary>Managed: whether the form of the handle is topmost (no user32 call).</summary>
+        public static bool IsWindowTopMost(IntPtr handle)
+        {
+            var form = Control.FromHandle(handle) as Form;
+            return form != null && form.TopMost;
+        }
+    }
+
     /// <summary>The host's message box: a real dialog, or TestAnswer's answer where a test sets it.</summary>
     public static class frmMessageBox
     {

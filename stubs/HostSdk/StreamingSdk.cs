@@ -210,3 +210,11 @@ namespace BriviRa.StreamingSdk
         }
     }
 }
+
+namespace BriviRa.StreamingSdk.Api
+{
+    /// <summary>The namespace is imported by the add-ins; nothing in it is used.</summary>
+    public static class StreamingApiPlaceholder
+    {
+    }
+}

@@ -12,6 +12,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace Services
@@ -23,17 +24,22 @@ namespace Services
             Method = request.HttpMethod;
             Host = request.Url.Host;
             Query = request.QueryString;
+            using (var reader = new StreamReader(request.InputStream))
+                Form = HttpUtility.ParseQueryString(request.HasEntityBody ? reader.ReadToEnd() : "");
         }
 
         public string Method { get; private set; }
         public string Host { get; private set; }
         public NameValueCollection Query { get; private set; }
+        /// <summary>The parameters of a form-encoded body.</summary>
+        public NameValueCollection Form { get; private set; }
     }
 
     public class Reply
     {
         public int Status = 200;
         public object Body;
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -43,6 +49,11 @@ namespace Services
         public static Reply Error(int status, string error, string message)
         {
             return new Reply { Status = status, Body = new { error, message } };
+        }
+
+        public static Reply Redirect(string location)
+        {
+            return new Reply { Status = 302, Location = location };
         }
     }
 
@@ -65,7 +76,8 @@ namespace Services
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
-                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) }
+                { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
+                { "ustream", new UStreamSite(Path.Combine(data, "UStream", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -124,6 +136,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
