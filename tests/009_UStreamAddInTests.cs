@@ -32,19 +32,19 @@ namespace Tests
             return Get<ComboBox>(form, combo).Items.Cast<KeyValuePair<string, string>>().Select(i => i.Key).ToList();
         }
 
-        /// <summary>In the next wizard: Authorize unless authorized, choose the channel, Finish (or Cancel when channelId is null).</summary>
-        private static void InWizard(string channelId)
+        /// <summary>In the next wizard: Authorize unless authorized, choose the channel, Finish (or Cancel when channel is null).</summary>
+        private static void InWizard(string channel)
         {
             WhenShown<AutoSetup>(wizard =>
             {
                 if (Get<TextBox>(wizard, "txtAccount").Text != "anna")
                     Click(wizard, "btnAuthorize");
-                if (channelId == null)
+                if (channel == null)
                 {
                     Click(wizard, "btnCancel");
                     return;
                 }
-                Get<ComboBox>(wizard, "cboChannel").SelectedValue = channelId;
+                Get<ComboBox>(wizard, "cboChannel").SelectedValue = channel;
                 Click(wizard, "btnFinish");
             });
         }
@@ -52,7 +52,7 @@ namespace Tests
         /// <summary>Adds a channel through the host: the wizard picks "Anna games", then OK. The stored channel.</summary>
         private Channel AddChannel()
         {
-            InWizard("1002");
+            InWizard("Anna games");
             WhenShown<UStreamProps>(form => Click(form, "btnOK"));
             Assert.True(host.EditChannel(null, typeof(UStreamProps), null));
             return NewHost().Channels.Single().Channel;
@@ -71,7 +71,7 @@ namespace Tests
         {
             string account = null;
             object chosen = null;
-            InWizard("1002");
+            InWizard("Anna games");
             WhenShown<UStreamProps>(form =>
             {
                 account = Get<TextBox>(form, "txtAccount").Text;
@@ -82,7 +82,7 @@ namespace Tests
             Assert.False(host.EditChannel(null, typeof(UStreamProps), null));
 
             Assert.Equal("anna", account);
-            Assert.Equal("1002", chosen);
+            Assert.Equal("Anna games", chosen);
         }
 
         [Fact]
@@ -95,13 +95,13 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("1002", "anna", new string[0])]
+        [InlineData("Anna games", "anna", new string[0])]
         [InlineData(null, "Click Authorize to sign in with your Ustream account.", new[] { AuthorizationRequired })]
-        public void TheSetupWizardButtonEditsAndItsCancelUndoesItsAuthorization(string channelId, string account, string[] messages)
+        public void TheSetupWizardButtonEditsAndItsCancelUndoesItsAuthorization(string channel, string account, string[] messages)
         {
             using (var form = OpenUnauthorized())
             {
-                InWizard(channelId);
+                InWizard(channel);
                 Click(form, "btnSetupWizard");
                 var shown = Get<TextBox>(form, "txtAccount").Text;
                 Click(form, "btnOK");
@@ -119,7 +119,7 @@ namespace Tests
                 Click(form, "lblAuthorize");
                 Assert.Equal(new[] { "anna", "Deauthorize" }, new[] { Get<TextBox>(form, "txtAccount").Text, Get<Label>(form, "lblAuthorize").Text });
                 Assert.Equal(new[] { "Anna live", "Anna games" }, Listed(form, "cboStreamChannel"));
-                Assert.Equal("1001", Get<ComboBox>(form, "cboStreamChannel").SelectedValue);
+                Assert.Equal("Anna live", Get<ComboBox>(form, "cboStreamChannel").SelectedValue);
 
                 Click(form, "lblAuthorize");
                 Assert.Equal(new[] { "Click Authorize to sign in with your Ustream account.", "Authorize" }, new[] { Get<TextBox>(form, "txtAccount").Text, Get<Label>(form, "lblAuthorize").Text });
@@ -182,10 +182,10 @@ namespace Tests
 
             NewHost().EditChannel(null, typeof(UStreamProps), NewHost().Channels.Single());
 
-            Assert.Equal(new[] { "Ustream - anna", "anna", "1002" }, new[] { channel.Name, channel.Username, channel.StreamChannel });
+            Assert.Equal(new[] { "Ustream - anna", "anna", "Anna games" }, new[] { channel.Name, channel.Username, channel.StreamChannel });
             Assert.Equal("anna", account);
             Assert.Equal(new[] { "Anna live", "Anna games" }, listed);
-            Assert.Equal("1002", chosen);
+            Assert.Equal("Anna games", chosen);
         }
 
         [Fact]
@@ -220,7 +220,41 @@ namespace Tests
                 Click(form, "lblTestBW");
 
                 Assert.Equal("rtmp://127.0.0.1/ustream/lax", ingest.SelectedValue);
+                Assert.Equal(new[] { "Bandwidth test done (no video was sent): the stream goes to rtmp://127.0.0.1/ustream/lax." }, Messages);
             }
+        }
+
+        /// <summary>Stored user data of the add-in, as the host keeps it.</summary>
+        private string StoredToken()
+        {
+            var profile = ServicePropertiesList.Deserialize(NewHost().LoadShareServiceData(new UStreamProps().ServiceId.ToString())).Single();
+            return (string)ChannelProps.BytesToObject(profile.GetDataProperty("access_token"));
+        }
+
+        [Theory]
+        [InlineData("expires", 0L, new string[0])]
+        [InlineData("access_token", "unknown-token", new[] { "The access token is missing, expired or not valid.", AuthorizationRequired })]
+        public void OkChecksTheStoredTokenRefreshingAnExpiredOne(string name, object value, string[] messages)
+        {
+            AddChannel();
+            var token = StoredToken();
+            using (var writer = new UStreamProps { Host = NewHost() })
+                writer.SetProfileData(writer.ServiceId.ToString(), name, value);
+            var saved = false;
+            WhenShown<UStreamProps>(form =>
+            {
+                Click(form, "btnOK");
+                saved = !form.Visible;
+                if (!saved)
+                    Click(form, "btnCancel");
+            });
+
+            NewHost().EditChannel(null, typeof(UStreamProps), NewHost().Channels.Single());
+
+            Assert.Equal(messages.Length == 0, saved);
+            Assert.Equal(messages, Messages);
+            if (saved)
+                Assert.NotEqual(token, StoredToken());
         }
 
         [Fact]

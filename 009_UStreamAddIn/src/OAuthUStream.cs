@@ -3,9 +3,12 @@
  * channels, ingest and viewer count. The token, its refresh token, its expiry and the account name
  * are kept in the form's profile data under the service id: read on first use, written by
  * SaveUserData (that is, only when the form is saved). An expired token is refreshed before a call.
+ * A stream channel is named by its title, as the form's channel box shows it; the calls for one
+ * channel take its id from the account's channel list.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
@@ -20,6 +23,7 @@ namespace UStreamAddIn
         private string refreshToken;
         private DateTime expires;
         private bool loaded;
+        private readonly Dictionary<string, string> channelIds = new Dictionary<string, string>();
         #endregion
 
         #region Constructor
@@ -141,28 +145,42 @@ namespace UStreamAddIn
         #endregion
 
         #region Channels and stream
-        /// <summary>The account's channels (title -> id); none, without a call, when unauthorized.</summary>
+        /// <summary>The titles of the account's channels; none, without a call, when unauthorized.</summary>
         public override Dictionary<string, string> GetChannels()
         {
-            var channels = new Dictionary<string, string>();
             DefaultChannel = null;
-            if (!HasSavedAuthentication)
-                return channels;
-            try
+            channelIds.Clear();
+            if (HasSavedAuthentication)
             {
-                foreach (var channel in ApiInstance.GetChannels(Token()).channels.Values)
+                try
                 {
-                    channels[channel.title] = channel.id;
-                    if (channel.@default)
-                        DefaultChannel = channel.title;
+                    foreach (var channel in ApiInstance.GetChannels(Token()).channels.Values)
+                    {
+                        channelIds[channel.title] = channel.id;
+                        if (channel.@default)
+                            DefaultChannel = channel.title;
+                    }
+                }
+                catch (Exception ex) when (ex is ApiException || ex is WebException)
+                {
+                    Utils.LogException(ex);
+                    parent.ShowError(ex.Message);
                 }
             }
-            catch (Exception ex) when (ex is ApiException || ex is WebException)
+            return channelIds.Keys.ToDictionary(title => title);
+        }
+
+        /// <summary>The id of the channel with this title (the title itself when the account has none such).</summary>
+        private string ChannelId(string title)
+        {
+            string id;
+            if (!channelIds.TryGetValue(title, out id))
             {
-                Utils.LogException(ex);
-                parent.ShowError(ex.Message);
+                foreach (var channel in ApiInstance.GetChannels(Token()).channels.Values)
+                    channelIds[channel.title] = channel.id;
+                channelIds.TryGetValue(title, out id);
             }
-            return channels;
+            return id ?? title;
         }
 
         /// <summary>The automatic entry, then the site's ingest servers for the channel.</summary>
@@ -173,7 +191,7 @@ namespace UStreamAddIn
                 return targets;
             try
             {
-                foreach (var server in ApiInstance.GetIngest(Token(), Channel.StreamChannel).ingest.servers)
+                foreach (var server in ApiInstance.GetIngest(Token(), ChannelId(Channel.StreamChannel)).ingest.servers)
                     targets[server.Key] = server.Value;
             }
             catch (Exception ex) when (ex is ApiException || ex is WebException)
@@ -191,7 +209,7 @@ namespace UStreamAddIn
         /// <summary>The ingest URL and stream key the site gives the channel.</summary>
         public override bool GetRtmp(out string rtmpUrl, out string streamName)
         {
-            var ingest = ApiInstance.GetIngest(Token(), Channel.StreamChannel).ingest;
+            var ingest = ApiInstance.GetIngest(Token(), ChannelId(Channel.StreamChannel)).ingest;
             rtmpUrl = ingest.rtmp_url;
             streamName = ingest.streaming_key;
             return !String.IsNullOrEmpty(rtmpUrl) && !String.IsNullOrEmpty(streamName);
@@ -205,7 +223,7 @@ namespace UStreamAddIn
 
         public int GetViewerCount()
         {
-            return ApiInstance.GetChannel(Token(), Channel.StreamChannel).channel.stats.viewer;
+            return ApiInstance.GetChannel(Token(), ChannelId(Channel.StreamChannel)).channel.stats.viewer;
         }
         #endregion
     }

@@ -538,7 +538,7 @@ namespace BriviRa.Quamelix.AddinFramework
         /// <summary>
         /// Validates, asks the StreamAuth for the RTMP target as for a start (no video is sent) and
         /// hands the location it would stream to, the best location when it picks one, to
-        /// OnTestBwSuccess.
+        /// OnTestBwSuccess, then tells the user.
         /// </summary>
         private void lblTestBW_Click(object sender, EventArgs e)
         {
@@ -558,6 +558,7 @@ namespace BriviRa.Quamelix.AddinFramework
                         args.RtmpUrl = args.AutoIngestUrl;
                 }
                 OnTestBwSuccess(new TestBandwidthEventArgs { BestLocationUrl = args.RtmpUrl });
+                frmMessageBox.Show(this, string.Format(GetLocalizedText("msgBwTestDone"), args.RtmpUrl), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
