@@ -112,10 +112,20 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         /// <summary>
-        /// Copies the encoder, audio, video and RTMP settings; names, login, stream channel and URLs stay.
+        /// Copies the encoder, audio, video and RTMP settings; names, login, stream channel and URLs
+        /// stay, and only those this channel has none of are taken from other.
         /// </summary>
         public void CopyFrom2(Channel other)
         {
+            Username = Keep(Username, other.Username);
+            Password = Keep(Password, other.Password);
+            StreamName = Keep(StreamName, other.StreamName);
+            StreamChannel = Keep(StreamChannel, other.StreamChannel);
+            RtmpUrl = Keep(RtmpUrl, other.RtmpUrl);
+            PreferredRtmpUrl = Keep(PreferredRtmpUrl, other.PreferredRtmpUrl);
+            Name = Keep(Name, other.Name);
+            DisplayName = Keep(DisplayName, other.DisplayName);
+            Link = Keep(Link, other.Link);
             MaxBitrate = other.MaxBitrate;
             BufferSize = other.BufferSize;
             CBR = other.CBR;
@@ -131,6 +141,11 @@ namespace BriviRa.Quamelix.AddinFramework
             Quality = other.Quality;
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
+        }
+
+        private static string Keep(string mine, string other)
+        {
+            return string.IsNullOrEmpty(mine) ? other : mine;
         }
     }
 
@@ -241,6 +256,12 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             return true;
         }
+    }
+
+    /// <summary>What the host hands a properties form's bandwidth test result.</summary>
+    public class TestBandwidthEventArgs : EventArgs
+    {
+        public string BestLocationUrl { get; set; }
     }
 
     /// <summary>Thrown by a properties form's constructor to cancel adding a channel.</summary>

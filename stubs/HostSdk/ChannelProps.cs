@@ -19,6 +19,7 @@ using XSplit.ControlLibrary;
 
 // Add-ins that override the form's internal members.
 [assembly: InternalsVisibleTo("LivestreamAddin")]
+[assembly: InternalsVisibleTo("UStreamAddIn")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -66,6 +67,8 @@ namespace BriviRa.Quamelix.AddinFramework
         protected bool isDataBindingCodecList, isHw, isNV2, isQS2, isVCE2, IsDefaultKeyInt;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
+        protected internal bool UseDefaultStageResolution;
+        protected internal string DefaultCodec = "x264";
 
         #endregion
 
@@ -214,6 +217,7 @@ namespace BriviRa.Quamelix.AddinFramework
         protected int DefaultMaxBitrate { get; set; } = 2500;
         /// <summary>Whether the host offers an ad command while this channel is live.</summary>
         public virtual bool SupportsAds { get { return false; } }
+        protected internal virtual bool AacEnabled { get; internal set; }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
@@ -221,6 +225,7 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         #endregion
+
 
         #region Localization
 
@@ -595,18 +600,18 @@ namespace BriviRa.Quamelix.AddinFramework
 
         /// <summary>
         /// With RequiresLogin: user name, password and stream channel must be filled in where the
-        /// user sees their boxes (hidden ones are the add-in's to fill), unless the add-in checks its
-        /// sign-in itself.
+        /// user sees their boxes and may edit them (hidden or disabled ones are the add-in's to
+        /// fill), unless the add-in checks its sign-in itself.
         /// </summary>
         protected virtual bool OnBeforeValidate()
         {
             if (!RequiresLogin || SignsInItself)
                 return true;
-            if (txtUsername.Visible && txtUsername.Text.Trim().Length == 0)
+            if (txtUsername.Visible && txtUsername.Enabled && txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
-            if (txtPassword.Visible && txtPassword.Text.Length == 0)
+            if (txtPassword.Visible && txtPassword.Enabled && txtPassword.Text.Length == 0)
                 return Invalid("PasswordIsEmpty", txtPassword);
-            if (cboStreamChannel.Visible && StreamChannelValue.Length == 0)
+            if (cboStreamChannel.Visible && cboStreamChannel.Enabled && StreamChannelValue.Length == 0)
                 return Invalid("StreamChannelIsEmpty", cboStreamChannel);
             return true;
         }
@@ -729,7 +734,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
         /// <summary>
         /// Checks the channel as OK does, then asks the add-in for the RTMP target of a test
-        /// stream, as the host does before it measures. No video is sent, so no speed is measured.
+        /// stream (the best location when it picks one), as the host does before it measures, and
+        /// hands it to OnTestBwSuccess. No video is sent, so no speed is measured.
         /// </summary>
         private void lblTestBW_Click(object sender, EventArgs e)
         {
@@ -758,8 +764,18 @@ namespace BriviRa.Quamelix.AddinFramework
                 StreamAuth.Password = Channel.Password;
                 StreamAuth.StreamChannel = Channel.StreamChannel;
                 using (new WaitCursor())
+                {
                     if (!StreamAuth.GetRtmp(args))
                         throw args.Exception ?? new ShowMessageException(GetLocalizedText("msgGeneralWebApiError"));
+                    if (StreamAuth.IsAutoSelectLocation(args))
+                    {
+                        args.Ingests = new Dictionary<string, string>(StreamAuth.GetRtmpTargets());
+                        StreamAuth.OnGetBestLocation(new PingThread.GetBestLocationArgs { Args = args, Callback = a => { } });
+                        if (!string.IsNullOrEmpty(args.AutoIngestUrl))
+                            args.RtmpUrl = args.AutoIngestUrl;
+                    }
+                }
+                OnTestBwSuccess(new TestBandwidthEventArgs { BestLocationUrl = args.RtmpUrl });
                 frmMessageBox.Show(this, string.Format(GetLocalizedText("msgBwTestReached"), args.RtmpUrl), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
@@ -770,6 +786,10 @@ namespace BriviRa.Quamelix.AddinFramework
             {
                 OnAfterTestBandwidth2();
             }
+        }
+
+        protected virtual void OnTestBwSuccess(TestBandwidthEventArgs args)
+        {
         }
 
         #endregion
@@ -838,6 +858,24 @@ namespace BriviRa.Quamelix.AddinFramework
             }
             ResetVesTable();
             PositionVESTable();
+        }
+
+        /// <summary>The channel's x264 preset files (one "preset=" line each) and codec commands as one text.</summary>
+        protected string CombinePresetsAndCommandsFiles(Channel channel)
+        {
+            var lines = (channel.X264Presets ?? new string[0]).Select(p => "preset=" + p).ToList();
+            if (!string.IsNullOrEmpty(channel.CodecCommands))
+                lines.Add(channel.CodecCommands);
+            return string.Join("\n", lines);
+        }
+
+        /// <summary>Splits a CombinePresetsAndCommandsFiles text back into the channel's presets and commands.</summary>
+        protected void SplitPresetsAndCommandsFiles(string text, Channel channel)
+        {
+            var lines = (text ?? "").Split('\n');
+            var presets = lines.Where(l => l.StartsWith("preset=")).Select(l => l.Substring("preset=".Length)).ToArray();
+            channel.X264Presets = presets.Length > 0 ? presets : null;
+            channel.CodecCommands = string.Join("\n", lines.Where(l => !l.StartsWith("preset=")));
         }
 
         /// <summary>Refills the summary cells from Channel.</summary>
@@ -926,6 +964,7 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         #endregion
+
 
         private void lnkSignUpHere_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {

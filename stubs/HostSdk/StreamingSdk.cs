@@ -282,3 +282,11 @@ namespace BriviRa.Quamelix.StreamingSdk.Classes
     {
     }
 }
+
+namespace BriviRa.StreamingSdk.Api
+{
+    /// <summary>The namespace is imported by the add-ins; nothing in it is used.</summary>
+    public static class StreamingApiPlaceholder
+    {
+    }
+}

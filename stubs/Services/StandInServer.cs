@@ -103,7 +103,8 @@ namespace Services
                 { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) },
                 { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) },
                 { "beam", new BeamSite(Path.Combine(data, "Beam", "accounts.json")) },
-                { "youtube", new YouTubeSite(Path.Combine(data, "YouTube", "accounts.json")) }
+                { "youtube", new YouTubeSite(Path.Combine(data, "YouTube", "accounts.json")) },
+                { "ustream", new UStreamSite(Path.Combine(data, "UStream", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
