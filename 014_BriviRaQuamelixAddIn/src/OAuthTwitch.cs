@@ -29,6 +29,7 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Globalization;
 using Twitch;
+using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 
 namespace BriviRa.Quamelix.AddIn
 {
@@ -39,8 +40,8 @@ namespace BriviRa.Quamelix.AddIn
 	public class OAuthTwitch : OAuth, IDisposable
     {
 		public const string HomeUrl = "http://www.twitch.tv/";
-		public const string ApiUrl = "https://api.twitch.tv/";
-		internal const string _ApiDomain = "api.twitch.tv";
+		public static string ApiUrl { get { return new Uri(new Uri(request_url), "..").AbsoluteUri; } }
+		internal static string _ApiDomain { get { return new Uri(request_url).Host; } }
 		internal const string _HomeDomain = "www.twitch.tv";
 		/// <summary>
 		/// Also marks automatic ingest selection: IsAutoSelectLocation treats a URL that is empty
@@ -52,7 +53,7 @@ namespace BriviRa.Quamelix.AddIn
         /// the user to confirm a server instead of closing on its own.
         /// </summary>
         public const string ConfirmAutoIngestOnBroadcast = "ConfirmAutoIngestOnBroadcast";
-		private const string client_id = "YOUR_CLIENT_ID";
+		private static readonly string client_id = StaticClass.CheckConfig("TWITCHCLIENTID", "twitchclientid", "YOUR_CLIENT_ID");
 		internal const string url_gamesearch = "search/games?q={0}&type=suggest";
 
 		internal ChannelProps _parent;
@@ -105,7 +106,7 @@ namespace BriviRa.Quamelix.AddIn
 		/// </summary>
 		internal string authTokenRequiredUsername;
 
-		private string client_secret = "YOUR_CLIENT_SECRET";
+		private string client_secret = StaticClass.CheckConfig("TWITCHCLIENTSECRET", "twitchclientsecret", "YOUR_CLIENT_SECRET");
 		private string token = "";
 		private string url_authorize = "oauth2/authorize";
 		private string url_channel_commercial = "channels/{0}/commercial";
@@ -130,7 +131,7 @@ namespace BriviRa.Quamelix.AddIn
 		/// <summary>
 		/// Every endpoint path below is relative to this base and gets appended to it.
 		/// </summary>
-		internal static string request_url = "https://api.twitch.tv/kraken/";
+		internal static string request_url = StaticClass.CheckConfig("TWITCHAPIURL", "twitchapiurl", "https://api.twitch.tv/kraken/");
 		internal static string url_token = "oauth2/token";
 		internal static string url_channel_noauth = "channels/{0}";
 		internal static string url_channel = "channel";
@@ -401,9 +402,10 @@ namespace BriviRa.Quamelix.AddIn
 
                 if (!string.IsNullOrEmpty(streamArgs.StreamName))
 				{
-					// A bandwidth test appends "?bandwidthtest=true" to the key. The share link is
-					// HomeUrl plus the username, such as HomeUrl + "bob".
-					streamArgs.Channel.StreamName = streamArgs.StreamName = streamArgs.StreamName + (streamArgs.xsplitbwtest ? "?bandwidthtest=true" : "");
+					// A bandwidth test appends "?bandwidthtest=true" to the key it hands the host; the
+					// channel keeps the bare key. The share link is HomeUrl plus the username, such as
+					// HomeUrl + "bob".
+					streamArgs.StreamName = streamArgs.StreamName + (streamArgs.xsplitbwtest ? "?bandwidthtest=true" : "");
 					streamArgs.Channel.Link = streamArgs.ShareLink = HomeUrl + streamArgs.Channel.Username;
 				}
 				
@@ -1259,14 +1261,14 @@ namespace BriviRa.Quamelix.AddIn
 		DialogResult drSetGame = DialogResult.None;
 		
 		/// <summary>
-		/// Shows the game dialog on the UI thread and blocks until it returns. On OK, the channel
-		/// is updated with the cached status and the chosen game; gameName is null for any other
-		/// result.
+		/// Shows the game dialog on the UI thread and blocks until it returns: at once when called
+		/// there, else posted to it. On OK, the channel is updated with the cached status and the
+		/// chosen game; gameName is null for any other result.
 		/// </summary>
 		private void AskToSetGameName()
         {
 			drSetGame = DialogResult.None;
-			Context.Post(delegate {
+			SendOrPostCallback askGame = delegate {
 
 				using (var setGameFrm = new SetGame((frmTwitchProps)_parent))
 				{
@@ -1279,7 +1281,8 @@ namespace BriviRa.Quamelix.AddIn
 					gameName = drSetGame == DialogResult.OK ? setGameFrm.GameName : null;
 				}
 
-			}, null);
+			};
+			if (_parent.InvokeRequired) Context.Post(askGame, null); else askGame(null);
 
 			while (drSetGame == DialogResult.None) { }
 
@@ -1386,16 +1389,17 @@ namespace BriviRa.Quamelix.AddIn
 
 		/// <summary>
 		/// Ensures a token for the given user: reload the stored one, keep it if the server still
-		/// accepts it, otherwise request a new one with the stored password. channelResult is
-		/// always cleared at the end, so the next GetChannel fetches fresh data.
+		/// accepts it, otherwise request a new one with the password given (else the stored one).
+		/// channelResult is always cleared at the end, so the next GetChannel fetches fresh data.
 		/// </summary>
 		private void GetToken(string username, string password)
 		{
-			// LoadToken also sets the Authorization header that CheckIfTokenValid sends.
-			LoadToken();
-
 			if (!string.IsNullOrEmpty(username))
 				this.username = username;
+
+			// Loads the token of that user; LoadToken also sets the Authorization header that
+			// CheckIfTokenValid sends.
+			LoadToken();
 
 			// Stays true only when a new token was requested below; only then is the token applied
 			// and saved.
@@ -1407,9 +1411,10 @@ namespace BriviRa.Quamelix.AddIn
 			}
 			else
 			{
-				// The password argument is ignored here; only the password stored with the last
-				// token is used.
-				password = authedPassword;
+				// The password stored with the last token stands in when none is given, and in
+				// stream-key mode, where the form passes a placeholder.
+				if (string.IsNullOrEmpty(password) || !isUsingAuthToken)
+					password = authedPassword;
 				if (string.IsNullOrEmpty(password))
 				{
 					hasOldToken = false;

@@ -24,6 +24,7 @@ using System.Globalization;
 using BriviRa.Quamelix.AddinFramework.Classes;
 using Twitch;
 using QuameLix.ControlLibrary.Extensions;
+using VideoEncodingConfig = XSplit.ControlLibrary.VideoEncodingConfig;
 
 namespace BriviRa.Quamelix.AddIn
 {
@@ -774,17 +775,14 @@ namespace BriviRa.Quamelix.AddIn
                         {
                             result = this.OAuthTwitch.SetChannelStatus(m_Config.txtDescription.Text, null);
                         }
-                        // A failed post is followed by a port check; only a closed port makes this
-                        // return false, otherwise it continues and reports the post as made.
+                        // A failed post is followed by a port check, which tells the user when the
+                        // port is closed; either way the post is reported as failed.
                         if (!result)
                         {
-                            var checkPort = CheckPort443Int(true);
+                            CheckPort443Int(true);
 
-                            if (!checkPort)
-                            {
-                                ShowPosted = false;
-                                return false;
-                            }
+                            ShowPosted = false;
+                            return false;
                         }
 
                         m_Config.posted.BringToFront();
@@ -977,11 +975,12 @@ namespace BriviRa.Quamelix.AddIn
         }
 
         /// <summary>
-        /// Returns only the name field of the fetched channel.
+        /// Returns only the name field of the fetched channel, or null when none was fetched.
         /// </summary>
         public override string GetChannel(string userName)
         {
-            return OAuthTwitch.GetChannel(userName).name;
+            var channel = OAuthTwitch.GetChannel(userName);
+            return channel == null ? null : channel.name;
         }
 
 
@@ -1370,7 +1369,7 @@ namespace BriviRa.Quamelix.AddIn
         void cboIngest_SelectedIndexChanged(object sender, EventArgs e)
         {
             _ignoreConfirmAutoIngestOnBroadcastCheckedChanged = true;
-            chkConfirmAutoIngestOnBroadcast.Checked = cboIngest.SelectedText == GetLocalizedText("AutoIngestName");
+            chkConfirmAutoIngestOnBroadcast.Checked = cboIngest.Text == GetLocalizedText("AutoIngestName");
             _ignoreConfirmAutoIngestOnBroadcastCheckedChanged = false;
         }
 
@@ -1427,7 +1426,7 @@ namespace BriviRa.Quamelix.AddIn
         /// </summary>
         private void txtPassword_Validating(object sender, CancelEventArgs e)
         {
-            var txtPass = txtPassword;
+            var txtPass = sender as TextBox ?? txtPassword;
 
             txtPass.Text = txtPass.Text.Trim();
 
@@ -1763,7 +1762,7 @@ namespace BriviRa.Quamelix.AddIn
             {
                 // The dialog gets a request code from RequestCode2, the typed username, the
                 // service name, the API base address and the OAuth object.
-                using (var oauth2 = new oAuth2(OAuthTwitch.RequestCode2(), txtUsername.Text, ServiceName, "https://api.twitch.tv/", OAuthTwitch))
+                using (var oauth2 = new oAuth2(OAuthTwitch.RequestCode2(), txtUsername.Text, ServiceName, OAuthTwitch.ApiUrl, OAuthTwitch))
                 {
                     if (Win32.IsWindowTopMost(Handle)) oauth2.TopMost = true;
 

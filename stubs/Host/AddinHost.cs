@@ -31,6 +31,8 @@ namespace Host
     {
         private readonly string _dataPath;
         private readonly HostData _data;
+        private string _resolution = "1280,720";
+        private Form _owner;
 
         /// <summary>HOSTSDK_DATA, else host-data.json in the host's data folder.</summary>
         public static string DefaultDataPath
@@ -49,6 +51,10 @@ namespace Host
         }
 
         public List<StoredChannel> Channels { get { return _data.Channels; } }
+        /// <summary>The main window: the add-ins' dialogs are owned by it.</summary>
+        public Form MainWindow { get; set; }
+        /// <summary>True while a broadcast runs.</summary>
+        public bool Streaming { get; set; }
 
         public void Save()
         {
@@ -58,21 +64,45 @@ namespace Host
 
         #region IAddinHost
 
-        public bool HasLicense()
+        public virtual bool HasLicense()
         {
             return false;
         }
 
         /// <summary>
-        /// The mixer's "resolution" (w,h) and "framerate"; "resolution:maxallowed(service)" is
-        /// the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"), else none.
+        /// getmainform: the main window, else a hidden one; setresolution "w,h": the mixer's
+        /// resolution from now on; log2 category, text: the host's log. disable-mainmenu and
+        /// enable-mainmenu change nothing: this host has no main menu.
+        /// </summary>
+        public object CallFunction2(string function, params object[] args)
+        {
+            switch (function.ToLowerInvariant())
+            {
+                case "getmainform":
+                    return MainWindow ?? _owner ?? (_owner = new Form());
+                case "setresolution":
+                    _resolution = (string)args[0];
+                    break;
+                case "log2":
+                    Utils.WriteToDebugView((string)args[1], (string)args[0]);
+                    break;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The mixer's "resolution" (w,h) and "framerate", "isstreaming" (True, False);
+        /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
+        /// else none.
         /// </summary>
         public string GetProperty(string name)
         {
             switch (name.ToLowerInvariant())
             {
                 case "resolution":
-                    return "1280,720";
+                    return _resolution;
+                case "isstreaming":
+                    return Streaming.ToString();
                 case "framerate":
                     return "30";
             }

@@ -17,13 +17,17 @@ namespace Host
         private Button btnUpdate, btnClose;
         private Label lblResult;
 
-        /// <summary>The form builds its panel for the channel (CreateSocialConfigurationGUI(channel)).</summary>
+        /// <summary>
+        /// The form builds its panel for the channel's account, with the intro unless the account
+        /// asked not to see it again.
+        /// </summary>
         public AnnounceWindow(SocialChannel1 form, Channel channel)
         {
             _form = form;
-            pnlAnnounce = form.CreateSocialConfigurationGUI(channel);
+            pnlAnnounce = form.CreateSocialConfigurationGUI(channel, form.DontShowIntroAgain(channel.Username), channel.Username);
             InitializeComponent();
             btnUpdate.Image = form.GetSocialButtonImage32x32();
+            btnUpdate.Text = form.AnnounceText;
         }
 
         private void btnUpdate_Click(object sender, EventArgs e)

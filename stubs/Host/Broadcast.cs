@@ -102,6 +102,21 @@ namespace Host
             return false;
         }
 
+        /// <summary>The host's ad command: a 30 s ad break; the add-in reports on it through the monitor.</summary>
+        public bool RunAd()
+        {
+            ushort length = 30;
+            try
+            {
+                return _auth.ShowAds(_channel, ref length, Monitor);
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+                return false;
+            }
+        }
+
         public void Stop()
         {
             _auth.OnBeforeStreamStop(Args);

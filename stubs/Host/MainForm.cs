@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
  * through the add-ins' properties forms, and Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, and the announce window of a social channel.
+ * link and viewer count, the ad command while live, and the announce window of a social channel.
  */
 using System;
 using System.Collections.Generic;
@@ -20,14 +20,15 @@ namespace Host
         private ChannelProps _broadcastForm;
 
         private ListBox lstChannels;
-        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
+        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce, btnAd;
         private ContextMenuStrip mnuAddins;
-        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblAd;
 
         public MainForm(AddinHost host, List<Type> addins)
         {
             _host = host;
             _addins = addins;
+            _host.MainWindow = this;
             InitializeComponent();
             foreach (var addin in addins)
             {
@@ -61,6 +62,7 @@ namespace Host
             btnAdd.Enabled = !live;
             btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = !live && Selected != null;
             btnStop.Enabled = live;
+            btnAd.Enabled = live && _broadcast.Monitor != null && _broadcastForm.SupportsAds;
             btnAnnounce.Enabled = Selected != null && typeof(SocialChannel1).IsAssignableFrom(AddinOf(Selected));
         }
 
@@ -101,6 +103,7 @@ namespace Host
             var stored = Selected;
             _broadcastForm = _host.CreateForm(AddinOf(stored), stored.Channel);
             var broadcast = _broadcast = new Broadcast(_broadcastForm, stored.Channel);
+            _host.Streaming = true;
             broadcast.Polled += b => BeginInvoke(new Action(ShowViewers));
             broadcast.StoppedByMonitor += b => BeginInvoke(new Action(() =>
             {
@@ -132,6 +135,7 @@ namespace Host
             lblStreamName.Text = "Stream name: " + args.StreamName;
             lblShareLink.Text = "Share link: " + (args.ShareLink ?? "");
             ShowViewers();
+            UpdateButtons();
         }
 
         private void ShowViewers()
@@ -139,6 +143,24 @@ namespace Host
             var monitor = _broadcast != null ? _broadcast.Monitor : null;
             lblViewers.Text = monitor == null || !monitor.SupportViewerCount ? "Viewers: -"
                 : string.Format("Viewers: {0} (peak {1}, total {2})", monitor.Viewers, monitor.MaxViewers, monitor.TotalViewers);
+            var ad = monitor == null ? null : monitor.Properties.GetStringProperty("PropAdsStatus");
+            lblAd.Text = ad == null ? "" : "Ad: " + ad;
+        }
+
+        /// <summary>The ad command: the add-in runs the ad break and says how it went in the monitor.</summary>
+        private void btnAd_Click(object sender, EventArgs e)
+        {
+            var broadcast = _broadcast;
+            btnAd.Enabled = false;
+            Broadcast.RunOnWorker(() =>
+            {
+                broadcast.RunAd();
+                BeginInvoke(new Action(() =>
+                {
+                    ShowViewers();
+                    UpdateButtons();
+                }));
+            });
         }
 
         private void btnStop_Click(object sender, EventArgs e)
@@ -162,6 +184,7 @@ namespace Host
             _broadcastForm.Dispose();
             _broadcastForm = null;
             _broadcast = null;
+            _host.Streaming = false;
             UpdateButtons();
         }
 
@@ -188,11 +211,13 @@ namespace Host
             this.btnStart = new Button { Location = new Point(384, 136), Size = new Size(100, 28), Text = "Start" };
             this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
             this.btnAnnounce = new Button { Location = new Point(384, 226), Size = new Size(100, 28), Text = "Announce..." };
+            this.btnAd = new Button { Location = new Point(384, 260), Size = new Size(100, 28), Text = "Run ad" };
             this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
             this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20) };
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20) };
             this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20) };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
+            this.lblAd = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
             this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
@@ -201,8 +226,9 @@ namespace Host
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
-            this.ClientSize = new Size(500, 440);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers });
+            this.btnAd.Click += new EventHandler(this.btnAd_Click);
+            this.ClientSize = new Size(500, 462);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.btnAd, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblAd });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

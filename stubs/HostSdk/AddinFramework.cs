@@ -9,11 +9,19 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.Xml;
+
+// The add-ins that override the base form's internal members.
+[assembly: InternalsVisibleTo("Twitch")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -47,10 +55,15 @@ namespace BriviRa.Quamelix.AddinFramework
         public string AudioFormat2 { get; set; } = "";
         public string CodecCommands { get; set; } = "";
         public string Quality { get; set; } = "";
+        public string Preset { get; set; } = "";
+        /// <summary>The x264 presets the encoder runs with; null: none.</summary>
+        public string[] X264Presets { get; set; }
         public int VideoWidth { get; set; }
         public int VideoHeight { get; set; }
         public int Delay { get; set; }
         public bool IsPreInstalled { get; set; }
+        /// <summary>The channel asks for its own resolution instead of the mixer's.</summary>
+        public bool DontUseDefaultMixerResolution { get; set; }
 
         /// <summary>RTMP key/value settings; kept public so the host can store them.</summary>
         public Dictionary<string, string> RtmpConfig { get; set; } = new Dictionary<string, string>();
@@ -73,6 +86,7 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             var clone = (Channel)MemberwiseClone();
             clone.RtmpConfig = new Dictionary<string, string>(RtmpConfig);
+            clone.X264Presets = X264Presets == null ? null : (string[])X264Presets.Clone();
             return clone;
         }
 
@@ -94,6 +108,8 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoHeight = other.VideoHeight;
             CodecCommands = other.CodecCommands;
             Quality = other.Quality;
+            Preset = other.Preset;
+            X264Presets = other.X264Presets == null ? null : (string[])other.X264Presets.Clone();
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
         }
@@ -111,10 +127,54 @@ namespace BriviRa.Quamelix.AddinFramework
         public string ShareLink { get; set; }
         public string AutoIngestName { get; set; }
         public string AutoIngestUrl { get; set; }
+        /// <summary>The page of the host's ingest popup, when the add-in wants one.</summary>
+        public string IngestPopupUrl { get; set; }
         public bool xsplitbwtest { get; set; }
+        /// <summary>An unattended start: no dialogs.</summary>
+        public bool SuppressPrestreamDialog { get; set; }
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
+        /// <summary>The location test so far: one row per ingest tried, its name first, then its time.</summary>
+        public string[][] PingTable { get; set; }
+        public DisplayStore PingData { get; set; }
+        /// <summary>How long the location test may take and how long it has run, in ms.</summary>
+        public int AutoIngestTime { get; set; }
+        public int AutoIngestElapsedTime { get; set; }
+
+        public void IngestsRemove(string name)
+        {
+            if (Ingests != null && name != null)
+                Ingests.Remove(name);
+        }
+
+        /// <summary>A copy with its own ingest list.</summary>
+        public StartStreamArgs Clone()
+        {
+            var clone = (StartStreamArgs)MemberwiseClone();
+            clone.Ingests = Ingests == null ? null : new Dictionary<string, string>(Ingests);
+            return clone;
+        }
+    }
+
+    /// <summary>The times each ingest answered in the location test, row by row.</summary>
+    public class DisplayStore
+    {
+        private readonly Dictionary<int, List<long>> _results = new Dictionary<int, List<long>>();
+
+        public void Add(int row, long milliseconds)
+        {
+            if (!_results.ContainsKey(row))
+                _results[row] = new List<long>();
+            _results[row].Add(milliseconds);
+        }
+
+        /// <summary>"12 ms, 15 ms" for the row; "" when it has none.</summary>
+        public string ResultsToLogString(int row)
+        {
+            List<long> results;
+            return _results.TryGetValue(row, out results) ? string.Join(", ", results.Select(r => r + " ms")) : "";
+        }
     }
 
     /// <summary>Marks a stream monitor an add-in hands to the host.</summary>
@@ -141,6 +201,11 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public interface IAddinHost
     {
+        /// <summary>
+        /// One of the host's functions by name ("getmainform", "setresolution", "log2", ...); null
+        /// for an unknown one.
+        /// </summary>
+        object CallFunction2(string function, params object[] args);
         bool HasLicense();
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
@@ -156,6 +221,12 @@ namespace BriviRa.Quamelix.AddinFramework
         public IAddinHost AddinHost { get; set; }
         public Channel Channel { get; set; }
         public bool ShowWizardOnLoad { get; set; }
+
+        /// <summary>The host's debug switches ("devDebug", "pvDebug"): 1 when set in its settings.</summary>
+        public int GetIntegerProperty(string name)
+        {
+            return StaticClass.CheckConfig("", name, false) ? 1 : 0;
+        }
     }
 
     /// <summary>Thrown by a properties form's constructor to cancel adding a channel.</summary>
@@ -179,12 +250,37 @@ namespace BriviRa.Quamelix.AddinFramework
             return null;
         }
 
-        /// <summary>The intro is skipped when the account's first profile holds dontShowAgain = 1.</summary>
+        /// <summary>The text of the host's post button.</summary>
+        public virtual string AnnounceText
+        {
+            get { return GetLocalizedText("btnUpdateChannel", "Update Channel"); }
+        }
+
+        public virtual string ChannelLink { get; set; }
+        public virtual string Description { get; set; }
+
+        /// <summary>The channel name of a user; null: not known.</summary>
+        public virtual string GetChannel(string userName)
+        {
+            return null;
+        }
+
+        /// <summary>A panel of the host's own: the add-in names no channel.</summary>
+        public virtual Control CreateSocialConfigurationGUI()
+        {
+            return new Panel();
+        }
+
         public virtual Control CreateSocialConfigurationGUI(Channel channel)
         {
-            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + channel.Username));
-            var skipIntro = profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
-            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
+            return CreateSocialConfigurationGUI(channel, DontShowIntroAgain(channel.Username), channel.Username);
+        }
+
+        /// <summary>True when the account's first profile holds dontShowAgain = 1.</summary>
+        public bool DontShowIntroAgain(string userName)
+        {
+            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + userName));
+            return profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
         }
 
         public virtual Control CreateSocialConfigurationGUI(Channel channel, bool skipIntro, string userName)
@@ -212,6 +308,7 @@ namespace BriviRa.Quamelix.AddinFramework
     {
         public Dictionary<string, int> IntegerProperties { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, string> StringProperties { get; set; } = new Dictionary<string, string>();
+        public Dictionary<string, byte[]> DataProperties { get; set; } = new Dictionary<string, byte[]>();
 
         /// <summary>0 when absent.</summary>
         public int GetIntegerProperty(string name)
@@ -237,6 +334,21 @@ namespace BriviRa.Quamelix.AddinFramework
                 StringProperties.Remove(name);
             else
                 StringProperties[name] = value;
+        }
+
+        /// <summary>Null when absent.</summary>
+        public byte[] GetDataProperty(string name)
+        {
+            byte[] value;
+            return DataProperties.TryGetValue(name, out value) ? value : null;
+        }
+
+        public void SetDataProperty(string name, byte[] value)
+        {
+            if (value == null)
+                DataProperties.Remove(name);
+            else
+                DataProperties[name] = value;
         }
     }
 
@@ -309,6 +421,12 @@ namespace BriviRa.Quamelix.AddinFramework
             return defaultValue;
         }
 
+        /// <summary>The same lookup; flag marks the host's debug switches.</summary>
+        public static T CheckConfig<T>(string envName, string configName, T defaultValue, bool flag)
+        {
+            return CheckConfig(envName, configName, defaultValue);
+        }
+
         private static bool TryConvert<T>(string text, out T value)
         {
             value = default(T);
@@ -367,6 +485,109 @@ namespace BriviRa.Quamelix.AddinFramework
             Trace.WriteLine(message);
         }
 
+        public static void WriteToDebugView(string message, string category)
+        {
+            Trace.WriteLine(message, category);
+        }
+
+        public static float DpiScaleY
+        {
+            get { return 1f; }
+        }
+
+        public static T FromJson<T>(string json)
+        {
+            return new JavaScriptSerializer().Deserialize<T>(json);
+        }
+
+        public static string ToJson<T>(T value)
+        {
+            return new JavaScriptSerializer().Serialize(value);
+        }
+
+        /// <summary>"a=1&amp;b=2" with '&amp;' and '=' -> { a: 1, b: 2 }; a later key wins.</summary>
+        public static Dictionary<string, string> ToDictionary(string text, char pairSeparator, char keyValueSeparator)
+        {
+            var dictionary = new Dictionary<string, string>();
+            foreach (var pair in text.Split(new[] { pairSeparator }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var i = pair.IndexOf(keyValueSeparator);
+                dictionary[i < 0 ? pair : pair.Substring(0, i)] = i < 0 ? "" : pair.Substring(i + 1);
+            }
+            return dictionary;
+        }
+
+        /// <summary>
+        /// Sends a request and gives the body of the answer; never throws. The data goes as a form
+        /// body (unless contentType says otherwise) when there is any; accept and the headers go
+        /// as given. An HTTP error gives the error's body and sets ex; no answer gives null and
+        /// sets ex.
+        /// </summary>
+        public static string GenerateHttpWebRequestResponse(string url, string data, string method, string contentType, string accept, Dictionary<string, string> headers, ref Exception ex, bool ipv4Only)
+        {
+            WebHeaderCollection responseHeaders = null;
+            WebResponse response = null;
+            return GenerateHttpWebRequestResponse(url, data, method, accept, contentType, null, headers, ref responseHeaders, ref response, ref ex, ipv4Only);
+        }
+
+        /// <summary>The same, giving the answer and its headers too.</summary>
+        public static string GenerateHttpWebRequestResponse(string url, string data, string method, string accept, string contentType, string extra, Dictionary<string, string> headers, ref WebHeaderCollection responseHeaders, ref WebResponse response, ref Exception ex, bool ipv4Only)
+        {
+            try
+            {
+                var request = (HttpWebRequest)System.Net.WebRequest.Create(url);
+                request.Method = method;
+                if (accept != null)
+                    request.Accept = accept;
+                if (headers != null)
+                    foreach (var header in headers)
+                        request.Headers[header.Key] = header.Value;
+                if (!string.IsNullOrEmpty(data))
+                {
+                    var body = Encoding.UTF8.GetBytes(data);
+                    request.ContentType = contentType ?? "application/x-www-form-urlencoded";
+                    using (var stream = request.GetRequestStream())
+                        stream.Write(body, 0, body.Length);
+                }
+                try
+                {
+                    response = request.GetResponse();
+                }
+                catch (WebException httpError) when (httpError.Response != null)
+                {
+                    ex = httpError;
+                    response = httpError.Response;
+                }
+                responseHeaders = response.Headers;
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return reader.ReadToEnd();
+            }
+            catch (Exception error) when (error is WebException || error is IOException || error is UriFormatException || error is NotSupportedException)
+            {
+                ex = error;
+                return null;
+            }
+        }
+
+        /// <summary>Guarded: a link that cannot be opened is only logged.</summary>
+        public static void OpenLinkInBrowser(string url)
+        {
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Exception ex)
+            {
+                LogException(ex);
+            }
+        }
+
+        /// <summary>The path of a page the host ships beside its add-ins; never empty.</summary>
+        public static string DoResourceFileCheck(string folder, string resourceName, string file)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+        }
+
         /// <summary>The attribute's value; def when the node or the attribute is missing.</summary>
         public static string GetXmlValueDef(XmlNode node, string attr, string def)
         {
@@ -389,6 +610,24 @@ namespace BriviRa.Quamelix.AddinFramework
         public static void LogException(Exception ex)
         {
             Trace.WriteLine(ex.ToString(), "Exception");
+        }
+
+        public static void LogException(Exception ex, string message)
+        {
+            Trace.WriteLine(message + ": " + ex, "Exception");
+        }
+
+        /// <summary>Logs the failure and shows the message, with the help text under it.</summary>
+        public static void ShowException(Exception ex, string message, string title, string help)
+        {
+            LogException(ex, message);
+            XSplit.ControlLibrary.frmMessageBox.Show(null, string.IsNullOrEmpty(help) ? message : message + Environment.NewLine + Environment.NewLine + help, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        /// <summary>The host's help page for a failure: none here.</summary>
+        public static string GetBlogUrlForException(Exception ex)
+        {
+            return "";
         }
 
         /// <summary>Managed: the handle of the control's first child (the top of its z-order), else zero.</summary>
@@ -415,32 +654,110 @@ namespace BriviRa.Quamelix.AddinFramework
         }
     }
 
+    /// <summary>Where the user is, as the host found out; it may be unset (AppDomain data "UserCountryData").</summary>
+    public class CountryData
+    {
+        public string countryCode, continentCode, countryName;
+    }
+
+    public class LinkColors
+    {
+        public System.Drawing.Color ActiveLinkColor { get; set; }
+        public System.Drawing.Color LinkColor { get; set; }
+        public System.Drawing.Color DisabledLinkColor { get; set; }
+        public System.Drawing.Color VisitedLinkColor { get; set; }
+    }
+
     #endregion
 
     #region Authentication bases
 
+    public delegate bool VerifyCertErrorHandler(string url, HttpWebRequest request, out bool usesFailoverAuth);
+    public delegate void ShowCertErrorHandler(string message, string title, string icon);
+
     public class OAuthBase
     {
+        public enum Method { GET, POST, PUT, DELETE }
+
+        /// <summary>Raised on certificate errors; the local stand-in speaks plain HTTP, so never here.</summary>
+        public static event VerifyCertErrorHandler VerifyCertErrorHandler2;
+        public static event ShowCertErrorHandler ShowCertErrorHandler2;
+
         protected OAuthBase()
         {
+        }
+
+        /// <summary>The host's service API, which passes sign-in requests on for the add-ins.</summary>
+        public static string GetServiceAPIAuthUri()
+        {
+            return StaticClass.CheckConfig("SERVICEAPIURL", "serviceapiurl", "https://serviceapi.example/");
+        }
+
+        public static string GenerateServiceAPIUri(string service, string requestJson)
+        {
+            return GetServiceAPIAuthUri() + "serviceapi/" + service;
+        }
+
+        /// <summary>A request for the service API to pass on, as JSON: {url, headers, method, form}.</summary>
+        public static string CreateJSONServiceAPIProxyParams(string url, Dictionary<string, string> headers, string method, Dictionary<string, string> form)
+        {
+            return Utils.ToJson(new { url, headers, method, form });
         }
     }
 
     /// <summary>Base of the add-ins' own sign-in classes; the form's _oAuth holds one.</summary>
     public class OAuth : BriviRa.StreamingSdk.StreamAuth
     {
+        /// <summary>The UI thread's context, caught when the add-in builds its sign-in object there.</summary>
+        public SynchronizationContext Context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
+        /// <summary>In ms.</summary>
+        public int RequestTimeout = 10000;
+
+        /// <summary>Username and Password under the names the add-ins write them by.</summary>
+        protected string username
+        {
+            get { return Username; }
+            set { Username = value; }
+        }
+
+        protected string password
+        {
+            get { return Password; }
+            set { Password = value; }
+        }
+
+        public virtual string HomeDomain
+        {
+            get { return null; }
+        }
+
         /// <summary>
         /// The attribute attr of the node at xpath in the add-in's config file (its assembly's path
         /// with .config.xml), else def.
         /// </summary>
         public string GetConfig(string xpath, string attr, string def)
         {
+            return Utils.GetXmlValueDef(GetXmlConfig().SelectSingleNode(xpath), attr, def);
+        }
+
+        /// <summary>The add-in's config file; an empty document when there is none.</summary>
+        public XmlDocument GetXmlConfig()
+        {
             var file = Path.ChangeExtension(GetType().Assembly.Location, ".config.xml");
-            if (!File.Exists(file))
-                return def;
             var doc = new XmlDocument();
-            doc.Load(file);
-            return Utils.GetXmlValueDef(doc.SelectSingleNode(xpath), attr, def);
+            if (File.Exists(file))
+                doc.Load(file);
+            return doc;
+        }
+
+        /// <summary>A plain request with a form body; gives the answer's body, throws what failed.</summary>
+        public string WebRequest(OAuthBase.Method method, string url, string data)
+        {
+            Exception ex = null;
+            var body = Utils.GenerateHttpWebRequestResponse(url, data, method.ToString(), null, null, null, ref ex, false);
+            if (ex != null)
+                throw ex;
+            return body;
         }
     }
 

@@ -7,8 +7,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
@@ -36,17 +39,39 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoWidth = 1280,
             VideoHeight = 720
         };
-        private ServicePropertiesList _serviceProfiles;
         /// <summary>How many controls the custom channel group holds before the add-in's designer runs.</summary>
         private readonly int _customGroupSize;
 
         protected string _serviceName;
         protected OAuth _oAuth;
+        /// <summary>The profiles of the current profile id (see GetProfileData).</summary>
+        protected ServicePropertiesList _serviceProfiles;
         protected string _cbrmode = "1";
         protected decimal MaxBitrateToBufferSizeMultiplier = 2;
-        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing;
+        protected bool programmaticChange, fetchChannels = true, isAdding, isEditing, isHw;
+        protected internal bool devDebug, pvDebug, UseDefaultStageResolution;
+        protected internal string DefaultCodec;
         protected List<ResourceManager> ResMgrs;
         protected ResourceManager _resourceManager;
+
+        /// <summary>
+        /// What the encoder offers: audio formats ("format|rate|channels" -> text), the bitrates of
+        /// each format (bit/s) and the audio codecs.
+        /// </summary>
+        protected internal Dictionary<string, string> AudioFormatsEx = new Dictionary<string, string>
+        {
+            { "0|44100|stereo", "44100 Hz stereo (AAC)" }, { "1|44100|mono", "44100 Hz mono (AAC)" },
+            { "17|44100|stereo", "44100 Hz stereo" }, { "18|44100|mono", "44100 Hz mono" }
+        };
+        protected internal Dictionary<int, List<int>> AudioBitrates = new Dictionary<int, List<int>>
+        {
+            { 0, new List<int> { 16000, 24000 } }, { 1, new List<int> { 16000, 24000 } },
+            { 17, new List<int> { 96000, 128000, 160000 } }, { 18, new List<int> { 64000, 96000 } }
+        };
+        protected internal Dictionary<string, string> AudioCodecs = new Dictionary<string, string>
+        {
+            { "aac", "AAC" }, { "libfaacext&profile:aac_low", "AAC (libfaac, low complexity)" }
+        };
 
         #endregion
 
@@ -59,6 +84,8 @@ namespace BriviRa.Quamelix.AddinFramework
             _customGroupSize = grpChannelCustom.Controls.Count;
 
             btnOK.Click += (s, e) => btnOK_Click(s, e);
+            cboAudioBitrate.SelectedIndexChanged += (s, e) => OnAudioBitrateChanged(s, new CancelEventArgs());
+            cboAudioFormat.SelectedIndexChanged += (s, e) => OnAudioFormatChanged(s, new CancelEventArgs());
             txtUsername.Validated += txtUsername_Validated;
             txtUsername.TextChanged += txtUsername_TextChanged;
             // A new password makes the channel list stale too.
@@ -97,6 +124,11 @@ namespace BriviRa.Quamelix.AddinFramework
             }
         }
 
+        public OAuth OAuth
+        {
+            get { return _oAuth; }
+        }
+
         public StreamAuth StreamAuth
         {
             get { return _streamAuth ?? _oAuth; }
@@ -118,6 +150,22 @@ namespace BriviRa.Quamelix.AddinFramework
         public ServicePropertiesList ServiceProfiles
         {
             get { return _serviceProfiles ?? (_serviceProfiles = new ServicePropertiesList()); }
+        }
+
+        private LinkColors _linkColors;
+
+        /// <summary>The colours of the form's links.</summary>
+        public LinkColors LinkColors
+        {
+            get { return _linkColors; }
+            set
+            {
+                _linkColors = value;
+                lnkSignUpHere.ActiveLinkColor = value.ActiveLinkColor;
+                lnkSignUpHere.LinkColor = value.LinkColor;
+                lnkSignUpHere.DisabledLinkColor = value.DisabledLinkColor;
+                lnkSignUpHere.VisitedLinkColor = value.VisitedLinkColor;
+            }
         }
 
         public string UserName
@@ -149,10 +197,73 @@ namespace BriviRa.Quamelix.AddinFramework
         protected virtual bool UseKbitAudioRate { get { return false; } }
         /// <summary>The RTMP user agent the add-in asks for; null: the host's own.</summary>
         protected internal virtual string FlashUserAgent { get { return null; } }
+        protected internal virtual bool AacEnabled { get; internal set; }
+        /// <summary>How long the port check may take, in ms.</summary>
+        protected internal virtual int PortCheckTimeout { get { return 15000; } }
+        /// <summary>The host offers its ad command for the channel's broadcasts.</summary>
+        public virtual bool SupportsAds { get { return false; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
             return null;
+        }
+
+        #endregion
+
+        #region Profile data
+
+        /// <summary>
+        /// A value stored for the profile (null: ""), read from the first profile of the list
+        /// the host keeps under that id; default(T) when none is stored.
+        /// </summary>
+        public T GetProfileData<T>(string profileId, string name)
+        {
+            UseServiceProfile(profileId ?? "");
+            var data = _serviceProfiles[0].GetDataProperty(name);
+            if (data == null)
+                return default(T);
+            using (var stream = new MemoryStream(data))
+                return (T)Convert.ChangeType(new BinaryFormatter().Deserialize(stream), typeof(T));
+        }
+
+        /// <summary>Stores the value (null removes it) for the profile and hands the list to the host.</summary>
+        public void SetProfileData(string profileId, string name, object value)
+        {
+            UseServiceProfile(profileId ?? "");
+            byte[] data = null;
+            if (value != null)
+                using (var stream = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(stream, value);
+                    data = stream.ToArray();
+                }
+            _serviceProfiles[0].SetDataProperty(name, data);
+            Host.StoreShareServiceData(_serviceProfiles.Id, _serviceProfiles.Serialize());
+        }
+
+        private void UseServiceProfile(string profileId)
+        {
+            if (_serviceProfiles == null || _serviceProfiles.Count == 0 || _serviceProfiles.Id != profileId)
+                LoadServiceProfile(profileId);
+        }
+
+        /// <summary>The list the host keeps under the id, with one empty profile when it has none.</summary>
+        protected void LoadServiceProfile(string profileId)
+        {
+            _serviceProfiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(profileId));
+            _serviceProfiles.Id = profileId;
+            if (_serviceProfiles.Count == 0)
+                _serviceProfiles.Add(new ServiceProperties());
+        }
+
+        protected virtual void ReloadProperties()
+        {
+            ReloadProperties(ProfileId);
+        }
+
+        public void ReloadProperties(string profileId)
+        {
+            LoadServiceProfile(profileId ?? "");
         }
 
         #endregion
@@ -201,6 +312,14 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #region Load
 
+        /// <summary>The host hands itself to a form built without it.</summary>
+        protected void OnActivate(IAddinHost host)
+        {
+            Host = host;
+            if (ResMgrs == null)
+                LoadResourceManagers();
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             if (ResMgrs == null)
@@ -215,6 +334,8 @@ namespace BriviRa.Quamelix.AddinFramework
             if (!string.IsNullOrEmpty(SignUpLinkText))
                 lnkSignUpHere.Text = SignUpLinkText;
             lblFlashUserAgent2.Visible = cboFlashUserAgent2.Visible = SelectFlashUserAgent;
+            if (OwnIngestList)
+                lblIngest.Visible = cboIngest.Visible = false;
             // An add-in whose designer adds its fields to the custom group gets it in place of the channel group.
             if (grpChannelCustom.Controls.Count > _customGroupSize)
             {
@@ -283,12 +404,15 @@ namespace BriviRa.Quamelix.AddinFramework
                 StreamAuth.Password = Channel.Password;
                 StreamAuth.StreamChannel = Channel.StreamChannel;
 
-                cboIngest.DataSource = null;
-                cboIngest.DisplayMember = "Key";
-                cboIngest.ValueMember = "Value";
-                cboIngest.DataSource = new BindingSource { DataSource = StreamAuth.GetRtmpTargets() };
-                if (!string.IsNullOrEmpty(Channel.PreferredRtmpUrl))
-                    cboIngest.SelectedValue = Channel.PreferredRtmpUrl;
+                if (!OwnIngestList)
+                {
+                    cboIngest.DataSource = null;
+                    cboIngest.DisplayMember = "Key";
+                    cboIngest.ValueMember = "Value";
+                    cboIngest.DataSource = new BindingSource { DataSource = StreamAuth.GetRtmpTargets() };
+                    if (!string.IsNullOrEmpty(Channel.PreferredRtmpUrl))
+                        cboIngest.SelectedValue = Channel.PreferredRtmpUrl;
+                }
 
                 if (fetchChannels)
                 {
@@ -324,7 +448,7 @@ namespace BriviRa.Quamelix.AddinFramework
             Channel.Username = txtUsername.Text.Trim();
             Channel.Password = txtPassword.Text;
             Channel.StreamChannel = StreamChannelValue;
-            if (cboIngest.SelectedValue is string)
+            if (cboIngest.SelectedValue is string && !OwnIngestList)
                 Channel.PreferredRtmpUrl = (string)cboIngest.SelectedValue;
             Channel.MaxBitrate = numMaxBitrate2.Value + "k";
             if ((string)cboMode.SelectedItem == "vbr")
@@ -338,6 +462,12 @@ namespace BriviRa.Quamelix.AddinFramework
             if (cboAudioFormat.SelectedItem != null)
                 Channel.AudioFormat = cboAudioFormat.Text;
             Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
+        }
+
+        /// <summary>An add-in that declares a server list of its own (its own cboIngest) leaves the base one hidden and unused.</summary>
+        private bool OwnIngestList
+        {
+            get { return GetType().GetField("cboIngest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).DeclaringType != typeof(ChannelProps); }
         }
 
         private string StreamChannelValue
@@ -515,33 +645,81 @@ namespace BriviRa.Quamelix.AddinFramework
                 channel.DisplayName = channel.DisplayName.Replace("&", "&&");
         }
 
+        public virtual void SetChannelDisplayName(string menuName, bool escapeAmpersand)
+        {
+            SetChannelDisplayName(menuName, Channel, escapeAmpersand);
+        }
+
         /// <summary>
         /// No network I/O: port 443 counts as open unless the setting HOSTSDK_PORT443 is false;
         /// then the user is told when asked, and the answer is false.
         /// </summary>
         protected bool CheckPort443(bool showPromptIfClosed)
         {
+            return CheckPort443(showPromptIfClosed, null, PortCheckTimeout, false, false, this, _serviceName);
+        }
+
+        /// <summary>The same for the site's API host (domain); the prompt goes to owner and names serviceName.</summary>
+        protected bool CheckPort443(bool showPromptIfClosed, string domain, int timeoutMs, bool a, bool b, IWin32Window owner, string serviceName)
+        {
             if (StaticClass.CheckConfig("HOSTSDK_PORT443", "hostsdk_port443", true))
                 return true;
             if (showPromptIfClosed)
-                frmMessageBox.Show(this, string.Format(GetLocalizedText("msgPort443Blocked"), _serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                frmMessageBox.Show(owner, string.Format(GetLocalizedText("msgPort443Blocked"), serviceName), Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return false;
+        }
+
+        /// <summary>Tells the user that the feature needs a licence of the host.</summary>
+        protected void PromptLicenseOffer(string feature, string extra = null)
+        {
+            frmMessageBox.Show(this, string.Format(GetLocalizedText("msgLicenseOffer"), feature), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        /// <summary>A line in the host's log of the bandwidth and location tests; null: an empty line.</summary>
+        public void WriteLogLine(string line)
+        {
+            Utils.WriteToDebugView(line ?? "", "TestLog");
+        }
+
+        protected void ShowLoadingIndicator()
+        {
+            UseWaitCursor = true;
+        }
+
+        protected void HideLoadingIndicator()
+        {
+            UseWaitCursor = false;
         }
 
         #endregion
 
         #region Bandwidth test
 
+        protected virtual void OnBeforeTestBandwidth()
+        {
+        }
+
+        protected virtual void OnAfterTestBandwidth()
+        {
+        }
+
         protected virtual bool OnBeforeTestBandwidth2()
         {
             return true;
+        }
+
+        private void lblTestBW_Click(object sender, EventArgs e)
+        {
+            OnBeforeTestBandwidth();
+            TestBandwidth();
+            OnAfterTestBandwidth();
         }
 
         /// <summary>
         /// Checks the channel as OK does, then asks the add-in for the RTMP target of a test
         /// stream, as the host does before it measures. No video is sent, so no speed is measured.
         /// </summary>
-        private void lblTestBW_Click(object sender, EventArgs e)
+        private void TestBandwidth()
         {
             if (!OnBeforeTestBandwidth2() || !OnBeforeValidate(true) || !ChannelIsValid2(true))
                 return;
@@ -577,6 +755,19 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         protected virtual void OnVideoEncodingConfigAfterShowDialog(VideoEncodingConfig vec)
+        {
+        }
+
+        protected virtual void OnBeforePositionVesTable()
+        {
+        }
+
+        /// <summary>Called when the user picks an audio bitrate (sender: the combo); the host ignores Cancel.</summary>
+        protected virtual void OnAudioBitrateChanged(object sender, CancelEventArgs e)
+        {
+        }
+
+        protected virtual void OnAudioFormatChanged(object sender, CancelEventArgs e)
         {
         }
 
@@ -619,6 +810,7 @@ namespace BriviRa.Quamelix.AddinFramework
         /// <summary>Lays the summary cells out in one row, left to right.</summary>
         protected void PositionVESTable()
         {
+            OnBeforePositionVesTable();
             var x = 9;
             foreach (var cell in _cells)
             {

@@ -39,6 +39,17 @@ namespace BriviRa.StreamingSdk
         public virtual string ShareLink { get; set; }
         public Channel Channel { get; set; }
 
+        /// <summary>The host name of the site's API; null: none.</summary>
+        public virtual string ApiDomain
+        {
+            get { return null; }
+        }
+
+        public string UrlEncode(string text)
+        {
+            return System.Web.HttpUtility.UrlEncode(text);
+        }
+
         /// <summary>True when GetRtmp(out, out) gives both an URL and a stream name.</summary>
         public virtual bool CheckRtmp()
         {
@@ -46,11 +57,14 @@ namespace BriviRa.StreamingSdk
             return GetRtmp(out rtmpUrl, out streamName);
         }
 
-        /// <summary>The stream channel alone, when one is set.</summary>
+        /// <summary>
+        /// The stream channel alone, when one is set; an empty list for a sign-in class that lists
+        /// the site's channels itself (and adds them to this one).
+        /// </summary>
         public virtual Dictionary<string, string> GetChannels()
         {
             var channels = new Dictionary<string, string>();
-            if (!string.IsNullOrEmpty(StreamChannel))
+            if (!string.IsNullOrEmpty(StreamChannel) && GetType().GetMethod("GetChannels").DeclaringType == typeof(StreamAuth))
                 channels[StreamChannel] = StreamChannel;
             return channels;
         }
@@ -97,15 +111,26 @@ namespace BriviRa.StreamingSdk
         {
         }
 
+        /// <summary>Called after each round of the location test, with the results so far.</summary>
+        public virtual void OnGetBestLocationElapsed(StartStreamArgs args)
+        {
+        }
+
         /// <summary>
         /// Times a TCP connect to each ingest on this machine (no other address is contacted; those
-        /// keep their listed order) and picks the fastest.
+        /// keep their listed order) and picks the fastest. Each ingest is a round: its time goes
+        /// into PingTable and PingData, then OnGetBestLocationElapsed hears of it.
         /// </summary>
         public virtual void OnGetBestLocation(PingThread.GetBestLocationArgs args)
         {
             var best = long.MaxValue;
             var order = 0;
-            foreach (var ingest in args.Args.Ingests.Where(i => !string.IsNullOrEmpty(i.Value)).ToList())
+            var ingests = args.Args.Ingests.Where(i => !string.IsNullOrEmpty(i.Value)).ToList();
+            var table = new List<string[]>();
+            var elapsed = Stopwatch.StartNew();
+            args.Args.PingData = new DisplayStore();
+            args.Args.AutoIngestTime = ingests.Count * 2000;
+            foreach (var ingest in ingests)
             {
                 var time = 10000L + order++;
                 Uri uri;
@@ -128,6 +153,11 @@ namespace BriviRa.StreamingSdk
                     args.Args.AutoIngestName = ingest.Key;
                     args.Args.AutoIngestUrl = ingest.Value;
                 }
+                args.Args.PingData.Add(table.Count, time);
+                table.Add(new[] { ingest.Key, time + " ms" });
+                args.Args.PingTable = table.ToArray();
+                args.Args.AutoIngestElapsedTime = (int)elapsed.ElapsedMilliseconds;
+                OnGetBestLocationElapsed(args.Args);
             }
             args.Callback(args);
         }
@@ -142,6 +172,29 @@ namespace BriviRa.StreamingSdk
 
         public virtual void OnAfterStreamStop(StartStreamArgs args)
         {
+        }
+
+        /// <summary>The host's ad command while live: an ad break of length seconds.</summary>
+        public virtual bool ShowAds(Channel channel, ref ushort length, IStreamStat streamStat)
+        {
+            return ShowAds(channel, length, streamStat);
+        }
+
+        public virtual bool ShowAds(Channel channel, ushort length, IStreamStat streamStat)
+        {
+            return false;
+        }
+
+        public virtual bool ShowAds(Channel channel, ushort length)
+        {
+            return false;
+        }
+
+        /// <summary>An ad break for a trigger (a hotkey, a scene); length: the one asked for.</summary>
+        public virtual bool ShowAds(Channel channel, string triggerName, out ushort length)
+        {
+            length = 0;
+            return false;
         }
     }
 
@@ -162,6 +215,8 @@ namespace BriviRa.StreamingSdk
         public int MaxViewers { get { return _maxViewers; } }
         public int TotalViewers { get { return _totalViewers; } }
         public virtual bool SupportViewerCount { get { return true; } }
+        /// <summary>What the add-in tells the host besides the viewers, e.g. PropAdsStatus.</summary>
+        public ServiceProperties Properties { get; } = new ServiceProperties();
 
         public void SetFetchChannelMetricsHandler(Action handler)
         {

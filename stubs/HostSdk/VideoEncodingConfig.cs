@@ -14,6 +14,8 @@ namespace XSplit.ControlLibrary
         public Action<bool> AfterInitFields;
 
         public string keyint, d_keyint, buffer, d_buffer, d_param, quality;
+        /// <summary>The form's rate control ("cbr", "vbr").</summary>
+        public string mode;
         public bool cbr;
 
         public NumericUpDownEx numBuffer, numBuffer2;

@@ -41,6 +41,8 @@ namespace Services
     {
         public int Status = 200;
         public object Body;
+        /// <summary>Where a redirect (Status 302) sends the client.</summary>
+        public string Location;
 
         public static Reply Ok(object body)
         {
@@ -75,7 +77,8 @@ namespace Services
                 { "evdenex", new EvdenexSite(Path.Combine(data, "Evdenex", "accounts.json")) },
                 { "fenvolor", new FenvolorSite(Path.Combine(data, "Fenvolor", "accounts.json")) },
                 { "wowza", new WowzaSite(Path.Combine(data, "Wowza", "accounts.json")) },
-                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) }
+                { "talktv", new TalkTVSite(Path.Combine(data, "TalkTV", "accounts.json")) },
+                { "twitch", new TwitchSite(Path.Combine(data, "Twitch", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
@@ -134,6 +137,8 @@ namespace Services
             try
             {
                 context.Response.StatusCode = reply.Status;
+                if (reply.Location != null)
+                    context.Response.RedirectLocation = reply.Location;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
