@@ -62,6 +62,8 @@ namespace Host
 
         /// <summary>The social sign-in token an add-in handed over ("setsocialtoken").</summary>
         public string SocialToken { get; private set; }
+        /// <summary>True while a broadcast runs.</summary>
+        public bool Streaming { get; set; }
 
         public void Save()
         {
@@ -84,9 +86,9 @@ namespace Host
 
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
-        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);
-        /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
-        /// else none; no social sign-in tokens.
+        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them), "isstreaming" (True,
+        /// False); "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION
+        /// ("w,h"), else none; no social sign-in tokens.
         /// </summary>
         public string GetProperty(string name)
         {
@@ -94,6 +96,8 @@ namespace Host
             {
                 case "resolution":
                     return _resolution;
+                case "isstreaming":
+                    return Streaming.ToString();
                 case "framerate":
                     return _framerate;
                 case "sociallogintokens":
@@ -108,7 +112,9 @@ namespace Host
         /// The host's functions: its main window (or a hidden owner) and the window's bounds (the
         /// mixer's area too), no game, no language file for pages, no hot keys; a social token is
         /// kept; "setresolution" ("w,h") and "setframerate" set the mixer's; "showgrowlnotice"
-        /// (message, title, icon) shows a notice. Unknown names give null.
+        /// (message, title, icon) shows a notice; "log2" (category, text) goes to the host's log;
+        /// "disable-mainmenu" and "enable-mainmenu" change nothing: this host has no main menu.
+        /// Unknown names give null.
         /// </summary>
         public object CallFunction2(string function, params object[] args)
         {
@@ -136,6 +142,9 @@ namespace Host
                     LastNotice = args[1] + ": " + args[0];
                     if (NoticeShown != null)
                         NoticeShown(LastNotice);
+                    break;
+                case "log2":
+                    Utils.WriteToDebugView((string)args[1], (string)args[0]);
                     break;
             }
             return null;

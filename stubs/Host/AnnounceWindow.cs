@@ -17,11 +17,14 @@ namespace Host
         private Button btnAnnounce, btnClose;
         private Label lblResult;
 
-        /// <summary>Builds the form's announce panel for the channel, as the host does before any post.</summary>
+        /// <summary>
+        /// The form builds its panel for the channel's account, with the intro unless the account
+        /// asked not to see it again, as the host does before any post.
+        /// </summary>
         public AnnounceWindow(SocialChannel1 form, Channel channel)
         {
             _form = form;
-            Panel = form.CreateSocialConfigurationGUI(channel);
+            Panel = form.CreateSocialConfigurationGUI(channel, form.DontShowIntroAgain(channel.Username), channel.Username);
             InitializeComponent();
             Text = "Announce - " + channel.Name;
         }

@@ -1,8 +1,8 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
  * through the add-ins' properties forms, Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, the mixer's size and the add-ins' notices, and the announce window of
- * add-ins that offer one.
+ * link and viewer count, the ad command while live, the mixer's size and the add-ins' notices, and
+ * the announce window of add-ins that offer one.
  */
 using System;
 using System.Collections.Generic;
@@ -21,9 +21,9 @@ namespace Host
         private ChannelProps _broadcastForm;
 
         private ListBox lstChannels;
-        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
+        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce, btnAd;
         private ContextMenuStrip mnuAddins;
-        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblMixer, lblNotice;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblAd, lblMixer, lblNotice;
 
         public MainForm(AddinHost host, List<Type> addins)
         {
@@ -72,6 +72,7 @@ namespace Host
             btnAdd.Enabled = !live;
             btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = !live && Selected != null;
             btnStop.Enabled = live;
+            btnAd.Enabled = live && _broadcast.Monitor != null && _broadcastForm.SupportsAds;
             btnAnnounce.Enabled = Selected != null && typeof(SocialChannel1).IsAssignableFrom(AddinOf(Selected));
         }
 
@@ -112,6 +113,7 @@ namespace Host
             var stored = Selected;
             _broadcastForm = _host.CreateForm(AddinOf(stored), stored.Channel);
             var broadcast = _broadcast = new Broadcast(_broadcastForm, stored.Channel);
+            _host.Streaming = true;
             broadcast.Polled += b => BeginInvoke(new Action(ShowViewers));
             broadcast.StoppedByMonitor += b => BeginInvoke(new Action(() =>
             {
@@ -144,6 +146,7 @@ namespace Host
             lblStreamName.Text = "Stream name: " + args.StreamName;
             lblShareLink.Text = "Share link: " + (args.ShareLink ?? "");
             ShowViewers();
+            UpdateButtons();
         }
 
         private void ShowViewers()
@@ -151,6 +154,24 @@ namespace Host
             var monitor = _broadcast != null ? _broadcast.Monitor : null;
             lblViewers.Text = monitor == null || !monitor.SupportViewerCount ? "Viewers: -"
                 : string.Format("Viewers: {0} (peak {1}, total {2})", monitor.Viewers, monitor.MaxViewers, monitor.TotalViewers);
+            var ad = monitor == null ? null : monitor.Properties.GetStringProperty("PropAdsStatus");
+            lblAd.Text = ad == null ? "" : "Ad: " + ad;
+        }
+
+        /// <summary>The ad command: the add-in runs the ad break and says how it went in the monitor.</summary>
+        private void btnAd_Click(object sender, EventArgs e)
+        {
+            var broadcast = _broadcast;
+            btnAd.Enabled = false;
+            Broadcast.RunOnWorker(() =>
+            {
+                broadcast.RunAd();
+                BeginInvoke(new Action(() =>
+                {
+                    ShowViewers();
+                    UpdateButtons();
+                }));
+            });
         }
 
         private void btnStop_Click(object sender, EventArgs e)
@@ -174,6 +195,7 @@ namespace Host
             _broadcastForm.Dispose();
             _broadcastForm = null;
             _broadcast = null;
+            _host.Streaming = false;
             UpdateButtons();
         }
 
@@ -200,13 +222,15 @@ namespace Host
             this.btnStart = new Button { Location = new Point(384, 136), Size = new Size(100, 28), Text = "Start" };
             this.btnStop = new Button { Location = new Point(384, 170), Size = new Size(100, 28), Text = "Stop" };
             this.btnAnnounce = new Button { Location = new Point(384, 226), Size = new Size(100, 28), Text = "Announce..." };
+            this.btnAd = new Button { Location = new Point(384, 260), Size = new Size(100, 28), Text = "Run ad" };
             this.lblStatus = new Label { Location = new Point(12, 322), Size = new Size(560, 20), Text = "Idle" };
             this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20), UseMnemonic = false };
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20), UseMnemonic = false };
             this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20), UseMnemonic = false };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
-            this.lblMixer = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
-            this.lblNotice = new Label { Location = new Point(12, 454), Size = new Size(480, 54) };
+            this.lblAd = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
+            this.lblMixer = new Label { Location = new Point(12, 454), Size = new Size(560, 20) };
+            this.lblNotice = new Label { Location = new Point(12, 476), Size = new Size(480, 54) };
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
             this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
@@ -215,8 +239,9 @@ namespace Host
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
-            this.ClientSize = new Size(500, 512);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblMixer, this.lblNotice });
+            this.btnAd.Click += new EventHandler(this.btnAd_Click);
+            this.ClientSize = new Size(500, 534);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.btnAd, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblAd, this.lblMixer, this.lblNotice });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

@@ -15,11 +15,17 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Resources;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
+using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.Xml;
+
+// The add-ins that override the base form's internal members.
+[assembly: InternalsVisibleTo("Twitch")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -139,6 +145,8 @@ namespace BriviRa.Quamelix.AddinFramework
             VideoHeight = other.VideoHeight;
             CodecCommands = other.CodecCommands;
             Quality = other.Quality;
+            Preset = other.Preset;
+            X264Presets = other.X264Presets == null ? null : (string[])other.X264Presets.Clone();
             Delay = other.Delay;
             RtmpConfig = new Dictionary<string, string>(other.RtmpConfig);
         }
@@ -162,6 +170,8 @@ namespace BriviRa.Quamelix.AddinFramework
         public string FlashUserAgent { get; set; }
         public string AutoIngestName { get; set; }
         public string AutoIngestUrl { get; set; }
+        /// <summary>The page of the host's ingest popup, when the add-in wants one.</summary>
+        public string IngestPopupUrl { get; set; }
         public bool xsplitbwtest { get; set; }
         /// <summary>An unattended start: the add-in shows no dialog.</summary>
         public bool SuppressPrestreamDialog { get; set; }
@@ -170,6 +180,12 @@ namespace BriviRa.Quamelix.AddinFramework
         public bool Cancel { get; set; }
         public Exception Exception { get; set; }
         public Dictionary<string, string> Ingests { get; set; } = new Dictionary<string, string>();
+        /// <summary>The location test so far: one row per ingest tried, its name first, then its time.</summary>
+        public string[][] PingTable { get; set; }
+        public DisplayStore PingData { get; set; }
+        /// <summary>How long the location test may take and how long it has run, in ms.</summary>
+        public int AutoIngestTime { get; set; }
+        public int AutoIngestElapsedTime { get; set; }
 
         public void IngestsRemove(string name)
         {
@@ -193,6 +209,26 @@ namespace BriviRa.Quamelix.AddinFramework
             var clone = (StartStreamArgs)MemberwiseClone();
             clone.Ingests = new Dictionary<string, string>(Ingests);
             return clone;
+        }
+    }
+
+    /// <summary>The times each ingest answered in the location test, row by row.</summary>
+    public class DisplayStore
+    {
+        private readonly Dictionary<int, List<long>> _results = new Dictionary<int, List<long>>();
+
+        public void Add(int row, long milliseconds)
+        {
+            if (!_results.ContainsKey(row))
+                _results[row] = new List<long>();
+            _results[row].Add(milliseconds);
+        }
+
+        /// <summary>"12 ms, 15 ms" for the row; "" when it has none.</summary>
+        public string ResultsToLogString(int row)
+        {
+            List<long> results;
+            return _results.TryGetValue(row, out results) ? string.Join(", ", results.Select(r => r + " ms")) : "";
         }
     }
 
@@ -510,6 +546,37 @@ namespace BriviRa.Quamelix.AddinFramework
             return new JavaScriptSerializer().Serialize(value);
         }
 
+        /// <summary>"a=1&amp;b=2" with '&amp;' and '=' -> { a: 1, b: 2 }; a later key wins.</summary>
+        public static Dictionary<string, string> ToDictionary(string text, char pairSeparator, char keyValueSeparator)
+        {
+            var dictionary = new Dictionary<string, string>();
+            foreach (var pair in text.Split(new[] { pairSeparator }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var i = pair.IndexOf(keyValueSeparator);
+                dictionary[i < 0 ? pair : pair.Substring(0, i)] = i < 0 ? "" : pair.Substring(i + 1);
+            }
+            return dictionary;
+        }
+
+        /// <summary>The path of a page the host ships beside its add-ins; never empty.</summary>
+        public static string DoResourceFileCheck(string folder, string resourceName, string file)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+        }
+
+        /// <summary>Logs the failure and shows the message, with the help text under it.</summary>
+        public static void ShowException(Exception ex, string message, string title, string help)
+        {
+            LogException(ex, message);
+            XSplit.ControlLibrary.frmMessageBox.Show(null, string.IsNullOrEmpty(help) ? message : message + Environment.NewLine + Environment.NewLine + help, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        /// <summary>The host's help page for a failure: none here.</summary>
+        public static string GetBlogUrlForException(Exception ex)
+        {
+            return "";
+        }
+
         /// <summary>The image as PNG.</summary>
         public static byte[] ImageToBytes(Image image)
         {
@@ -544,6 +611,58 @@ namespace BriviRa.Quamelix.AddinFramework
                 return reader.ReadToEnd();
         }
 
+        /// <summary>
+        /// Sends a request and gives the body of the answer; never throws. The data goes as a form
+        /// body (unless contentType says otherwise) when there is any; accept and the headers go
+        /// as given. An HTTP error gives the error's body and sets ex; no answer gives null and
+        /// sets ex.
+        /// </summary>
+        public static string GenerateHttpWebRequestResponse(string url, string data, string method, string contentType, string accept, Dictionary<string, string> headers, ref Exception ex, bool ipv4Only)
+        {
+            WebHeaderCollection responseHeaders = null;
+            WebResponse response = null;
+            return GenerateHttpWebRequestResponse(url, data, method, accept, contentType, null, headers, ref responseHeaders, ref response, ref ex, ipv4Only);
+        }
+
+        /// <summary>The same, giving the answer and its headers too.</summary>
+        public static string GenerateHttpWebRequestResponse(string url, string data, string method, string accept, string contentType, string extra, Dictionary<string, string> headers, ref WebHeaderCollection responseHeaders, ref WebResponse response, ref Exception ex, bool ipv4Only)
+        {
+            try
+            {
+                var request = (HttpWebRequest)System.Net.WebRequest.Create(url);
+                request.Method = method;
+                if (accept != null)
+                    request.Accept = accept;
+                if (headers != null)
+                    foreach (var header in headers)
+                        request.Headers[header.Key] = header.Value;
+                if (!string.IsNullOrEmpty(data))
+                {
+                    var body = Encoding.UTF8.GetBytes(data);
+                    request.ContentType = contentType ?? "application/x-www-form-urlencoded";
+                    using (var stream = request.GetRequestStream())
+                        stream.Write(body, 0, body.Length);
+                }
+                try
+                {
+                    response = request.GetResponse();
+                }
+                catch (WebException httpError) when (httpError.Response != null)
+                {
+                    ex = httpError;
+                    response = httpError.Response;
+                }
+                responseHeaders = response.Headers;
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return reader.ReadToEnd();
+            }
+            catch (Exception error) when (error is WebException || error is IOException || error is UriFormatException || error is NotSupportedException)
+            {
+                ex = error;
+                return null;
+            }
+        }
+
         /// <summary>JSON into public fields and properties (names case-insensitive); throws on bad JSON.</summary>
         public static T FromJson<T>(string json)
         {
@@ -554,6 +673,11 @@ namespace BriviRa.Quamelix.AddinFramework
         public static bool IsGopSupported
         {
             get { return true; }
+        }
+
+        public static float DpiScaleY
+        {
+            get { return 1f; }
         }
 
         /// <summary>
@@ -724,6 +848,8 @@ namespace BriviRa.Quamelix.AddinFramework
 
     public class OAuthBase
     {
+        public enum Method { GET, POST, PUT, DELETE }
+
         protected OAuthBase()
         {
         }
@@ -738,6 +864,17 @@ namespace BriviRa.Quamelix.AddinFramework
             return StaticClass.CheckConfig("SERVICEAPIURL", "serviceapiurl", "https://serviceapi.example/");
         }
 
+        public static string GenerateServiceAPIUri(string service, string requestJson)
+        {
+            return GetServiceAPIAuthUri() + "serviceapi/" + service;
+        }
+
+        /// <summary>A request for the service API to pass on, as JSON: {url, headers, method, form}.</summary>
+        public static string CreateJSONServiceAPIProxyParams(string url, Dictionary<string, string> headers, string method, Dictionary<string, string> form)
+        {
+            return Utils.ToJson(new { url, headers, method, form });
+        }
+
         /// <summary>Hex SHA-256 of "service:data".</summary>
         public static string GenerateServiceAPIHash(string service, string data)
         {
@@ -749,18 +886,56 @@ namespace BriviRa.Quamelix.AddinFramework
     /// <summary>Base of the add-ins' own sign-in classes; the form's _oAuth holds one.</summary>
     public class OAuth : BriviRa.StreamingSdk.StreamAuth
     {
+        /// <summary>The UI thread's context, caught when the add-in builds its sign-in object there.</summary>
+        public SynchronizationContext Context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
+        /// <summary>In ms.</summary>
+        public int RequestTimeout = 10000;
+
+        /// <summary>Username and Password under the names the add-ins write them by.</summary>
+        protected string username
+        {
+            get { return Username; }
+            set { Username = value; }
+        }
+
+        protected string password
+        {
+            get { return Password; }
+            set { Password = value; }
+        }
+
+        public virtual string HomeDomain
+        {
+            get { return null; }
+        }
+
         /// <summary>
         /// The attribute attr of the node at xpath in the add-in's config file (its assembly's path
         /// with .config.xml), else def.
         /// </summary>
         public string GetConfig(string xpath, string attr, string def)
         {
+            return Utils.GetXmlValueDef(GetXmlConfig().SelectSingleNode(xpath), attr, def);
+        }
+
+        /// <summary>The add-in's config file; an empty document when there is none.</summary>
+        public XmlDocument GetXmlConfig()
+        {
             var file = Path.ChangeExtension(GetType().Assembly.Location, ".config.xml");
-            if (!File.Exists(file))
-                return def;
             var doc = new XmlDocument();
-            doc.Load(file);
-            return Utils.GetXmlValueDef(doc.SelectSingleNode(xpath), attr, def);
+            if (File.Exists(file))
+                doc.Load(file);
+            return doc;
+        }
+
+        /// <summary>A plain request with a form body; gives the answer's body, throws what failed.</summary>
+        public string WebRequest(OAuthBase.Method method, string url, string data)
+        {
+            Exception ex = null;
+            var body = Utils.GenerateHttpWebRequestResponse(url, data, method.ToString(), null, null, null, ref ex, false);
+            if (ex != null)
+                throw ex;
+            return body;
         }
     }
 

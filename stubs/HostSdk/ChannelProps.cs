@@ -9,10 +9,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Reflection;
 using System.Resources;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
@@ -70,6 +70,25 @@ namespace BriviRa.Quamelix.AddinFramework
         protected internal bool UseDefaultStageResolution;
         protected internal string DefaultCodec = "x264";
 
+        /// <summary>
+        /// What the encoder offers: audio formats ("format|rate|channels" -> text), the bitrates of
+        /// each format (bit/s) and the audio codecs.
+        /// </summary>
+        protected internal Dictionary<string, string> AudioFormatsEx = new Dictionary<string, string>
+        {
+            { "0|44100|stereo", "44100 Hz stereo (AAC)" }, { "1|44100|mono", "44100 Hz mono (AAC)" },
+            { "17|44100|stereo", "44100 Hz stereo" }, { "18|44100|mono", "44100 Hz mono" }
+        };
+        protected internal Dictionary<int, List<int>> AudioBitrates = new Dictionary<int, List<int>>
+        {
+            { 0, new List<int> { 16000, 24000 } }, { 1, new List<int> { 16000, 24000 } },
+            { 17, new List<int> { 96000, 128000, 160000 } }, { 18, new List<int> { 64000, 96000 } }
+        };
+        protected internal Dictionary<string, string> AudioCodecs = new Dictionary<string, string>
+        {
+            { "aac", "AAC" }, { "libfaacext&profile:aac_low", "AAC (libfaac, low complexity)" }
+        };
+
         #endregion
 
         #region Constructor
@@ -81,6 +100,8 @@ namespace BriviRa.Quamelix.AddinFramework
             _customGroupSize = grpChannelCustom.Controls.Count;
 
             btnOK.Click += (s, e) => btnOK_Click(s, e);
+            cboAudioBitrate.SelectedIndexChanged += (s, e) => OnAudioBitrateChanged(s, new CancelEventArgs());
+            cboAudioFormat.SelectedIndexChanged += (s, e) => OnAudioFormatChanged(s, new CancelEventArgs());
             txtUsername.Validated += txtUsername_Validated;
             txtUsername.TextChanged += txtUsername_TextChanged;
             // A new password makes the channel list stale too.
@@ -126,6 +147,11 @@ namespace BriviRa.Quamelix.AddinFramework
             }
         }
 
+        public OAuth OAuth
+        {
+            get { return _oAuth; }
+        }
+
         public StreamAuth StreamAuth
         {
             get { return _streamAuth ?? _oAuth; }
@@ -136,11 +162,6 @@ namespace BriviRa.Quamelix.AddinFramework
                 if (value != null && Channel != null)
                     value.Channel = Channel;
             }
-        }
-
-        public OAuth OAuth
-        {
-            get { return _oAuth; }
         }
 
         protected virtual Channel ChannelDefaults2
@@ -218,6 +239,8 @@ namespace BriviRa.Quamelix.AddinFramework
         /// <summary>Whether the host offers an ad command while this channel is live.</summary>
         public virtual bool SupportsAds { get { return false; } }
         protected internal virtual bool AacEnabled { get; internal set; }
+        /// <summary>How long the port check may take, in ms.</summary>
+        protected internal virtual int PortCheckTimeout { get { return 15000; } }
 
         public virtual IStreamStat CreateStreamMonitor(string channelName)
         {
@@ -225,6 +248,17 @@ namespace BriviRa.Quamelix.AddinFramework
         }
 
         #endregion
+
+        protected virtual void ReloadProperties()
+        {
+            ReloadProperties(ProfileId);
+        }
+
+        /// <summary>Reloads the profiles the host keeps under the id (null: "").</summary>
+        public void ReloadProperties(string profileId)
+        {
+            LoadServiceProfile(profileId ?? "");
+        }
 
 
         #region Localization
@@ -345,6 +379,8 @@ namespace BriviRa.Quamelix.AddinFramework
             if (!string.IsNullOrEmpty(SignUpLinkText))
                 lnkSignUpHere.Text = SignUpLinkText;
             lblFlashUserAgent2.Visible = cboFlashUserAgent2.Visible = SelectFlashUserAgent;
+            if (OwnIngestList)
+                lblIngest.Visible = cboIngest.Visible = false;
             // An add-in whose designer adds its fields to the custom group gets it in place of the channel group.
             if (grpChannelCustom.Controls.Count > _customGroupSize)
             {
@@ -424,12 +460,15 @@ namespace BriviRa.Quamelix.AddinFramework
                 StreamAuth.Password = Channel.Password;
                 StreamAuth.StreamChannel = Channel.StreamChannel;
 
-                cboIngest.DataSource = null;
-                cboIngest.DisplayMember = "Key";
-                cboIngest.ValueMember = "Value";
-                cboIngest.DataSource = new BindingSource { DataSource = StreamAuth.GetRtmpTargets() };
-                if (!string.IsNullOrEmpty(Channel.PreferredRtmpUrl))
-                    cboIngest.SelectedValue = Channel.PreferredRtmpUrl;
+                if (!OwnIngestList)
+                {
+                    cboIngest.DataSource = null;
+                    cboIngest.DisplayMember = "Key";
+                    cboIngest.ValueMember = "Value";
+                    cboIngest.DataSource = new BindingSource { DataSource = StreamAuth.GetRtmpTargets() };
+                    if (!string.IsNullOrEmpty(Channel.PreferredRtmpUrl))
+                        cboIngest.SelectedValue = Channel.PreferredRtmpUrl;
+                }
 
                 if (fetchChannels)
                 {
@@ -467,7 +506,7 @@ namespace BriviRa.Quamelix.AddinFramework
             Channel.Username = txtUsername.Text.Trim();
             Channel.Password = txtPassword.Text;
             Channel.StreamChannel = StreamChannelValue;
-            if (cboIngest.SelectedValue is string)
+            if (cboIngest.SelectedValue is string && !OwnIngestList)
                 Channel.PreferredRtmpUrl = (string)cboIngest.SelectedValue;
             Channel.MaxBitrate = numMaxBitrate2.Value + "k";
             if ((string)cboMode.SelectedItem == "vbr")
@@ -490,6 +529,12 @@ namespace BriviRa.Quamelix.AddinFramework
         private bool SignsInItself
         {
             get { return !txtUsername.Enabled; }
+        }
+
+        /// <summary>An add-in that declares a server list of its own (its own cboIngest) leaves the base one hidden and unused.</summary>
+        private bool OwnIngestList
+        {
+            get { return GetType().GetField("cboIngest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).DeclaringType != typeof(ChannelProps); }
         }
 
         private string StreamChannelValue
@@ -684,11 +729,22 @@ namespace BriviRa.Quamelix.AddinFramework
                 channel.DisplayName = channel.DisplayName.Replace("&", "&&");
         }
 
+        public virtual void SetChannelDisplayName(string menuName, bool escapeAmpersand)
+        {
+            SetChannelDisplayName(menuName, Channel, escapeAmpersand);
+        }
+
         /// <summary>
         /// No network I/O: port 443 counts as open unless the setting HOSTSDK_PORT443 is false;
         /// then the user is told when asked, and the answer is false.
         /// </summary>
         protected bool CheckPort443(bool showPromptIfClosed)
+        {
+            return CheckPort443(showPromptIfClosed, null, PortCheckTimeout, false, false, this, _serviceName);
+        }
+
+        /// <summary>The same for the site's API host (domain); the prompt goes to owner and names serviceName.</summary>
+        protected bool CheckPort443(bool showPromptIfClosed, string domain, int timeoutMs, bool a, bool b, IWin32Window owner, string serviceName)
         {
             if (StaticClass.CheckConfig("HOSTSDK_PORT443", "hostsdk_port443", true))
                 return true;
@@ -706,6 +762,16 @@ namespace BriviRa.Quamelix.AddinFramework
         protected void PromptLicenseOffer(string feature, string extra = null)
         {
             frmMessageBox.Show(this, string.Format(GetLocalizedText("msgLicenseOffer"), feature) + (extra != null ? " " + extra : ""), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        protected void ShowLoadingIndicator()
+        {
+            UseWaitCursor = true;
+        }
+
+        protected void HideLoadingIndicator()
+        {
+            UseWaitCursor = false;
         }
 
         #endregion
@@ -833,6 +899,10 @@ namespace BriviRa.Quamelix.AddinFramework
             ((Control)sender).Invalidate();
         }
 
+        protected virtual void OnBeforePositionVesTable()
+        {
+        }
+
         private void pnlNConfigure_Click(object sender, EventArgs e)
         {
             using (var vec = GetVideoEncodingConfigDialog())
@@ -898,6 +968,7 @@ namespace BriviRa.Quamelix.AddinFramework
         /// </summary>
         protected void PositionVESTable()
         {
+            OnBeforePositionVesTable();
             var x = 9;
             foreach (var cell in _cells.Concat(grpVideoEncoding.Controls.OfType<Panel>().Where(p => p.Name.StartsWith("pnlN") && !_cells.Contains(p))))
             {

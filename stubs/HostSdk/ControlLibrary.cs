@@ -20,6 +20,16 @@ namespace XSplit.ControlLibrary
         {
             BorderStyle = BorderStyle.FixedSingle;
         }
+
+        /// <summary>Raises Validating, then Validated unless cancelled; false when cancelled.</summary>
+        public bool Validate()
+        {
+            var e = new CancelEventArgs();
+            OnValidating(e);
+            if (!e.Cancel)
+                OnValidated(EventArgs.Empty);
+            return !e.Cancel;
+        }
     }
 
     public class NumericUpDownEx : NumericUpDown
@@ -205,9 +215,7 @@ namespace XSplit.ControlLibrary
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons? buttons, MessageBoxIcon? icon)
         {
-            if (TestAnswer != null)
-                return TestAnswer(text);
-            return MessageBox.Show(owner, text, caption, buttons ?? MessageBoxButtons.OK, icon ?? MessageBoxIcon.None);
+            return Show(owner, text, caption, buttons ?? MessageBoxButtons.OK, icon ?? MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
         }
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
@@ -219,23 +227,13 @@ namespace XSplit.ControlLibrary
     }
 
     /// <summary>
-    /// The host's ingest picker. DataSource takes a name -> URL dictionary and SelectedValue is the
-    /// chosen URL. It measures no pings: the listed ingests are not contacted; the ping settings are
-    /// kept as set.
+    /// The host's ingest picker: DataSource takes name -> URL, SelectedValue is the chosen URL (""
+    /// is the automatic entry). It draws each name itself and measures no pings: the listed
+    /// ingests are not contacted; the ping settings are kept as set.
     /// </summary>
     public class ComboBoxPing : ComboBox
     {
-        private class Entry
-        {
-            public string Name, Url;
-
-            public override string ToString()
-            {
-                return Name;
-            }
-        }
-
-        private object _dataSource;
+        private IDictionary<string, string> _servers = new Dictionary<string, string>();
 
         public bool AutoAdjustItemHeight { get; set; }
         public ushort PingInterval { get; set; }
@@ -246,36 +244,44 @@ namespace XSplit.ControlLibrary
         public int SeparatorWidth { get; set; }
         public DashStyle SeparatorStyle { get; set; }
 
+        public new object DataSource
+        {
+            get { return _servers; }
+            set
+            {
+                _servers = (IDictionary<string, string>)value ?? new Dictionary<string, string>();
+                Items.Clear();
+                Items.AddRange(_servers.Keys.ToArray<object>());
+            }
+        }
+
+        /// <summary>The chosen server's URL, null when none; setting a URL no server has chooses none.</summary>
+        public new string SelectedValue
+        {
+            get { return SelectedItem == null ? null : _servers[(string)SelectedItem]; }
+            set { SelectedItem = _servers.FirstOrDefault(s => s.Value == value).Key; }
+        }
+
         /// <summary>Stops the pings of entries not on screen; none run here.</summary>
         public void killHiddenPings()
         {
         }
 
-        public new object DataSource
+        public void ResumeHiddenPings()
         {
-            get { return _dataSource; }
-            set
-            {
-                _dataSource = value;
-                Items.Clear();
-                var ingests = value as IDictionary<string, string>;
-                if (ingests != null)
-                    Items.AddRange(ingests.Select(i => (object)new Entry { Name = i.Key, Url = i.Value }).ToArray());
-            }
         }
 
-        /// <summary>The chosen entry's URL (null when none); setting it chooses the entry with that URL.</summary>
-        public new string SelectedValue
+        protected override void OnMeasureItem(MeasureItemEventArgs e)
         {
-            get { return SelectedItem is Entry ? ((Entry)SelectedItem).Url : null; }
-            set { SelectedIndex = Items.Cast<Entry>().ToList().FindIndex(e => e.Url == value); }
+            e.ItemHeight = Font.Height + 4;
+            base.OnMeasureItem(e);
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();
             if (e.Index >= 0)
-                TextRenderer.DrawText(e.Graphics, Items[e.Index].ToString(), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+                TextRenderer.DrawText(e.Graphics, (string)Items[e.Index], Font, e.Bounds, e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
             e.DrawFocusRectangle();
             base.OnDrawItem(e);
         }

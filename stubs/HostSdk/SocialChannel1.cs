@@ -21,12 +21,32 @@ namespace BriviRa.Quamelix.AddinFramework
             return null;
         }
 
+        public virtual string ChannelLink { get; set; }
+        public virtual string Description { get; set; }
+
+        /// <summary>The channel name of a user; null: not known.</summary>
+        public virtual string GetChannel(string userName)
+        {
+            return null;
+        }
+
+        /// <summary>A panel of the host's own: the add-in names no channel.</summary>
+        public virtual Control CreateSocialConfigurationGUI()
+        {
+            return CreateSocialConfigurationGUI(Channel);
+        }
+
         /// <summary>The intro is skipped when the account's first profile holds dontShowAgain = 1.</summary>
         public virtual Control CreateSocialConfigurationGUI(Channel channel)
         {
-            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + channel.Username));
-            var skipIntro = profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
-            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
+            return CreateSocialConfigurationGUI(channel, DontShowIntroAgain(channel.Username), channel.Username);
+        }
+
+        /// <summary>True when the account's first profile holds dontShowAgain = 1.</summary>
+        public bool DontShowIntroAgain(string userName)
+        {
+            var profiles = ServicePropertiesList.Deserialize(Host.LoadShareServiceData(ServiceId + userName));
+            return profiles.Count > 0 && profiles[0].GetIntegerProperty("dontShowAgain") == 1;
         }
 
         public virtual Control CreateSocialConfigurationGUI(Channel channel, bool skipIntro, string userName)
