@@ -7,6 +7,8 @@
  * libopus audio codec. The bandwidth test runs on a snapshot of Channel that OnAfterTestBandwidth2
  * restores. The programmaticChange flag is true from OnLoad until OnShown and changes how the port
  * check runs.
+ * Shared with 015_Beam, which compiles it with the symbol BEAM (namespace Beam, its own service
+ * id and names): there the FTL box is the user's and switches the channel between FTL and RTMP.
  */
 using System;
 using System.Collections.Generic;
@@ -19,7 +21,11 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
+#if BEAM
+using Beam.ApiBase;
+#else
 using BeamFTL.ApiBase;
+#endif
 using BriviRa.StreamingSdk;
 using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
@@ -28,18 +34,35 @@ using XSplit.ControlLibrary.Extensions;
 using Utils = BriviRa.Quamelix.AddinFramework.Utils;
 using Xml = BriviRa.Quamelix.AddinFramework.Xml;
 
+#if BEAM
+namespace Beam
+#else
 namespace BeamFTL
+#endif
 {
     public class BeamProps : ChannelPropsForm1
     {
+#if BEAM
+        public static string ServiceName = "Beam";
+#else
         public static string ServiceName = "BeamFTL";
+#endif
         public static readonly string ServiceNameForLicenseCheck = "Beam";
+#if BEAM
+        public static readonly string MenuName = "Beam";
+        public static Bitmap ServiceIcon = global::Beam.Properties.Resources.menu_icon;
+#else
         public static readonly string MenuName = "Beam FTL";
         public static Bitmap ServiceIcon = global::BeamFTL.Properties.Resources.menu_icon;
+#endif
 
         public override Guid _serviceId
         {
+#if BEAM
+            get { return new Guid("d268f6f0-524d-4ae9-8aed-e219518321d7"); }
+#else
             get { return new Guid("79c0ec5a-f764-4cbf-9841-e9e5910afcec"); }
+#endif
         }
 
         /// <summary>
@@ -98,12 +121,18 @@ namespace BeamFTL
             components = null;
             InitializeComponent();
             if (DesignMode) return;
+#if BEAM
+            // The FTL box, recording and delay stay where the user sees them; this add-in is no
+            // experiment.
+            lblExperimental.Visible = false;
+#else
             chkFtl.Visible = chkRecordStream.Visible = flpStreamDelay.Visible = false;
             var delta = lnkSignUpHere.Top - chkFtl.Top;
             flpStreamDelay.Top -= delta;
             lnkSignUpHere.Top -= delta;
             chkRecordStream.Top = lnkSignUpHere.Top;
             Height -= delta;
+#endif
             Invalidate();
 
             _serviceName = ServiceName;
@@ -127,7 +156,9 @@ namespace BeamFTL
         private void SetPluginDefaults()
         {
             cboIngest.Visible = false;
+#if !BEAM
             chkFtl.Checked = true;
+#endif
         }
 
         /// <summary>
@@ -242,7 +273,7 @@ namespace BeamFTL
                     base.SetChannelToUi();
                     RefreshIngestList();
                 }
-                catch (BeamFTL.ApiBase.ApiException ex)
+                catch (ApiException ex)
                 {
                     // An API failure drops the stored authorization so the UI falls back to the
                     // signed-out state.
@@ -412,9 +443,13 @@ namespace BeamFTL
         protected override void OnAfterFixChannelSettings(bool isEditing)
         {
             base.OnAfterFixChannelSettings(isEditing);
+#if BEAM
+            // The box shows the channel's choice; its handler sets the channel up for it.
+            chkFtl.Checked = Channel.GetRtmpConfig("useFtl") == "1";
+#endif
 
-            // AllowFtl is constant true, so every fixed channel gets useFtl=1 and libopus audio
-            // after the base adjustments.
+            // While AllowFtl is true (always in BeamFTL, the FTL box in Beam), the fixed channel
+            // gets useFtl=1 and libopus audio after the base adjustments.
             if (AllowFtl)
             {
                 Channel.SetRtmpConfig("useFtl", "1");
@@ -437,6 +472,13 @@ namespace BeamFTL
                 MessageBoxIcon.Warning
                 );
         }
+#if BEAM
+
+        internal DialogResult ShowError(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, string buttonTexts, MessageBoxIcon icon, DialogResult defaultResult)
+        {
+            return frmMessageBox.Show(owner, text, caption, buttons, buttonTexts, icon, defaultResult);
+        }
+#endif
 
         internal void ShowErrorForResponse(Response obj, string defaultMessage)
         {
@@ -618,11 +660,18 @@ namespace BeamFTL
 
         private void chkFtl_CheckedChanged(object sender, EventArgs e)
         {
-            // With AllowFtl constant true, stream delay and recording are disabled and unchecked,
-            // and audio is set to libopus.
+            // With AllowFtl true, stream delay and recording are disabled and unchecked, and audio
+            // is set to libopus.
             chkStreamDelay.Enabled = chkRecordStream.Enabled = !AllowFtl;
             if (!chkRecordStream.Enabled) chkStreamDelay.Checked = chkRecordStream.Checked = false;
             cboAudioCodec.SelectedValue = AllowFtl ? "libopus" : "libw7aac";
+#if BEAM
+            // The channel follows the box: FTL with Opus, or RTMP with AAC and the defaults'
+            // recording file type in place of the "ftl" an FTL start set.
+            Channel.SetRtmpConfig("useFtl", AllowFtl ? "1" : "0");
+            cboAudioCodec.SelectedIndex = cboAudioCodec.Items.IndexOf(Channel.ACodec = AllowFtl ? "libopus" : "libw7aac");
+            if (!AllowFtl) Channel.RecordingFileType = ChannelDefaults2.RecordingFileType;
+#endif
         }
 
         /// <summary>
@@ -635,7 +684,11 @@ namespace BeamFTL
             protected set { base.OpusEnabled = value; }
         }
 
+#if BEAM
+        internal bool AllowFtl => chkFtl.Checked;
+#else
         internal static bool AllowFtl => true;
+#endif
 
         /// <summary>
         /// Channel snapshot taken before the bandwidth test overrides; OnAfterTestBandwidth2
@@ -1013,7 +1066,11 @@ namespace BeamFTL
             // 
             // pictureBox1
             // 
+#if BEAM
+            pictureBox1.Image = global::Beam.Properties.Resources.plugin_properties_logo;
+#else
             pictureBox1.Image = global::BeamFTL.Properties.Resources.plugin_properties_logo;
+#endif
             pictureBox1.Location = new System.Drawing.Point(3, 30);
             pictureBox1.Size = new System.Drawing.Size(62, 62);
             // 

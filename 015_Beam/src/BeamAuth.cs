@@ -27,8 +27,8 @@ namespace Beam
     class BeamAuth : BriviRa.StreamingSdk.StreamAuth
     {
         /// <summary>
-        /// Parses the fixed service URL only on the first read and caches just its host name in
-        /// _apiDomain; later reads return the cached value.
+        /// Parses the service's base address only on the first read and caches just its host name
+        /// in _apiDomain; later reads return the cached value.
         /// </summary>
         public override string ApiDomain
         {
@@ -36,7 +36,7 @@ namespace Beam
             {
                 if (string.IsNullOrEmpty(_apiDomain))
                 {
-                    Uri uri = new Uri("https://mixer.com");
+                    Uri uri = new Uri(Api.BaseUrl);
                     _apiDomain = uri.Host;
                 }
 
@@ -112,7 +112,7 @@ namespace Beam
         /// </summary>
         private bool VerifyCertError(string url, System.Net.HttpWebRequest request, out bool usesFailoverAuth)
         {
-            bool retry = url.StartsWith("https://mixer.com/oauth/token", StringComparison.InvariantCultureIgnoreCase);
+            bool retry = url.StartsWith(Api.BaseUrl + "/oauth/token", StringComparison.InvariantCultureIgnoreCase);
             usesFailoverAuth = retry;
             return !retry;
         }
@@ -120,7 +120,7 @@ namespace Beam
         #region Auth
 
         /// <summary>
-        /// Current tokens: null after Deauthorize, replaced as a whole by refresh or sign-in, and
+        /// Current tokens: empty after Deauthorize, replaced as a whole by refresh or sign-in, and
         /// filled field by field by LoadTokenCredentials.
         /// </summary>
         public AuthToken AccessTokenJson { get; private set; }
@@ -136,6 +136,8 @@ namespace Beam
         /// </summary>
         public override bool CheckRtmp()
         {
+            // A form the host did not load has not restored the stored tokens yet.
+            if (!HasSavedAuthorization && !string.IsNullOrEmpty(Username)) LoadTokenCredentials();
             return HasSavedAuthorization;
         }
 
@@ -340,7 +342,7 @@ namespace Beam
             {
                 // Unauthenticated GET of the public ingest list; the JSON is parsed into
                 // BeamIngest items below.
-                sam = Utils.GenerateHttpWebRequestResponse("https://mixer.com/api/v1/ingests", null, "GET");
+                sam = Utils.GenerateHttpWebRequestResponse(Api.BaseUrl + "/api/v1/ingests", null, "GET");
                 if (!string.IsNullOrEmpty(sam))
                 {
                     var json_test = Utils.FromJson<List<BeamIngest>>(sam);
@@ -446,12 +448,14 @@ namespace Beam
         }
 
         /// <summary>
-        /// Deauthorize clears Username first, so SaveUserData writes null for all four stored
-        /// values.
+        /// Clears the sign-in, then writes null for all four stored values under the user's
+        /// profile key.
         /// </summary>
         internal void DeauthorizeAndSave()
         {
+            var u = Username;
             Deauthorize();
+            Username = u;
             SaveUserData();
             Username = null;
         }
@@ -461,7 +465,7 @@ namespace Beam
         /// </summary>
         internal void Deauthorize()
         {
-            AccessTokenJson = null;
+            AccessTokenJson = new AuthToken();
             Username = null;
             UserId = null;
         }
@@ -498,7 +502,7 @@ namespace Beam
                     }
                 }));
             };
-            using (oAuth2 oauth = new oAuth2("https://mixer.com/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=YOUR_CLIENT_ID&redirect_uri=https://oauth-redirect.example", showcerterror, Parent.GetLocalizedText("msgAPIError")))
+            using (oAuth2 oauth = new oAuth2(Api.BaseUrl + "/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=" + Api.ClientId + "&redirect_uri=https://oauth-redirect.example", showcerterror, Parent.GetLocalizedText("msgAPIError")))
             {
                 // Makes the sign-in dialog topmost when the parent window is topmost, so the
                 // dialog is not hidden behind it.
@@ -553,7 +557,7 @@ namespace Beam
                 if (string.IsNullOrEmpty(channel.streamKey))
                     return false;
                 streamName = string.Format("{0}-{1}", channel.id, channel.streamKey);
-                ShareLink = Channel.Link = string.Format("{0}/{1}", "https://mixer.com", channel.token);
+                ShareLink = Channel.Link = string.Format("{0}/{1}", Api.BaseUrl, channel.token);
 
             }
 
@@ -566,6 +570,8 @@ namespace Beam
         {
             bool result = true;
             bool revokedAccessToken = false;
+            // A stop of an earlier start must not end this start's speed test.
+            streamStopSignaled = false;
 
             // Reloads tokens from the profile first, so base.GetRtmp and the checks below work
             // from the stored sign-in.
@@ -674,7 +680,7 @@ namespace Beam
 
             int connectionPollMs = FtlConnectionPollMs;
 
-            bool statsAvailable = false;
+            bool statsAvailable = false, testStarted = false;
             try
             {
                 // the split.exe backend neither overrides nor enforces everything in the rtmp section.
@@ -703,6 +709,7 @@ namespace Beam
                 XSplit.ControlLibrary.Utils.WriteToDebugView($"Running speed test: sending {channel.MaxBitrate}");
 
                 host.StartBWTest(streamArgs, handleFtlData);
+                testStarted = true;
                 stopWatch.Start();
 
                 // Waits for statistics: with the defaults they are tried at 1000, 2000, 3000 ms
@@ -828,9 +835,9 @@ namespace Beam
             }
             finally
             {
-                // The bandwidth test is stopped only when statistics were obtained, then the
-                // temporary channel values are rolled back.
-                if (statsAvailable)
+                // The bandwidth test is stopped whenever it was started, then the temporary channel
+                // values are rolled back.
+                if (testStarted)
                     host.StopBWTest();
                 channel.MaxBitrate = originalMaxBitrate;
                 channel.ABitRate = originalAudioBitrate;
@@ -1070,7 +1077,7 @@ namespace Beam
         }
         /// <summary>
         /// volatile so the polling loops in SetPeakBitrate see a stop request set from another
-        /// thread; nothing shown resets it to false.
+        /// thread; GetRtmp(StartStreamArgs) resets it to false for each start.
         /// </summary>
         volatile bool streamStopSignaled = false;
     }

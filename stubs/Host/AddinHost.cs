@@ -82,6 +82,24 @@ namespace Host
             return false;
         }
 
+        /// <summary>The host's bandwidth test an add-in runs (the stand-in's: no video is sent).</summary>
+        public BandwidthTest BandwidthTest { get; } = new BandwidthTest();
+
+        public void StartBWTest(StartStreamArgs args, Action<string> statusCallback)
+        {
+            BandwidthTest.Start(args, statusCallback);
+        }
+
+        public void StopBWTest()
+        {
+            BandwidthTest.Stop();
+        }
+
+        public void GetBWStats(ref long lastSendBandwidthBps, ref long lastSendBytesPerSec, ref long destBandwidthBps, ref long avgSendBytesPerSec)
+        {
+            BandwidthTest.GetStats(ref lastSendBandwidthBps, ref lastSendBytesPerSec, ref destBandwidthBps, ref avgSendBytesPerSec);
+        }
+
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
         /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);

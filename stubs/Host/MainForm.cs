@@ -123,7 +123,8 @@ namespace Host
             Broadcast.RunOnWorker(() =>
             {
                 var started = broadcast.Start();
-                BeginInvoke(new Action(() => Started(started)));
+                // A start the user stopped meanwhile has ended already.
+                BeginInvoke(new Action(() => { if (_broadcast == broadcast) Started(started); }));
             });
         }
 

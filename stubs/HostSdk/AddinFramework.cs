@@ -15,8 +15,10 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Resources;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.Xml;
@@ -210,6 +212,11 @@ namespace BriviRa.Quamelix.AddinFramework
         object CallFunction2(string function, params object[] args);
         /// <summary>Whether the host runs its newer bandwidth test.</summary>
         bool UseNewBWTest();
+        /// <summary>Starts the host's bandwidth test of args.Channel; statusCallback gets the connection's and the stream's status texts.</summary>
+        void StartBWTest(StartStreamArgs args, Action<string> statusCallback);
+        void StopBWTest();
+        /// <summary>The running test's rates; a COMException while it has not connected yet.</summary>
+        void GetBWStats(ref long lastSendBandwidthBps, ref long lastSendBytesPerSec, ref long destBandwidthBps, ref long avgSendBytesPerSec);
         /// <summary>A host property ("resolution", "framerate", ...); null when unknown.</summary>
         string GetProperty(string name);
         WeiScore GetWeiScore();
@@ -217,6 +224,55 @@ namespace BriviRa.Quamelix.AddinFramework
         string LocalizationPath { get; }
         string LoadShareServiceData(string key);
         void StoreShareServiceData(string key, string data);
+    }
+
+    /// <summary>
+    /// The host's bandwidth test, its encoder sending to the channel's server; here no video is
+    /// sent. About 300 ms after the start a worker reports "NetConnection.Connect.Success" and
+    /// "NetStream.Publish.Start", or instead the status the setting HOSTSDK_BWTEST_REJECT names
+    /// (e.g. NetStream.Publish.BadName). Once connected, the rates are the setting
+    /// HOSTSDK_BWTEST_KBPS (10000 kbit/s).
+    /// </summary>
+    public class BandwidthTest
+    {
+        private volatile bool _connected;
+        private int _run;
+
+        /// <summary>Started and not stopped.</summary>
+        public bool Running { get; private set; }
+
+        public void Start(StartStreamArgs args, Action<string> statusCallback)
+        {
+            var run = Interlocked.Increment(ref _run);
+            var reject = StaticClass.CheckConfig<string>("HOSTSDK_BWTEST_REJECT", "hostsdk_bwtest_reject", null);
+            _connected = false;
+            Running = true;
+            Trace.WriteLine("Bandwidth test started: " + args.Channel.PreferredRtmpUrl.Split('|')[0]);
+            new Thread(() =>
+            {
+                Thread.Sleep(300);
+                if (run != _run)
+                    return;
+                _connected = string.IsNullOrEmpty(reject);
+                foreach (var status in _connected ? new[] { "NetConnection.Connect.Success", "NetStream.Publish.Start" } : new[] { reject })
+                    statusCallback(status);
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            Interlocked.Increment(ref _run);
+            Running = _connected = false;
+            Trace.WriteLine("Bandwidth test stopped");
+        }
+
+        public void GetStats(ref long lastSendBandwidthBps, ref long lastSendBytesPerSec, ref long destBandwidthBps, ref long avgSendBytesPerSec)
+        {
+            if (!_connected)
+                throw new COMException("The bandwidth test has not connected.");
+            lastSendBandwidthBps = destBandwidthBps = StaticClass.CheckConfig("HOSTSDK_BWTEST_KBPS", "hostsdk_bwtest_kbps", 10000) * 1000L;
+            lastSendBytesPerSec = avgSendBytesPerSec = lastSendBandwidthBps / 8;
+        }
     }
 
     /// <summary>What the host hands a properties form that takes it in its constructor.</summary>
@@ -460,6 +516,12 @@ namespace BriviRa.Quamelix.AddinFramework
 
         /// <summary>The host's version, as the add-ins' user agents give it.</summary>
         public static string CoreAssemblyFileVersion
+        {
+            get { return "1.0.0.0"; }
+        }
+
+        /// <summary>The SDK's version, as the add-ins name it to the servers.</summary>
+        public static string AssemblyFileVersion
         {
             get { return "1.0.0.0"; }
         }

@@ -407,6 +407,12 @@ namespace BriviRa.Quamelix.AddinFramework
         {
         }
 
+        /// <summary>An audio bitrate in kbit/s, whether given in kbit/s or bit/s.</summary>
+        public int GetKbitAudio(int bitrate)
+        {
+            return bitrate > 1000 ? bitrate / 1000 : bitrate;
+        }
+
         /// <summary>Fills the controls and the StreamAuth from Channel, then the channel list when stale.</summary>
         protected internal virtual void SetChannelToUi()
         {
@@ -471,7 +477,8 @@ namespace BriviRa.Quamelix.AddinFramework
                 _cbrmode = "1";
             Channel.CBR = _cbrmode;
             Channel.VCodec = cboCodec1.Text;
-            Channel.ACodec = cboAudioCodec.Text;
+            if (cboAudioCodec.SelectedItem != null)
+                Channel.ACodec = cboAudioCodec.Text;
             Channel.ABitRate = UseKbitAudioRate ? cboAudioBitrate.Text : cboAudioBitrate.Text + "000";
             if (cboAudioFormat.SelectedItem != null)
                 Channel.AudioFormat = cboAudioFormat.Text;

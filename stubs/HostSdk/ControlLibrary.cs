@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
@@ -215,6 +216,22 @@ namespace XSplit.ControlLibrary
             if (TestAnswer != null)
                 return TestAnswer(text);
             return MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
+        }
+
+        /// <summary>
+        /// On the owner's thread; defaultResult is the default button's. The message box cannot rename
+        /// its buttons, so buttonTexts ("cancel=Ignore") is shown under the text.
+        /// </summary>
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, string buttonTexts, MessageBoxIcon icon, DialogResult defaultResult)
+        {
+            if (TestAnswer != null)
+                return TestAnswer(text);
+            var control = owner as Control;
+            if (control != null && control.InvokeRequired)
+                return (DialogResult)control.Invoke(new Func<DialogResult>(() => Show(owner, text, caption, buttons, buttonTexts, icon, defaultResult)));
+            var order = Regex.Matches(buttons.ToString(), "OK|[A-Z][a-z]+").Cast<Match>().Select(m => m.Value).ToList();
+            var defaultButton = (MessageBoxDefaultButton)(Math.Max(0, order.IndexOf(defaultResult.ToString())) * (int)MessageBoxDefaultButton.Button2);
+            return MessageBox.Show(owner, text + Environment.NewLine + Environment.NewLine + "(" + buttonTexts + ")", caption, buttons, icon, defaultButton);
         }
     }
 

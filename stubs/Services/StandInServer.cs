@@ -91,6 +91,7 @@ namespace Services
             Port = port;
             DevicePort = port + 1000;
             var data = AppDomain.CurrentDomain.BaseDirectory;
+            var beam = new BeamSite(Path.Combine(data, "Beam", "accounts.json"));
             _sites = new Dictionary<string, Site>(StringComparer.OrdinalIgnoreCase)
             {
                 { "quabeto", new QuabeToSite(Path.Combine(data, "QuabeTo", "accounts.json")) },
@@ -102,7 +103,8 @@ namespace Services
                 { "livestream", new LivestreamSite(Path.Combine(data, "Livestream", "accounts.json")) },
                 { "zenratec", new ZENRATECDevice(Path.Combine(data, "ZENRATEC", "device.json")) },
                 { "facebook", new FacebookSite(Path.Combine(data, "Facebook", "graph.json")) },
-                { "beam", new BeamSite(Path.Combine(data, "Beam", "accounts.json")) },
+                { "beam", beam },
+                { "mixer", beam },
                 { "youtube", new YouTubeSite(Path.Combine(data, "YouTube", "accounts.json")) }
             };
             _listener.Prefixes.Add(BaseUrl);
