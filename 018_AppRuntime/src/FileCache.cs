@@ -234,11 +234,12 @@ namespace App.Runtime
             }
         }
         /// <summary>
-        /// Watching a key that is already watched makes Dictionary.Add throw. The watcher is
-        /// released after the first event it reports, so each call covers one change.
+        /// Watching a key that is already watched replaces its watcher. The watcher is released
+        /// after the first event it reports, so each call covers one change.
         /// </summary>
         public string Watch(string key)
         {
+            this.StopWatching(key);
             string path = this.GetPath(key);
             FileSystemWatcher watcher = Diagnostics2.X(Path.GetDirectoryName(path), Path.GetFileName(path), delegate(object sender, FileSystemEventArgs e)
             {

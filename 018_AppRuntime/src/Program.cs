@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using XSplit.ControlLibrary;
+using Extensions = XSplit.ControlLibrary.Extensions;
 
 namespace App.Runtime
 {

@@ -29,6 +29,10 @@ namespace App.Runtime
         public event EventHandler HostStarted;
         // fired when xsplit is exiting
         public event EventHandler LoggedOut;
+        event EventHandler ISyncSession.SessionClosed { add { SyncCompleted += value; } remove { SyncCompleted -= value; } }
+        event EventHandler ISyncSession.SendingStarted { add { SessionStarting += value; } remove { SessionStarting -= value; } }
+        event EventHandler ISyncSession.ViewRequested { add { HostStarted += value; } remove { HostStarted -= value; } }
+        event EventHandler ISyncSession.LogSaved { add { LoggedOut += value; } remove { LoggedOut -= value; } }
         // app dir
         private string appDir;
         // exclusion folder

@@ -25,6 +25,23 @@ namespace XSplit.ControlLibrary
         {
             get { return _context ?? (_context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext()); }
         }
+
+        public enum cef_log_severity_t { LOGSEVERITY_DISABLE }
+
+        public enum SetFocusMode { LIE_6 }
+
+        public static bool EnsureCEF3Compatibility { set { } }
+
+        public static SetFocusMode CEFSetFocusMode { set { } }
+
+        /// <summary>Starts the browser engine with its command line: there is none to start here.</summary>
+        public static void InitCefManager(cef_log_severity_t severity, string commandLine)
+        {
+        }
+
+        public static void DisposeCefManager()
+        {
+        }
     }
 
     public class CefForm : Form
@@ -77,6 +94,43 @@ namespace XSplit.ControlLibrary
 
         /// <summary>Resizes the browser surface to the form: nothing to resize here.</summary>
         public void CefResize(int width, int height, bool a, bool b)
+        {
+        }
+    }
+
+    /// <summary>A form that shows one page, whose calls come through ProcessJSCall.</summary>
+    public class BrowserForm : CefForm
+    {
+        public BrowserForm(string pageOrUrl)
+        {
+            _url = pageOrUrl;
+        }
+
+        /// <summary>The page; setting it loads it again.</summary>
+        public string Url
+        {
+            get { return _url; }
+            set
+            {
+                _url = value;
+                Navigate();
+            }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Navigate();
+        }
+
+        /// <summary>Raises an event in the page: recorded as a callback with no payload.</summary>
+        protected void RaiseJSEvent(string name)
+        {
+            ProcessJSCallback(name, null);
+        }
+
+        /// <summary>A page call the form does not handle itself (its name in lower case).</summary>
+        protected virtual void ProcessOtherJSCall(string lowerName, string param)
         {
         }
     }

@@ -287,6 +287,9 @@ namespace XSplit.ControlLibrary.Extensions
     /// <summary>Runs code on a control's UI thread.</summary>
     public static class frmEx
     {
+        /// <summary>The name a program gives its UI thread.</summary>
+        public static string MainThreadName { get; set; }
+
         /// <summary>Posts the action to the control's thread without waiting; there it runs at once.</summary>
         public static void BeginInvokeIfRequired(Control control, Action action)
         {

@@ -1,0 +1,151 @@
+/*
+ * Raises events, writes the program's log (trace output), watches for a file, computes the
+ * endpoint hash and file digests, and starts the external report tool.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+
+namespace App.Runtime
+{
+    internal static class Diagnostics2
+    {
+        /// <summary>Raises the event when it has handlers; args may be null.</summary>
+        internal static void U(EventHandler handler, object sender, EventArgs args)
+        {
+            if (handler != null)
+            {
+                handler(sender, args);
+            }
+        }
+
+        internal static void U<T>(EventHandler<T> handler, object sender, T args) where T : EventArgs
+        {
+            if (handler != null)
+            {
+                handler(sender, args);
+            }
+        }
+
+        /// <summary>Logs a line.</summary>
+        internal static void GQ(string message)
+        {
+            Trace.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff ") + message);
+        }
+
+        /// <summary>Logs an exception.</summary>
+        internal static void YQ(Exception e)
+        {
+            GQ(e.ToString());
+        }
+
+        /// <summary>Logs the path a watch waits for.</summary>
+        internal static void Y(string path)
+        {
+            GQ("Watching " + path);
+        }
+
+        /// <summary>
+        /// Watches dir for a file matching filter being created or changed. The handler gets the
+        /// first event only, once the file can be opened for reading; the watcher then raises no
+        /// more.
+        /// </summary>
+        internal static FileSystemWatcher X(string dir, string filter, FileSystemEventHandler h)
+        {
+            var watcher = new FileSystemWatcher(dir, filter);
+            int fired = 0;
+            FileSystemEventHandler once = delegate(object sender, FileSystemEventArgs e)
+            {
+                if (Interlocked.Exchange(ref fired, 1) == 0)
+                {
+                    watcher.EnableRaisingEvents = false;
+                    WaitUntilReadable(e.FullPath);
+                    h(sender, e);
+                }
+            };
+            watcher.Created += once;
+            watcher.Changed += once;
+            watcher.EnableRaisingEvents = true;
+            return watcher;
+        }
+
+        private static void WaitUntilReadable(string path)
+        {
+            while (true)
+            {
+                try
+                {
+                    using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        return;
+                    }
+                }
+                catch (FileNotFoundException)
+                {
+                    return;
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The user's part of the endpoint hash: the user id and the digest of the stored
+        /// shared-data copy. A missing copy throws.
+        /// </summary>
+        internal static string D(string userId, string sharedDataCopyPath)
+        {
+            return userId + GI(sharedDataCopyPath);
+        }
+
+        /// <summary>The endpoint hash: the digest of a and the email.</summary>
+        internal static string M(string a, string email)
+        {
+            return YI(new MemoryStream(Encoding.UTF8.GetBytes(a + email)));
+        }
+
+        internal static string W(IEnumerable<string> lines)
+        {
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        /// <summary>Starts a program hidden and does not wait for it; a failure is only logged.</summary>
+        internal static void VQ(string program, string args)
+        {
+            try
+            {
+                var info = new ProcessStartInfo(program, args) { UseShellExecute = false, CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden };
+                using (Process.Start(info))
+                {
+                }
+            }
+            catch (Exception e)
+            {
+                YQ(e);
+            }
+        }
+
+        /// <summary>The hex MD5 digest of a file.</summary>
+        internal static string GI(string file)
+        {
+            using (var stream = File.OpenRead(file))
+            {
+                return YI(stream);
+            }
+        }
+
+        internal static string YI(Stream stream)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using App.Runtime;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The log reporter's file cache: the one part that runs here, since everything else reads the
+    /// string table, which stays encoded (see README).
+    /// </summary>
+    public class AppRuntimeTests
+    {
+        [Fact]
+        public void FileCacheStoresAFileAndAWatchedFileOnceWhenItAppears()
+        {
+            var source = Path.GetTempFileName();
+            File.WriteAllText(source, "startup log");
+            var stored = new List<FileOperationEventArgs>();
+            var cache = new FileCache();
+            cache.Stored += (s, e) => { lock (stored) stored.Add(e); };
+
+            var copy = cache.StoreFile(source, "startup");
+            var report = cache.Watch("report");
+            Assert.Equal(report, cache.Watch("report"));
+            File.WriteAllText(report, "tool report");
+
+            Assert.True(cache.WatchersEmpty.WaitOne(10000));
+            Thread.Sleep(1500);
+            Assert.Equal("startup log", File.ReadAllText(copy));
+            Assert.Equal(new[] { "startup", "report" }, stored.Select(e => e.Identifier));
+            Assert.Equal(new[] { copy, report }, stored.Select(e => e.Path));
+            foreach (var file in new[] { source, copy, report })
+                File.Delete(file);
+        }
+    }
+}
