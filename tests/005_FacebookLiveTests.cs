@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Threading;
+using System.Web;
+using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using BriviRa.Quamelix.AddinFramework;
 using FacebookLive;
@@ -15,6 +19,7 @@ namespace Tests
     public class FacebookLiveTests : TestSupport
     {
         private const string AnnaToken = "fb-user-1001-7c1e92a4";
+        private const string ChoirToken = "fb-page-2003-5b8e4d31";
         private readonly AddinHost host;
 
         public FacebookLiveTests()
@@ -26,8 +31,9 @@ namespace Tests
 
         public override void Dispose()
         {
-            StandIn.Post("_admin/facebook/signed-in?user=1001");
-            StandIn.Post("_admin/facebook/permissions?user=1001&permission=publish_pages&status=granted");
+            StandIn.Post("_admin/facebook/reset");
+            UseRtmps(false);
+            Environment.SetEnvironmentVariable("FBLIVEADBREAKCOUNTDOWN", null);
             base.Dispose();
         }
 
@@ -80,10 +86,388 @@ namespace Tests
             Get<ComboBox>(form, "cboStreamChannel").SelectedIndex = PostAs(form).IndexOf(postAs);
         }
 
+        /// <summary>The ids of the target's live videos at the stand-in.</summary>
+        private static IEnumerable<string> VideoIds(string target, string token)
+        {
+            using (var client = new WebClient())
+                return ((System.Collections.ArrayList)Json(client.DownloadString(StandIn.Server.BaseUrl + "facebook/graph/v2.8/" + target + "/live_videos?access_token=" + token))["data"]).Cast<Dictionary<string, object>>().Select(v => (string)v["id"]).ToList();
+        }
+
         private static string LiveVideosOfAnna()
         {
             using (var client = new WebClient())
                 return client.DownloadString(StandIn.Server.BaseUrl + "facebook/graph/v2.8/1001/live_videos?access_token=" + AnnaToken);
+        }
+
+        /// <summary>A channel posting as the page Old Town Choir, added through the host.</summary>
+        private Channel ChoirChannel()
+        {
+            Assert.True(AddChannel(form => Choose(form, PostOnEnum.PAGE_WALL, "Old Town Choir")));
+            return host.Channels.Single().Channel;
+        }
+
+        private static Dictionary<string, object> Json(string text)
+        {
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(text);
+        }
+
+        /// <summary>A live video made at the stand-in on the target with the token and the form's fields; its id.</summary>
+        private static string NewVideo(string token, string target, string form)
+        {
+            using (var client = new WebClient())
+                return (string)Json(client.UploadString(StandIn.Server.BaseUrl + "facebook/graph/v2.8/" + target + "/live_videos", "access_token=" + token + "&" + form))["id"];
+        }
+
+        /// <summary>The stand-in's record of a live video, after it has set what set gives (status, live_views, ...).</summary>
+        private static Dictionary<string, object> AtSite(string id, string set = null)
+        {
+            using (var client = new WebClient())
+            {
+                var url = StandIn.Server.BaseUrl + "_admin/facebook/live_video?id=" + id + (set == null ? "" : "&" + set);
+                return Json(set == null ? client.DownloadString(url) : client.UploadString(url, ""));
+            }
+        }
+
+        /// <summary>Starts the channel in the host; page acts on the pre-broadcast dialog.</summary>
+        private Broadcast Start(Channel channel, Action<StreamPopup> page)
+        {
+            var broadcast = new Broadcast(host.CreateForm(typeof(FacebookLiveProps), channel), channel);
+            WhenShown(page);
+            broadcast.Start();
+            return broadcast;
+        }
+
+        /// <summary>A start on a new live video with the title.</summary>
+        private Broadcast StartNew(Channel channel, string title, string more = "")
+        {
+            var broadcast = Start(channel, popup => popup.SimulateJSCall("start-broadcast", "", "title=" + title + "&privacy=EVERYONE&restriction=false" + more));
+            Assert.Null(broadcast.Error);
+            return broadcast;
+        }
+
+        private static string VideoId(Broadcast broadcast)
+        {
+            return broadcast.Args.StreamName.Split('?')[0];
+        }
+
+        /// <summary>The payload of the last callback of that name the page received.</summary>
+        private static string Callback(StreamPopup popup, string name)
+        {
+            return popup.Callbacks.Last(c => c.Key == name).Value;
+        }
+
+        private static Dictionary<string, object> Map(object value)
+        {
+            return (Dictionary<string, object>)value;
+        }
+
+        /// <summary>One poll of the broadcast's monitor, as the host's timer runs it; true when it stops the broadcast.</summary>
+        private static bool Poll(Broadcast broadcast)
+        {
+            Get<Action>(broadcast.Monitor, "_fetchChannelMetrics")();
+            bool stop;
+            broadcast.Monitor.CheckStreamStatus(out stop);
+            return stop;
+        }
+
+        private static void UseRtmps(bool rtmps)
+        {
+            Environment.SetEnvironmentVariable("FBUSERTMPS", rtmps ? "true" : null);
+            typeof(FacebookLiveProps).Assembly.GetType("FacebookLive.FacebookLiveAuth").GetField("useRtmps", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Picks the file in the next file dialog shown.</summary>
+        private static void WhenFileDialogShown(string file)
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Open");
+                if (dialog == null)
+                    return;
+                Application.Idle -= idle;
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            };
+            Application.Idle += idle;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        [Theory]
+        [InlineData(false, "rtmp://127.0.0.1/rtmp/")]
+        [InlineData(true, "rtmps://127.0.0.1:443/rtmp/")]
+        public void StartShowsTheTargetsVideosAndStreamsToANewLiveVideo(bool rtmps, string server)
+        {
+            UseRtmps(rtmps);
+            var channel = ChoirChannel();
+            var scheduled = NewVideo(ChoirToken, "2003", "title=Choir+rehearsal&status=SCHEDULED_UNPUBLISHED&planned_start_time=" + DateTimeOffset.UtcNow.AddDays(2).ToUnixTimeSeconds());
+            var continuous = NewVideo(ChoirToken, "2003", "title=Choir+cam&stream_type=AMBIENT&status=LIVE_NOW");
+            AtSite(continuous, "status=LIVE");
+            Dictionary<string, object> shown = null;
+
+            var broadcast = Start(channel, popup =>
+            {
+                shown = Json(Callback(popup, "show-prestream-dialog"));
+                popup.SimulateJSCall("start-broadcast", "", "title=Evening+concert&description=Carols&privacy=EVERYONE&restriction=false");
+            });
+
+            Assert.Null(broadcast.Error);
+            Assert.EndsWith(" - Choir rehearsal", Uri.UnescapeDataString((string)Map(shown["savedScheduledLive"])[scheduled]));
+            Assert.EndsWith(" - Choir cam", Uri.UnescapeDataString((string)Map(shown["livesupportObj"])[continuous]));
+            var id = VideoId(broadcast);
+            Assert.Equal(new[] { server, "https://www.facebook.com/2003/videos/" + id + "/" }, new[] { broadcast.Args.RtmpUrl, broadcast.Args.ShareLink });
+            Assert.Equal(new object[] { "Evening concert", "Carols", "LIVE_NOW" }, new[] { AtSite(id)["title"], AtSite(id)["description"], AtSite(id)["status"] });
+        }
+
+        [Fact]
+        public void StartOnAScheduledVideoUpdatesItAndStreamsToIt()
+        {
+            frmMessageBox.TestAnswer = text =>
+            {
+                Messages.Add(text);
+                return DialogResult.Yes;
+            };
+            var channel = ChoirChannel();
+            var scheduled = NewVideo(ChoirToken, "2003", "title=Choir+rehearsal&status=SCHEDULED_UNPUBLISHED&planned_start_time=" + DateTimeOffset.UtcNow.AddDays(2).ToUnixTimeSeconds());
+
+            var broadcast = Start(channel, popup =>
+            {
+                popup.SimulateJSCall("get-facebook-live-details", "", "value=" + scheduled);
+                popup.SimulateJSCall("start-broadcast", "", "id=" + scheduled + "&date=&status=live&title=Rehearsal+live&description=Warm-up&privacy=EVERYONE&checkin=110455555555555&tags=6003139266461&restriction=false");
+            });
+
+            Assert.Null(broadcast.Error);
+            Assert.Equal(scheduled, VideoId(broadcast));
+            Assert.Equal(new[] { string.Format(new FacebookLiveProps().GetLocalizedText("msgStartScheduledLiveAnyway"), "1 d 23 h 59 min") }, Messages);
+            var video = AtSite(scheduled);
+            Assert.Equal(new object[] { "Rehearsal live", "Warm-up", "110455555555555", "6003139266461", "SELF", "LIVE_NOW" },
+                new[] { video["title"], video["description"], video["place"], ((System.Collections.ArrayList)video["content_tags"])[0], video["privacy"], video["status"] });
+        }
+
+        [Theory]
+        [InlineData(false, "The live video was saved on Facebook.")]
+        [InlineData(true, "The live video was updated on Facebook.")]
+        public void SaveSchedulesAVideoWithTheUploadedImageWithoutStreaming(bool existing, string message)
+        {
+            var channel = ChoirChannel();
+            var id = existing ? NewVideo(ChoirToken, "2003", "title=Draft&status=SCHEDULED_UNPUBLISHED&planned_start_time=1900000000") : "";
+            var image = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+                bitmap.Save(image);
+
+            var broadcast = Start(channel, popup =>
+            {
+                WhenFileDialogShown(image);
+                popup.SimulateJSCall("upload-image-clicked", "", "");
+                popup.SimulateJSCall("save-broadcast", "", "id=" + id + "&title=Spring+concert&privacy=EVERYONE&type=scheduled&date=2030-04-06&time=19:30&restriction=false");
+            });
+            File.Delete(image);
+
+            Assert.True(broadcast.Args.Cancel);
+            Assert.Null(broadcast.Error);
+            Assert.Equal(new[] { message }, Messages);
+            var video = AtSite(existing ? id : VideoIds("2003", ChoirToken).Single());
+            Assert.Equal(new object[] { "Spring concert", "SCHEDULED_UNPUBLISHED", new DateTimeOffset(new DateTime(2030, 4, 6, 19, 30, 0)).ToUnixTimeSeconds(), "image/png" },
+                new[] { video["title"], video["status"], Convert.ToInt64(video["planned_start_time"]), Map(video["image"])["content_type"] });
+        }
+
+        [Fact]
+        public void ClosingTheDialogCancelsTheStart()
+        {
+            var channel = ChoirChannel();
+
+            var broadcast = Start(channel, popup => popup.SimulateJSCall("close-dialog", "", ""));
+
+            Assert.True(broadcast.Args.Cancel);
+            Assert.Null(broadcast.Error);
+            Assert.Empty(VideoIds("2003", ChoirToken));
+        }
+
+        [Theory]
+        [InlineData("status=VOD")]
+        [InlineData("seconds_left=0")]
+        [InlineData(null)]
+        public void WhileLiveTheMonitorShowsViewersAndSecondsLeftAndStopsWhenTheVideoIsNoLongerLive(string end)
+        {
+            var broadcast = StartNew(ChoirChannel(), "Evening+concert");
+            var id = VideoId(broadcast);
+            AtSite(id, "status=LIVE&live_views=42&seconds_left=600");
+
+            Assert.False(Poll(broadcast));
+            Assert.Equal(new[] { 42, 42 }, new[] { broadcast.Monitor.Viewers, broadcast.Monitor.MaxViewers });
+            Assert.Matches("^(600|599) s left$", broadcast.Monitor.Properties.GetStringProperty("PropSecondsLeft"));
+
+            if (end != null)
+                AtSite(id, end);
+            else
+                using (var client = new WebClient())
+                    client.UploadString(StandIn.Server.BaseUrl + "facebook/graph/v2.8/" + id + "?access_token=" + ChoirToken, "DELETE", "");
+            Assert.True(Poll(broadcast));
+        }
+
+        /// <summary>The Old Town Choir broadcast, live at the stand-in with these viewers and seconds left, after a poll of its monitor.</summary>
+        private Broadcast LiveChoirBroadcast(string atSite)
+        {
+            Environment.SetEnvironmentVariable("FBLIVEADBREAKCOUNTDOWN", "1000");
+            var broadcast = StartNew(ChoirChannel(), "Evening+concert");
+            AtSite(VideoId(broadcast), "status=LIVE&" + atSite);
+            Poll(broadcast);
+            return broadcast;
+        }
+
+        private static string AdStatus(Broadcast broadcast)
+        {
+            return broadcast.Monitor.Properties.GetStringProperty("PropAdsStatus");
+        }
+
+        [Fact]
+        public void TheAdCommandPreparesCountsDownAndPostsTheAdBreak()
+        {
+            var broadcast = LiveChoirBroadcast("live_views=500&seconds_left=14000");
+            Assert.Equal("Ad break ready.", AdStatus(broadcast));
+
+            broadcast.ShowAds();
+            WaitFor(() => AdStatus(broadcast) == "Ad break prepared.");
+            broadcast.ShowAds();
+            Assert.Equal("The ad break starts in 1 s.", AdStatus(broadcast));
+            WaitFor(() => AdStatus(broadcast).StartsWith("Ad break playing"));
+
+            var adBreak = Map(((System.Collections.ArrayList)AtSite(VideoId(broadcast))["ad_breaks"])[0]);
+            Assert.Equal("True", adBreak["encoder_drops_live_stream"]);
+            Assert.InRange(int.Parse((string)adBreak["time_offset"]), 1, 60000);
+            Assert.True(broadcast.Paused);
+            broadcast.Stop();
+        }
+
+        [Fact]
+        public void AnAdCommandWhilePreparingGoesBackToReadyWithThePollIntervalInSeconds()
+        {
+            var broadcast = LiveChoirBroadcast("live_views=500&seconds_left=14000");
+
+            broadcast.ShowAds();
+            broadcast.ShowAds();
+
+            Assert.StartsWith("Ad break ready", AdStatus(broadcast));
+            Assert.Equal(15, broadcast.Monitor.Properties.GetIntegerProperty("PropAdsStatusCountdown"));
+            broadcast.Stop();
+        }
+
+        [Theory]
+        [InlineData("live_views=10&seconds_left=14000", "an ad break needs at least 300 viewers.")]
+        [InlineData("live_views=500&seconds_left=14350", "the first ad break is allowed 240 s after the start.")]
+        [InlineData("live_views=500&seconds_left=14000&violations=true", "ad breaks are blocked because of policy violations. See https://www.facebook.com/live/ad-breaks/guide.")]
+        public void AVideoNotEligibleForAnAdBreakShowsTheReason(string atSite, string reason)
+        {
+            var broadcast = LiveChoirBroadcast(atSite);
+
+            broadcast.ShowAds();
+
+            Assert.Equal("No ad break: Facebook Live - Old Town Choir: " + reason, host.LastNotice);
+            Assert.Empty((System.Collections.ArrayList)AtSite(VideoId(broadcast))["ad_breaks"]);
+            broadcast.Stop();
+        }
+
+        [Theory]
+        [InlineData(false, DialogResult.None, "VOD")]
+        [InlineData(true, DialogResult.Yes, "VOD")]
+        [InlineData(true, DialogResult.No, "LIVE")]
+        public void StopEndsTheLiveVideoAskingFirstForAContinuousOne(bool continuous, DialogResult answer, string status)
+        {
+            frmMessageBox.TestAnswer = text =>
+            {
+                Messages.Add(text);
+                return answer;
+            };
+            var broadcast = StartNew(ChoirChannel(), "Evening+concert", continuous ? "&livesupport=true" : "");
+            AtSite(VideoId(broadcast), "status=LIVE");
+
+            broadcast.Stop();
+
+            Assert.Equal(status, AtSite(VideoId(broadcast))["status"]);
+            Assert.Equal(continuous ? new[] { "This continuous live video is still live on Facebook. End it there too?" } : new string[0], Messages);
+        }
+
+        [Fact]
+        public void ManageListsSavesAndDeletesScheduledVideosWithoutStreaming()
+        {
+            frmMessageBox.TestAnswer = text =>
+            {
+                Messages.Add(text);
+                return DialogResult.Yes;
+            };
+            Assert.True(AddChannel());
+            var rehearsal = NewVideo(AnnaToken, "1001", "title=Rehearsal&status=SCHEDULED_UNPUBLISHED&planned_start_time=1900000000");
+            var party = NewVideo(AnnaToken, "1001", "title=Party&status=SCHEDULED_UNPUBLISHED&planned_start_time=1900003600");
+            StreamPopup manage = null;
+            Dictionary<string, object> shown = null, saved = null;
+
+            using (var form = Open(host.Channels.Single().Channel))
+            {
+                WhenShown<StreamPopup>(popup =>
+                {
+                    manage = popup;
+                    shown = Json(Callback(popup, "show-prestream-dialog"));
+                    popup.SimulateJSCall("save-broadcast", "", "title=Spring+concert&privacy=EVERYONE&type=scheduled&date=2030-04-06&time=19:30&restriction=false");
+                    saved = Json(Callback(popup, "set-facebook-live-details"));
+                    popup.SimulateJSCall("get-facebook-live-details", "", "value=" + rehearsal);
+                    popup.SimulateJSCall("delete-saved-live", "", "value=" + party);
+                    popup.SimulateJSCall("close-dialog", "", "");
+                });
+                Click(form, "btnManageScheduledLiveVideos");
+            }
+
+            Assert.Equal(new[] { rehearsal, party }, Map(shown["savedScheduledLive"]).Keys);
+            Assert.Equal(new[] { "The live video was saved on Facebook.", "Delete this live video from Facebook?" }, Messages);
+            Assert.Equal("value=" + party, Callback(manage, "delete-saved-live-callback"));
+            Assert.Equal(new[] { rehearsal, (string)saved["id"] }, VideoIds("1001", AnnaToken));
+            Assert.Equal(new[] { rehearsal, (string)saved["id"] }, Get<List<LiveVideo>>(manage, "_liveVideos").Select(v => v.id));
+            Assert.Equal("SCHEDULED_UNPUBLISHED", AtSite((string)saved["id"])["status"]);
+        }
+
+        [Theory]
+        [InlineData("country-lookup", "q=den&values=", "{\"value\":{\"DK\":\"Denmark\",\"SE\":\"Sweden\"}}")]
+        [InlineData("country-lookup", "q=den&values=DK", "{\"value\":{\"SE\":\"Sweden\"}}")]
+        [InlineData("content-lookup", "q=in&values=6003384248805", "{\"value\":{\"6003107902433\":\"Baking\",\"6003348604581\":\"Gardening\"}}")]
+        [InlineData("place-lookup", "q=stockholm", "{\"value\":{\"110412345678901\":\"Stockholm City Hall\",\"110498765432109\":\"Stockholm Old Town\"}}")]
+        public void LookupsAnswerFromTheStandIn(string method, string param, string answer)
+        {
+            string callback = null;
+
+            Start(ChoirChannel(), popup =>
+            {
+                popup.SimulateJSCall(method, "", param);
+                callback = Callback(popup, method + "-callback");
+                popup.SimulateJSCall("close-dialog", "", "");
+            });
+
+            Assert.Equal(answer, callback);
+        }
+
+        [Fact]
+        public void StoredTagAndPlaceIdsResolveToNamesAndAnUnknownIdToNothing()
+        {
+            var channel = ChoirChannel();
+            using (var form = new FacebookLiveProps { Host = host })
+            {
+                form.SetProfileData(form.ServiceId + "1001", "fblive_content_tags", "6003139266461,123456");
+                form.SetProfileData(form.ServiceId + "1001", "fblive_place", "110455555555555");
+            }
+            Dictionary<string, object> shown = null;
+
+            Start(channel, popup =>
+            {
+                shown = Json(Callback(popup, "show-prestream-dialog"));
+                popup.SimulateJSCall("close-dialog", "", "");
+            });
+
+            Assert.Equal(new object[] { "Choir" }, Map(shown["tagsObj"]).Values);
+            Assert.Equal(new object[] { "Uppsala Cathedral" }, Map(shown["checkinObj"]).Values);
         }
 
         [Fact]

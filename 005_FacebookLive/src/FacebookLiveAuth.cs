@@ -135,6 +135,8 @@ namespace FacebookLive
         /// </summary>
         public override bool CheckRtmp()
         {
+            // A form the host did not load has not restored the stored token yet.
+            if (!HasSavedAuthorization && !string.IsNullOrEmpty(Username)) LoadTokenCredentials();
             return HasSavedAuthorization;
         }
 
@@ -1070,6 +1072,7 @@ namespace FacebookLive
                 }
                 else
                 {
+                    liveVideo = GetLiveVideo(r2.id, false);
                     // Saving without starting cancels a prestream start. The updated video then
                     // replaces the cached entry with the same id, or is appended, so the next
                     // dialog shows the new values without fetching.
@@ -1377,10 +1380,10 @@ namespace FacebookLive
 			try
 			{
 				// The video is fetched fresh, and the end request is sent only when the status is
-				// exactly LIVE. It always uses the user's own token.
+				// exactly LIVE. It uses the token that made the video.
 				liveVideo = GetLiveVideo(LiveVideoId, true);
 				if (liveVideo != null && liveVideo.status == "LIVE")
-                    Api.UpdateFacebookObject(AccessTokenJson.access_token, LiveVideoId, "&end_live_video=true");
+                    Api.UpdateFacebookObject(LiveVideoToken, LiveVideoId, "&end_live_video=true");
 			}
 			catch (Exception ex)
 			{
@@ -1512,7 +1515,7 @@ namespace FacebookLive
 
 		/// <summary>
 		/// Returns the held liveVideo when it has this id and forceGet is false. Otherwise the API
-		/// is asked. On failure the inner exceptions are searched for the first WebException:
+		/// is asked, with the token that made the current video (the user's before any). On failure the inner exceptions are searched for the first WebException:
 		/// Pending, Success or Timeout return the held object, which can be stale or have another
 		/// id, and anything else returns null. The held field is not updated here.
 		/// </summary>
@@ -1522,7 +1525,7 @@ namespace FacebookLive
 			{
 				try
 				{
-					return Api.GetLiveVideo(AccessTokenJson.access_token, id);
+					return Api.GetLiveVideo(LiveVideoToken ?? AccessTokenJson.access_token, id);
 				}
 				catch (Exception we)
 				{
@@ -2044,7 +2047,7 @@ namespace FacebookLive
                                 abortAdProcess = true;
 
                                 AdStatus = AdBreakStatus.READY;
-                                length = (ushort)monitor.Interval;
+                                length = (ushort)(monitor.Interval / 1000);
                                 monitor.Properties.SetIntegerProperty("PropAdsStatusCountdown", length);
                                 monitor.Properties.SetDateTimeProperty("PropAdsStatusStartTime", DateTime.UtcNow);
                                 monitor.SetProperty<string>("PropAdsStatus", string.Format(Parent.GetLocalizedText("msgAdBreakReady"), AdBreakHotkeyString));
@@ -2157,7 +2160,7 @@ namespace FacebookLive
                                 abortAdProcess = true;
 
                                 AdStatus = AdBreakStatus.PREPARED;
-                                length = (ushort)monitor.Interval;
+                                length = (ushort)(monitor.Interval / 1000);
                                 monitor.Properties.SetIntegerProperty("PropAdsStatusCountdown", length);
                                 monitor.Properties.SetDateTimeProperty("PropAdsStatusStartTime", DateTime.UtcNow);
                                 monitor.SetProperty<string>("PropAdsStatus", String.IsNullOrEmpty(AdBreakHotkeyString) ? Parent.GetLocalizedText("msgAdBreakPreparedNoHotkey") : string.Format(Parent.GetLocalizedText("msgAdBreakPrepared"), AdBreakHotkeyString));

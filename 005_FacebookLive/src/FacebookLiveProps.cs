@@ -914,19 +914,19 @@ namespace FacebookLive
 
         void OnFetchChannelMetrics()
         {
-            int viewers = 0, maxViewers = 0;
-            string status = null, vodId = null;
+            int viewers = 0, secondsLeft = 0;
+            string status = null, adBreakStatus = null;
 
             // Counts are pushed to the monitor only when the fetch succeeds and the video is live,
             // stopped, processing or a VOD. A failed fetch marks the stream as stopped and the
             // monitor stops polling.
-            bool retVal = oauth.UpdateMonitor(out viewers, out maxViewers, out status, out vodId);
+            bool retVal = oauth.UpdateMonitor(out viewers, out secondsLeft, out status, out adBreakStatus);
 
             if (retVal)
             {
                 if (!string.IsNullOrEmpty(status) && (status.Equals("LIVE") || status.Equals("LIVE_STOPPED") || status.Equals("PROCESSING") || status.Equals("VOD")))
                 {
-                    monitor.UpdateMonitor(viewers, maxViewers);
+                    monitor.UpdateMonitor(viewers, secondsLeft);
                 }
             }
             else

@@ -539,8 +539,8 @@ namespace FacebookLive
                         // A null planned start is written as 0 in the returned query string.
                         this.returnParams = param + string.Format("&planned_start_time={0}", _pbparams.planned_start_time ?? 0);
 
-                        // The copy receives the image and saveLiveVideo, so _pbparams itself never
-                        // holds them.
+                        // The copy receives the image and saveLiveVideo; in prestream mode, where the
+                        // caller posts _pbparams itself, _pbparams gets them too.
                         PreBroadcastParams pbparams = _pbparams.Clone() as PreBroadcastParams;
 
                         pbparams.customProfileImage = customProfileImage == null ? null : new MultipartFormPost.FileParameter(BriviRa.Quamelix.AddinFramework.Utils.ImageToBytes(customProfileImage), imageFilename, imageMimeType);
@@ -635,6 +635,8 @@ namespace FacebookLive
                         {
                             // Prestream mode closes with OK without posting. The caller reads the
                             // updated _pbparams and returnParams.
+                            _pbparams.customProfileImage = pbparams.customProfileImage;
+                            _pbparams.saveLiveVideo = true;
                             DialogResult = System.Windows.Forms.DialogResult.OK;
                             frmEx.BeginInvokeIfRequired(this, this.Close);
                         }
@@ -897,9 +899,9 @@ namespace FacebookLive
                         // Leaves the method without any callback when no id is given.
                         if (string.IsNullOrEmpty(proceed.idForDeletion)) return;
 
-                        // An existing selectedLive is used first. Only when nothing is selected is
-                        // the list searched, and the video found becomes selectedLive.
-                        LiveVideo live = _liveVideos != null ? (selectedLive ?? (selectedLive = _liveVideos.Find(v => v.id == proceed.idForDeletion))) : null;
+                        // The video to delete is looked up in the list by its id and becomes
+                        // selectedLive.
+                        LiveVideo live = _liveVideos != null ? (selectedLive = _liveVideos.Find(v => v.id == proceed.idForDeletion)) : null;
                         if (live != null)
                         {
                             bool delete = false;

@@ -63,6 +63,12 @@ namespace Host
         /// <summary>The social sign-in token an add-in handed over ("setsocialtoken").</summary>
         public string SocialToken { get; private set; }
 
+        /// <summary>The broadcast running (one at a time), set by the broadcast itself.</summary>
+        public Broadcast Broadcast { get; set; }
+        /// <summary>False between an add-in's "disable-mainmenu" and its "enable-mainmenu".</summary>
+        public bool MainMenuEnabled { get; private set; } = true;
+        public event Action MainMenuChanged;
+
         public void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_dataPath)));
@@ -86,7 +92,8 @@ namespace Host
         /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
         /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);
         /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
-        /// else none; no social sign-in tokens.
+        /// else none; no social sign-in tokens; "isstreaming" and, for the channel being broadcast,
+        /// "broadcaster:streamtime:channel" (100 ns ticks since the start).
         /// </summary>
         public string GetProperty(string name)
         {
@@ -98,7 +105,11 @@ namespace Host
                     return _framerate;
                 case "sociallogintokens":
                     return "";
+                case "isstreaming":
+                    return (Broadcast != null).ToString();
             }
+            if (name.StartsWith("broadcaster:streamtime:", StringComparison.OrdinalIgnoreCase))
+                return Broadcast != null && Broadcast.Channel.Name == name.Substring(23) ? (DateTime.UtcNow - Broadcast.Started).Ticks.ToString(CultureInfo.InvariantCulture) : null;
             if (name.StartsWith("resolution:maxallowed(", StringComparison.OrdinalIgnoreCase))
                 return StaticClass.CheckConfig<string>("HOSTSDK_MAXALLOWED_RESOLUTION", "maxallowedresolution", null);
             return null;
@@ -108,7 +119,9 @@ namespace Host
         /// The host's functions: its main window (or a hidden owner) and the window's bounds (the
         /// mixer's area too), no game, no language file for pages, no hot keys; a social token is
         /// kept; "setresolution" ("w,h") and "setframerate" set the mixer's; "showgrowlnotice"
-        /// (message, title, icon) shows a notice. Unknown names give null.
+        /// (message, title, icon) shows a notice; "togglepausestream" (channel) pauses or resumes
+        /// the channel's broadcast and tells whether it is paused now; "disable-mainmenu" and
+        /// "enable-mainmenu" switch the main window's commands. Unknown names give null.
         /// </summary>
         public object CallFunction2(string function, params object[] args)
         {
@@ -136,6 +149,14 @@ namespace Host
                     LastNotice = args[1] + ": " + args[0];
                     if (NoticeShown != null)
                         NoticeShown(LastNotice);
+                    break;
+                case "togglepausestream":
+                    return Broadcast != null && Broadcast.Channel.Name == (string)args[0] && Broadcast.TogglePause();
+                case "disable-mainmenu":
+                case "enable-mainmenu":
+                    MainMenuEnabled = function.ToLowerInvariant() == "enable-mainmenu";
+                    if (MainMenuChanged != null)
+                        MainMenuChanged();
                     break;
             }
             return null;

@@ -1,6 +1,7 @@
 /*
  * STAND-IN for the host program's broadcast (see README): runs an add-in's side of a stream start
- * and stop (RTMP target, best location, viewer monitor). No video is encoded or sent.
+ * and stop (RTMP target, best location, viewer monitor, ad command). No video is encoded or sent,
+ * so pausing it only sets a flag.
  */
 using System;
 using System.Collections.Generic;
@@ -24,6 +25,10 @@ namespace Host
 
         public StartStreamArgs Args { get; private set; }
         public StreamMonitor Monitor { get; private set; }
+        public Channel Channel { get { return _channel; } }
+        /// <summary>When the broadcast started (UTC).</summary>
+        public DateTime Started { get; private set; }
+        public bool Paused { get; private set; }
         /// <summary>Why the start failed, for the user; null when there is nothing to show.</summary>
         public string Error { get; private set; }
         /// <summary>Called on the monitor's thread after each poll.</summary>
@@ -82,6 +87,10 @@ namespace Host
                 return Failed(ex);
             }
 
+            Started = DateTime.UtcNow;
+            var host = _form.Host as AddinHost;
+            if (host != null)
+                host.Broadcast = this;
             Monitor = _form.CreateStreamMonitor(_channel.Name) as StreamMonitor;
             if (Monitor != null)
                 Monitor.Start(stopStream =>
@@ -110,7 +119,23 @@ namespace Host
             _auth.OnBeforeStreamStop(Args);
             if (Monitor != null)
                 Monitor.Stop();
+            var host = _form.Host as AddinHost;
+            if (host != null && host.Broadcast == this)
+                host.Broadcast = null;
             _auth.OnAfterStreamStop(Args);
+        }
+
+        /// <summary>Pauses or resumes the stream; true when it is paused now.</summary>
+        public bool TogglePause()
+        {
+            return Paused = !Paused;
+        }
+
+        /// <summary>The host's ad command for the form that offers ads (SupportsAds): an ad of 30 s.</summary>
+        public bool ShowAds()
+        {
+            ushort length = 30;
+            return _auth.ShowAds(_channel, ref length, Monitor);
         }
     }
 }

@@ -1,8 +1,8 @@
 /*
  * STAND-IN for the host program's main window (see README): the channel list, add/edit/delete
  * through the add-ins' properties forms, Start/Stop of a broadcast with its RTMP target, share
- * link and viewer count, the mixer's size and the add-ins' notices, and the announce window of
- * add-ins that offer one.
+ * link, viewer count and the monitor's status texts, the ad command of add-ins that offer ads,
+ * the mixer's size and the add-ins' notices, and the announce window of add-ins that offer one.
  */
 using System;
 using System.Collections.Generic;
@@ -21,9 +21,10 @@ namespace Host
         private ChannelProps _broadcastForm;
 
         private ListBox lstChannels;
-        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce;
+        private Button btnAdd, btnEdit, btnDelete, btnStart, btnStop, btnAnnounce, btnAds;
         private ContextMenuStrip mnuAddins;
-        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblMixer, lblNotice;
+        private Label lblStatus, lblRtmpUrl, lblStreamName, lblShareLink, lblViewers, lblMonitor, lblMixer, lblNotice;
+        private Timer tmrMonitor;
 
         public MainForm(AddinHost host, List<Type> addins)
         {
@@ -33,6 +34,7 @@ namespace Host
             InitializeComponent();
             host.MainWindow = this;
             host.NoticeShown += text => BeginInvoke(new Action(() => lblNotice.Text = "Notice: " + text));
+            host.MainMenuChanged += () => BeginInvoke(new Action(UpdateButtons));
             foreach (var addin in addins)
             {
                 var type = addin;
@@ -66,13 +68,16 @@ namespace Host
             UpdateButtons();
         }
 
+        /// <summary>The commands that apply now; none while an add-in has disabled the main menu.</summary>
         private void UpdateButtons()
         {
             var live = _broadcast != null;
-            btnAdd.Enabled = !live;
-            btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = !live && Selected != null;
-            btnStop.Enabled = live;
-            btnAnnounce.Enabled = Selected != null && typeof(SocialChannel1).IsAssignableFrom(AddinOf(Selected));
+            var menu = _host.MainMenuEnabled;
+            btnAdd.Enabled = menu && !live;
+            btnEdit.Enabled = btnDelete.Enabled = btnStart.Enabled = menu && !live && Selected != null;
+            btnStop.Enabled = menu && live;
+            btnAnnounce.Enabled = menu && Selected != null && typeof(SocialChannel1).IsAssignableFrom(AddinOf(Selected));
+            btnAds.Enabled = menu && live && _broadcast.Monitor != null && _broadcastForm.SupportsAds;
         }
 
         private void AddChannel(Type addin)
@@ -144,13 +149,46 @@ namespace Host
             lblStreamName.Text = "Stream name: " + args.StreamName;
             lblShareLink.Text = "Share link: " + (args.ShareLink ?? "");
             ShowViewers();
+            UpdateButtons();
+            tmrMonitor.Start();
         }
 
+        /// <summary>
+        /// The viewer counts, and the monitor's status texts (its ad-break status first, with the
+        /// seconds left of its countdown) and whether the stream is paused.
+        /// </summary>
         private void ShowViewers()
         {
             var monitor = _broadcast != null ? _broadcast.Monitor : null;
             lblViewers.Text = monitor == null || !monitor.SupportViewerCount ? "Viewers: -"
                 : string.Format("Viewers: {0} (peak {1}, total {2})", monitor.Viewers, monitor.MaxViewers, monitor.TotalViewers);
+            lblMonitor.Text = "";
+            if (monitor == null)
+                return;
+            var properties = monitor.Properties;
+            var texts = new List<string>();
+            try
+            {
+                texts.AddRange(properties.StringProperties.OrderBy(p => p.Key != "PropAdsStatus").Select(p => p.Value).Where(t => t != ""));
+                DateTime start;
+                var left = properties.DateTimeProperties.TryGetValue("PropAdsStatusStartTime", out start) ? properties.GetIntegerProperty("PropAdsStatusCountdown") - (int)(DateTime.UtcNow - start).TotalSeconds : 0;
+                if (left > 0 && !string.IsNullOrEmpty(properties.GetStringProperty("PropAdsStatus")))
+                    texts[0] += string.Format(" ({0} s)", left);
+            }
+            catch (InvalidOperationException)
+            {
+                // The monitor changed its properties while they were read: shown at the next tick.
+                return;
+            }
+            if (_broadcast.Paused)
+                texts.Add("Stream paused");
+            lblMonitor.Text = string.Join("   ", texts);
+        }
+
+        private void btnAds_Click(object sender, EventArgs e)
+        {
+            var broadcast = _broadcast;
+            Broadcast.RunOnWorker(() => broadcast.ShowAds());
         }
 
         private void btnStop_Click(object sender, EventArgs e)
@@ -171,6 +209,7 @@ namespace Host
 
         private void EndBroadcast()
         {
+            tmrMonitor.Stop();
             _broadcastForm.Dispose();
             _broadcastForm = null;
             _broadcast = null;
@@ -204,9 +243,13 @@ namespace Host
             this.lblRtmpUrl = new Label { Location = new Point(12, 344), Size = new Size(560, 20), UseMnemonic = false };
             this.lblStreamName = new Label { Location = new Point(12, 366), Size = new Size(560, 20), UseMnemonic = false };
             this.lblShareLink = new Label { Location = new Point(12, 388), Size = new Size(560, 20), UseMnemonic = false };
+            this.btnAds = new Button { Location = new Point(384, 260), Size = new Size(100, 28), Text = "Ad break" };
             this.lblViewers = new Label { Location = new Point(12, 410), Size = new Size(560, 20) };
-            this.lblMixer = new Label { Location = new Point(12, 432), Size = new Size(560, 20) };
-            this.lblNotice = new Label { Location = new Point(12, 454), Size = new Size(480, 54) };
+            this.lblMonitor = new Label { Location = new Point(12, 432), Size = new Size(480, 34), UseMnemonic = false };
+            this.lblMixer = new Label { Location = new Point(12, 468), Size = new Size(560, 20) };
+            this.lblNotice = new Label { Location = new Point(12, 490), Size = new Size(480, 54) };
+            this.tmrMonitor = new Timer { Interval = 1000 };
+            this.tmrMonitor.Tick += (s, e) => ShowViewers();
             this.lstChannels.SelectedIndexChanged += (s, e) => UpdateButtons();
             this.lstChannels.DoubleClick += (s, e) => { if (btnEdit.Enabled) btnEdit_Click(s, e); };
             this.btnAdd.Click += (s, e) => mnuAddins.Show(btnAdd, new Point(0, btnAdd.Height));
@@ -215,8 +258,9 @@ namespace Host
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
-            this.ClientSize = new Size(500, 512);
-            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblMixer, this.lblNotice });
+            this.btnAds.Click += new EventHandler(this.btnAds_Click);
+            this.ClientSize = new Size(500, 548);
+            this.Controls.AddRange(new Control[] { this.lstChannels, this.btnAdd, this.btnEdit, this.btnDelete, this.btnStart, this.btnStop, this.btnAnnounce, this.btnAds, this.lblStatus, this.lblRtmpUrl, this.lblStreamName, this.lblShareLink, this.lblViewers, this.lblMonitor, this.lblMixer, this.lblNotice });
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.Text = "Broadcast host (example)";

@@ -2,7 +2,8 @@
  * STAND-IN for the host's browser forms (see README). No browser engine runs here: a form's page
  * is never loaded and runs no script. Navigate() reports the page as loaded at once, the page
  * calls the form would get arrive through ProcessJSCall, and the callbacks the form sends to its
- * page are recorded.
+ * page are recorded. A form with no controls of its own shows, in place of its page, a plain
+ * panel: the callbacks received so far and a line where the user types a page call.
  */
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,7 @@ namespace XSplit.ControlLibrary
     {
         private readonly Overlay _overlay = new Overlay();
         private readonly List<KeyValuePair<string, string>> _callbacks = new List<KeyValuePair<string, string>>();
+        private TextBox _callbackList;
 
         /// <summary>The page the form shows.</summary>
         protected string _url;
@@ -61,13 +63,63 @@ namespace XSplit.ControlLibrary
         {
         }
 
-        /// <summary>Sends a callback to the page; recorded, nothing after the form is closed.</summary>
+        /// <summary>Sends a callback to the page; recorded (and listed on the panel), nothing after the form is closed.</summary>
         public void ProcessJSCallback(string name, string payload, bool devDebug = false)
         {
             if (IsDisposed)
                 return;
             lock (_callbacks)
                 _callbacks.Add(new KeyValuePair<string, string>(name, payload));
+            if (_callbackList != null && IsHandleCreated)
+                BeginInvoke(new Action(ShowCallbacks));
+        }
+
+        /// <summary>For tests: a call of the page (method, its callback, its parameters as a query string).</summary>
+        public void SimulateJSCall(string method, string callback, string param)
+        {
+            ProcessJSCall(method, callback, param ?? "");
+        }
+
+        /// <summary>A form that has no controls of its own shows the panel in place of its page.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (Controls.Count == 0)
+                ShowPanel();
+        }
+
+        /// <summary>
+        /// The panel: the callbacks the page received, and a line for a page call, its method, a
+        /// space and its parameters as a query string (e.g. "close-dialog" or
+        /// "place-lookup q=town"), handed to ProcessJSCall with Call or Enter.
+        /// </summary>
+        private void ShowPanel()
+        {
+            var info = new Label { Dock = DockStyle.Top, Height = 32, UseMnemonic = false, Text = "No browser runs here, so this page is not shown: " + _url + "\nCallbacks the page received:" };
+            _callbackList = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+            var hint = new Label { Dock = DockStyle.Bottom, Height = 18, Text = "A call of the page: its method, a space, then its parameters as a query string" };
+            var line = new Panel { Dock = DockStyle.Bottom, Height = 24 };
+            var call = new TextBox { Dock = DockStyle.Fill };
+            var button = new Button { Dock = DockStyle.Right, Text = "Call" };
+            button.Click += (s, e) =>
+            {
+                var text = call.Text.Trim();
+                var space = text.IndexOf(' ');
+                ProcessJSCall(space < 0 ? text : text.Substring(0, space), "", space < 0 ? "" : text.Substring(space + 1).Trim());
+            };
+            line.Controls.AddRange(new Control[] { call, button });
+            Controls.AddRange(new Control[] { _callbackList, info, hint, line });
+            AcceptButton = button;
+            ShowCallbacks();
+        }
+
+        private void ShowCallbacks()
+        {
+            if (_callbackList.IsDisposed)
+                return;
+            _callbackList.Text = string.Join("\r\n", Callbacks.Select(c => c.Key + ": " + c.Value));
+            _callbackList.Select(_callbackList.TextLength, 0);
+            _callbackList.ScrollToCaret();
         }
 
         public virtual void SetInitSize(int clientWidth, int clientHeight)

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -28,9 +29,14 @@ namespace Services
             Host = request.Url.Host;
             Authority = request.Url.GetLeftPart(UriPartial.Authority);
             Query = request.QueryString;
-            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                Body = request.HasEntityBody ? reader.ReadToEnd() : "";
+            var body = new MemoryStream();
+            request.InputStream.CopyTo(body);
+            Body = Encoding.UTF8.GetString(body.ToArray());
             Form = HttpUtility.ParseQueryString(Body);
+            Files = new Dictionary<string, FilePart>();
+            var type = request.ContentType ?? "";
+            if (type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
+                ReadMultipart(body.ToArray(), type.Substring(type.IndexOf("boundary=", StringComparison.Ordinal) + 9).Trim('"'));
             Headers = request.Headers;
             Authorization = request.Headers["Authorization"];
         }
@@ -44,10 +50,42 @@ namespace Services
         public NameValueCollection Query { get; private set; }
         /// <summary>The body as it came (e.g. JSON); empty without one.</summary>
         public string Body { get; private set; }
-        /// <summary>The fields of a form body (application/x-www-form-urlencoded); empty without one.</summary>
+        /// <summary>The fields of a form body (application/x-www-form-urlencoded or multipart/form-data); empty without one.</summary>
         public NameValueCollection Form { get; private set; }
+        /// <summary>The files of a multipart/form-data body, by field name.</summary>
+        public Dictionary<string, FilePart> Files { get; private set; }
         public NameValueCollection Headers { get; private set; }
         public string Authorization { get; private set; }
+
+        /// <summary>
+        /// The parts of a multipart/form-data body: text fields into Form, files (parts with a
+        /// file name) into Files. Parts are read as Latin-1 so that a file's bytes come back as sent.
+        /// </summary>
+        private void ReadMultipart(byte[] body, string boundary)
+        {
+            var latin1 = Encoding.GetEncoding(28591);
+            Form = new NameValueCollection();
+            foreach (var part in latin1.GetString(body).Split(new[] { "--" + boundary }, StringSplitOptions.None))
+            {
+                var split = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                if (split < 0)
+                    continue;
+                var head = part.Substring(0, split);
+                var content = part.Substring(split + 4, Math.Max(0, part.Length - split - 6));
+                var name = Regex.Match(head, "name=\"([^\"]*)\"").Groups[1].Value;
+                var file = Regex.Match(head, "filename=\"([^\"]*)\"");
+                if (file.Success)
+                    Files[name] = new FilePart { FileName = file.Groups[1].Value, ContentType = Regex.Match(head, "Content-Type: *(\\S+)").Groups[1].Value, Data = latin1.GetBytes(content) };
+                else
+                    Form[name] = Encoding.UTF8.GetString(latin1.GetBytes(content));
+            }
+        }
+    }
+
+    public class FilePart
+    {
+        public string FileName, ContentType;
+        public byte[] Data;
     }
 
     public class Reply

@@ -1,7 +1,8 @@
 /*
  * STAND-IN for the Facebook Graph API and its OAuth dialog (see README). The app, the users (token,
  * name, granted permissions, friend count, groups, events, and the pages they manage with the
- * pages' tokens and events) come from graph.json beside it; live videos and changed permissions
+ * pages' tokens, events and ad-break standing), the countries, interests and places that search
+ * finds and the ad-break rules come from graph.json beside it; live videos and changed permissions
  * live in memory. Lists come in pages of page_size with an absolute "next" link to this server. A
  * failed call answers {"error":{"message","type","code"}} with status 400.
  *   GET    facebook/www/{ver}/dialog/oauth?client_id&redirect_uri&response_type=token&scope
@@ -10,13 +11,21 @@
  *   GET    facebook/graph/{ver}/{user}/accounts|groups|events|friends|permissions?access_token
  *   GET    facebook/graph/{ver}/{page}/events?access_token
  *   GET    facebook/graph/{ver}/{target}/live_videos?access_token, POST (form) creates one
- *   POST   facebook/graph/{ver}/{live video} (form) updates it, DELETE deletes it
+ *   POST   facebook/graph/{ver}/{live video} (form or multipart) updates it, DELETE deletes it
+ *   GET    facebook/graph/{ver}/search?type=adgeolocation|adinterest|place&q   by name ("" finds all)
  *   POST   _admin/facebook/signed-in?user=ID       the account the dialog signs in (else the first)
  *   POST   _admin/facebook/permissions?user=ID&permission=P&status=granted|declined
+ *   GET|POST _admin/facebook/live_video?id=ID[&status=LIVE][&live_views=N][&seconds_left=S][&violations=true]
+ *            a live video's state as stored (image, ad breaks); POST sets what is given
+ *   POST   _admin/facebook/reset                   no live videos, permissions and sign-in as in graph.json
  * A user token reads its user, the user's pages, groups and events; a page token its page and the
  * page's events (and its user's permissions and friends). Live videos can be posted by a user on
  * the user's timeline, groups, events and the events of the user's pages, by a page on the page
  * and its events; a live video is read, changed and deleted only with the token that made it.
+ * A published live video (LIVE_NOW) waits for its stream: no video arrives here, so the admin route
+ * sets it LIVE. A LIVE video runs for live_video_seconds and then ends (VOD), as end_live_video ends
+ * it; seconds_left counts down while it is LIVE. Ad breaks: a page "onboarded" for them may break a
+ * LIVE video with enough viewers, far enough from its start and its last break, without violations.
  */
 using System;
 using System.Collections.Generic;
@@ -49,6 +58,8 @@ namespace Services
         {
             public string token;
             public List<EventData> events;
+            /// <summary>"onboarded", "eligible" (may sign up) or null (not eligible).</summary>
+            public string ad_breaks;
         }
 
         public class User : Node
@@ -61,11 +72,25 @@ namespace Services
             public List<PageData> pages;
         }
 
+        public class Country
+        {
+            public string country_code, name;
+        }
+
+        public class AdBreakRules
+        {
+            public int viewer_count_threshold, time_between_ad_breaks_secs, first_break_eligible_secs, preparing_duration, default_ad_break_duration;
+            public string onboarding_url, guide_url;
+        }
+
         public class Data
         {
             public List<App> apps;
-            public int token_lifetime, page_size;
+            public int token_lifetime, page_size, live_video_seconds;
             public List<User> users;
+            public List<Country> countries;
+            public List<Node> interests, places;
+            public AdBreakRules ad_breaks;
         }
 
         /// <summary>Who a token belongs to: a user, or one of the user's pages.</summary>
@@ -90,15 +115,20 @@ namespace Services
         {
             public string id, target, creator, key, title = "", description = "", status = "UNPUBLISHED", stream_type = "REGULAR", privacy = "SELF", place;
             public List<string> content_tags = new List<string>();
-            public bool is_manual_mode;
+            public bool is_manual_mode, violations;
             public long? planned_start_time;
             public int live_views;
             public DateTime created = DateTime.UtcNow;
+            /// <summary>While LIVE: when its time is up.</summary>
+            public DateTime ends;
+            public DateTime? lastBreak;
+            public List<object> ad_breaks = new List<object>();
+            public FilePart image;
         }
 
         private readonly Data _data;
         /// <summary>Per user: permission -> granted or declined.</summary>
-        private readonly Dictionary<string, Dictionary<string, string>> _permissions;
+        private Dictionary<string, Dictionary<string, string>> _permissions;
         private readonly List<LiveVideo> _videos = new List<LiveVideo>();
         private User _signedIn;
         private int _nextVideoId = 5001;
@@ -106,8 +136,14 @@ namespace Services
         public FacebookSite(string dataFile)
         {
             _data = new JavaScriptSerializer().Deserialize<Data>(File.ReadAllText(dataFile));
+            Reset();
+        }
+
+        private void Reset()
+        {
             _permissions = _data.users.ToDictionary(u => u.id, u => u.permissions.ToDictionary(p => p, p => "granted"));
             _signedIn = _data.users[0];
+            _videos.Clear();
         }
 
         private static Reply Error(string message, string type, int code)
@@ -132,6 +168,8 @@ namespace Services
             if (who == null)
                 return Error("Invalid OAuth access token.", "OAuthException", 190);
             var id = parts[2] == "me" ? who.Id : parts[2];
+            if (id == "search")
+                return Search(request.Query);
             if (parts.Length == 3)
                 return GraphObject(request, who, parts[1], id);
 
@@ -200,7 +238,7 @@ namespace Services
                     _videos.Remove(video);
                     return Reply.Ok(new { success = true });
                 }
-                var error = Apply(video, request.Form);
+                var error = Apply(video, request);
                 return error ?? Reply.Ok(new { video.id });
             }
 
@@ -220,8 +258,8 @@ namespace Services
                 };
             else if (page != null)
                 node = new Dictionary<string, object> { { "id", page.id }, { "name", page.name } };
-            else if (user.groups.Concat(events).Any(n => n.id == id))
-                node = new Dictionary<string, object> { { "id", id }, { "name", user.groups.Concat(events).First(n => n.id == id).name } };
+            else if (user.groups.Concat(events).Concat(_data.interests).Concat(_data.places).Any(n => n.id == id))
+                node = new Dictionary<string, object> { { "id", id }, { "name", user.groups.Concat(events).Concat(_data.interests).Concat(_data.places).First(n => n.id == id).name } };
             if (node == null)
                 return NoSuchObject(id);
 
@@ -289,16 +327,37 @@ namespace Services
 
             var id = (_nextVideoId++).ToString(CultureInfo.InvariantCulture);
             var video = new LiveVideo { id = id, target = target, creator = who.Id, key = id + "?ds=1&a=" + Guid.NewGuid().ToString("N").Substring(0, 16) };
-            var error = Apply(video, request.Form);
+            var error = Apply(video, request);
             if (error != null)
                 return error;
             _videos.Add(video);
             return Reply.Ok(VideoJson(video, request, "id,stream_url,secure_stream_url"));
         }
 
-        /// <summary>Sets the posted fields of a live video; an error reply for a value it cannot read.</summary>
-        private static Reply Apply(LiveVideo video, NameValueCollection form)
+        /// <summary>
+        /// Sets the posted fields of a live video (its image from a multipart file), ends it or
+        /// records an ad break; an error reply for a value it cannot read or an ad break not allowed.
+        /// </summary>
+        private Reply Apply(LiveVideo video, Request request)
         {
+            var form = request.Form;
+            if (request.Files.ContainsKey("schedule_custom_profile_image")) video.image = request.Files["schedule_custom_profile_image"];
+            if (form["end_live_video"] == "true")
+            {
+                video.status = "VOD";
+                video.ends = DateTime.UtcNow;
+            }
+            if (form["ad_break_intent"] == "true" || form["ad_break_time_offset"] != null)
+            {
+                var reason = AdBreakFailure(video);
+                if (reason != "NONE")
+                    return Error("(#100) No ad break now: " + reason, "OAuthException", 100);
+                if (form["ad_break_time_offset"] != null)
+                {
+                    video.lastBreak = DateTime.UtcNow;
+                    video.ad_breaks.Add(new { time_offset = form["ad_break_time_offset"], encoder_drops_live_stream = form["ad_break_encoder_drops_live_stream"], posted = video.lastBreak });
+                }
+            }
             if (form["title"] != null) video.title = form["title"];
             if (form["description"] != null) video.description = form["description"];
             if (form["status"] != null) video.status = form["status"];
@@ -329,8 +388,9 @@ namespace Services
         }
 
         /// <summary>The live video's fields (only those of fields, when given).</summary>
-        private static Dictionary<string, object> VideoJson(LiveVideo video, Request request, string fields)
+        private Dictionary<string, object> VideoJson(LiveVideo video, Request request, string fields)
         {
+            var place = _data.places.FirstOrDefault(p => p.id == video.place);
             var json = new Dictionary<string, object>
             {
                 { "id", video.id }, { "title", video.title }, { "description", video.description }, { "status", video.status },
@@ -339,8 +399,9 @@ namespace Services
                 { "permalink_url", "/" + video.creator + "/videos/" + video.id + "/" },
                 { "planned_start_time", video.planned_start_time.HasValue ? DateTimeOffset.FromUnixTimeSeconds(video.planned_start_time.Value).ToString("yyyy-MM-dd'T'HH:mm:ss'+0000'", CultureInfo.InvariantCulture) : null },
                 { "creation_time", video.created.ToString("yyyy-MM-dd'T'HH:mm:ss'+0000'", CultureInfo.InvariantCulture) },
-                { "seconds_left", 4 * 3600 }, { "live_views", video.live_views }, { "is_manual_mode", video.is_manual_mode }, { "stream_type", video.stream_type },
-                { "video", new { id = video.id, video.content_tags, place = video.place == null ? null : new { id = video.place }, privacy = new { value = video.privacy } } }
+                { "seconds_left", SecondsLeft(video) }, { "live_views", video.live_views }, { "is_manual_mode", video.is_manual_mode }, { "stream_type", video.stream_type },
+                { "video", new { id = video.id, video.content_tags, place = video.place == null ? null : new { id = video.place, name = place == null ? null : place.name }, privacy = new { value = video.privacy } } },
+                { "ad_break_config", AdBreakConfig(video) }, { "ad_break_failure_reason", AdBreakFailure(video) }
             };
             if (fields == null)
                 return json;
@@ -348,12 +409,79 @@ namespace Services
             return json.Where(f => names.Contains(f.Key)).ToDictionary(f => f.Key, f => f.Value);
         }
 
+        /// <summary>A LIVE video's seconds until its time is up (ending it then); all of them before it is live, none after.</summary>
+        private int SecondsLeft(LiveVideo video)
+        {
+            if (video.status == "LIVE" && DateTime.UtcNow >= video.ends)
+                video.status = "VOD";
+            return video.status == "LIVE" ? (int)(video.ends - DateTime.UtcNow).TotalSeconds : video.status == "VOD" ? 0 : _data.live_video_seconds;
+        }
+
+        /// <summary>The ad-break standing of the page that made the video; null for a user's video.</summary>
+        private string AdBreakStanding(LiveVideo video)
+        {
+            var page = _data.users.SelectMany(u => u.pages).FirstOrDefault(p => p.id == video.creator);
+            return page == null ? null : page.ad_breaks;
+        }
+
+        private object AdBreakConfig(LiveVideo video)
+        {
+            var rules = _data.ad_breaks;
+            return new
+            {
+                is_enabled = AdBreakStanding(video) == "onboarded", is_eligible_to_onboard = AdBreakStanding(video) != null, rules.onboarding_url, rules.guide_url, rules.viewer_count_threshold,
+                rules.time_between_ad_breaks_secs, rules.first_break_eligible_secs, rules.preparing_duration, rules.default_ad_break_duration
+            };
+        }
+
+        /// <summary>Why the video may not have an ad break now; NONE when it may.</summary>
+        private string AdBreakFailure(LiveVideo video)
+        {
+            var rules = _data.ad_breaks;
+            if (AdBreakStanding(video) != "onboarded")
+                return "NOT_ONBOARDED";
+            if (video.violations)
+                return "BROADCASTER_VIOLATIONS";
+            if (video.live_views < rules.viewer_count_threshold)
+                return "HAS_NOT_REACHED_MIN_VIEWERS_FOR_AD_BREAK";
+            if (_data.live_video_seconds - SecondsLeft(video) < rules.first_break_eligible_secs)
+                return "NOT_ENOUGH_TIME_PAST_SINCE_BROADCAST_START";
+            if (video.lastBreak.HasValue && (DateTime.UtcNow - video.lastBreak.Value).TotalSeconds < rules.time_between_ad_breaks_secs)
+                return "NOT_ENOUGH_TIME_BETWEEN_LAST_AD_BREAK";
+            return "NONE";
+        }
+
         #endregion
+
+        /// <summary>Countries (type adgeolocation), interests (adinterest) or places whose name holds q.</summary>
+        private Reply Search(NameValueCollection query)
+        {
+            var q = query["q"] ?? "";
+            Func<string, bool> match = name => name.IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0;
+            switch (query["type"])
+            {
+                case "adgeolocation":
+                    return Reply.Ok(new { data = _data.countries.Where(c => match(c.name)).Select(c => new { key = c.country_code, c.name, type = "country", c.country_code }) });
+                case "adinterest":
+                    return Reply.Ok(new { data = _data.interests.Where(i => match(i.name)) });
+                case "place":
+                    return Reply.Ok(new { data = _data.places.Where(p => match(p.name)) });
+            }
+            return Error("(#100) Unsupported search type: " + query["type"], "OAuthException", 100);
+        }
 
         public override Reply Admin(string path, Request request)
         {
             var user = _data.users.FirstOrDefault(u => u.id == request.Query["user"]);
             var status = request.Query["status"];
+            var video = _videos.FirstOrDefault(v => v.id == request.Query["id"]);
+            if (path == "live_video" && video != null)
+                return AdminLiveVideo(video, request);
+            if (request.Method == "POST" && path == "reset")
+            {
+                Reset();
+                return Reply.Ok(new { reset = true });
+            }
             if (request.Method == "POST" && user != null && path == "signed-in")
             {
                 _signedIn = user;
@@ -364,7 +492,31 @@ namespace Services
                 _permissions[user.id][request.Query["permission"]] = status;
                 return Reply.Ok(new { user = user.id, permission = request.Query["permission"], status });
             }
-            return Reply.Error(400, "bad_request", "Use POST _admin/facebook/signed-in?user=ID or _admin/facebook/permissions?user=ID&permission=P&status=granted|declined.");
+            return Reply.Error(400, "bad_request", "Use POST _admin/facebook/signed-in?user=ID, _admin/facebook/permissions?user=ID&permission=P&status=granted|declined, _admin/facebook/live_video?id=ID or _admin/facebook/reset.");
+        }
+
+        /// <summary>A live video's stored state; a POST first sets its status (LIVE starts its time), viewers, seconds left and violations.</summary>
+        private Reply AdminLiveVideo(LiveVideo video, Request request)
+        {
+            var query = request.Query;
+            int number;
+            if (request.Method == "POST")
+            {
+                if (query["status"] != null)
+                {
+                    video.status = query["status"];
+                    video.ends = DateTime.UtcNow.AddSeconds(_data.live_video_seconds);
+                }
+                if (int.TryParse(query["live_views"], out number)) video.live_views = number;
+                if (int.TryParse(query["seconds_left"], out number)) video.ends = DateTime.UtcNow.AddSeconds(number);
+                if (query["violations"] != null) video.violations = query["violations"] == "true";
+            }
+            return Reply.Ok(new
+            {
+                video.id, video.target, video.creator, video.title, video.description, seconds_left = SecondsLeft(video), video.status, video.live_views, video.stream_type, video.privacy,
+                video.place, video.content_tags, video.planned_start_time, video.is_manual_mode, video.violations, video.ad_breaks,
+                image = video.image == null ? null : new { file_name = video.image.FileName, content_type = video.image.ContentType, bytes = video.image.Data.Length }
+            });
         }
     }
 }
