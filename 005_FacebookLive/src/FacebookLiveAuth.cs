@@ -1515,9 +1515,10 @@ namespace FacebookLive
 
 		/// <summary>
 		/// Returns the held liveVideo when it has this id and forceGet is false. Otherwise the API
-		/// is asked, with the token that made the current video (the user's before any). On failure the inner exceptions are searched for the first WebException:
-		/// Pending, Success or Timeout return the held object, which can be stale or have another
-		/// id, and anything else returns null. The held field is not updated here.
+		/// is asked, with the token that made the current video (the user's before any). On
+		/// failure the inner exceptions are searched for the first WebException: Pending, Success
+		/// or Timeout return the held object, which can be stale or have another id, and anything
+		/// else returns null. The held field is not updated here.
 		/// </summary>
 		protected internal LiveVideo GetLiveVideo(string id, bool forceGet = false)
 		{

@@ -3,8 +3,9 @@
  * name, granted permissions, friend count, groups, events, and the pages they manage with the
  * pages' tokens, events and ad-break standing), the countries, interests and places that search
  * finds and the ad-break rules come from graph.json beside it; live videos and changed permissions
- * live in memory. Lists come in pages of page_size with an absolute "next" link to this server. A
- * failed call answers {"error":{"message","type","code"}} with status 400.
+ * live in memory. Lists come in pages of page_size (live videos: video_page_size) with an absolute
+ * "next" link to this server. A failed call answers {"error":{"message","type","code"}} with
+ * status 400.
  *   GET    facebook/www/{ver}/dialog/oauth?client_id&redirect_uri&response_type=token&scope
  *            -> 302 to redirect_uri#access_token&expires_in of the account signed in (see below)
  *   GET    facebook/graph/{ver}/{id}?access_token&fields     me, a user, page, group, event, live video
@@ -86,7 +87,7 @@ namespace Services
         public class Data
         {
             public List<App> apps;
-            public int token_lifetime, page_size, live_video_seconds;
+            public int token_lifetime, page_size, video_page_size, live_video_seconds;
             public List<User> users;
             public List<Country> countries;
             public List<Node> interests, places;
@@ -175,7 +176,7 @@ namespace Services
 
             var edge = parts[3];
             if (edge == "live_videos")
-                return request.Method == "POST" ? CreateLiveVideo(request, who, id) : List(request, parts[1], id, edge, _videos.Where(v => v.target == id && v.creator == who.Id).Select(v => VideoJson(v, request, null)));
+                return request.Method == "POST" ? CreateLiveVideo(request, who, id) : List(request, parts[1], id, edge, _videos.Where(v => v.target == id && v.creator == who.Id).Select(v => VideoJson(v, request, null)), _data.video_page_size);
             if (id == who.User.id)
             {
                 var user = who.User;
@@ -284,14 +285,14 @@ namespace Services
         }
 
         /// <summary>
-        /// One page of a list, offset "after", size "limit"; when not empty, with paging and its "next"
-        /// link to the following page (null on the last).
+        /// One page of a list, offset "after", size "limit" (else pageSize, else page_size); when not
+        /// empty, with paging and its "next" link to the following page (null on the last).
         /// </summary>
-        private Reply List(Request request, string version, string id, string edge, IEnumerable<object> items)
+        private Reply List(Request request, string version, string id, string edge, IEnumerable<object> items, int pageSize = 0)
         {
             int after, limit;
             if (!int.TryParse(request.Query["after"], out after)) after = 0;
-            if (!int.TryParse(request.Query["limit"], out limit) || limit <= 0) limit = _data.page_size;
+            if (!int.TryParse(request.Query["limit"], out limit) || limit <= 0) limit = pageSize > 0 ? pageSize : _data.page_size;
             var all = items.ToList();
             var next = after + limit < all.Count
                 ? string.Format("{0}/facebook/graph/{1}/{2}/{3}?access_token={4}&limit={5}&after={6}", request.Url.GetLeftPart(UriPartial.Authority), version, id, edge,
@@ -355,7 +356,7 @@ namespace Services
                 if (form["ad_break_time_offset"] != null)
                 {
                     video.lastBreak = DateTime.UtcNow;
-                    video.ad_breaks.Add(new { time_offset = form["ad_break_time_offset"], encoder_drops_live_stream = form["ad_break_encoder_drops_live_stream"], posted = video.lastBreak });
+                    video.ad_breaks.Add(new { time_offset = form["ad_break_time_offset"], encoder_drops_live_stream = form["ad_break_encoder_drops_live_stream"], posted = video.lastBreak.Value.ToString("yyyy-MM-dd'T'HH:mm:ss'+0000'", CultureInfo.InvariantCulture) });
                 }
             }
             if (form["title"] != null) video.title = form["title"];
