@@ -62,8 +62,12 @@ namespace Host
 
         /// <summary>The social sign-in token an add-in handed over ("setsocialtoken").</summary>
         public string SocialToken { get; private set; }
-        /// <summary>True while a broadcast runs.</summary>
-        public bool Streaming { get; set; }
+
+        /// <summary>The broadcast running (one at a time), set by the broadcast itself.</summary>
+        public Broadcast Broadcast { get; set; }
+        /// <summary>False between an add-in's "disable-mainmenu" and its "enable-mainmenu".</summary>
+        public bool MainMenuEnabled { get; private set; } = true;
+        public event Action MainMenuChanged;
 
         public void Save()
         {
@@ -104,9 +108,10 @@ namespace Host
 
         /// <summary>
         /// The mixer's "resolution" (w,h) and "framerate" (settings HOSTSDK_RESOLUTION and
-        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them), "isstreaming" (True,
-        /// False); "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION
-        /// ("w,h"), else none; no social sign-in tokens.
+        /// HOSTSDK_FRAMERATE, else 1280,720 at 30, until an add-in sets them);
+        /// "resolution:maxallowed(service)" is the setting HOSTSDK_MAXALLOWED_RESOLUTION ("w,h"),
+        /// else none; no social sign-in tokens; "isstreaming" and, for the channel being broadcast,
+        /// "broadcaster:streamtime:channel" (100 ns ticks since the start).
         /// </summary>
         public string GetProperty(string name)
         {
@@ -114,13 +119,15 @@ namespace Host
             {
                 case "resolution":
                     return _resolution;
-                case "isstreaming":
-                    return Streaming.ToString();
                 case "framerate":
                     return _framerate;
                 case "sociallogintokens":
                     return "";
+                case "isstreaming":
+                    return (Broadcast != null).ToString();
             }
+            if (name.StartsWith("broadcaster:streamtime:", StringComparison.OrdinalIgnoreCase))
+                return Broadcast != null && Broadcast.Channel.Name == name.Substring(23) ? (DateTime.UtcNow - Broadcast.Started).Ticks.ToString(CultureInfo.InvariantCulture) : null;
             if (name.StartsWith("resolution:maxallowed(", StringComparison.OrdinalIgnoreCase))
                 return StaticClass.CheckConfig<string>("HOSTSDK_MAXALLOWED_RESOLUTION", "maxallowedresolution", null);
             return null;
@@ -131,8 +138,9 @@ namespace Host
         /// mixer's area too), no game, no language file for pages, no hot keys; a social token is
         /// kept; "setresolution" ("w,h") and "setframerate" set the mixer's; "showgrowlnotice"
         /// (message, title, icon) shows a notice; "log2" (category, text) goes to the host's log;
-        /// "disable-mainmenu" and "enable-mainmenu" change nothing: this host has no main menu.
-        /// Unknown names give null.
+        /// "togglepausestream" (channel) pauses or resumes the channel's broadcast and tells
+        /// whether it is paused now; "disable-mainmenu" and "enable-mainmenu" switch the main
+        /// window's commands. Unknown names give null.
         /// </summary>
         public object CallFunction2(string function, params object[] args)
         {
@@ -163,6 +171,14 @@ namespace Host
                     break;
                 case "log2":
                     Utils.WriteToDebugView((string)args[1], (string)args[0]);
+                    break;
+                case "togglepausestream":
+                    return Broadcast != null && Broadcast.Channel.Name == (string)args[0] && Broadcast.TogglePause();
+                case "disable-mainmenu":
+                case "enable-mainmenu":
+                    MainMenuEnabled = function.ToLowerInvariant() == "enable-mainmenu";
+                    if (MainMenuChanged != null)
+                        MainMenuChanged();
                     break;
             }
             return null;
