@@ -15,7 +15,6 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Resources;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -24,9 +23,6 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.Xml;
-
-// The add-ins that override the base form's internal members.
-[assembly: InternalsVisibleTo("Twitch")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {

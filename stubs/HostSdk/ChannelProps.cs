@@ -17,9 +17,10 @@ using System.Windows.Forms;
 using BriviRa.StreamingSdk;
 using XSplit.ControlLibrary;
 
-// Add-ins that override the form's internal members.
+// The three add-ins that override the form's internal members.
 [assembly: InternalsVisibleTo("LivestreamAddin")]
 [assembly: InternalsVisibleTo("UStreamAddIn")]
+[assembly: InternalsVisibleTo("Twitch")]
 
 namespace BriviRa.Quamelix.AddinFramework
 {
@@ -117,8 +118,6 @@ namespace BriviRa.Quamelix.AddinFramework
             foreach (Control c in pnlNConfigure.Controls)
                 c.Click += pnlNConfigure_Click;
             lnkSignUpHere.LinkClicked += lnkSignUpHere_LinkClicked;
-            cboAudioBitrate.SelectedIndexChanged += (s, e) => OnAudioBitrateChanged(s, new CancelEventArgs());
-            cboAudioFormat.SelectedIndexChanged += (s, e) => OnAudioFormatChanged(s, new CancelEventArgs());
 
             CreateHandle();
         }
@@ -249,18 +248,6 @@ namespace BriviRa.Quamelix.AddinFramework
 
         #endregion
 
-        protected virtual void ReloadProperties()
-        {
-            ReloadProperties(ProfileId);
-        }
-
-        /// <summary>Reloads the profiles the host keeps under the id (null: "").</summary>
-        public void ReloadProperties(string profileId)
-        {
-            LoadServiceProfile(profileId ?? "");
-        }
-
-
         #region Localization
 
         /// <summary>Attaches the host, then loads the resource managers once.</summary>
@@ -312,6 +299,17 @@ namespace BriviRa.Quamelix.AddinFramework
         #endregion
 
         #region Profile data
+
+        protected virtual void ReloadProperties()
+        {
+            ReloadProperties(ProfileId);
+        }
+
+        /// <summary>Reloads the profiles the host keeps under the id (null: "").</summary>
+        public void ReloadProperties(string profileId)
+        {
+            LoadServiceProfile(profileId ?? "");
+        }
 
         /// <summary>A value SetProfileData stored in the profile profileId; default(T) when none.</summary>
         public T GetProfileData<T>(string profileId, string name)
@@ -376,8 +374,6 @@ namespace BriviRa.Quamelix.AddinFramework
             var oldChangeValue = programmaticChange;
             programmaticChange = true;
             FillStaticLists();
-            if (!string.IsNullOrEmpty(SignUpLinkText))
-                lnkSignUpHere.Text = SignUpLinkText;
             lblFlashUserAgent2.Visible = cboFlashUserAgent2.Visible = SelectFlashUserAgent;
             if (OwnIngestList)
                 lblIngest.Visible = cboIngest.Visible = false;
@@ -498,8 +494,7 @@ namespace BriviRa.Quamelix.AddinFramework
             cboCodec1.SelectedItem = cboCodec.SelectedItem = Channel.VCodec;
             isDataBindingCodecList = false;
             cboAudioCodec.SelectedItem = Channel.ACodec;
-            var audioBitrate = VideoEncodingConfig.ParseKbit(Channel.ABitRate);
-            cboAudioBitrate.SelectedItem = (audioBitrate > 1000 ? audioBitrate / 1000 : audioBitrate).ToString();
+            cboAudioBitrate.SelectedItem = GetKbitAudio((int)VideoEncodingConfig.ParseKbit(Channel.ABitRate)).ToString();
             cboAudioFormat.SelectedItem = Channel.AudioFormat;
             chkStreamDelay.Checked = Channel.Delay > 0;
             numStreamDelay.Value = Math.Min(Channel.Delay, numStreamDelay.Maximum);
@@ -659,7 +654,7 @@ namespace BriviRa.Quamelix.AddinFramework
         {
             if (!RequiresLogin || SignsInItself)
                 return true;
-            if (txtUsername.Visible && txtUsername.Enabled && txtUsername.Text.Trim().Length == 0)
+            if (txtUsername.Visible && txtUsername.Text.Trim().Length == 0)
                 return Invalid("UsernameIsEmpty", txtUsername);
             if (txtPassword.Visible && txtPassword.Enabled && txtPassword.Text.Length == 0)
                 return Invalid("PasswordIsEmpty", txtPassword);
@@ -756,7 +751,7 @@ namespace BriviRa.Quamelix.AddinFramework
             if (StaticClass.CheckConfig("HOSTSDK_PORT443", "hostsdk_port443", true))
                 return true;
             if (showPromptIfClosed)
-                ShowPrompt_Port443Blocked(this, _serviceName);
+                ShowPrompt_Port443Blocked(owner, serviceName);
             return false;
         }
 

@@ -36,11 +36,9 @@ namespace QuameLix.ControlLibrary
 
     public static class Win32
     {
-        /// <summary>Managed: the TopMost of the form the handle belongs to.</summary>
         public static bool IsWindowTopMost(IntPtr hWnd)
         {
-            var form = Control.FromHandle(hWnd) as Form;
-            return form != null && form.TopMost;
+            return XSplit.ControlLibrary.Win32.IsWindowTopMost(hWnd);
         }
     }
 
@@ -48,7 +46,7 @@ namespace QuameLix.ControlLibrary
     {
         public static float DpiScaleX
         {
-            get { return 1f; }
+            get { return XSplit.ControlLibrary.Utils.DpiScaleX; }
         }
     }
 }
@@ -60,10 +58,7 @@ namespace QuameLix.ControlLibrary.Extensions
         /// <summary>Runs the action on the control's thread, waiting for it.</summary>
         public static void InvokeIfRequired(this Control control, Action action)
         {
-            if (control.InvokeRequired)
-                control.Invoke(action);
-            else
-                action();
+            XSplit.ControlLibrary.Extensions.frmEx.InvokeIfRequired(control, action);
         }
     }
 }
