@@ -24,11 +24,6 @@ namespace Tests
             host = NewHost();
         }
 
-        private static List<string> ListedChannels(Form form)
-        {
-            return Get<ComboBox>(form, "cboStreamChannel").Items.Cast<KeyValuePair<string, string>>().Select(i => i.Key).ToList();
-        }
-
         /// <summary>Types user name and password and goes to the channel list.</summary>
         private static void SignIn(Form form, string password)
         {

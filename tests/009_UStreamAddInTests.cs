@@ -27,11 +27,6 @@ namespace Tests
             base.Dispose();
         }
 
-        private static List<string> Listed(Form form, string combo)
-        {
-            return Get<ComboBox>(form, combo).Items.Cast<KeyValuePair<string, string>>().Select(i => i.Key).ToList();
-        }
-
         /// <summary>In the next wizard: Authorize unless authorized, choose the channel, Finish (or Cancel when channel is null).</summary>
         private static void InWizard(string channel)
         {

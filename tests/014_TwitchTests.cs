@@ -80,21 +80,6 @@ namespace Tests
             return listed;
         }
 
-        /// <summary>Runs act on the next shown T once ready says so, from inside its modal loop.</summary>
-        private static void WhenReady<T>(Func<T, bool> ready, Action<T> act) where T : Form
-        {
-            EventHandler idle = null;
-            idle = (s, e) =>
-            {
-                var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && ready(f));
-                if (form == null)
-                    return;
-                Application.Idle -= idle;
-                act(form);
-            };
-            Application.Idle += idle;
-        }
-
         /// <summary>
         /// Starts as the host does, its hooks on a worker thread, while this thread runs the UI in a
         /// modal loop of a waiting window (DoEvents would hold back the idle time WhenShown needs).
