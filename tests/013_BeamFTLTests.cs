@@ -180,7 +180,7 @@ namespace Tests
             });
 
             Assert.Equal(StandIn.Server.BaseUrl + "beam/anna", channel.Link);
-            Assert.Equal("Beam FTL - " + channel.Name, channel.DisplayName);
+            Assert.Equal("Beam FTL - anna", channel.DisplayName);
             Assert.Equal(new[] { Ingest("ams"), Ingest("ams") }, new[] { channel.RtmpUrl, channel.PreferredRtmpUrl });
             Assert.Equal(new[] { "&b:3000000", "anna", "5001", "libopus", "1" }, new[] { channel.CodecCommandsCustom, channel.Username, channel.StreamChannel, channel.ACodec, channel.GetRtmpConfig("useFtl") });
         }

@@ -68,8 +68,8 @@ namespace BriviRa.Quamelix.AddinFramework
             this.lnkSignUpHere = new LinkLabel { Location = new Point(93, 405), Size = new Size(400, 17), Text = "No account? Sign up here." };
             // Hidden: the example host deletes channels from its main window.
             this.btnDeleteChannel = new Button { Location = new Point(93, 439), Size = new Size(100, 30), Text = "Delete", Visible = false };
-            this.btnOK = new Button { Location = new Point(579, 439), Size = new Size(100, 30), Text = "OK", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
-            this.btnCancel = new Button { Location = new Point(687, 439), Size = new Size(100, 30), Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+            this.btnOK = new Button { Location = new Point(579, 439), Size = new Size(100, 30), Text = "OK", Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.btnCancel = new Button { Location = new Point(687, 439), Size = new Size(100, 30), Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
 
             // Channel group: login, stream channel, ingest and the bandwidth test button.
             this.grpChannel = new GroupBox { Location = new Point(95, 15), Size = new Size(692, 140), Text = "Channel" };

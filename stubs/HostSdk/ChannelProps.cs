@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -223,7 +224,7 @@ namespace BriviRa.Quamelix.AddinFramework
             {
                 _signUpLinkText = value;
                 if (!string.IsNullOrEmpty(value))
-                    lnkSignUpHere.Text = value;
+                    lnkSignUpHere.Text = BuiltInStrings.GetString(value) ?? value;
             }
         }
         private string _signUpLinkText;
@@ -385,10 +386,47 @@ namespace BriviRa.Quamelix.AddinFramework
             }
             lblVersion.Text = "v" + GetType().Assembly.GetName().Version;
             SetChannelToUi();
+            ShowKeyTexts(this);
             programmaticChange = oldChangeValue;
 
             PositionVESTable();
             base.OnLoad(e);
+        }
+
+        /// <summary>
+        /// A channel group too low for an ingest row that lists servers grows to hold it (what lies
+        /// below moves down), the form widens to its rightmost control, and it opens wholly on the screen.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            var grow = cboIngest.Visible && cboIngest.Items.Count > 0 ? cboIngest.Bottom + 8 - grpChannel.Height : 0;
+            if (grow > 0)
+            {
+                var bottom = grpChannel.Bottom;
+                ClientSize = new Size(ClientSize.Width, ClientSize.Height + grow);
+                foreach (Control control in Controls)
+                    if (control.Top >= bottom && (control.Anchor & AnchorStyles.Bottom) == 0)
+                        control.Top += grow;
+                grpChannel.Height += grow;
+                pnlMainBorder.Height += grow;
+            }
+            var right = Controls.Cast<Control>().Where(c => c.Visible).Max(c => c.Right);
+            ClientSize = new Size(Math.Max(ClientSize.Width, right + 16), ClientSize.Height);
+            var screen = Screen.FromControl(this).WorkingArea;
+            Location = new Point(Math.Max(screen.Left, Math.Min(Left, screen.Right - Width)), Math.Max(screen.Top, Math.Min(Top, screen.Bottom - Height)));
+            base.OnShown(e);
+        }
+
+        /// <summary>Where a designer set one of the host's string keys as a control's text, the host's text shows.</summary>
+        private static void ShowKeyTexts(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                var text = BuiltInStrings.GetString(control.Text);
+                if (text != null)
+                    control.Text = text;
+                ShowKeyTexts(control);
+            }
         }
 
         /// <summary>Gives a missing channel the defaults and fills its empty encoder fields from them.</summary>
@@ -495,7 +533,7 @@ namespace BriviRa.Quamelix.AddinFramework
             isDataBindingCodecList = false;
             cboAudioCodec.SelectedItem = Channel.ACodec;
             cboAudioBitrate.SelectedItem = GetKbitAudio((int)VideoEncodingConfig.ParseKbit(Channel.ABitRate)).ToString();
-            cboAudioFormat.SelectedItem = Channel.AudioFormat;
+            cboAudioFormat.SelectedItem = AudioFormatText(Channel.AudioFormat);
             chkStreamDelay.Checked = Channel.Delay > 0;
             numStreamDelay.Value = Math.Min(Channel.Delay, numStreamDelay.Maximum);
             ResetVesTable();
@@ -519,9 +557,16 @@ namespace BriviRa.Quamelix.AddinFramework
             if (cboAudioCodec.SelectedItem != null)
                 Channel.ACodec = cboAudioCodec.Text;
             Channel.ABitRate = UseKbitAudioRate ? cboAudioBitrate.Text : cboAudioBitrate.Text + "000";
-            if (cboAudioFormat.SelectedItem != null)
+            if (cboAudioFormat.SelectedItem != null && cboAudioFormat.Text != AudioFormatText(Channel.AudioFormat))
                 Channel.AudioFormat = cboAudioFormat.Text;
             Channel.Delay = chkStreamDelay.Checked ? (int)numStreamDelay.Value : 0;
+        }
+
+        /// <summary>The Format box's text of an audio format: the encoder's text of a format key ("18"), else the format itself.</summary>
+        private string AudioFormatText(string format)
+        {
+            var key = AudioFormatsEx.Keys.FirstOrDefault(k => k.StartsWith(format + "|"));
+            return key != null ? AudioFormatsEx[key] : format;
         }
 
         /// <summary>
@@ -608,6 +653,9 @@ namespace BriviRa.Quamelix.AddinFramework
             cboStreamChannel.DisplayMember = "Key";
             cboStreamChannel.ValueMember = "Value";
             cboStreamChannel.DataSource = new BindingSource { DataSource = channels };
+            // Mono's editable combo keeps its old text when the new list is empty.
+            if (channels.Count == 0)
+                cboStreamChannel.Text = "";
             if (Channel != null && channels.ContainsValue(Channel.StreamChannel))
                 cboStreamChannel.SelectedValue = Channel.StreamChannel;
             fetchChannels = false;
@@ -726,7 +774,9 @@ namespace BriviRa.Quamelix.AddinFramework
 
         public virtual void SetChannelDisplayName(string menuName, Channel channel, bool escapeAmpersand)
         {
-            channel.DisplayName = menuName + " - " + (!string.IsNullOrEmpty(channel.Name) ? channel.Name : channel.Username);
+            var name = !string.IsNullOrEmpty(channel.Name) ? channel.Name : channel.Username;
+            // The base Save names a channel with the prefix already.
+            channel.DisplayName = (name ?? "").StartsWith(menuName + " - ") ? name : menuName + " - " + name;
             if (escapeAmpersand)
                 channel.DisplayName = channel.DisplayName.Replace("&", "&&");
         }
@@ -1041,14 +1091,7 @@ namespace BriviRa.Quamelix.AddinFramework
 
         private void lnkSignUpHere_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            try
-            {
-                Process.Start(SignUpLinkUrl ?? (string)lnkSignUpHere.Tag);
-            }
-            catch (Exception ex)
-            {
-                Utils.LogException(ex);
-            }
+            Utils.OpenLinkInBrowser(SignUpLinkUrl ?? (string)lnkSignUpHere.Tag);
         }
     }
 }
