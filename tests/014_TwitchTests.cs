@@ -302,6 +302,33 @@ namespace Tests
         }
 
         [Fact]
+        public void AtStartTheGamePromptSetsTheChosenGameWithTheStatus()
+        {
+            var channel = SaveChannel("anna", "EU: Frankfurt, DE");
+            var status = Status(AtSite("anna"));
+            var broadcast = new Broadcast(host.CreateForm(typeof(frmTwitchProps), channel), channel);
+            AskForGameName(true);
+            try
+            {
+                WhenShown<SetGame>(prompt =>
+                {
+                    SetText(prompt, "txtGame", "tank");
+                    Get<ListBox>(prompt, "lstGames").SelectedItem = "Tank Commander";
+                    Click(prompt, "btnOK");
+                });
+                Assert.True(Start(broadcast));
+            }
+            finally
+            {
+                AskForGameName(false);
+            }
+
+            Assert.Equal(status, Status(AtSite("anna")));
+            Assert.Contains("\"game\":\"Tank Commander\"", AtSite("anna"));
+            broadcast.Stop();
+        }
+
+        [Fact]
         public void WhileLiveTheMonitorShowsTheViewersAndAnUnlicensedHostGetsNoAd()
         {
             var channel = SaveChannel("anna", "EU: Frankfurt, DE");

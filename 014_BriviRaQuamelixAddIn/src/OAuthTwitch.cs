@@ -1258,7 +1258,7 @@ namespace BriviRa.Quamelix.AddIn
 		/// <summary>
 		/// None while the game dialog is open.
 		/// </summary>
-		DialogResult drSetGame = DialogResult.None;
+		volatile DialogResult drSetGame = DialogResult.None;
 		
 		/// <summary>
 		/// Shows the game dialog on the UI thread and blocks until it returns: at once when called
@@ -1276,9 +1276,9 @@ namespace BriviRa.Quamelix.AddIn
 					if (Win32.IsWindowTopMost(iw.Handle)) setGameFrm.TopMost = true;
 
 					// Setting drSetGame ends the loop below, so it must be assigned on every path
-					// through the dialog.
-					drSetGame = setGameFrm.ShowDialog(iw);
-					gameName = drSetGame == DialogResult.OK ? setGameFrm.GameName : null;
+					// through the dialog, and after gameName.
+					gameName = setGameFrm.ShowDialog(iw) == DialogResult.OK ? setGameFrm.GameName : null;
+					drSetGame = setGameFrm.DialogResult;
 				}
 
 			};
