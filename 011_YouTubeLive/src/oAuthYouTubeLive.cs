@@ -716,13 +716,17 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
     }
     else
     {
-        // The popup is shown modally over the main window. A minimized main window is restored
-        // first, and the popup matches its always-on-top state.
-        popup = new StreamPopup(this, Channel, mParent);
+        // The popup is made and shown modally over the main window, on that window's thread. A
+        // minimized main window is restored first, and the popup matches its always-on-top state.
         Form form = (Form)mParent.Host.CallFunction2("getmainform");
-        if (form.WindowState == FormWindowState.Minimized) form.WindowState = FormWindowState.Normal;
-        if (Win32.IsWindowTopMost(form.Handle)) popup.TopMost = true;
-        DialogResult dr = popup.ShowDialog(form);
+        Func<DialogResult> showDialog = delegate()
+        {
+            popup = new StreamPopup(this, Channel, mParent);
+            if (form.WindowState == FormWindowState.Minimized) form.WindowState = FormWindowState.Normal;
+            if (Win32.IsWindowTopMost(form.Handle)) popup.TopMost = true;
+            return popup.ShowDialog(form);
+        };
+        DialogResult dr = form.InvokeRequired ? (DialogResult)form.Invoke(showDialog) : showDialog();
         if (dr == DialogResult.OK)
         {
             usebackupserver = popup.UseBackupServer;
