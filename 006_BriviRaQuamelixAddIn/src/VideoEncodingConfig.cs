@@ -52,7 +52,7 @@ namespace LivestreamAddin
             // 
             // lblBufferTime
             // 
-            this.lblBufferTime.Location = new Point(12, 165);
+            this.lblBufferTime.Location = new Point(12, 255);
             this.lblBufferTime.Name = "lblBufferTime";
             this.lblBufferTime.Size = new Size(130, 20);
             this.lblBufferTime.Text = "Flash buffer (secs):";
@@ -61,20 +61,20 @@ namespace LivestreamAddin
             // 
             this.numBufferTime.DecimalPlaces = 1;
             this.numBufferTime.Increment = 0.5M;
-            this.numBufferTime.Location = new Point(150, 162);
+            this.numBufferTime.Location = new Point(150, 252);
             this.numBufferTime.Maximum = 60;
             this.numBufferTime.Name = "numBufferTime";
             this.numBufferTime.Size = new Size(120, 22);
             // 
             // the host's buttons move down one row
             // 
-            this.btnReset.Location = new Point(12, 205);
-            this.btnOK.Location = new Point(214, 205);
-            this.btnCancel.Location = new Point(295, 205);
+            this.btnReset.Location = new Point(12, 295);
+            this.btnOK.Location = new Point(214, 295);
+            this.btnCancel.Location = new Point(295, 295);
             // 
             // VideoEncodingConfig
             // 
-            this.ClientSize = new Size(384, 240);
+            this.ClientSize = new Size(384, 330);
             this.Controls.Add(this.lblBufferTime);
             this.Controls.Add(this.numBufferTime);
             ((System.ComponentModel.ISupportInitialize)(this.numBufferTime)).EndInit();
