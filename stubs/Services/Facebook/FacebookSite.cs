@@ -22,7 +22,8 @@
  * A user token reads its user, the user's pages, groups and events; a page token its page and the
  * page's events (and its user's permissions and friends). Live videos can be posted by a user on
  * the user's timeline, groups, events and the events of the user's pages, by a page on the page
- * and its events; a live video is read, changed and deleted only with the token that made it.
+ * and its events; a live video is changed only with the token that made it, read and deleted also
+ * with the token of the user who manages the page that made it.
  * A published live video (LIVE_NOW) waits for its stream: no video arrives here, so the admin route
  * sets it LIVE. A LIVE video runs for live_video_seconds and then ends (VOD), as end_live_video ends
  * it; seconds_left counts down while it is LIVE. Ad breaks: a page "onboarded" for them may break a
@@ -229,7 +230,7 @@ namespace Services
         /// <summary>GET, POST (change) or DELETE of one object, its fields narrowed to "fields".</summary>
         private Reply GraphObject(Request request, Principal who, string version, string id)
         {
-            var video = _videos.FirstOrDefault(v => v.id == id && v.creator == who.Id);
+            var video = _videos.FirstOrDefault(v => v.id == id && (v.creator == who.Id || request.Method != "POST" && who.Pages.Any(p => p.id == v.creator)));
             if (request.Method == "POST" || request.Method == "DELETE")
             {
                 if (video == null)
