@@ -149,6 +149,7 @@ namespace Services
             };
             _listener.Prefixes.Add(BaseUrl);
             _listener.Prefixes.Add("http://127.0.0.1:" + DevicePort + "/");
+            _listener.Prefixes.Add("http://localhost:" + DevicePort + "/");
             _listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }
