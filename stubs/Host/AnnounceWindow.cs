@@ -51,7 +51,7 @@ namespace Host
             };
             this.btnAnnounce.Click += new EventHandler(this.btnAnnounce_Click);
             this.btnClose = new Button { Location = new Point(12, Panel.Height + 6), Size = new Size(100, 44), Text = "Close", DialogResult = DialogResult.Cancel };
-            this.lblResult = new Label { Location = new Point(120, Panel.Height + 18), Size = new Size(width - 310, 20) };
+            this.lblResult = new Label { Location = new Point(120, Panel.Height + 6), Size = new Size(width - 310, 44), TextAlign = ContentAlignment.MiddleLeft };
             this.Panel.Location = new Point(0, 0);
             this.ClientSize = new Size(width, Panel.Height + 56);
             this.Controls.AddRange(new Control[] { this.Panel, this.btnAnnounce, this.btnClose, this.lblResult });
