@@ -224,7 +224,7 @@ namespace BriviRa.Quamelix.AddinFramework
             {
                 _signUpLinkText = value;
                 if (!string.IsNullOrEmpty(value))
-                    lnkSignUpHere.Text = BuiltInStrings.GetString(value) ?? value;
+                    lnkSignUpHere.Text = value;
             }
         }
         private string _signUpLinkText;
