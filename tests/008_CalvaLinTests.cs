@@ -71,6 +71,25 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void OkOnExtraPropertiesWithoutParamsKeepsTheUrlForTheNextLoad()
+        {
+            var channel = StoredChannel();
+            channel.ExtraPropsXml = "<extra><old/></extra>";
+            using (var form = NewHost().CreateForm(typeof(CalvaLinProps), channel))
+            {
+                form.Show();
+                SetText(form, "txtRtmpUrl", PushUrl);
+                Click(form, "btnOK");
+            }
+
+            using (var form = NewHost().CreateForm(typeof(CalvaLinProps), channel))
+            {
+                form.Show();
+                Assert.Equal(PushUrl, Get<Control>(form, "txtRtmpUrl").Text);
+            }
+        }
+
         [Theory]
         [InlineData("live1", "CalvaLin - joe - live1")]
         [InlineData("joe", "CalvaLin - joe")]

@@ -275,7 +275,7 @@ namespace CalvaLin
                     if (nodeparams == null)
                     {
                         nodeparams = doc.CreateNode(XmlNodeType.Element, "params", null);
-                        doc.FirstChild.FirstChild.AppendChild(nodeparams);
+                        doc.FirstChild.AppendChild(nodeparams);
                     }
                 }
 
