@@ -199,23 +199,25 @@ namespace Tests
             Assert.False(test.Running);
         }
 
-        [Fact]
-        public void TooLittleBandwidthAsksAndIgnoreStartsWithoutAPeakBitrate()
+        [Theory]
+        [InlineData(DialogResult.Cancel, true, "0", "8625")]
+        [InlineData(DialogResult.OK, false, null, null)]
+        public void TooLittleBandwidthAsksOkStopsTheStartAndIgnoreStartsWithoutAPeakBitrate(DialogResult answer, bool started, string bv, string dropMs)
         {
             var channel = AddFtlChannel();
             Environment.SetEnvironmentVariable("HOSTSDK_BWTEST_KBPS", "2000");
             frmMessageBox.TestAnswer = text =>
             {
                 Messages.Add(text);
-                return DialogResult.Cancel;
+                return answer;
             };
             BandwidthTest test;
 
-            Assert.True(BroadcastOf(channel, out test).Start());
+            Assert.Equal(started, BroadcastOf(channel, out test).Start());
 
             // 2000 kbps measured / 1.2 - 128 kbps audio, rounded down to 100s.
             Assert.StartsWith("The speed test to the FTL ingest server \"Automatic (best server)\" allows a video bitrate of 1500 kbps, below the channel's 2500 kbps.", Messages.Single());
-            Assert.Equal(new[] { "0", "8625" }, new[] { channel.GetRtmpConfig("bv"), channel.GetRtmpConfig("drop_ms") });
+            Assert.Equal(new[] { bv, dropMs }, new[] { channel.GetRtmpConfig("bv"), channel.GetRtmpConfig("drop_ms") });
         }
 
         [Fact]

@@ -823,6 +823,7 @@ namespace Beam
                         // leaving the user to adjust the channel.
                         streamArgs.Exception = new HandledException("ignore error, open channel window");
                         channel.Password = "";
+                        peakBitrateSet = false;
                     }
                     else
                     {
