@@ -730,7 +730,7 @@ namespace BeamFTL
                 var minkbps = ((isHw) ? 300 : 200);
                 if (b < minkbps)
                 {
-                    ShowError(string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), 300));
+                    ShowError(string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), minkbps));
                     txtCodecSettings.Focus();
                     return false;
                 }
