@@ -93,7 +93,7 @@ namespace BeamFTL
             this.Parent = parent;
             this.AccessTokenJson = new AuthToken();
             // Registers handlers on static OAuthBase events, so each instance stays subscribed
-            // after construction.
+            // until Dispose.
             OAuthBase.VerifyCertErrorHandler2 += this.VerifyCertError;
             OAuthBase.ShowCertErrorHandler2 += this.ShowCertError;
         }
@@ -101,11 +101,13 @@ namespace BeamFTL
         ~BeamAuth()
         {
             // Drops the reference to the parent; Dispose does the same without waiting for
-            // finalization.
+            // finalization, and also unsubscribes the handlers.
             this.Parent = null;
         }
 
         public void Dispose() {
+            OAuthBase.VerifyCertErrorHandler2 -= this.VerifyCertError;
+            OAuthBase.ShowCertErrorHandler2 -= this.ShowCertError;
             this.Parent = null;
         }
 

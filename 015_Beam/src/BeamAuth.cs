@@ -90,7 +90,8 @@ namespace Beam
         }
 
         /// <summary>
-        /// The finalizer and Dispose both do nothing but drop the reference to Parent.
+        /// The finalizer and Dispose both drop the reference to Parent; Dispose also unsubscribes
+        /// the certificate-error handlers.
         /// </summary>
         ~BeamAuth()
         {
@@ -99,6 +100,8 @@ namespace Beam
 
         public void Dispose()
         {
+            OAuthBase.VerifyCertErrorHandler2 -= VerifyCertError;
+            OAuthBase.ShowCertErrorHandler2 -= ShowCertError;
             Parent = null;
         }
 
