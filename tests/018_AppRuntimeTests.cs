@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -34,6 +35,45 @@ namespace Tests
             Assert.Equal(new[] { copy, report }, stored.Select(e => e.Path));
             foreach (var file in new[] { source, copy, report })
                 File.Delete(file);
+        }
+
+        /// <summary>Holds GetPath while it picks a path, once Go is reset.</summary>
+        private class SlowPicker : FileCache
+        {
+            public readonly ManualResetEvent Picking = new ManualResetEvent(false), Go = new ManualResetEvent(true);
+
+            protected override string GeneratePath(string key)
+            {
+                Picking.Set();
+                Go.WaitOne();
+                return base.GeneratePath(key);
+            }
+        }
+
+        [Fact]
+        public void AWatchedFileAppearingWhileAPathIsPickedForItsKeyBreaksNeither()
+        {
+            var cache = new SlowPicker();
+            var stored = new ManualResetEvent(false);
+            cache.Stored += (s, e) => stored.Set();
+            var report = cache.Watch("report");
+            cache.Clear();
+            cache.Go.Reset();
+            cache.Picking.Reset();
+            Exception error = null;
+            var picker = new Thread(() => { try { cache.GetPath("report"); } catch (Exception e) { error = e; } });
+            picker.Start();
+
+            cache.Picking.WaitOne();
+            File.WriteAllText(report, "tool report");
+            stored.WaitOne(3000);
+            cache.Go.Set();
+            picker.Join();
+
+            Assert.Null(error);
+            Assert.True(stored.WaitOne(10000));
+            Assert.True(cache.WatchersEmpty.WaitOne(10000));
+            File.Delete(report);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace App.Runtime
         /// Copies the other cache's files to new paths rather than sharing them, unlike
         /// ImportFiles(FileCache).
         /// </summary>
-        public FileCache(FileCache other) : this(other.Files)
+        public FileCache(FileCache other) : this(other.Snapshot())
         {
         }
         public event EventHandler<FileOperationEventArgs> Stored;
@@ -180,7 +180,7 @@ namespace App.Runtime
         {
             lock (this.filesLock)
             {
-                Dictionary<string, string> dictionary = new Dictionary<string, string>(other.Files);
+                IDictionary<string, string> dictionary = other.Snapshot();
                 foreach (KeyValuePair<string, string> current in dictionary)
                 {
                     this.AddEntry(current.Key, current.Value);
@@ -257,12 +257,15 @@ namespace App.Runtime
         /// </summary>
         public void StopWatching(string key)
         {
-            FileSystemWatcher fileSystemWatcher;
-            if (this.watchers.TryGetValue(key, out fileSystemWatcher))
+            lock (this.watchersLock)
             {
-                using (fileSystemWatcher)
+                FileSystemWatcher fileSystemWatcher;
+                if (this.watchers.TryGetValue(key, out fileSystemWatcher))
                 {
-                    this.ReleaseWatcher(key);
+                    using (fileSystemWatcher)
+                    {
+                        this.ReleaseWatcher(key, fileSystemWatcher);
+                    }
                 }
             }
         }
@@ -295,9 +298,12 @@ namespace App.Runtime
                     // outlive the cache.
                     if (!this.disposing)
                     {
-                        if (!this.Files.ContainsKey(key))
+                        lock (this.filesLock)
                         {
-                            this.AddEntry(key, e.FullPath);
+                            if (!this.Files.ContainsKey(key))
+                            {
+                                this.AddEntry(key, e.FullPath);
+                            }
                         }
                         this.OnStored(new FileOperationEventArgs(key, e.FullPath));
                     }
@@ -314,15 +320,19 @@ namespace App.Runtime
                     }
                     // Removing the watcher may set WatchersEmpty, which releases a Dispose call
                     // waiting on it.
-                    this.ReleaseWatcher(key);
+                    this.ReleaseWatcher(key, (FileSystemWatcher)sender);
                 }
             });
         }
-        private void ReleaseWatcher(string key)
+        /// <summary>
+        /// Removes the key only while it still maps to this watcher, so the late callback of a
+        /// replaced watcher leaves its successor watching.
+        /// </summary>
+        private void ReleaseWatcher(string key, FileSystemWatcher watcher)
         {
             lock (this.watchersLock)
             {
-                bool removed = this.watchers.Remove(key);
+                bool removed = this.watchers.Remove(new KeyValuePair<string, FileSystemWatcher>(key, watcher));
                 if (this.watchers.Count == 0)
                 {
                     bool set = this.WatchersEmpty.Set();
