@@ -115,8 +115,10 @@ namespace App.Runtime
             return string.Join(Environment.NewLine, lines);
         }
 
-        /// <summary>Starts a program hidden and does not wait for it; a failure is only logged.</summary>
-        internal static void VQ(string program, string args)
+        /// <summary>
+        /// Starts a program hidden and does not wait for it; a failure is logged and answers false.
+        /// </summary>
+        internal static bool VQ(string program, string args)
         {
             try
             {
@@ -128,7 +130,9 @@ namespace App.Runtime
             catch (Exception e)
             {
                 YQ(e);
+                return false;
             }
+            return true;
         }
 
         /// <summary>The hex MD5 digest of a file.</summary>

@@ -461,7 +461,12 @@ namespace App.Runtime
             {
                 try
                 {
-                    Diagnostics2.VQ(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057));
+                    // A tool that does not start writes no file, so its watch is removed too;
+                    // else closing would wait on WatchersEmpty for ever.
+                    if (!Diagnostics2.VQ(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057)))
+                    {
+                        this.owner.cache.StopWatching(this.key);
+                    }
                 }
                 catch (Exception ex)
                 {
