@@ -149,8 +149,6 @@ namespace App.Runtime
             collector.Disconnected += OnDisconnected;
             collector.Opened += OnCollectorOpened;
             collector.Closed += OnCollectorClosed;
-            collector.Connected += HandleConnected;
-            collector.Disconnected += HandleDisconnected;
             collector.FileCollected += OnFileCollected;
 
             ISyncSession session;
@@ -535,7 +533,7 @@ namespace App.Runtime
                         {
                             SaveLog(fileName);
                         }
-                        catch (ArgumentException) { }
+                        catch (ArgumentException) { return; }
 
                         ShowSavedFile(fileName);
                         return;
@@ -656,24 +654,19 @@ namespace App.Runtime
             {
                 Exception inner = err.InnerException;
 
-                // network error
+                // network error: a fault or an abort is itself the communication error; any other
+                // one (a web exception inside) is only reported as failure
                 if (inner != null && inner is CommunicationException)
                 {
-                    inner = inner.InnerException;
-
-                    // web exceptions are only reported as failure
-                    if (inner != null && !(inner is WebException))
+                    // Server error
+                    if (inner is FaultException)
                     {
-                        // Server error
-                        if (inner is FaultException)
-                        {
-                            MessageBox.Show(StringTable.GetString(979) + err.ToString() + StringTable.GetString(1002) + err.Message, StringTable.GetString(1023), MessageBoxButtons.OK);
-                        }
-                        else if (inner is CommunicationObjectAbortedException)
-                        {
-                            SetStatus(StatusCode.Aborted);
-                            return;
-                        }
+                        MessageBox.Show(StringTable.GetString(979) + err.ToString() + StringTable.GetString(1002) + err.Message, StringTable.GetString(1023), MessageBoxButtons.OK);
+                    }
+                    else if (inner is CommunicationObjectAbortedException)
+                    {
+                        SetStatus(StatusCode.Aborted);
+                        return;
                     }
                 }
             }
