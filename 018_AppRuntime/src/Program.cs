@@ -79,7 +79,7 @@ namespace App.Runtime
             #region Init arguments
             if (Settings[ConfigKey.LogName] is String fArg)
             {
-                String arg = fArg.Split(new char[] { '"' }, 1, StringSplitOptions.None).FirstOrDefault();
+                String arg = fArg.Split(new char[] { '"' }, 2, StringSplitOptions.None).FirstOrDefault();
 
                 if (arg != null)
                 {
@@ -175,7 +175,7 @@ namespace App.Runtime
                     return 0;
                 }
 
-                return obj[0].GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(obj[0]);
             }
         }
 
