@@ -60,11 +60,23 @@ namespace ZENRATEC
             return Read<DeviceInfo>(request);
         }
 
+        /// <summary>
+        /// An error answer (a refused login) comes inside the WebException; it is closed too, as
+        /// an open one holds its connection and later calls to the device wait for it.
+        /// </summary>
         private static T Read<T>(WebRequest request)
         {
-            using (var response = request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-                return new JavaScriptSerializer().Deserialize<T>(reader.ReadToEnd());
+            try
+            {
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return new JavaScriptSerializer().Deserialize<T>(reader.ReadToEnd());
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                ex.Response.Close();
+                throw;
+            }
         }
     }
 

@@ -229,6 +229,9 @@ namespace ZENRATEC
             }
             catch (Exception ex)
             {
+                var webError = ex as System.Net.WebException;
+                if (webError != null && webError.Response != null)
+                    webError.Response.Close();
                 ZENRATEC.ApiBase.Utility.WriteException(ex);
                 return false;
             }
