@@ -178,9 +178,9 @@ namespace App.Runtime
         /// </summary>
         public void ImportFiles(FileCache other)
         {
+            IDictionary<string, string> dictionary = other.Snapshot();
             lock (this.filesLock)
             {
-                IDictionary<string, string> dictionary = other.Snapshot();
                 foreach (KeyValuePair<string, string> current in dictionary)
                 {
                     this.AddEntry(current.Key, current.Value);
