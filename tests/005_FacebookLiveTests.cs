@@ -518,14 +518,19 @@ namespace Tests
         [InlineData(PostOnEnum.EVENT, new[] { "Anna Lindqvist at the event Anna's birthday", "Anna Lindqvist at the event Climbing trip", "Anna Lindqvist at the event Photo walk Saturday", "Load more events...",
             "Anna Lindqvist at the event Bread tasting", "Anna Lindqvist at the event Summer fair", "Anna Lindqvist at the event Baking class", "Load more events of this page...",
             "Anna Lindqvist at the event Winter concert", "Anna's Bakery at the event Bread tasting", "Anna's Bakery at the event Summer fair", "Anna's Bakery at the event Baking class", "Old Town Choir at the event Winter concert" })]
-        public void PostOnListsTheMatchingPostAsTargets(PostOnEnum postOn, string[] targets)
+        [InlineData(PostOnEnum.PAGE_WALL, new[] { "Anna's Bakery", "Lake Runners", "Old Town Choir", "Load more pages..." }, false)]
+        public void PostOnListsTheMatchingPostAsTargets(PostOnEnum postOn, string[] targets, bool signInFirst = true)
         {
             using (var form = Open())
             {
-                Authorize(form);
+                if (signInFirst)
+                    Authorize(form);
 
                 PostOn(form, postOn);
+                if (!signInFirst)
+                    Authorize(form);
 
+                Assert.Equal(postOn, Get<ComboBox>(form, "cboLiveVideoPostOn").SelectedValue);
                 Assert.Equal(targets, PostAs(form));
             }
         }

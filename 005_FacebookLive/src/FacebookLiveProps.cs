@@ -607,7 +607,8 @@ namespace FacebookLive
         {
             // Toggles sign-in or sign-out, then copies the resulting username and password into
             // the channel and the hidden fields, reloads the token and rebuilds the Post As list
-            // against the new account.
+            // against the new account: for the saved target, or for the chosen Post On when the
+            // channel has none yet.
             oauth.ToggleAuthorization();
             this.Channel.Username = oauth.Username;
             txtUsername.Text = oauth.Username ?? string.Empty;
@@ -616,7 +617,7 @@ namespace FacebookLive
             oauth.LoadTokenCredentials();
             RefreshUIAuthorizedState();
 
-            FillPostAsList(cboStreamChannel, true);
+            FillPostAsList(cboStreamChannel, !string.IsNullOrEmpty(Channel.GetRtmpConfig("live_video_post_as")));
         }
 
         /// <summary>
