@@ -192,6 +192,11 @@ namespace Tests
             Application.Idle += idle;
         }
 
+        private static void MouseEnter(Control control)
+        {
+            typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
         private static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -635,12 +640,21 @@ namespace Tests
                 });
                 Click(form, "pnlNConfigure");
 
-                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Get<Control>(form, "pbExtra"), new object[] { EventArgs.Empty });
+                MouseEnter(Get<Control>(form, "pbExtra"));
 
                 var tip = Get<fBalloontip>(form, "balloonTip");
                 Assert.True(tip.Visible);
                 Assert.Contains(text, tip.cBalloonTip.Text);
             }
+        }
+
+        [Fact]
+        public void TheInfoIconIgnoresTheMouseOnceTheFormHasClosed()
+        {
+            var form = Open();
+            form.Close();
+
+            MouseEnter(Get<Control>(form, "pbExtra"));
         }
 
         [Fact]

@@ -955,7 +955,7 @@ namespace FacebookLive
         {
             // MouseLeave is ignored while the cursor is still inside the icon's rectangle, so the
             // tip doesn't flicker.
-            if (RectangleToScreen(pbExtra.DisplayRectangle).Contains(Control.MousePosition))
+            if (pbExtra.RectangleToScreen(pbExtra.DisplayRectangle).Contains(Control.MousePosition))
                 return;
             
             if (balloonTip != null && !balloonTip.IsDisposed)
@@ -971,11 +971,11 @@ namespace FacebookLive
         private void pbExtra_MouseEnter(object sender, EventArgs e)
         {
             Point newPoint = Cursor.Position;
-            // Places the tip 5 px left of the cursor and its own height plus 5 px above it, both
-            // scaled for DPI. At 1.5 scaling the offsets become 7 px.
-            newPoint.Offset((int)(-(5f * XSplit.ControlLibrary.Utils.DpiScaleX)), -balloonTip.Height - (int)(XSplit.ControlLibrary.Utils.DpiScaleY * 5f));
             if (balloonTip != null && !balloonTip.IsDisposed)
             {
+                // Places the tip 5 px left of the cursor and its own height plus 5 px above it,
+                // both scaled for DPI. At 1.5 scaling the offsets become 7 px.
+                newPoint.Offset((int)(-(5f * XSplit.ControlLibrary.Utils.DpiScaleX)), -balloonTip.Height - (int)(XSplit.ControlLibrary.Utils.DpiScaleY * 5f));
                 balloonTip.Location = newPoint;
                 if (!balloonTip.Visible) balloonTip.Show();
                 balloonTip.BringToFront();
