@@ -192,6 +192,15 @@ namespace Tests
             Application.Idle += idle;
         }
 
+        /// <summary>A 300 x 200 PNG in the temporary folder; its path.</summary>
+        private static string NewImage()
+        {
+            var image = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+                bitmap.Save(image);
+            return image;
+        }
+
         private static void MouseEnter(Control control)
         {
             typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
@@ -262,9 +271,7 @@ namespace Tests
         {
             var channel = ChoirChannel();
             var id = existing ? NewVideo(ChoirToken, "2003", "title=Draft&status=SCHEDULED_UNPUBLISHED&planned_start_time=1900000000") : "";
-            var image = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            using (var bitmap = new System.Drawing.Bitmap(300, 200))
-                bitmap.Save(image);
+            var image = NewImage();
 
             var broadcast = Start(channel, popup =>
             {
@@ -433,6 +440,32 @@ namespace Tests
             Assert.Equal(new[] { rehearsal, (string)saved["id"] }, VideoIds("1001", AnnaToken));
             Assert.Equal(new[] { rehearsal, (string)saved["id"] }, Get<List<LiveVideo>>(manage, "_liveVideos").Select(v => v.id));
             Assert.Equal("SCHEDULED_UNPUBLISHED", AtSite((string)saved["id"])["status"]);
+        }
+
+        [Fact]
+        public void AVideoSavedInManageAfterTheImageWasRemovedShowsNoImage()
+        {
+            Assert.True(AddChannel());
+            var image = NewImage();
+            string shown = null;
+
+            using (var form = Open(host.Channels.Single().Channel))
+            {
+                WhenShown<StreamPopup>(popup =>
+                {
+                    WhenFileDialogShown(image);
+                    popup.SimulateJSCall("upload-image-clicked", "", "");
+                    popup.SimulateJSCall("delete-image-clicked", "", "");
+                    popup.SimulateJSCall("save-broadcast", "", "title=Spring+concert&privacy=EVERYONE&type=scheduled&date=2030-04-06&time=19:30&restriction=false");
+                    popup.SimulateJSCall("get-facebook-live-details", "", "value=" + Json(Callback(popup, "set-facebook-live-details"))["id"]);
+                    shown = Callback(popup, "set-fb-live-image");
+                    popup.SimulateJSCall("close-dialog", "", "");
+                });
+                Click(form, "btnManageScheduledLiveVideos");
+            }
+            File.Delete(image);
+
+            Assert.Equal("", shown);
         }
 
         [Theory]

@@ -136,8 +136,8 @@ namespace FacebookLive
 
         private string _mode;
         /// <summary>
-        /// Set only by upload-image-clicked. Each manage-mode save copies it into
-        /// customProfileImages under the saved video's id.
+        /// Set by upload-image-clicked, cleared when an upload starts or the image is deleted. Each
+        /// manage-mode save copies it into customProfileImages under the saved video's id.
         /// </summary>
         private string imageBase64String;
 
@@ -950,10 +950,12 @@ namespace FacebookLive
                     }
                     break;
                 case "upload-image-clicked":
-                    // The previous image is disposed before browsing, so canceling the file dialog
-                    // leaves no image.
+                    // The previous image is disposed and the page's picture cleared before
+                    // browsing, so canceling the file dialog leaves no image.
+                    SetFbLiveImageJs(null, null);
                     if (customProfileImage != null) customProfileImage.Dispose();
                     customProfileImage = null;
+                    imageBase64String = null;
                     frmEx.InvokeIfRequired2(this, () =>
                     {
                         // The file dialog is owned by the host's main form that the host returns.
@@ -977,15 +979,16 @@ namespace FacebookLive
                         catch (Exception ex)
                         {
                             (ex.ToString()).WriteToDebugView("devdebug");
+                            _parent.ShowError(_parent.GetLocalizedText("msgImageNotLoaded"), this);
                         }
                     }
                     break;
                 case "delete-image-clicked":
-                    // The page picture is cleared first. imageBase64String and imageMimeType keep
-                    // their last values.
+                    // The page picture is cleared first, then the image and its base64 text.
                     SetFbLiveImageJs(null, null);
                     if (customProfileImage != null) customProfileImage.Dispose();
                     customProfileImage = null;
+                    imageBase64String = null;
                     break;
                 case "manage-scheduled-button-clicked":
                     {
@@ -1046,11 +1049,13 @@ namespace FacebookLive
 
         protected override void Dispose(bool disposing)
         {
-            // Only designer components are disposed here; the timer and images are not touched.
+            // The designer components and the uploaded image are disposed here; the timer is not
+            // touched.
             if (disposing && components != null)
             {
                 components.Dispose();
             }
+            if (disposing && customProfileImage != null) customProfileImage.Dispose();
             base.Dispose(disposing);
         }
 
