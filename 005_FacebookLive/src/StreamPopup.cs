@@ -340,11 +340,11 @@ namespace FacebookLive
 
         /// <summary>
         /// Runs on a thread-pool thread, because it is driven by System.Threading.Timer. It centers
-        /// only in prestream mode and then ends first-load handling.
+        /// only in prestream mode, on the form's thread, and then ends first-load handling.
         /// </summary>
         private void firstLoadDelayTimerCallback(object state)
         {
-            if (_mode == MODE_PRESTREAM) this.CenterToArea(_parentRect);
+            if (_mode == MODE_PRESTREAM) frmEx.InvokeIfRequired(this, () => this.CenterToArea(_parentRect));
             firstLoadEnd = false;
 
             firstLoadDelayTimer.Dispose();
@@ -627,7 +627,7 @@ namespace FacebookLive
                             }
                             finally
                             {
-                                this.Enabled = true;
+                                frmEx.InvokeIfRequired(this, () => this.Enabled = true);
                                 ProcessJSCallback("create-scheduled-live-callback", "");
                             }
                         }
