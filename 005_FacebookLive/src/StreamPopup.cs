@@ -936,12 +936,11 @@ namespace FacebookLive
                             }
                             if (delete)
                             {
-                                // The video is removed from the shared list before the delete
-                                // call. The page callback and the event follow only when the
-                                // delete succeeds.
-                                _liveVideos.Remove(selectedLive);
+                                // Only when the delete succeeds is the video removed from the
+                                // shared list, and the page callback and the event follow.
                                 if (_auth.DeleteLiveVideo(proceed.idForDeletion))
                                 {
+                                    _liveVideos.Remove(selectedLive);
                                     this.ProcessJSCallback("delete-saved-live-callback", "value=" + proceed.idForDeletion);
                                     FireOnLiveVideoDeleted(proceed.idForDeletion);
                                 }
