@@ -514,6 +514,7 @@ namespace FacebookLive
                         tl.AddRange(tags.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries));
                     if (tl.Count == 0 || !tl.Contains(XSPLIT_BROADCASTER_CONTENT_TAG))
                         tl.Add(XSPLIT_BROADCASTER_CONTENT_TAG);
+                    pbparams.tags = string.Join(",", tl.ToArray());
 
                     var checkin = qs["checkin"] ?? string.Empty;
                     pbparams.checkin = checkin;
@@ -1741,7 +1742,7 @@ namespace FacebookLive
 								postOn = PostOnEnum.GROUP_WALL;
 							}
 
-							if (postOn == PostOnEnum.UNKNONWN)
+							if (postOn == PostOnEnum.UNKNONWN && u.accounts != null)
 							{
 								var accounts = u.accounts.data;
 								if (accounts.Find(a => a.events != null && a.events.data.Find(e => e.id == target) != null) != null)
