@@ -192,6 +192,20 @@ namespace Tests
             Application.Idle += idle;
         }
 
+        /// <summary>A 300 x 200 PNG in the temporary folder; its path.</summary>
+        private static string NewImage()
+        {
+            var image = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+                bitmap.Save(image);
+            return image;
+        }
+
+        private static void MouseEnter(Control control)
+        {
+            typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
         private static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -257,9 +271,7 @@ namespace Tests
         {
             var channel = ChoirChannel();
             var id = existing ? NewVideo(ChoirToken, "2003", "title=Draft&status=SCHEDULED_UNPUBLISHED&planned_start_time=1900000000") : "";
-            var image = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            using (var bitmap = new System.Drawing.Bitmap(300, 200))
-                bitmap.Save(image);
+            var image = NewImage();
 
             var broadcast = Start(channel, popup =>
             {
@@ -430,6 +442,32 @@ namespace Tests
             Assert.Equal("SCHEDULED_UNPUBLISHED", AtSite((string)saved["id"])["status"]);
         }
 
+        [Fact]
+        public void AVideoSavedInManageAfterTheImageWasRemovedShowsNoImage()
+        {
+            Assert.True(AddChannel());
+            var image = NewImage();
+            string shown = null;
+
+            using (var form = Open(host.Channels.Single().Channel))
+            {
+                WhenShown<StreamPopup>(popup =>
+                {
+                    WhenFileDialogShown(image);
+                    popup.SimulateJSCall("upload-image-clicked", "", "");
+                    popup.SimulateJSCall("delete-image-clicked", "", "");
+                    popup.SimulateJSCall("save-broadcast", "", "title=Spring+concert&privacy=EVERYONE&type=scheduled&date=2030-04-06&time=19:30&restriction=false");
+                    popup.SimulateJSCall("get-facebook-live-details", "", "value=" + Json(Callback(popup, "set-facebook-live-details"))["id"]);
+                    shown = Callback(popup, "set-fb-live-image");
+                    popup.SimulateJSCall("close-dialog", "", "");
+                });
+                Click(form, "btnManageScheduledLiveVideos");
+            }
+            File.Delete(image);
+
+            Assert.Equal("", shown);
+        }
+
         [Theory]
         [InlineData("country-lookup", "q=den&values=", "{\"value\":{\"DK\":\"Denmark\",\"SE\":\"Sweden\"}}")]
         [InlineData("country-lookup", "q=den&values=DK", "{\"value\":{\"SE\":\"Sweden\"}}")]
@@ -518,14 +556,19 @@ namespace Tests
         [InlineData(PostOnEnum.EVENT, new[] { "Anna Lindqvist at the event Anna's birthday", "Anna Lindqvist at the event Climbing trip", "Anna Lindqvist at the event Photo walk Saturday", "Load more events...",
             "Anna Lindqvist at the event Bread tasting", "Anna Lindqvist at the event Summer fair", "Anna Lindqvist at the event Baking class", "Load more events of this page...",
             "Anna Lindqvist at the event Winter concert", "Anna's Bakery at the event Bread tasting", "Anna's Bakery at the event Summer fair", "Anna's Bakery at the event Baking class", "Old Town Choir at the event Winter concert" })]
-        public void PostOnListsTheMatchingPostAsTargets(PostOnEnum postOn, string[] targets)
+        [InlineData(PostOnEnum.PAGE_WALL, new[] { "Anna's Bakery", "Lake Runners", "Old Town Choir", "Load more pages..." }, false)]
+        public void PostOnListsTheMatchingPostAsTargets(PostOnEnum postOn, string[] targets, bool signInFirst = true)
         {
             using (var form = Open())
             {
-                Authorize(form);
+                if (signInFirst)
+                    Authorize(form);
 
                 PostOn(form, postOn);
+                if (!signInFirst)
+                    Authorize(form);
 
+                Assert.Equal(postOn, Get<ComboBox>(form, "cboLiveVideoPostOn").SelectedValue);
                 Assert.Equal(targets, PostAs(form));
             }
         }
@@ -630,12 +673,21 @@ namespace Tests
                 });
                 Click(form, "pnlNConfigure");
 
-                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Get<Control>(form, "pbExtra"), new object[] { EventArgs.Empty });
+                MouseEnter(Get<Control>(form, "pbExtra"));
 
                 var tip = Get<fBalloontip>(form, "balloonTip");
                 Assert.True(tip.Visible);
                 Assert.Contains(text, tip.cBalloonTip.Text);
             }
+        }
+
+        [Fact]
+        public void TheInfoIconIgnoresTheMouseOnceTheFormHasClosed()
+        {
+            var form = Open();
+            form.Close();
+
+            MouseEnter(Get<Control>(form, "pbExtra"));
         }
 
         [Fact]

@@ -607,7 +607,8 @@ namespace FacebookLive
         {
             // Toggles sign-in or sign-out, then copies the resulting username and password into
             // the channel and the hidden fields, reloads the token and rebuilds the Post As list
-            // against the new account.
+            // against the new account: for the saved target, or for the chosen Post On when the
+            // channel has none yet.
             oauth.ToggleAuthorization();
             this.Channel.Username = oauth.Username;
             txtUsername.Text = oauth.Username ?? string.Empty;
@@ -616,7 +617,7 @@ namespace FacebookLive
             oauth.LoadTokenCredentials();
             RefreshUIAuthorizedState();
 
-            FillPostAsList(cboStreamChannel, true);
+            FillPostAsList(cboStreamChannel, !string.IsNullOrEmpty(Channel.GetRtmpConfig("live_video_post_as")));
         }
 
         /// <summary>
@@ -954,7 +955,7 @@ namespace FacebookLive
         {
             // MouseLeave is ignored while the cursor is still inside the icon's rectangle, so the
             // tip doesn't flicker.
-            if (RectangleToScreen(pbExtra.DisplayRectangle).Contains(Control.MousePosition))
+            if (pbExtra.RectangleToScreen(pbExtra.DisplayRectangle).Contains(Control.MousePosition))
                 return;
             
             if (balloonTip != null && !balloonTip.IsDisposed)
@@ -970,11 +971,11 @@ namespace FacebookLive
         private void pbExtra_MouseEnter(object sender, EventArgs e)
         {
             Point newPoint = Cursor.Position;
-            // Places the tip 5 px left of the cursor and its own height plus 5 px above it, both
-            // scaled for DPI. At 1.5 scaling the offsets become 7 px.
-            newPoint.Offset((int)(-(5f * XSplit.ControlLibrary.Utils.DpiScaleX)), -balloonTip.Height - (int)(XSplit.ControlLibrary.Utils.DpiScaleY * 5f));
             if (balloonTip != null && !balloonTip.IsDisposed)
             {
+                // Places the tip 5 px left of the cursor and its own height plus 5 px above it,
+                // both scaled for DPI. At 1.5 scaling the offsets become 7 px.
+                newPoint.Offset((int)(-(5f * XSplit.ControlLibrary.Utils.DpiScaleX)), -balloonTip.Height - (int)(XSplit.ControlLibrary.Utils.DpiScaleY * 5f));
                 balloonTip.Location = newPoint;
                 if (!balloonTip.Visible) balloonTip.Show();
                 balloonTip.BringToFront();
