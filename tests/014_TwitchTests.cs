@@ -329,6 +329,42 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHostsOwnAnnouncePanelPostsForTheFormsChannel()
+        {
+            var channel = SaveChannel("anna", "EU: Frankfurt, DE");
+            using (var form = (SocialChannel1)host.CreateForm(typeof(frmTwitchProps), channel))
+            {
+                var panel = form.CreateSocialConfigurationGUI();
+                SetText(panel, "txtDescription", "Openings with Anna");
+
+                Assert.True(form.UpdateChannel());
+            }
+            Assert.Contains("\"status\":\"Openings with Anna\"", AtSite("anna"));
+        }
+
+        [Fact]
+        public void AnUnauthorizedAccountThatSkipsTheIntroGetsThePanelOnce()
+        {
+            var channel = SaveChannel("anna", "EU: Frankfurt, DE");
+            StandIn.Post("_admin/twitch/revoke?user=anna");
+            using (var window = new AnnounceWindow((SocialChannel1)host.CreateForm(typeof(frmTwitchProps), channel), channel))
+            {
+                Get<CheckBox>(window.Panel, "chkDontShowAgain").Checked = true;
+                Click(window.Panel, "btnContinue");
+            }
+
+            using (var form = (SocialChannel1)host.CreateForm(typeof(frmTwitchProps), channel))
+            {
+                Control panel = null;
+                var worker = new Thread(() => panel = form.CreateSocialConfigurationGUI(channel, true, "anna")) { IsBackground = true };
+                worker.Start();
+
+                Assert.True(worker.Join(10000));
+                Assert.NotNull(panel);
+            }
+        }
+
+        [Fact]
         public void WhileLiveTheMonitorShowsTheViewersAndAnUnlicensedHostGetsNoAd()
         {
             var channel = SaveChannel("anna", "EU: Frankfurt, DE");

@@ -805,11 +805,12 @@ namespace BriviRa.Quamelix.AddIn
 
         public override Control CreateSocialConfigurationGUI()
         {
-            return CreateSocialConfigurationGUI(null);
+            return CreateSocialConfigurationGUI(Channel);
         }
 
         /// <summary>
         /// Reads dontShowAgain from the first stored profile; a value of 1 skips the intro panel.
+        /// The panel is built for the channel's account.
         /// </summary>
         public override Control CreateSocialConfigurationGUI(Channel channel)
         {
@@ -819,7 +820,7 @@ namespace BriviRa.Quamelix.AddIn
             {
                 skipIntro = ServiceProfiles[0].GetIntegerProperty("dontShowAgain") == 1;
             }
-            return CreateSocialConfigurationGUI(channel, skipIntro, UserName);
+            return CreateSocialConfigurationGUI(channel, skipIntro, channel.Username);
         }
 
         /// <summary>
@@ -876,17 +877,19 @@ namespace BriviRa.Quamelix.AddIn
             }
 
             if (m_Config == null) m_Config = new AnnounceConfigUI(this, channel);
-            if (!skipIntro) return m_Config;
+            if (!skipIntro) { waitMouseCursor.Dispose(); return m_Config; }
             else
             {
                 m_Config.txtDescription.Text = GetStatus(userName);
 
-                // Even when the intro is skipped, an unauthorized user falls back to the base GUI.
-                // The panel is discarded so the next call rebuilds it.
+                // Even when the intro is skipped, an unauthorized user falls back to the base GUI
+                // (the base's own panel: its overload without arguments would come back here for
+                // the same channel). The panel is discarded so the next call rebuilds it.
                 if (!OAuthTwitch.isUserAuthorized(UserName))
                 {
                     m_Config = null; skipIntro = false;
-                    return base.CreateSocialConfigurationGUI();
+                    waitMouseCursor.Dispose();
+                    return base.CreateSocialConfigurationGUI(channel, skipIntro, userName);
                 }
                 else
 
