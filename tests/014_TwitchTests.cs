@@ -118,6 +118,14 @@ namespace Tests
             return new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<OAuthTwitchChannel>(channel).status;
         }
 
+        /// <summary>The setup wizard of a signed-in form, shown, with anna's channel.</summary>
+        private static AutoSetup Wizard(ChannelProps form)
+        {
+            var wizard = new AutoSetup((OAuthTwitch)form.StreamAuth) { Host = form.Host, Channel = new Channel { Username = "anna", Password = "anna-pass" } };
+            wizard.Show();
+            return wizard;
+        }
+
         /// <summary>ASKFORGAMENAMETW, read once per run: the cache is emptied so the setting is read again.</summary>
         private static void AskForGameName(bool ask)
         {
@@ -326,6 +334,74 @@ namespace Tests
             Assert.Equal(status, Status(AtSite("anna")));
             Assert.Contains("\"game\":\"Tank Commander\"", AtSite("anna"));
             broadcast.Stop();
+        }
+
+        [Fact]
+        public void AGameUpdateRefusedAtStartLeavesTheStartGoing()
+        {
+            var channel = SaveChannel("anna", "EU: Frankfurt, DE");
+            var before = AtSite("anna");
+            var broadcast = new Broadcast(host.CreateForm(typeof(frmTwitchProps), channel), channel);
+            AskForGameName(true);
+            try
+            {
+                WhenShown<SetGame>(prompt =>
+                {
+                    SetText(prompt, "txtGame", "tank");
+                    StandIn.Post("_admin/twitch/revoke?user=anna");
+                    Click(prompt, "btnOK");
+                });
+                Assert.True(Start(broadcast));
+            }
+            finally
+            {
+                AskForGameName(false);
+            }
+
+            Assert.Equal(before, AtSite("anna"));
+            broadcast.Stop();
+        }
+
+        [Fact]
+        public void AStartRunFromTheWizardHandsTheHostTheKey()
+        {
+            using (var form = SignedIn())
+            using (var wizard = Wizard(form))
+            using (var auth = new OAuthTwitch(wizard) { Username = "anna", Password = "anna-pass" })
+            {
+                var args = new StartStreamArgs { Channel = new Channel { Username = "anna" } };
+
+                Assert.True(auth.GetRtmp(args));
+                Assert.Equal(AnnaKey, args.StreamName);
+            }
+        }
+
+        [Fact]
+        public void AGamePromptThatCannotOpenEndsItsWait()
+        {
+            AskForGameName(true);
+            try
+            {
+                using (var form = SignedIn())
+                using (var wizard = Wizard(form))
+                using (var auth = new OAuthTwitch(wizard))
+                {
+                    var args = new StartStreamArgs { Channel = new Channel(), Ingests = { { "EU: Frankfurt, DE", "rtmp://127.0.0.1/fra/" } } };
+                    var worker = new Thread(() => auth.OnAfterGetBestLocationAsync(ref args)) { IsBackground = true };
+                    worker.Start();
+                    for (var i = 0; i < 100 && worker.IsAlive; i++)
+                    {
+                        Application.DoEvents();
+                        worker.Join(50);
+                    }
+
+                    Assert.False(worker.IsAlive);
+                }
+            }
+            finally
+            {
+                AskForGameName(false);
+            }
         }
 
         [Fact]

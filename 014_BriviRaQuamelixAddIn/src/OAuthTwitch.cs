@@ -468,12 +468,13 @@ namespace BriviRa.Quamelix.AddIn
 		}
 
 		/// <summary>
-		/// Requires the parent to be a frmTwitchProps, since its defaults are read without a null
-		/// check; the licensed branch also reads tables from jtvform.
+		/// The defaults are those the properties form handed over as ChannelDefaults; without
+		/// them (another parent, such as the setup wizard) the channel's own values stand. The
+		/// licensed branch also reads tables from jtvform.
 		/// </summary>
 		private void SetAacDefaults(StartStreamArgs streamArgs)
 		{
-			Channel defChannel = (_parent as frmTwitchProps).ChannelDefaultsInt;
+			Channel defChannel = ChannelDefaults ?? streamArgs.Channel;
 
 			var channel = streamArgs.Channel;
 
@@ -1270,15 +1271,23 @@ namespace BriviRa.Quamelix.AddIn
 			drSetGame = DialogResult.None;
 			SendOrPostCallback askGame = delegate {
 
-				using (var setGameFrm = new SetGame((frmTwitchProps)_parent))
+				try
 				{
-					var iw = (System.Windows.Forms.Form)_parent.Host.CallFunction2("getmainform");
-					if (Win32.IsWindowTopMost(iw.Handle)) setGameFrm.TopMost = true;
+					using (var setGameFrm = new SetGame((frmTwitchProps)_parent))
+					{
+						var iw = (System.Windows.Forms.Form)_parent.Host.CallFunction2("getmainform");
+						if (Win32.IsWindowTopMost(iw.Handle)) setGameFrm.TopMost = true;
 
-					// Setting drSetGame ends the loop below, so it must be assigned on every path
-					// through the dialog, and after gameName.
-					gameName = setGameFrm.ShowDialog(iw) == DialogResult.OK ? setGameFrm.GameName : null;
-					drSetGame = setGameFrm.DialogResult;
+						// Setting drSetGame ends the loop below, so it must be assigned on every path
+						// through the dialog, and after gameName.
+						gameName = setGameFrm.ShowDialog(iw) == DialogResult.OK ? setGameFrm.GameName : null;
+						drSetGame = setGameFrm.DialogResult;
+					}
+				}
+				finally
+				{
+					// A dialog that could not be shown (it threw) ends the loop as cancelled.
+					if (drSetGame == DialogResult.None) drSetGame = DialogResult.Cancel;
 				}
 
 			};
@@ -1631,7 +1640,7 @@ namespace BriviRa.Quamelix.AddIn
 					}
 					catch { }
 				}
-				if (_response != null && _response.name.Equals(Username, StringComparison.InvariantCultureIgnoreCase))
+				if (_response != null && string.Equals(_response.name, Username, StringComparison.InvariantCultureIgnoreCase))
 				{
 					this.status = _response.status;
 					return true;
