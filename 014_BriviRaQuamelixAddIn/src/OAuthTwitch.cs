@@ -1313,7 +1313,7 @@ namespace BriviRa.Quamelix.AddIn
 			Exception _exception = null;
             // search/games?q=beta&type=suggest
             string result = Utils.GenerateHttpWebRequestResponse(string.Format("{0}{1}", request_url,
-                string.Format(url_gamesearch, search)), "", "GET", null,
+                string.Format(url_gamesearch, HttpUtility.UrlEncode(search))), "", "GET", null,
                 ApiVersion, customHeader, ref _exception, UseIPv4Only);
 
 			if (!string.IsNullOrEmpty(result))
