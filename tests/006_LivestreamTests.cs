@@ -179,6 +179,15 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AnnounceNamesTheChannelTheHostBuildsItFor()
+        {
+            var boris = NewChannel("boris", "boris-pass", "boris-music");
+            using (var form = (SocialChannel1)host.CreateForm(typeof(frmLivestreamProps), NewChannel("anna", "anna-pass", "anna-talks")))
+            using (var window = new AnnounceWindow(form, boris))
+                Assert.Equal("Livestream - boris", Get<Label>(window.Panel, "lblChannelName").Text);
+        }
+
         [Theory]
         [InlineData(true, "anna", false)]
         [InlineData(false, "anna", true)]

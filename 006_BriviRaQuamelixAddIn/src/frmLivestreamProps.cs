@@ -265,7 +265,7 @@ namespace BriviRa.Quamelix.AddIn
                 this._announceConfigUI.pnlIntro.SendToBack();
                 this._announceConfigUI.chkRememberMe.Checked = true;
             }
-            this._announceConfigUI.lblChannelName.Text = Channel.Name;
+            this._announceConfigUI.lblChannelName.Text = channel.Name;
 
             if (_showPosted)
             {
