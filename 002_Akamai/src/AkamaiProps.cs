@@ -141,13 +141,13 @@ namespace Akamai
             if (string.IsNullOrEmpty(txtPsuhFMSUrl.Text))
             {
                 frmMessageBox.Show(this, GetLocalizedText("RtmpUrlIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                txtRtmpUrl.Focus();
+                txtPsuhFMSUrl.Focus();
                 b = false;
             }
             else if (!Regex.IsMatch(txtPsuhFMSUrl.Text, @"^(rtmp[ts]?)://[-A-Z0-9+&@#/%?=~_|$!:,.;]*[A-Z0-9+&@#/%=~_|$]", RegexOptions.IgnoreCase))
             {
                 frmMessageBox.Show(this, GetLocalizedText("RtmpUrlIsInvalid"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                txtRtmpUrl.Focus();
+                txtPsuhFMSUrl.Focus();
                 b = false;
             }
             else if (txtUsername.Text.Length == 0)
@@ -165,7 +165,7 @@ namespace Akamai
             else if (txtStreamName.Text.Length == 0)
             {
                 frmMessageBox.Show(this, GetLocalizedText("StreamNameIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                txtStreamName.Focus();
+                txtStreamName2.Focus();
                 b = false;
             }
 
