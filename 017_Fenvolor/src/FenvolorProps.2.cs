@@ -139,10 +139,9 @@ namespace Fenvolor
             // changing the list being enumerated.
             var qualities = new System.Collections.ArrayList(vec.cboQuality.Items);
 
-            // Filtering happens only if the account lists fewer qualities than the combo holds:
-            // with 5 items and 3 allowed, at most 3 remain, while 5 or more allowed leaves all 5
-            // untouched.
-            if (allowedQualities != null && allowedQualities.Count > 0 && allowedQualities.Count < qualities.Count)
+            // Filtering happens whenever the account lists qualities: with 5 items and 3 allowed,
+            // at most 3 remain; an account that lists none keeps all 5.
+            if (allowedQualities != null && allowedQualities.Count > 0)
             {
                 foreach (var obj in qualities.ToArray())
                 {
