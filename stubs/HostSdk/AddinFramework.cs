@@ -48,7 +48,7 @@ namespace BriviRa.Quamelix.AddinFramework
         public string ExtraPropsXml { get; set; } = "";
         public string MaxBitrate { get; set; } = "";
         public string BufferSize { get; set; } = "";
-        /// <summary>Flash buffer time in seconds (006).</summary>
+        /// <summary>Flash buffer time in seconds (Livestream).</summary>
         public string BufferTime { get; set; } = "";
         public string CBR { get; set; } = "";
         public string KeyInt { get; set; } = "";
