@@ -452,7 +452,7 @@ namespace RCM
 
 namespace Xsplit.Interop.Broadcast
 {
-    /// <summary>The host's broadcast interop, imported by 011; nothing of it is used.</summary>
+    /// <summary>The host's broadcast interop, imported by YouTubeLive; nothing of it is used.</summary>
     public static class InteropPlaceholder
     {
     }

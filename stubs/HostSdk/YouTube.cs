@@ -1,9 +1,9 @@
 /*
- * STAND-IN for the outside Google client library that 011 (YouTube Live) names (see README): no
+ * STAND-IN for the outside Google client library that YouTubeLive names (see README): no
  * package of it is served. YouTubeClient is a small working client of the YouTube Data API v3, the
  * OAuth 2.0 token endpoint and the profile API (HttpWebRequest, JavaScriptSerializer, Bearer
  * token), with the bases of the settings YTAPIURL, YTTOKENURL, YTAUTHURL and YTPLUSURL. It holds
- * the members 011 calls and no more. A failed call leaves its exception in LastException and gives
+ * the members YouTubeLive calls and no more. A failed call leaves its exception in LastException and gives
  * null or false.
  */
 using System;
