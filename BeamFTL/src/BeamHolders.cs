@@ -1,6 +1,6 @@
 /*
  * Plain field holders the JSON answers are copied into (moved here from BeamAuth.cs). Shared with
- * 015_Beam like ApiBase (namespace Beam with the symbol BEAM).
+ * Beam like ApiBase (namespace Beam with the symbol BEAM).
  */
 using System;
 using System.Collections.Generic;

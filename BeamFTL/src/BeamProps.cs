@@ -7,7 +7,7 @@
  * libopus audio codec. The bandwidth test runs on a snapshot of Channel that OnAfterTestBandwidth2
  * restores. The programmaticChange flag is true from OnLoad until OnShown and changes how the port
  * check runs.
- * Shared with 015_Beam, which compiles it with the symbol BEAM (namespace Beam, its own service
+ * Shared with Beam, which compiles it with the symbol BEAM (namespace Beam, its own service
  * id and names): there the FTL box is the user's and switches the channel between FTL and RTMP.
  */
 using System;

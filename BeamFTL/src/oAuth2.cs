@@ -5,7 +5,7 @@
  * the refusal); the dialog exchanges the code for tokens, reads the account and closes with OK.
  * Where the page does not redirect, the user signs in at the shown address in a browser and pastes
  * the code from the address the browser ends at. A refusal is shown through showMessage and the
- * dialog stays open. Shared with 015_Beam like ApiBase (namespace Beam with the symbol BEAM).
+ * dialog stays open. Shared with Beam like ApiBase (namespace Beam with the symbol BEAM).
  */
 using System;
 using System.Net;

@@ -4,7 +4,7 @@
  * of the last sign-in, refresh or CallAuthorizedMethod and sends it with every API call. Every
  * failure reaches the caller as an ApiException: a refused call whose answer names an error code as
  * a BeamApiException, a network failure with its WebException inside.
- * Shared with 015_Beam, which compiles this folder with the symbol BEAM (namespace Beam.ApiBase,
+ * Shared with Beam, which compiles this folder with the symbol BEAM (namespace Beam.ApiBase,
  * setting BEAMURL).
  */
 using System;

@@ -1,7 +1,7 @@
 /*
  * The service's JSON answers as public fields (JavaScriptSerializer; numbers also fill string
  * fields such as id). Each carries the OAuth error fields: an answer with "error" set is
- * unsuccessful. Shared with 015_Beam like Api.cs.
+ * unsuccessful. Shared with Beam like Api.cs.
  */
 using System.Collections.Generic;
 using System.Diagnostics;
