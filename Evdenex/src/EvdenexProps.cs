@@ -104,10 +104,10 @@ namespace Evdenex
                 {
                     // Built once and returned as the same mutable instance each time; with
                     // Allow60Fps true it holds 30 and 60.
-                    supportedFps = new List<decimal> { (decimal)30 };
+                    supportedFps = new List<decimal> { 30 };
                     if (Allow60Fps)
                     {
-						supportedFps.Add((decimal)60);
+						supportedFps.Add(60);
                     }
                 }
                 return supportedFps;
@@ -120,9 +120,9 @@ namespace Evdenex
             {
                 if (!fpsFactor.HasValue)
                 {
-                    // The fallback decimal has mantissa 5 and scale 1, which is 0.5. The result is
+                    // The fallback is 0.5. The result is
                     // cached, so the config lookup runs once per process.
-                    fpsFactor = StaticClass.CheckConfig<decimal>("AZUBUFPSFACTOR", "azubufpsfactor", new decimal(5, 0, 0, false, 1));
+                    fpsFactor = StaticClass.CheckConfig<decimal>("AZUBUFPSFACTOR", "azubufpsfactor", 0.5m);
                 }
                 return fpsFactor.Value;
             }
