@@ -1,7 +1,7 @@
 /*
- * Declares a callback that takes a short token and returns a bool.
+ * Declares a callback that takes the credentials to check and returns a bool.
  */
 namespace Wowza
 {
-    internal delegate bool CheckCredentialsDelegate(string shortToken);
+    internal delegate bool CheckCredentialsDelegate(string credentials);
 }

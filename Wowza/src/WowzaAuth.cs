@@ -89,9 +89,9 @@ namespace Wowza
         /// The dialog's keys, "API key:access key": both must be given, and the site must list the
         /// account's transcoders with them. Shows why when not.
         /// </summary>
-        private bool CheckCredentials(string shortToken)
+        private bool CheckCredentials(string credentials)
         {
-            var keys = shortToken.Split(new[] { ':' }, 2);
+            var keys = credentials.Split(new[] { ':' }, 2);
             if (keys[0].Length == 0 || keys[1].Length == 0)
             {
                 parent.ShowError(StringKey.msgWowzaKeysEmpty);

@@ -208,18 +208,18 @@ namespace Wowza
         private void RemoveClickEvent(Button b)
         {
 
-            FieldInfo f1 = typeof(Control).GetField("EventClick",
+            FieldInfo clickEventField = typeof(Control).GetField("EventClick",
                 BindingFlags.Static | BindingFlags.NonPublic) ?? typeof(Control).GetField("ClickEvent",
                 BindingFlags.Static | BindingFlags.NonPublic);
-            if (f1 == null)
+            if (clickEventField == null)
                 return;
 
-            object obj = f1.GetValue(b);
+            object clickEventKey = clickEventField.GetValue(b);
             PropertyInfo pi = b.GetType().GetProperty("Events",
                 BindingFlags.NonPublic | BindingFlags.Instance);
 
             EventHandlerList list = (EventHandlerList)pi.GetValue(b, null);
-            list.RemoveHandler(obj, list[obj]);
+            list.RemoveHandler(clickEventKey, list[clickEventKey]);
         }
 
 
