@@ -324,12 +324,12 @@ namespace BeamFTL
 
             List<IList<T>> resultList = new List<IList<T>>();
 
-            bool isInfinite = maxPages > 0;
+            bool limitPages = maxPages > 0;
 
             int page = 1;
             fixedArguments["page"] = page;
 
-            while (!isInfinite || Convert.ToInt32(fixedArguments["page"]) <= maxPages)
+            while (!limitPages || Convert.ToInt32(fixedArguments["page"]) <= maxPages)
             {
                 ListObject<T> lob = CallAuthorizedMethodWithRefresh<ListObject<T>>(resourceUri, fixedArguments, method);
                 resultList.Add(lob.list);
@@ -716,7 +716,7 @@ namespace BeamFTL
             string continentCode = countryData.continentCode ?? "";
             string countryName = countryData.countryName ?? "";
             var onsite = list.Where(item => item.Key.IndexOf(countryName, StringComparison.InvariantCultureIgnoreCase) >= 0);
-            var regionalUS = list.Where(item =>
+            var regional = list.Where(item =>
             (item.Key.StartsWith("eu", StringComparison.InvariantCultureIgnoreCase) && continentCode.Equals("eu", StringComparison.InvariantCultureIgnoreCase)) ||
             (item.Key.StartsWith("canada", StringComparison.InvariantCultureIgnoreCase) && continentCode.Equals("na", StringComparison.InvariantCultureIgnoreCase)) ||
             (item.Key.StartsWith("mexico", StringComparison.InvariantCultureIgnoreCase) && continentCode.Equals("na", StringComparison.InvariantCultureIgnoreCase)) ||
@@ -726,9 +726,9 @@ namespace BeamFTL
             ((item.Key.StartsWith("asia", StringComparison.InvariantCultureIgnoreCase) || item.Key.StartsWith("india", StringComparison.InvariantCultureIgnoreCase)) && continentCode.Equals("as", StringComparison.InvariantCultureIgnoreCase)));
 
             // Both queries are lazy, so each is evaluated again by Count and by Concat.
-            if (onsite.Count() > 0 || regionalUS.Count() > 0)
+            if (onsite.Count() > 0 || regional.Count() > 0)
             {
-                return onsite.Concat(regionalUS).Distinct().
+                return onsite.Concat(regional).Distinct().
                 ToDictionary(
                 sel => sel.Key,
                 sel => sel.Value);
