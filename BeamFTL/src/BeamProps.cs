@@ -489,8 +489,7 @@ namespace BeamFTL
 
         internal static string GetErrorForResponse(Response obj, string defaultMessage)
         {
-            string errMsg = ResponseHelper.GetErrorMessageOrDefault(obj, defaultMessage);
-            return errMsg;
+            return ResponseHelper.GetErrorMessageOrDefault(obj, defaultMessage);
         }
 
         /// <summary>
@@ -531,7 +530,6 @@ namespace BeamFTL
         protected override void Save()
         {
             // ensure the final command is used in the Save operation
-            string[] cp = _customPreset;
             // The text box content is stored on the channel, and under the codec picker's current
             // index when it has one, before base.Save reads them.
             int selectionIndex = cboCodec.SelectedIndex;
