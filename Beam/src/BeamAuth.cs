@@ -340,23 +340,23 @@ namespace Beam
                 { Parent.AutoIngestLabel, Parent.AutoIngestLabel }
             };
             #region new ingest method
-            string sam = null;
+            string response = null;
             try
             {
                 // Unauthenticated GET of the public ingest list; the JSON is parsed into
                 // BeamIngest items below.
-                sam = Utils.GenerateHttpWebRequestResponse(Api.BaseUrl + "/api/v1/ingests", null, "GET");
-                if (!string.IsNullOrEmpty(sam))
+                response = Utils.GenerateHttpWebRequestResponse(Api.BaseUrl + "/api/v1/ingests", null, "GET");
+                if (!string.IsNullOrEmpty(response))
                 {
-                    var json_test = Utils.FromJson<List<BeamIngest>>(sam);
-                    if (json_test.Count > 0)
+                    var ingests = Utils.FromJson<List<BeamIngest>>(response);
+                    if (ingests.Count > 0)
                     {
-                        foreach (var belag in json_test)
+                        foreach (var ingest in ingests)
                         {
                             // Each ingest name maps to an RTMP URL on port 1935 of its host; a
                             // duplicate ingest name makes Add throw, and the catch keeps the
                             // entries added so far.
-                            targets.Add(belag.name, string.Format("rtmp://{0}:1935/beam", belag.host));
+                            targets.Add(ingest.name, string.Format("rtmp://{0}:1935/beam", ingest.host));
                         }
                     }
                 }
@@ -366,7 +366,7 @@ namespace Beam
             {
                 // Any failure (request, parse or duplicate key) logs the raw response, which is
                 // null if the request itself threw, and the partial target list is still returned.
-                Utility.WriteToDebugView(sam, "devdebug");
+                Utility.WriteToDebugView(response, "devdebug");
             }
             #endregion
             return targets;
@@ -493,10 +493,10 @@ namespace Beam
         /// </summary>
         private void AuthorizeAndSave(IWin32Window caller)
         {
-            // Certificate-error callback for the dialog: BeginInvoke posts the message onto the
+            // Message callback for the dialog: BeginInvoke posts the message onto the
             // parent's UI thread, and the message is shown only when CheckPort443Int(true) returns
             // true.
-            Action<Form , string> showcerterror = (Form parent , string message) => {
+            Action<Form , string> showParentMsgBox = (Form parent , string message) => {
                 /* BeginInvoke() used to make show nice with status window nicely only.. nicer that way. */
                 Parent.BeginInvoke(new Action(() => {
                     if (Parent.CheckPort443Int(true))
@@ -505,7 +505,7 @@ namespace Beam
                     }
                 }));
             };
-            using (oAuth2 oauth = new oAuth2(Api.BaseUrl + "/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=" + Api.ClientId + "&redirect_uri=https://oauth-redirect.example", showcerterror, Parent.GetLocalizedText("msgAPIError")))
+            using (oAuth2 oauth = new oAuth2(Api.BaseUrl + "/oauth/authorize?scope=user:details:self channel:details:self channel:streamKey:self&response_type=code&client_id=" + Api.ClientId + "&redirect_uri=https://oauth-redirect.example", showParentMsgBox, Parent.GetLocalizedText("msgAPIError")))
             {
                 // Makes the sign-in dialog topmost when the parent window is topmost, so the
                 // dialog is not hidden behind it.
@@ -1007,7 +1007,7 @@ namespace Beam
             string countryName = countryData.countryName ?? "";
 
             // Country-name matches use a case-insensitive substring search anywhere in the label.
-            var noMatch = list.Where(item => item.Key.IndexOf(countryName, StringComparison.InvariantCultureIgnoreCase) >= 0);
+            var matchCountry = list.Where(item => item.Key.IndexOf(countryName, StringComparison.InvariantCultureIgnoreCase) >= 0);
             // Continent codes map to label prefixes: "na" to canada, mexico or us; "sa" to brazil;
             // "oc" to australia; "as" to asia or india; "eu" to eu; all comparisons ignore case.
             var matchRegion = list.Where(item =>
@@ -1016,12 +1016,12 @@ namespace Beam
                 (item.Key.StartsWith("brazil", StringComparison.InvariantCultureIgnoreCase) && continentCode.Equals("sa", StringComparison.InvariantCultureIgnoreCase)) ||
                 (item.Key.StartsWith("australia", StringComparison.InvariantCultureIgnoreCase) && continentCode.Equals("oc", StringComparison.InvariantCultureIgnoreCase)) ||
                 ((item.Key.StartsWith("asia", StringComparison.InvariantCultureIgnoreCase) || item.Key.StartsWith("india", StringComparison.InvariantCultureIgnoreCase)) && continentCode.Equals("as", StringComparison.InvariantCultureIgnoreCase)));
-            if (noMatch.Count() > 0 || matchRegion.Count() > 0)
+            if (matchCountry.Count() > 0 || matchRegion.Count() > 0)
             {
                 // Distinct removes entries matched by both tests, so ToDictionary never sees a key
                 // twice; labels matching neither test, including the auto entry unless its label
                 // matches, are dropped.
-                var newList = noMatch.Concat(matchRegion).Distinct().ToDictionary(sel => sel.Key, sel => sel.Value);
+                var newList = matchCountry.Concat(matchRegion).Distinct().ToDictionary(sel => sel.Key, sel => sel.Value);
                 return newList;
             }
             else
