@@ -242,8 +242,7 @@ namespace Beam
         {
             try
             {
-                AuthToken token = Api.GetAccessTokenFromRefreshToken(AccessTokenJson.refresh_token);
-                AccessTokenJson = token;
+                AccessTokenJson = Api.GetAccessTokenFromRefreshToken(AccessTokenJson.refresh_token);
                 SaveUserData();
                 return true;
             }
@@ -534,7 +533,6 @@ namespace Beam
         public override bool GetRtmp(out string rtmpUrl, out string streamName)
         {
             streamName = "dummy";
-            string preferredUrl = Channel.PreferredRtmpUrl;
             bool autosel = IsAutoSelectLocationRaw(Channel);
             bool ftl = Channel.GetRtmpConfig("useFtl") == "1";
             rtmpUrl = autosel ? (ftl ? "ftl://auto" : "dummy") : (String.IsNullOrEmpty(Channel.PreferredRtmpUrl) ? Channel.RtmpUrl : Channel.PreferredRtmpUrl);
@@ -987,7 +985,7 @@ namespace Beam
         }
         /// <summary>
         /// Static flag that decides whether the shared countryData is reread from the AppDomain on
-        /// each prune; the shown code keeps it true.
+        /// each prune; nothing sets it false.
         /// </summary>
         private static bool fetchCountryData = true;
         /// <summary>
@@ -1002,7 +1000,6 @@ namespace Beam
                 countryData = AppDomain.CurrentDomain.GetData("UserCountryData") as CountryData;
             if (countryData == null)
                 return list;
-            string countryCode = countryData.countryCode ?? "";
             string continentCode = countryData.continentCode ?? "";
             string countryName = countryData.countryName ?? "";
 
@@ -1021,8 +1018,7 @@ namespace Beam
                 // Distinct removes entries matched by both tests, so ToDictionary never sees a key
                 // twice; labels matching neither test, including the auto entry unless its label
                 // matches, are dropped.
-                var newList = matchCountry.Concat(matchRegion).Distinct().ToDictionary(sel => sel.Key, sel => sel.Value);
-                return newList;
+                return matchCountry.Concat(matchRegion).Distinct().ToDictionary(sel => sel.Key, sel => sel.Value);
             }
             else
                 return list;
