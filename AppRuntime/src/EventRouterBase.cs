@@ -68,14 +68,14 @@ namespace App.Runtime
                             }
                             foreach (var router in open)
                             {
-                                Diagnostics2.U(router.S, router, args);
+                                Diagnostics.Raise(router.S, router, args);
                             }
                         }
                     }
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.YQ(e);
+                    Diagnostics.LogException(e);
                     Thread.Sleep(1000);
                 }
             }

@@ -204,7 +204,7 @@ namespace App.Runtime
                         using (FileStream fileStream = this.OpenWithRetry(path))
                         {
                             File.Delete(path);
-                            Diagnostics2.GQ(StringTable.GetString(3358) + path);
+                            Diagnostics.Log(StringTable.GetString(3358) + path);
                         }
                     }
                     finally
@@ -219,7 +219,7 @@ namespace App.Runtime
             lock (this.filesLock)
             {
                 // Iterates over a copy of the keys because Remove changes the map. A failure on
-                // one key is passed to Diagnostics2.YQ, and the remaining keys are still removed.
+                // one key is passed to Diagnostics.LogException, and the remaining keys are still removed.
                 foreach (string current in new List<string>(this.Files.Keys))
                 {
                     try
@@ -228,7 +228,7 @@ namespace App.Runtime
                     }
                     catch (System.Exception e)
                     {
-                        Diagnostics2.YQ(e);
+                        Diagnostics.LogException(e);
                     }
                 }
             }
@@ -241,7 +241,7 @@ namespace App.Runtime
         {
             this.StopWatching(key);
             string path = this.GetPath(key);
-            FileSystemWatcher watcher = Diagnostics2.X(Path.GetDirectoryName(path), Path.GetFileName(path), delegate(object sender, FileSystemEventArgs e)
+            FileSystemWatcher watcher = Diagnostics.WatchOnce(Path.GetDirectoryName(path), Path.GetFileName(path), delegate(object sender, FileSystemEventArgs e)
             {
                 this.OnWatcherChanged(sender, e, key);
             });
@@ -315,7 +315,7 @@ namespace App.Runtime
                         }
                         catch (IOException ex)
                         {
-                            Diagnostics2.YQ(ex);
+                            Diagnostics.LogException(ex);
                         }
                     }
                     // Removing the watcher may set WatchersEmpty, which releases a Dispose call
@@ -341,8 +341,8 @@ namespace App.Runtime
         }
         private void OnStored(FileOperationEventArgs args)
         {
-            // Hands the Stored delegate, this instance and the arguments to Diagnostics2.U.
-            Diagnostics2.U<FileOperationEventArgs>(this.Stored, this, args);
+            // Hands the Stored delegate, this instance and the arguments to Diagnostics.Raise.
+            Diagnostics.Raise<FileOperationEventArgs>(this.Stored, this, args);
         }
         private void AddEntry(string key, string path)
         {

@@ -29,8 +29,8 @@ namespace App.Runtime
             session = new SyncSession(cache);
             session.Opened += delegate { IsOpen = true; };
             session.Closed += delegate { IsOpen = false; };
-            session.SessionStarting += delegate { Diagnostics2.U(Connected, this, EventArgs.Empty); };
-            session.LoggedOut += delegate { Diagnostics2.U(Disconnected, this, EventArgs.Empty); };
+            session.SessionStarting += delegate { Diagnostics.Raise(Connected, this, EventArgs.Empty); };
+            session.LoggedOut += delegate { Diagnostics.Raise(Disconnected, this, EventArgs.Empty); };
             session.SyncCompleted += OnSyncCompleted;
         }
 

@@ -2,7 +2,7 @@
  * Reads a resource embedded in the entry assembly and either returns its text (mode 0) or copies
  * it into a folder beside the executable (mode 1). In mode 1 the copy happens only when the
  * resource's content differs from the file already there, and the folder is created on demand. Any
- * failure during the read or copy is passed to Diagnostics2.YQ and becomes a fallback return value
+ * failure during the read or copy is passed to Diagnostics.LogException and becomes a fallback return value
  * instead of an exception.
  */
 namespace App.Runtime
@@ -37,7 +37,7 @@ namespace App.Runtime
                         }
                         catch (Exception e)
                         {
-                            Diagnostics2.YQ(e);
+                            Diagnostics.LogException(e);
                             // If the folder cannot be created, the file goes straight into the
                             // startup folder instead.
                             folder = System.Windows.Forms.Application.StartupPath;
@@ -62,9 +62,9 @@ namespace App.Runtime
                                 int read = stream.Read(buffer, 0, (int)stream.Length);
                                 using (MemoryStream memory = new MemoryStream(buffer))
                                 {
-                                    string existingHash = File.Exists(result) ? Diagnostics2.GI(result) : "";
-                                    string resourceHash = memory != null ? Diagnostics2.YI(memory) : "";
-                                    Diagnostics2.GQ(string.Format(StringTable.GetString(3228), existingHash, resourceHash, name));
+                                    string existingHash = File.Exists(result) ? Diagnostics.FileDigest(result) : "";
+                                    string resourceHash = memory != null ? Diagnostics.StreamDigest(memory) : "";
+                                    Diagnostics.Log(string.Format(StringTable.GetString(3228), existingHash, resourceHash, name));
                                     // An empty value on either side forces a write. For example,
                                     // when the target file does not exist yet, existingHash is
                                     // empty and the resource is written out.
@@ -83,7 +83,7 @@ namespace App.Runtime
                 }
                 catch (System.Exception e)
                 {
-                    Diagnostics2.YQ(e);
+                    Diagnostics.LogException(e);
                     if (1 == mode)
                     {
                         Uri absoluteUri = new Uri(result);

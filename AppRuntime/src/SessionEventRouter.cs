@@ -80,7 +80,7 @@ namespace App.Runtime
                             Debug.WriteLine(StringTable.GetString(6832));
                         }
 
-                        Diagnostics2.U(SessionStarted, this, new LaunchEventArgs(appDir, startupArgs));
+                        Diagnostics.Raise(SessionStarted, this, new LaunchEventArgs(appDir, startupArgs));
                     }
                     else if (name == StringTable.GetString(6678))
                     {
@@ -107,18 +107,18 @@ namespace App.Runtime
                             Debug.WriteLine(StringTable.GetString(7076));
                         }
 
-                        Diagnostics2.U(SignedIn, this, new SignInEventArgs(userId, email, username, exclusionFolder));
+                        Diagnostics.Raise(SignedIn, this, new SignInEventArgs(userId, email, username, exclusionFolder));
                     }
                     else if (name == StringTable.GetString(6697))
                     {
                         // Raised with no data; SyncSession answers it with ProcessLoggedOut.
-                        Diagnostics2.U(HostStarted, this, EventArgs.Empty);
+                        Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
                     }
                     else if (name == StringTable.GetString(6718))
                     {
                         // SyncSession answers this one with ProcessExiting, which closes the
                         // router.
-                        Diagnostics2.U(LoggedOut, this, EventArgs.Empty);
+                        Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
                     }
                 }
             }

@@ -31,7 +31,7 @@ namespace App.Runtime
                     }
                     isOpen = value;
                 }
-                Diagnostics2.U(value ? Opened : Closed, this, EventArgs.Empty);
+                Diagnostics.Raise(value ? Opened : Closed, this, EventArgs.Empty);
             }
         }
 

@@ -97,7 +97,7 @@ namespace App.Runtime
             // handled until they are in the cache.
             DumpAppDirLog();
             DumpGDPLog();
-            Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+            Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
 
             router.EnsureOpen();
         }
@@ -120,18 +120,18 @@ namespace App.Runtime
                 appDir = e.Path;
                 startupArguments = e.StartupArguments;
 
-                Diagnostics2.U(SessionStarting, this, EventArgs.Empty);
+                Diagnostics.Raise(SessionStarting, this, EventArgs.Empty);
 
                 DumpMediaComFile();
 
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpAppDirFileList();
                 DumpMediaComExtFile();
                 DumpSharedDataFile();
                 DumpStartupArguments();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
@@ -150,11 +150,11 @@ namespace App.Runtime
                     {
                         // A failure here only logs and leaves the hash null, and sign-in handling
                         // goes on. The second input is the cache path for EmailKey.
-                        endpointHash = Diagnostics2.M(Diagnostics2.D(e.Id, cache.GetPath(SettingNames.EmailKey)), e.Email);
+                        endpointHash = Diagnostics.EndpointHash(Diagnostics.UserHashPart(e.Id, cache.GetPath(SettingNames.EmailKey)), e.Email);
                     }
                     catch (Exception)
                     {
-                        Diagnostics2.GQ(StringTable.GetString(6376));
+                        Diagnostics.Log(StringTable.GetString(6376));
                     }
                     UserData = new UserDataEventArgs(e.Email, e.Username, e.Id, endpointHash);
                 }
@@ -163,17 +163,17 @@ namespace App.Runtime
                     // Placed in finally so UserChanged is raised even if building the user data
                     // throws; in that case handlers get the previous UserData, or null before any
                     // sign-in.
-                    Diagnostics2.U(UserChanged, this, UserData);
+                    Diagnostics.Raise(UserChanged, this, UserData);
                 }
 
                 // Uses the UserData just set, so the per-user file for the new id is stored.
                 DumpUserData();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpExclusionFolder();
                 DumpUserMyRecordingsFolder();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
@@ -185,15 +185,15 @@ namespace App.Runtime
         {
             lock (syncRoot)
             {
-                Diagnostics2.U(HostStarted, this, EventArgs.Empty);
+                Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
 
                 DumpUserMyRecordingsFolder();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpUserData();
                 DumpSharedDataFile();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
@@ -205,14 +205,14 @@ namespace App.Runtime
         {
             lock (syncRoot)
             {
-                Diagnostics2.U(LoggedOut, this, EventArgs.Empty);
+                Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
 
                 DumpMediaComExtFile();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpGDPLog();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
 
                 // we don't receive any more events from here
                 router.EnsureClosed();
@@ -238,8 +238,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -253,7 +253,7 @@ namespace App.Runtime
             worker.result = cache.Watch(worker.key);
 
             bool queued = ThreadPool.QueueUserWorkItem(worker.Run);
-            Diagnostics2.Y(worker.result);
+            Diagnostics.LogWatching(worker.result);
         }
 
         private void DumpStartupArguments()
@@ -266,8 +266,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -288,8 +288,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -309,12 +309,12 @@ namespace App.Runtime
 
                 // Stored as text under UsernameKey. If any search throws, nothing is stored on
                 // this run.
-                cache.StoreText(Diagnostics2.W(files), key);
+                cache.StoreText(Diagnostics.JoinLines(files), key);
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -331,8 +331,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -351,8 +351,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -374,8 +374,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -404,15 +404,15 @@ namespace App.Runtime
                     }
                     catch (Exception ex)
                     {
-                        Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                        Diagnostics2.YQ(ex);
+                        Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                        Diagnostics.LogException(ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(6535));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(6535));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -434,8 +434,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -463,15 +463,15 @@ namespace App.Runtime
                 {
                     // A tool that does not start writes no file, so its watch is removed too;
                     // else closing would wait on WatchersEmpty for ever.
-                    if (!Diagnostics2.VQ(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057)))
+                    if (!Diagnostics.StartHidden(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057)))
                     {
                         this.owner.cache.StopWatching(this.key);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Diagnostics2.GQ(StringTable.GetString(3140) + this.key + StringTable.GetString(3183));
-                    Diagnostics2.YQ(ex);
+                    Diagnostics.Log(StringTable.GetString(3140) + this.key + StringTable.GetString(3183));
+                    Diagnostics.LogException(ex);
 
                     // Removes the watch registered in DumpGDPLog so it does not stay in the cache
                     // after Run fails, then rethrows.

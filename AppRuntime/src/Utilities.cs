@@ -8,12 +8,12 @@ namespace App.Runtime
     {
         internal static void Log(string message)
         {
-            Diagnostics2.GQ(message);
+            Diagnostics.Log(message);
         }
 
         internal static void LogException(Exception e)
         {
-            Diagnostics2.YQ(e);
+            Diagnostics.LogException(e);
         }
 
         internal static string ToJson<T>(T value)

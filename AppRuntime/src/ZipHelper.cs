@@ -52,7 +52,7 @@ namespace App.Runtime
                     }
                     catch (KeyNotFoundException)
                     {
-                        Diagnostics2.GQ(entry.FileName + StringTable.GetString(7619));
+                        Diagnostics.Log(entry.FileName + StringTable.GetString(7619));
                     }
                 }
             }

@@ -12,10 +12,10 @@ using System.Threading;
 
 namespace App.Runtime
 {
-    internal static class Diagnostics2
+    internal static class Diagnostics
     {
         /// <summary>Raises the event when it has handlers; args may be null.</summary>
-        internal static void U(EventHandler handler, object sender, EventArgs args)
+        internal static void Raise(EventHandler handler, object sender, EventArgs args)
         {
             if (handler != null)
             {
@@ -23,7 +23,7 @@ namespace App.Runtime
             }
         }
 
-        internal static void U<T>(EventHandler<T> handler, object sender, T args) where T : EventArgs
+        internal static void Raise<T>(EventHandler<T> handler, object sender, T args) where T : EventArgs
         {
             if (handler != null)
             {
@@ -32,21 +32,21 @@ namespace App.Runtime
         }
 
         /// <summary>Logs a line.</summary>
-        internal static void GQ(string message)
+        internal static void Log(string message)
         {
             Trace.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff ") + message);
         }
 
         /// <summary>Logs an exception.</summary>
-        internal static void YQ(Exception e)
+        internal static void LogException(Exception e)
         {
-            GQ(e.ToString());
+            Log(e.ToString());
         }
 
         /// <summary>Logs the path a watch waits for.</summary>
-        internal static void Y(string path)
+        internal static void LogWatching(string path)
         {
-            GQ("Watching " + path);
+            Log("Watching " + path);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace App.Runtime
         /// first event only, once the file can be opened for reading; the watcher then raises no
         /// more.
         /// </summary>
-        internal static FileSystemWatcher X(string dir, string filter, FileSystemEventHandler h)
+        internal static FileSystemWatcher WatchOnce(string dir, string filter, FileSystemEventHandler handler)
         {
             var watcher = new FileSystemWatcher(dir, filter);
             int fired = 0;
@@ -64,7 +64,7 @@ namespace App.Runtime
                 {
                     watcher.EnableRaisingEvents = false;
                     WaitUntilReadable(e.FullPath);
-                    h(sender, e);
+                    handler(sender, e);
                 }
             };
             watcher.Created += once;
@@ -99,18 +99,18 @@ namespace App.Runtime
         /// The user's part of the endpoint hash: the user id and the digest of the stored
         /// shared-data copy. A missing copy throws.
         /// </summary>
-        internal static string D(string userId, string sharedDataCopyPath)
+        internal static string UserHashPart(string userId, string sharedDataCopyPath)
         {
-            return userId + GI(sharedDataCopyPath);
+            return userId + FileDigest(sharedDataCopyPath);
         }
 
-        /// <summary>The endpoint hash: the digest of a and the email.</summary>
-        internal static string M(string a, string email)
+        /// <summary>The endpoint hash: the digest of the user's part and the email.</summary>
+        internal static string EndpointHash(string userPart, string email)
         {
-            return YI(new MemoryStream(Encoding.UTF8.GetBytes(a + email)));
+            return StreamDigest(new MemoryStream(Encoding.UTF8.GetBytes(userPart + email)));
         }
 
-        internal static string W(IEnumerable<string> lines)
+        internal static string JoinLines(IEnumerable<string> lines)
         {
             return string.Join(Environment.NewLine, lines);
         }
@@ -118,7 +118,7 @@ namespace App.Runtime
         /// <summary>
         /// Starts a program hidden and does not wait for it; a failure is logged and answers false.
         /// </summary>
-        internal static bool VQ(string program, string args)
+        internal static bool StartHidden(string program, string args)
         {
             try
             {
@@ -129,22 +129,22 @@ namespace App.Runtime
             }
             catch (Exception e)
             {
-                YQ(e);
+                LogException(e);
                 return false;
             }
             return true;
         }
 
         /// <summary>The hex MD5 digest of a file.</summary>
-        internal static string GI(string file)
+        internal static string FileDigest(string file)
         {
             using (var stream = File.OpenRead(file))
             {
-                return YI(stream);
+                return StreamDigest(stream);
             }
         }
 
-        internal static string YI(Stream stream)
+        internal static string StreamDigest(Stream stream)
         {
             using (var md5 = MD5.Create())
             {
