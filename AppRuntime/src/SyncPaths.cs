@@ -14,79 +14,79 @@ namespace App.Runtime
 {
     internal static class SyncPaths
     {
-        private static IDictionary<string, string> s;
-        private static IDictionary<string, string> e;
-        private static IDictionary<string, string> v;
+        private static IDictionary<string, string> hostFileNames;
+        private static IDictionary<string, string> archiveNames;
+        private static IDictionary<string, string> keysByArchiveName;
 
         /// <summary>The folder of the startup log.</summary>
-        internal static string C
+        internal static string LogFolder
         {
             get { return Setting("APPRUNTIME_LOGDIR", Path.GetTempPath()); }
         }
 
         /// <summary>The host's shared-data folder.</summary>
-        internal static string Z
+        internal static string DataFolder
         {
             get { return Setting("APPRUNTIME_DATADIR", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BroadcastHost")); }
         }
 
         /// <summary>The patterns of the app-folder listing.</summary>
-        internal static IEnumerable<string> K
+        internal static IEnumerable<string> AppFolderPatterns
         {
             get { return new[] { "*" }; }
         }
 
         /// <summary>Key to the host's file name, for the keys set in APPRUNTIME_FILES (SettingNames field=file name;...).</summary>
-        internal static IDictionary<string, string> S
+        internal static IDictionary<string, string> HostFileNames
         {
             get
             {
-                if (s == null)
+                if (hostFileNames == null)
                 {
                     var keys = Keys();
-                    s = Setting("APPRUNTIME_FILES", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                    hostFileNames = Setting("APPRUNTIME_FILES", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                         .Select(pair => pair.Split(new[] { '=' }, 2))
                         .Where(pair => pair.Length == 2 && keys.ContainsKey(pair[0].Trim()))
                         .ToDictionary(pair => keys[pair[0].Trim()], pair => pair[1].Trim());
                 }
-                return s;
+                return hostFileNames;
             }
         }
 
         /// <summary>Key to archive entry name: the SettingNames field's name with the host file's extension (else .txt).</summary>
-        internal static IDictionary<string, string> E
+        internal static IDictionary<string, string> ArchiveNames
         {
             get
             {
-                if (e == null)
+                if (archiveNames == null)
                 {
                     var names = new Dictionary<string, string>();
                     foreach (var key in Keys())
                     {
                         string file;
-                        names[key.Value] = key.Key + (S.TryGetValue(key.Value, out file) && Path.HasExtension(file) ? Path.GetExtension(file) : ".txt");
+                        names[key.Value] = key.Key + (HostFileNames.TryGetValue(key.Value, out file) && Path.HasExtension(file) ? Path.GetExtension(file) : ".txt");
                     }
-                    e = names;
+                    archiveNames = names;
                 }
-                return e;
+                return archiveNames;
             }
         }
 
-        internal static IDictionary<string, string> V
+        internal static IDictionary<string, string> KeysByArchiveName
         {
-            get { return v ?? (v = E.ToDictionary(entry => entry.Value, entry => entry.Key)); }
+            get { return keysByArchiveName ?? (keysByArchiveName = ArchiveNames.ToDictionary(entry => entry.Value, entry => entry.Key)); }
         }
 
-        /// <summary>The per-user file in Z.</summary>
-        internal static string N(string userId)
+        /// <summary>The per-user file in DataFolder.</summary>
+        internal static string UserFileName(string userId)
         {
             return userId + ".xml";
         }
 
         /// <summary>The user's folder.</summary>
-        internal static string G(string email)
+        internal static string UserFolder(string email)
         {
-            return Path.Combine(Z, email);
+            return Path.Combine(DataFolder, email);
         }
 
         internal static string Setting(string name, string defaultValue)

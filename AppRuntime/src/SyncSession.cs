@@ -229,7 +229,7 @@ namespace App.Runtime
 
             try
             {
-                var path = System.IO.Path.Combine(SyncPaths.C, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.LogFolder, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
@@ -279,7 +279,7 @@ namespace App.Runtime
             {
                 // Path.Combine throws ArgumentNullException while appDir is null, that is, before
                 // any host-start event has supplied it; the catch logs that exception.
-                var path = System.IO.Path.Combine(appDir, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
@@ -299,10 +299,10 @@ namespace App.Runtime
 
             try
             {
-                // Results for each pattern in SyncPaths.K are appended in order and searched
+                // Results for each pattern in SyncPaths.AppFolderPatterns are appended in order and searched
                 // recursively. A file that matches several patterns appears once per match.
                 var files = new List<string>();
-                foreach (var pattern in SyncPaths.K)
+                foreach (var pattern in SyncPaths.AppFolderPatterns)
                 {
                     files.AddRange(System.IO.Directory.GetFiles(appDir, pattern, System.IO.SearchOption.AllDirectories));
                 }
@@ -324,9 +324,9 @@ namespace App.Runtime
 
             try
             {
-                if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.S[key])))
+                if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key])))
                 {
-                    var stored = cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.S[key]), key);
+                    var stored = cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]), key);
                 }
             }
             catch (Exception ex)
@@ -342,7 +342,7 @@ namespace App.Runtime
 
             try
             {
-                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.DataFolder, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
@@ -365,7 +365,7 @@ namespace App.Runtime
                 // Thrown on purpose, so a missing id is logged the same way as an I/O failure.
                 if (string.IsNullOrEmpty(UserData.UserId)) throw new InvalidOperationException(StringTable.GetString(6431));
 
-                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.N(UserData.UserId));
+                var path = System.IO.Path.Combine(SyncPaths.DataFolder, SyncPaths.UserFileName(UserData.UserId));
 
                 if (System.IO.File.Exists(path))
                 {
@@ -396,7 +396,7 @@ namespace App.Runtime
                     // fails.
                     try
                     {
-                        string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.S[key]);
+                        string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.HostFileNames[key]);
                         if (System.IO.File.Exists(path))
                         {
                             var stored = cache.StoreFile(path, key);
@@ -422,10 +422,10 @@ namespace App.Runtime
 
             try
             {
-                // The email is checked because it is passed to SyncPaths.G to get the folder.
+                // The email is checked because it is passed to SyncPaths.UserFolder to get the folder.
                 if (string.IsNullOrEmpty(UserData.Email)) throw new InvalidOperationException(StringTable.GetString(6610));
 
-                var path = System.IO.Path.Combine(SyncPaths.G(UserData.Email), SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.UserFolder(UserData.Email), SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {

@@ -1,6 +1,6 @@
 /*
  * Puts each cached file under a new random name in the user's temp folder, keeping the base name
- * and extension taken from SyncPaths.E.
+ * and extension taken from SyncPaths.ArchiveNames.
  */
 using System.IO;
 
@@ -12,7 +12,7 @@ namespace App.Runtime
 
         protected override string GeneratePath(string key)
         {
-            string fileName = SyncPaths.E[key];
+            string fileName = SyncPaths.ArchiveNames[key];
 
             // GetRandomFileName makes repeated calls for one key return different paths.
             string tempName = Path.GetFileNameWithoutExtension(fileName) + StringTable.GetString(6360) + Path.GetRandomFileName() + Path.GetExtension(fileName);

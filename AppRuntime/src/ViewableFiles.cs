@@ -12,7 +12,7 @@ namespace App.Runtime
         public static bool IsViewable(string key)
         {
             string name;
-            return SyncPaths.E.TryGetValue(key, out name) && TextExtensions.Contains(Path.GetExtension(name), StringComparer.OrdinalIgnoreCase);
+            return SyncPaths.ArchiveNames.TryGetValue(key, out name) && TextExtensions.Contains(Path.GetExtension(name), StringComparer.OrdinalIgnoreCase);
         }
     }
 }

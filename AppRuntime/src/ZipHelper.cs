@@ -24,9 +24,9 @@ namespace App.Runtime
             {
                 foreach (KeyValuePair<string, string> entry in files)
                 {
-                    // The entry's FileName is replaced with the name SyncPaths.E gives for the
+                    // The entry's FileName is replaced with the name SyncPaths.ArchiveNames gives for the
                     // key, so entries are named after keys, not source files.
-                    zip.AddFile(entry.Value, StringTable.GetString(7616)).FileName = SyncPaths.E[entry.Key];
+                    zip.AddFile(entry.Value, StringTable.GetString(7616)).FileName = SyncPaths.ArchiveNames[entry.Key];
                 }
 
                 zip.Save(output);
@@ -41,10 +41,10 @@ namespace App.Runtime
                 {
                     try
                     {
-                        // A name missing from SyncPaths.V only logs and skips that entry, while
+                        // A name missing from SyncPaths.KeysByArchiveName only logs and skips that entry, while
                         // other failures stop extraction. File.Create overwrites any existing
                         // file.
-                        string key = SyncPaths.V[entry.FileName];
+                        string key = SyncPaths.KeysByArchiveName[entry.FileName];
                         using (Stream output = File.Create(cache.GetPath(key)))
                         {
                             entry.Extract(output);
