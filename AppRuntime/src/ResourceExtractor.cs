@@ -99,13 +99,13 @@ namespace App.Runtime
             return result;
         }
         /// <summary>
-        /// Calls WindowNative.II.S, then WindowNative.II.Q with the handle and fixed arguments, and
-        /// ignores both return values.
+        /// Calls WindowNative.User32.ReleaseCapture, then WindowNative.User32.SendMessage with the
+        /// handle and fixed arguments, and ignores both return values.
         /// </summary>
-        public static void ApplyWindowFlags(IntPtr handle)
+        public static void BeginWindowDrag(IntPtr handle)
         {
-            bool released = WindowNative.II.S();
-            IntPtr sendResult = WindowNative.II.Q(handle, 161, (IntPtr)2, IntPtr.Zero);
+            WindowNative.User32.ReleaseCapture();
+            WindowNative.User32.SendMessage(handle, 161, (IntPtr)2, IntPtr.Zero);
         }
     }
 }

@@ -5,13 +5,13 @@ namespace App.Runtime
 {
     internal static class WindowNative
     {
-        internal static class II
+        internal static class User32
         {
             [DllImport("user32.dll", EntryPoint = "ReleaseCapture")]
-            internal static extern bool S();
+            internal static extern bool ReleaseCapture();
 
             [DllImport("user32.dll", EntryPoint = "SendMessage")]
-            internal static extern IntPtr Q(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+            internal static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
         }
     }
 }
