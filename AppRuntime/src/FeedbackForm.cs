@@ -154,12 +154,12 @@ namespace App.Runtime
             ISyncSession session;
 
             session = collector.Session;
-            session.SessionClosed += OnSessionClosed;
-            session.SendingStarted += OnSendingStarted;
+            session.SyncCompleted += OnSyncCompleted;
+            session.HostStarted += OnHostStarted;
             session.UserChanged += OnUserChanged;
             session.UserChanged += OnUserChangedStatus;
-            session.ViewRequested += OnViewRequested;
-            session.LogSaved += OnLogSaved;
+            session.LoggedOut += OnLoggedOut;
+            session.Exiting += OnExiting;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -352,7 +352,7 @@ namespace App.Runtime
 
         private void NotifyCompleted()
         {
-            SetStatus(StatusCode.FileSaved);
+            SetStatus(StatusCode.Collected);
         }
 
         private void ReportStoredFile(FileOperationEventArgs args)
@@ -692,7 +692,7 @@ namespace App.Runtime
         private void OnCollectorOpened(Object sender, EventArgs args)
         {
             busyTimer.Start();
-            SetStatus(StatusCode.Retrying);
+            SetStatus(StatusCode.Collecting);
         }
 
         private void OnCollectorClosed(Object sender, EventArgs args)
@@ -717,14 +717,14 @@ namespace App.Runtime
             ReportStoredFile(args);
         }
 
-        private void OnSessionClosed(Object sender, EventArgs args)
+        private void OnSyncCompleted(Object sender, EventArgs args)
         {
-            SetStatus(StatusCode.SessionClosed);
+            SetStatus(StatusCode.SyncCompleted);
         }
 
-        private void OnSendingStarted(Object sender, EventArgs args)
+        private void OnHostStarted(Object sender, EventArgs args)
         {
-            SetStatus(StatusCode.SendingStarted);
+            SetStatus(StatusCode.HostStarted);
         }
 
         private void OnUserChanged(Object sender, UserDataEventArgs args)
@@ -738,14 +738,14 @@ namespace App.Runtime
             SetStatus(StatusCode.UserChanged);
         }
 
-        private void OnViewRequested(Object sender, EventArgs args)
+        private void OnLoggedOut(Object sender, EventArgs args)
         {
-            SetStatus(StatusCode.ViewRequested);
+            SetStatus(StatusCode.LoggedOut);
         }
 
-        private void OnLogSaved(Object sender, EventArgs args)
+        private void OnExiting(Object sender, EventArgs args)
         {
-            SetStatus(StatusCode.LogSaved);
+            SetStatus(StatusCode.Exiting);
         }
 
         private void OnSignedIn(Object sender, SignInEventArgs args)
@@ -765,19 +765,19 @@ namespace App.Runtime
 
             public static readonly StatusCode Idle = new StatusCode(StringTable.GetString(9074));
 
-            public static readonly StatusCode Retrying = new StatusCode(StringTable.GetString(9085));
+            public static readonly StatusCode Collecting = new StatusCode(StringTable.GetString(9085));
 
-            public static readonly StatusCode SessionClosed = new StatusCode(StringTable.GetString(9116));
+            public static readonly StatusCode SyncCompleted = new StatusCode(StringTable.GetString(9116));
 
-            public static readonly StatusCode SendingStarted = new StatusCode(StringTable.GetString(9131));
+            public static readonly StatusCode HostStarted = new StatusCode(StringTable.GetString(9131));
 
             public static readonly StatusCode UserChanged = new StatusCode(StringTable.GetString(9148));
 
-            public static readonly StatusCode ViewRequested = new StatusCode(StringTable.GetString(9165));
+            public static readonly StatusCode LoggedOut = new StatusCode(StringTable.GetString(9165));
 
-            public static readonly StatusCode LogSaved = new StatusCode(StringTable.GetString(9184));
+            public static readonly StatusCode Exiting = new StatusCode(StringTable.GetString(9184));
 
-            public static readonly StatusCode FileSaved = new StatusCode(StringTable.GetString(9199));
+            public static readonly StatusCode Collected = new StatusCode(StringTable.GetString(9199));
 
             public static readonly StatusCode LogSending = new StatusCode(StringTable.GetString(9226));
 

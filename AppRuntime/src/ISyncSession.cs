@@ -6,14 +6,14 @@ namespace App.Runtime
     internal interface ISyncSession
     {
         // a stage's files are stored
-        event EventHandler SessionClosed;
+        event EventHandler SyncCompleted;
         // the host has started
-        event EventHandler SendingStarted;
+        event EventHandler HostStarted;
         // the user has signed in
         event EventHandler<UserDataEventArgs> UserChanged;
         // the user has logged out
-        event EventHandler ViewRequested;
+        event EventHandler LoggedOut;
         // the host is exiting
-        event EventHandler LogSaved;
+        event EventHandler Exiting;
     }
 }

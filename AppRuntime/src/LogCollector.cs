@@ -29,8 +29,8 @@ namespace App.Runtime
             session = new SyncSession(cache);
             session.Opened += delegate { IsOpen = true; };
             session.Closed += delegate { IsOpen = false; };
-            session.SessionStarting += delegate { Diagnostics.Raise(Connected, this, EventArgs.Empty); };
-            session.LoggedOut += delegate { Diagnostics.Raise(Disconnected, this, EventArgs.Empty); };
+            session.HostStarted += delegate { Diagnostics.Raise(Connected, this, EventArgs.Empty); };
+            session.Exiting += delegate { Diagnostics.Raise(Disconnected, this, EventArgs.Empty); };
             session.SyncCompleted += OnSyncCompleted;
         }
 

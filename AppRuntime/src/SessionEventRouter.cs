@@ -32,13 +32,13 @@ namespace App.Runtime
         }
 
         // fired when host has started
-        public event EventHandler<LaunchEventArgs> SessionStarted;
+        public event EventHandler<LaunchEventArgs> HostStarted;
         // fired when user has logged in
         public event EventHandler<SignInEventArgs> SignedIn;
         // fired when user has logged out
-        public event EventHandler HostStarted;
-        // fired when xsplit is exiting
         public event EventHandler LoggedOut;
+        // fired when xsplit is exiting
+        public event EventHandler Exiting;
 
         /// <summary>
         /// Held for a whole batch, so the events of one batch are raised in order before another
@@ -80,7 +80,7 @@ namespace App.Runtime
                             Debug.WriteLine(StringTable.GetString(6832));
                         }
 
-                        Diagnostics.Raise(SessionStarted, this, new LaunchEventArgs(appDir, startupArgs));
+                        Diagnostics.Raise(HostStarted, this, new LaunchEventArgs(appDir, startupArgs));
                     }
                     else if (name == StringTable.GetString(6678))
                     {
@@ -112,13 +112,13 @@ namespace App.Runtime
                     else if (name == StringTable.GetString(6697))
                     {
                         // Raised with no data; SyncSession answers it with ProcessLoggedOut.
-                        Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
+                        Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
                     }
                     else if (name == StringTable.GetString(6718))
                     {
                         // SyncSession answers this one with ProcessExiting, which closes the
                         // router.
-                        Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
+                        Diagnostics.Raise(Exiting, this, EventArgs.Empty);
                     }
                 }
             }

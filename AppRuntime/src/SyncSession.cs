@@ -22,17 +22,13 @@ namespace App.Runtime
         /// </summary>
         public event EventHandler StageCompleted;
         // fired when xsplit has started
-        public event EventHandler SessionStarting;
+        public event EventHandler HostStarted;
         // fired when user has logged in
         public event EventHandler<UserDataEventArgs> UserChanged;
         // fired when user has logged out
-        public event EventHandler HostStarted;
-        // fired when xsplit is exiting
         public event EventHandler LoggedOut;
-        event EventHandler ISyncSession.SessionClosed { add { SyncCompleted += value; } remove { SyncCompleted -= value; } }
-        event EventHandler ISyncSession.SendingStarted { add { SessionStarting += value; } remove { SessionStarting -= value; } }
-        event EventHandler ISyncSession.ViewRequested { add { HostStarted += value; } remove { HostStarted -= value; } }
-        event EventHandler ISyncSession.LogSaved { add { LoggedOut += value; } remove { LoggedOut -= value; } }
+        // fired when xsplit is exiting
+        public event EventHandler Exiting;
         // app dir
         private string appDir;
         // exclusion folder
@@ -56,17 +52,16 @@ namespace App.Runtime
         private readonly SessionEventRouter router;
 
         /// <summary>
-        /// The router's SessionStarted and SignedIn events run the handlers of like name, its
-        /// HostStarted event runs ProcessLoggedOut, its LoggedOut event runs ProcessExiting, and
-        /// Closed ends the session.
+        /// The router's HostStarted, SignedIn, LoggedOut and Exiting events run the handlers of like
+        /// name, and Closed ends the session.
         /// </summary>
         public SyncSession(FileCache cache)
         {
             router = new SessionEventRouter();
-            router.SessionStarted += ProcessHostStarted;
+            router.HostStarted += ProcessHostStarted;
             router.SignedIn += ProcessSignedIn;
-            router.HostStarted += ProcessLoggedOut;
-            router.LoggedOut += ProcessExiting;
+            router.LoggedOut += ProcessLoggedOut;
+            router.Exiting += ProcessExiting;
 
             router.Closed += OnNamedPipeServerShutdown;
 
@@ -120,7 +115,7 @@ namespace App.Runtime
                 appDir = e.Path;
                 startupArguments = e.StartupArguments;
 
-                Diagnostics.Raise(SessionStarting, this, EventArgs.Empty);
+                Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
 
                 DumpMediaComFile();
 
@@ -179,13 +174,13 @@ namespace App.Runtime
 
         /// <summary>
         /// Stores the recordings-folder file and the per-user file of the last signed-in user, plus
-        /// the shared data file. It raises this class's HostStarted event first.
+        /// the shared data file. It raises this class's LoggedOut event first.
         /// </summary>
         private void ProcessLoggedOut(object sender, EventArgs e)
         {
             lock (syncRoot)
             {
-                Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
+                Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
 
                 DumpUserMyRecordingsFolder();
                 Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
@@ -205,7 +200,7 @@ namespace App.Runtime
         {
             lock (syncRoot)
             {
-                Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
+                Diagnostics.Raise(Exiting, this, EventArgs.Empty);
 
                 DumpMediaComExtFile();
                 Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
