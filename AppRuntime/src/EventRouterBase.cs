@@ -1,8 +1,8 @@
 /*
  * Receives the host's session events. One listener thread serves every open router: it waits on a
  * local named pipe for the host, reads one JSON batch a line ({"Events":[{"Name":...,"Data":{...}}]})
- * and raises S with it on each router that is open. Closing takes the router off the listener and
- * reports Closed from a pool thread, so it never blocks.
+ * and raises SessionDataReceived with it on each router that is open. Closing takes the router off
+ * the listener and reports Closed from a pool thread, so it never blocks.
  */
 using System;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace App.Runtime
         private static readonly List<EventRouterBase> routers = new List<EventRouterBase>();
         private static Thread listener;
 
-        protected event EventHandler<SessionDataEventArgs> S;
+        protected event EventHandler<SessionDataEventArgs> SessionDataReceived;
 
         protected override void RequestOpen()
         {
@@ -68,7 +68,7 @@ namespace App.Runtime
                             }
                             foreach (var router in open)
                             {
-                                Diagnostics.Raise(router.S, router, args);
+                                Diagnostics.Raise(router.SessionDataReceived, router, args);
                             }
                         }
                     }

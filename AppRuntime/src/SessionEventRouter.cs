@@ -50,7 +50,7 @@ namespace App.Runtime
         /// Routing starts at construction; SyncSession attaches its handlers right after it creates
         /// the router.
         /// </summary>
-        public SessionEventRouter() { S += ProcessSessionData; }
+        public SessionEventRouter() { SessionDataReceived += ProcessSessionData; }
 
         private void ProcessSessionData(object sender, SessionDataEventArgs e)
         {
