@@ -4,13 +4,13 @@ namespace App.Runtime
 {
     internal sealed class ConfigKey : NamedText
     {
-        public static readonly ConfigKey SettingsFlag = ConfigKey.Create(StringTable.GetString(2023));
+        public static readonly ConfigKey SaveCopy = ConfigKey.Create(StringTable.GetString(2023));
 
-        public static readonly ConfigKey SettingsPath = ConfigKey.Create(StringTable.GetString(2034));
+        public static readonly ConfigKey SaveOnly = ConfigKey.Create(StringTable.GetString(2034));
 
-        public static readonly ConfigKey LogPath = ConfigKey.Create(StringTable.GetString(2049));
+        public static readonly ConfigKey LocalesPath = ConfigKey.Create(StringTable.GetString(2049));
 
-        public static readonly ConfigKey LogName = ConfigKey.Create(StringTable.GetString(2054));
+        public static readonly ConfigKey CefArgument = ConfigKey.Create(StringTable.GetString(2054));
 
         public ConfigKey(String name) : base(name) { }
 

@@ -601,8 +601,8 @@ namespace App.Runtime
                 XbsService = client;
                 try
                 {
-                    Boolean pSkip = Program.FeatureFlags[ConfigKey.SettingsPath], hSkip = Program.FeatureFlags[ConfigKey.SettingsFlag];
-                    if (pSkip | hSkip)
+                    Boolean saveOnly = Program.FeatureFlags[ConfigKey.SaveOnly], saveCopy = Program.FeatureFlags[ConfigKey.SaveCopy];
+                    if (saveOnly | saveCopy)
                     {
                         /* SAVE FILE */
                         SaveLog(GetDefaultFileName() + StringTable.GetString(970));
@@ -611,7 +611,7 @@ namespace App.Runtime
                     SetStatus(StatusCode.Submitting);
 
                     /* SEND */
-                    if (!pSkip)
+                    if (!saveOnly)
                     {
                         try
                         {

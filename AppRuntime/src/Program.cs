@@ -50,8 +50,8 @@ namespace App.Runtime
                 }
 
                 /* INITIALIZATION */
-                FeatureFlags = new KeyedValues<Boolean>(new ConfigKey[] { ConfigKey.SettingsFlag, ConfigKey.SettingsPath });
-                Settings = new KeyedValues<String>(new ConfigKey[] { ConfigKey.LogPath, ConfigKey.LogName });
+                FeatureFlags = new KeyedValues<Boolean>(new ConfigKey[] { ConfigKey.SaveCopy, ConfigKey.SaveOnly });
+                Settings = new KeyedValues<String>(new ConfigKey[] { ConfigKey.LocalesPath, ConfigKey.CefArgument });
 
                 ParseArguments(args);
                 InitializeCef();
@@ -77,9 +77,9 @@ namespace App.Runtime
             StringBuilder cmdline = new StringBuilder(StringTable.GetString(1531));
 
             #region Init arguments
-            if (Settings[ConfigKey.LogName] is String fArg)
+            if (Settings[ConfigKey.CefArgument] is String value)
             {
-                String arg = fArg.Split(new char[] { '"' }, 2, StringSplitOptions.None).FirstOrDefault();
+                String arg = value.Split(new char[] { '"' }, 2, StringSplitOptions.None).FirstOrDefault();
 
                 if (arg != null)
                 {
@@ -91,7 +91,7 @@ namespace App.Runtime
 
             var cefPath = Path.Combine(Application.StartupPath, StringTable.GetString(1910));
             var defLocalesPath = Path.GetFullPath(Path.Combine(cefPath, StringTable.GetString(1929)));
-            String localesPath = null, customPath = Settings[ConfigKey.LogPath];
+            String localesPath = null, customPath = Settings[ConfigKey.LocalesPath];
 
             if (!String.IsNullOrEmpty(customPath))
             {
