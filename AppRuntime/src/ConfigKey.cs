@@ -27,10 +27,10 @@ namespace App.Runtime
         public override Boolean Equals(Object obj)
         {
             var equals = base.Equals(obj);
-            var h = obj as ConfigKey;
-            if (h != null)
+            var other = obj as ConfigKey;
+            if (other != null)
             {
-                return String.Equals(ConfigKey.KeyName(this), ConfigKey.KeyName(h), StringComparison.Ordinal);
+                return String.Equals(ConfigKey.KeyName(this), ConfigKey.KeyName(other), StringComparison.Ordinal);
             }
 
             return equals;

@@ -585,16 +585,16 @@ namespace App.Runtime
             String id = null,
                    endpointHash = null;
 
-            var xe = UserData;
-            if (xe != null)
+            var user = UserData;
+            if (user != null)
             {
-                id = xe.UserId;
-                endpointHash = xe.EndpointHash;
+                id = user.UserId;
+                endpointHash = user.EndpointHash;
             }
 
             String description = (BugDescription ?? "") + Environment.NewLine;
             String content = BuildArchive();
-            String xa = String.IsNullOrEmpty(endpointHash) ? StringTable.GetString(967) : endpointHash;
+            String hash = String.IsNullOrEmpty(endpointHash) ? StringTable.GetString(967) : endpointHash;
 
             using (var client = new XbsControllerPortTypeClient())
             {
@@ -615,7 +615,7 @@ namespace App.Runtime
                     {
                         try
                         {
-                            client.logdbgview3(Email, xa, content, description);
+                            client.logdbgview3(Email, hash, content, description);
                         }
                         catch (Exception e)
                         {

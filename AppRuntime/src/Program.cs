@@ -34,10 +34,10 @@ namespace App.Runtime
         [STAThread]
         private static void Main(String[] args)
         {
-            Boolean noun;
-            using (CreateMutex(Application.ProductName, out noun))
+            Boolean createdNew;
+            using (CreateMutex(Application.ProductName, out createdNew))
             {
-                if (!noun)
+                if (!createdNew)
                 {
                     var mainWnd = FindOtherInstanceWindow();
                     if (mainWnd != IntPtr.Zero)
@@ -191,22 +191,22 @@ namespace App.Runtime
                 var name = Assembly.GetExecutingAssembly().FullName.Split(new char[] { ',' })[0] +
                            StringTable.GetString(7616) + new AssemblyName(args.Name).Name + StringTable.GetString(9806);
 
-                var ww = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
-                if (ww == null)
+                var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
+                if (stream == null)
                 {
                     return null;
                 }
 
                 try
                 {
-                    var buffer = new Byte[ww.Length];
-                    var read = ww.Read(buffer, 0, buffer.Length);
+                    var buffer = new Byte[stream.Length];
+                    stream.Read(buffer, 0, buffer.Length);
 
                     return Assembly.Load(buffer);
                 }
                 finally
                 {
-                    if (ww != null) { ww.Dispose(); }
+                    if (stream != null) { stream.Dispose(); }
                 }
             }
 
