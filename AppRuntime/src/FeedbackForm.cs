@@ -127,7 +127,7 @@ namespace App.Runtime
 
         public FeedbackForm() : base(StringTable.GetString(1357))
         {
-            base.Icon = Resources2.AppIcon;
+            base.Icon = Resources.AppIcon;
 
             busyTimer = new Timer(4000) { AutoReset = false, SynchronizingObject = this };
             busyTimer.Elapsed += OnBusyTimerElapsed;

@@ -2,25 +2,25 @@ namespace App.Runtime
 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-    internal sealed class Resources2
+    internal sealed class Resources
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
         private static global::System.Globalization.CultureInfo resourceCulture;
 
-        internal Resources2() { }
+        internal Resources() { }
 
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
-                if ((Resources2.resourceMan == null))
+                if ((Resources.resourceMan == null))
                 {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.GetString(2069), typeof(Resources2).Assembly);
-                    Resources2.resourceMan = temp;
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.GetString(2069), typeof(Resources).Assembly);
+                    Resources.resourceMan = temp;
                 }
-                return Resources2.resourceMan;
+                return Resources.resourceMan;
             }
         }
 
@@ -29,11 +29,11 @@ namespace App.Runtime
         {
             get
             {
-                return Resources2.resourceCulture;
+                return Resources.resourceCulture;
             }
             set
             {
-                Resources2.resourceCulture = value;
+                Resources.resourceCulture = value;
             }
         }
 
