@@ -4,25 +4,24 @@ using System.Linq;
 
 namespace App.Runtime
 {
-    internal sealed class KeyedValues<T0>
+    internal sealed class KeyedValues<TValue>
     {
         public readonly ConfigKey[] Keys;
 
-        private IDictionary<ConfigKey, T0> store;
+        private IDictionary<ConfigKey, TValue> store;
 
         public KeyedValues(ConfigKey[] keys)
         {
             this.Keys = keys;
         }
 
-        [System.Runtime.CompilerServices.IndexerName("I")]
-        public T0 this[ConfigKey key]
+        public TValue this[ConfigKey key]
         {
             get
             {
                 if (this.Keys.Contains(key))
                 {
-                    return DictionaryExtensions.GetOrDefault<ConfigKey, T0>(Store, key, default(T0));
+                    return DictionaryExtensions.GetOrDefault<ConfigKey, TValue>(Store, key, default(TValue));
                 }
 
                 throw new NotSupportedException(ConfigKey.KeyName(key));
@@ -33,17 +32,16 @@ namespace App.Runtime
             }
         }
 
-        private IDictionary<ConfigKey, T0> Store
+        private IDictionary<ConfigKey, TValue> Store
         {
             get
             {
-                IDictionary<ConfigKey, T0> y;
-                if ((y = store) == null)
+                if (store == null)
                 {
-                    y = store = new Dictionary<ConfigKey, T0>();
+                    store = new Dictionary<ConfigKey, TValue>();
                 }
 
-                return y;
+                return store;
             }
         }
     }
