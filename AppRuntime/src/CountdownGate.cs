@@ -33,7 +33,7 @@ namespace App.Runtime
             }
             if (Interlocked.Decrement(ref this.remaining) <= 0)
             {
-                bool set = this.signal.Set();
+                this.signal.Set();
                 return true;
             }
             return false;
@@ -41,7 +41,7 @@ namespace App.Runtime
         public void Wait()
         {
             this.ThrowIfDisposed();
-            bool signaled = this.signal.WaitOne();
+            this.signal.WaitOne();
         }
         public bool Wait(TimeSpan timeout)
         {
@@ -64,7 +64,7 @@ namespace App.Runtime
             {
                 if (disposing)
                 {
-                    ((IDisposable)this.signal).Dispose();
+                    this.signal.Dispose();
                 }
                 this.disposed = true;
             }

@@ -201,7 +201,7 @@ namespace App.Runtime
                 {
                     try
                     {
-                        using (FileStream fileStream = this.OpenWithRetry(path))
+                        using (this.OpenWithRetry(path))
                         {
                             File.Delete(path);
                             Diagnostics.Log(StringTable.GetString(3358) + path);
@@ -209,7 +209,7 @@ namespace App.Runtime
                     }
                     finally
                     {
-                        bool removed = this.Files.Remove(key);
+                        this.Files.Remove(key);
                     }
                 }
             }
@@ -281,7 +281,7 @@ namespace App.Runtime
                 FileSystemWatcher fileSystemWatcher;
                 if (this.watchers.TryGetValue(key, out fileSystemWatcher))
                 {
-                    WaitForChangedResult waitForChangedResult = fileSystemWatcher.WaitForChanged(WatcherChangeTypes.Created | WatcherChangeTypes.Changed);
+                    fileSystemWatcher.WaitForChanged(WatcherChangeTypes.Created | WatcherChangeTypes.Changed);
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace App.Runtime
         {
             // Handling runs on a thread-pool thread, and the watcher is disposed when it finishes,
             // whichever branch runs.
-            bool queued = ThreadPool.QueueUserWorkItem(delegate(object state)
+            ThreadPool.QueueUserWorkItem(delegate(object state)
             {
                 using ((FileSystemWatcher)sender)
                 {
@@ -332,10 +332,10 @@ namespace App.Runtime
         {
             lock (this.watchersLock)
             {
-                bool removed = this.watchers.Remove(new KeyValuePair<string, FileSystemWatcher>(key, watcher));
+                this.watchers.Remove(new KeyValuePair<string, FileSystemWatcher>(key, watcher));
                 if (this.watchers.Count == 0)
                 {
-                    bool set = this.WatchersEmpty.Set();
+                    this.WatchersEmpty.Set();
                 }
             }
         }
@@ -395,7 +395,7 @@ namespace App.Runtime
                         this.Clear();
                     }
                 }
-                bool emptied = this.WatchersEmpty.WaitOne();
+                this.WatchersEmpty.WaitOne();
             }
         }
         public void Dispose()

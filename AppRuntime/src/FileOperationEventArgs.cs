@@ -19,7 +19,7 @@ namespace App.Runtime
         /// <summary>
         /// The success-only form is for results without a file and leaves Path null.
         /// </summary>
-        public FileOperationEventArgs(string identifier, bool success) : this(identifier, null as string, success) { }
+        public FileOperationEventArgs(string identifier, bool success) : this(identifier, null, success) { }
 
         public FileOperationEventArgs(string identifier, string path, bool success)
         {

@@ -33,7 +33,7 @@ namespace App.Runtime
                     {
                         try
                         {
-                            var dirInfo = Directory.CreateDirectory(folder);
+                            Directory.CreateDirectory(folder);
                         }
                         catch (Exception e)
                         {
@@ -59,7 +59,7 @@ namespace App.Runtime
                             if (!string.IsNullOrEmpty(result))
                             {
                                 byte[] buffer = new byte[stream.Length];
-                                int read = stream.Read(buffer, 0, (int)stream.Length);
+                                stream.Read(buffer, 0, (int)stream.Length);
                                 using (MemoryStream memory = new MemoryStream(buffer))
                                 {
                                     string existingHash = File.Exists(result) ? Diagnostics.FileDigest(result) : "";

@@ -58,9 +58,8 @@ namespace App.Runtime
             {
                 // Events are handled in the order the batch lists them, and one batch may hold
                 // several kinds.
-                foreach (SessionEvent item in e.Data.Events)
+                foreach (SessionEvent sessionEvent in e.Data.Events)
                 {
-                    var sessionEvent = item;
                     string name = sessionEvent.Name;
 
                     // Names are compared with ordinal string equality, so case and any spaces must

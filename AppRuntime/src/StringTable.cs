@@ -35,7 +35,7 @@ namespace App.Runtime
             else if ((StringTable.Data[index] & 64) == 0)
             {
                 num = ((StringTable.Data[index] & ~128) << 8);
-                num |= (int)StringTable.Data[index + 1];
+                num |= StringTable.Data[index + 1];
                 index += 2;
             }
             else
@@ -43,7 +43,7 @@ namespace App.Runtime
                 num = ((StringTable.Data[index] & ~192) << 24);
                 num |= StringTable.Data[index + 1] << 16;
                 num |= StringTable.Data[index + 2] << 8;
-                num |= (int)StringTable.Data[index + 3];
+                num |= StringTable.Data[index + 3];
                 index += 4;
             }
 

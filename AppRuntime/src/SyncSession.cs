@@ -101,7 +101,7 @@ namespace App.Runtime
         {
             // Blocks until the cache's WatchersEmpty handle is signalled, so IsOpen stays true
             // while watches such as the one made in DumpGDPLog are still registered.
-            var emptied = cache.WatchersEmpty.WaitOne();
+            cache.WatchersEmpty.WaitOne();
 
             IsOpen = false;
         }
@@ -228,7 +228,7 @@ namespace App.Runtime
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
@@ -247,7 +247,7 @@ namespace App.Runtime
             worker.key = SettingNames.MultiWriterKey;
             worker.result = cache.Watch(worker.key);
 
-            bool queued = ThreadPool.QueueUserWorkItem(worker.Run);
+            ThreadPool.QueueUserWorkItem(worker.Run);
             Diagnostics.LogWatching(worker.result);
         }
 
@@ -257,7 +257,7 @@ namespace App.Runtime
 
             try
             {
-                var stored = cache.StoreText(startupArguments, key);
+                cache.StoreText(startupArguments, key);
             }
             catch (Exception ex)
             {
@@ -278,7 +278,7 @@ namespace App.Runtime
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
@@ -321,7 +321,7 @@ namespace App.Runtime
             {
                 if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key])))
                 {
-                    var stored = cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]), key);
+                    cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]), key);
                 }
             }
             catch (Exception ex)
@@ -341,7 +341,7 @@ namespace App.Runtime
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
@@ -364,7 +364,7 @@ namespace App.Runtime
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
@@ -394,7 +394,7 @@ namespace App.Runtime
                         string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.HostFileNames[key]);
                         if (System.IO.File.Exists(path))
                         {
-                            var stored = cache.StoreFile(path, key);
+                            cache.StoreFile(path, key);
                         }
                     }
                     catch (Exception ex)
