@@ -306,11 +306,11 @@ namespace App.Runtime
         {
             base.OnFormClosing(e);
 
-            var serviceProcess = new Thread(Cleanup)
+            var cleanupThread = new Thread(Cleanup)
             {
                 IsBackground = true
             };
-            serviceProcess.Start();
+            cleanupThread.Start();
         }
 
         private void Cleanup()

@@ -90,7 +90,7 @@ namespace App.Runtime
 
             // The startup logs are stored before the router is opened, so no session event can be
             // handled until they are in the cache.
-            DumpAppDirLog();
+            DumpStartupLog();
             DumpGDPLog();
             Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
 
@@ -218,7 +218,7 @@ namespace App.Runtime
         /// A missing file is skipped silently. Any exception is logged with the key and not
         /// rethrown, as in every Dump method here.
         /// </summary>
-        private void DumpAppDirLog()
+        private void DumpStartupLog()
         {
             var key = SettingNames.GameSourceKey;
 
@@ -245,10 +245,10 @@ namespace App.Runtime
             var worker = new SyncWorker();
             worker.owner = this;
             worker.key = SettingNames.MultiWriterKey;
-            worker.result = cache.Watch(worker.key);
+            worker.path = cache.Watch(worker.key);
 
             ThreadPool.QueueUserWorkItem(worker.Run);
-            Diagnostics.LogWatching(worker.result);
+            Diagnostics.LogWatching(worker.path);
         }
 
         private void DumpStartupArguments()
@@ -448,7 +448,7 @@ namespace App.Runtime
         /// </summary>
         private sealed class SyncWorker
         {
-            public string result;
+            public string path;
             public string key;
             public SyncSession owner;
 
@@ -458,7 +458,7 @@ namespace App.Runtime
                 {
                     // A tool that does not start writes no file, so its watch is removed too;
                     // else closing would wait on WatchersEmpty for ever.
-                    if (!Diagnostics.StartHidden(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057)))
+                    if (!Diagnostics.StartHidden(StringTable.GetString(10015), StringTable.GetString(10038) + this.path + StringTable.GetString(10057)))
                     {
                         this.owner.cache.StopWatching(this.key);
                     }
