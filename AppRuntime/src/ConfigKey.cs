@@ -4,13 +4,13 @@ namespace App.Runtime
 {
     internal sealed class ConfigKey : NamedText
     {
-        public static readonly ConfigKey SettingsFlag = ConfigKey.Create(StringTable.GetString(2023));
+        public static readonly ConfigKey SaveCopy = ConfigKey.Create(StringTable.GetString(2023));
 
-        public static readonly ConfigKey SettingsPath = ConfigKey.Create(StringTable.GetString(2034));
+        public static readonly ConfigKey SaveOnly = ConfigKey.Create(StringTable.GetString(2034));
 
-        public static readonly ConfigKey LogPath = ConfigKey.Create(StringTable.GetString(2049));
+        public static readonly ConfigKey LocalesPath = ConfigKey.Create(StringTable.GetString(2049));
 
-        public static readonly ConfigKey LogName = ConfigKey.Create(StringTable.GetString(2054));
+        public static readonly ConfigKey CefArgument = ConfigKey.Create(StringTable.GetString(2054));
 
         public ConfigKey(String name) : base(name) { }
 
@@ -27,10 +27,10 @@ namespace App.Runtime
         public override Boolean Equals(Object obj)
         {
             var equals = base.Equals(obj);
-            var h = obj as ConfigKey;
-            if (h != null)
+            var other = obj as ConfigKey;
+            if (other != null)
             {
-                return String.Equals(ConfigKey.KeyName(this), ConfigKey.KeyName(h), StringComparison.Ordinal);
+                return String.Equals(ConfigKey.KeyName(this), ConfigKey.KeyName(other), StringComparison.Ordinal);
             }
 
             return equals;

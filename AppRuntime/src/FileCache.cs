@@ -201,15 +201,15 @@ namespace App.Runtime
                 {
                     try
                     {
-                        using (FileStream fileStream = this.OpenWithRetry(path))
+                        using (this.OpenWithRetry(path))
                         {
                             File.Delete(path);
-                            Diagnostics2.GQ(StringTable.GetString(3358) + path);
+                            Diagnostics.Log(StringTable.GetString(3358) + path);
                         }
                     }
                     finally
                     {
-                        bool removed = this.Files.Remove(key);
+                        this.Files.Remove(key);
                     }
                 }
             }
@@ -219,7 +219,7 @@ namespace App.Runtime
             lock (this.filesLock)
             {
                 // Iterates over a copy of the keys because Remove changes the map. A failure on
-                // one key is passed to Diagnostics2.YQ, and the remaining keys are still removed.
+                // one key is passed to Diagnostics.LogException, and the remaining keys are still removed.
                 foreach (string current in new List<string>(this.Files.Keys))
                 {
                     try
@@ -228,7 +228,7 @@ namespace App.Runtime
                     }
                     catch (System.Exception e)
                     {
-                        Diagnostics2.YQ(e);
+                        Diagnostics.LogException(e);
                     }
                 }
             }
@@ -241,7 +241,7 @@ namespace App.Runtime
         {
             this.StopWatching(key);
             string path = this.GetPath(key);
-            FileSystemWatcher watcher = Diagnostics2.X(Path.GetDirectoryName(path), Path.GetFileName(path), delegate(object sender, FileSystemEventArgs e)
+            FileSystemWatcher watcher = Diagnostics.WatchOnce(Path.GetDirectoryName(path), Path.GetFileName(path), delegate(object sender, FileSystemEventArgs e)
             {
                 this.OnWatcherChanged(sender, e, key);
             });
@@ -281,7 +281,7 @@ namespace App.Runtime
                 FileSystemWatcher fileSystemWatcher;
                 if (this.watchers.TryGetValue(key, out fileSystemWatcher))
                 {
-                    WaitForChangedResult waitForChangedResult = fileSystemWatcher.WaitForChanged(WatcherChangeTypes.Created | WatcherChangeTypes.Changed);
+                    fileSystemWatcher.WaitForChanged(WatcherChangeTypes.Created | WatcherChangeTypes.Changed);
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace App.Runtime
         {
             // Handling runs on a thread-pool thread, and the watcher is disposed when it finishes,
             // whichever branch runs.
-            bool queued = ThreadPool.QueueUserWorkItem(delegate(object state)
+            ThreadPool.QueueUserWorkItem(delegate(object state)
             {
                 using ((FileSystemWatcher)sender)
                 {
@@ -315,7 +315,7 @@ namespace App.Runtime
                         }
                         catch (IOException ex)
                         {
-                            Diagnostics2.YQ(ex);
+                            Diagnostics.LogException(ex);
                         }
                     }
                     // Removing the watcher may set WatchersEmpty, which releases a Dispose call
@@ -332,17 +332,17 @@ namespace App.Runtime
         {
             lock (this.watchersLock)
             {
-                bool removed = this.watchers.Remove(new KeyValuePair<string, FileSystemWatcher>(key, watcher));
+                this.watchers.Remove(new KeyValuePair<string, FileSystemWatcher>(key, watcher));
                 if (this.watchers.Count == 0)
                 {
-                    bool set = this.WatchersEmpty.Set();
+                    this.WatchersEmpty.Set();
                 }
             }
         }
         private void OnStored(FileOperationEventArgs args)
         {
-            // Hands the Stored delegate, this instance and the arguments to Diagnostics2.U.
-            Diagnostics2.U<FileOperationEventArgs>(this.Stored, this, args);
+            // Hands the Stored delegate, this instance and the arguments to Diagnostics.Raise.
+            Diagnostics.Raise<FileOperationEventArgs>(this.Stored, this, args);
         }
         private void AddEntry(string key, string path)
         {
@@ -395,7 +395,7 @@ namespace App.Runtime
                         this.Clear();
                     }
                 }
-                bool emptied = this.WatchersEmpty.WaitOne();
+                this.WatchersEmpty.WaitOne();
             }
         }
         public void Dispose()

@@ -34,10 +34,10 @@ namespace App.Runtime
         [STAThread]
         private static void Main(String[] args)
         {
-            Boolean noun;
-            using (CreateMutex(Application.ProductName, out noun))
+            Boolean createdNew;
+            using (CreateMutex(Application.ProductName, out createdNew))
             {
-                if (!noun)
+                if (!createdNew)
                 {
                     var mainWnd = FindOtherInstanceWindow();
                     if (mainWnd != IntPtr.Zero)
@@ -50,8 +50,8 @@ namespace App.Runtime
                 }
 
                 /* INITIALIZATION */
-                FeatureFlags = new KeyedValues<Boolean>(new ConfigKey[] { ConfigKey.SettingsFlag, ConfigKey.SettingsPath });
-                Settings = new KeyedValues<String>(new ConfigKey[] { ConfigKey.LogPath, ConfigKey.LogName });
+                FeatureFlags = new KeyedValues<Boolean>(new ConfigKey[] { ConfigKey.SaveCopy, ConfigKey.SaveOnly });
+                Settings = new KeyedValues<String>(new ConfigKey[] { ConfigKey.LocalesPath, ConfigKey.CefArgument });
 
                 ParseArguments(args);
                 InitializeCef();
@@ -77,9 +77,9 @@ namespace App.Runtime
             StringBuilder cmdline = new StringBuilder(StringTable.GetString(1531));
 
             #region Init arguments
-            if (Settings[ConfigKey.LogName] is String fArg)
+            if (Settings[ConfigKey.CefArgument] is String value)
             {
-                String arg = fArg.Split(new char[] { '"' }, 2, StringSplitOptions.None).FirstOrDefault();
+                String arg = value.Split(new char[] { '"' }, 2, StringSplitOptions.None).FirstOrDefault();
 
                 if (arg != null)
                 {
@@ -91,7 +91,7 @@ namespace App.Runtime
 
             var cefPath = Path.Combine(Application.StartupPath, StringTable.GetString(1910));
             var defLocalesPath = Path.GetFullPath(Path.Combine(cefPath, StringTable.GetString(1929)));
-            String localesPath = null, customPath = Settings[ConfigKey.LogPath];
+            String localesPath = null, customPath = Settings[ConfigKey.LocalesPath];
 
             if (!String.IsNullOrEmpty(customPath))
             {
@@ -191,22 +191,22 @@ namespace App.Runtime
                 var name = Assembly.GetExecutingAssembly().FullName.Split(new char[] { ',' })[0] +
                            StringTable.GetString(7616) + new AssemblyName(args.Name).Name + StringTable.GetString(9806);
 
-                var ww = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
-                if (ww == null)
+                var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
+                if (stream == null)
                 {
                     return null;
                 }
 
                 try
                 {
-                    var buffer = new Byte[ww.Length];
-                    var read = ww.Read(buffer, 0, buffer.Length);
+                    var buffer = new Byte[stream.Length];
+                    stream.Read(buffer, 0, buffer.Length);
 
                     return Assembly.Load(buffer);
                 }
                 finally
                 {
-                    if (ww != null) { ww.Dispose(); }
+                    if (stream != null) { stream.Dispose(); }
                 }
             }
 

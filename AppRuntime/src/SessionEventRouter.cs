@@ -32,13 +32,13 @@ namespace App.Runtime
         }
 
         // fired when host has started
-        public event EventHandler<LaunchEventArgs> SessionStarted;
+        public event EventHandler<LaunchEventArgs> HostStarted;
         // fired when user has logged in
         public event EventHandler<SignInEventArgs> SignedIn;
         // fired when user has logged out
-        public event EventHandler HostStarted;
-        // fired when xsplit is exiting
         public event EventHandler LoggedOut;
+        // fired when xsplit is exiting
+        public event EventHandler Exiting;
 
         /// <summary>
         /// Held for a whole batch, so the events of one batch are raised in order before another
@@ -50,7 +50,7 @@ namespace App.Runtime
         /// Routing starts at construction; SyncSession attaches its handlers right after it creates
         /// the router.
         /// </summary>
-        public SessionEventRouter() { S += ProcessSessionData; }
+        public SessionEventRouter() { SessionDataReceived += ProcessSessionData; }
 
         private void ProcessSessionData(object sender, SessionDataEventArgs e)
         {
@@ -58,9 +58,8 @@ namespace App.Runtime
             {
                 // Events are handled in the order the batch lists them, and one batch may hold
                 // several kinds.
-                foreach (SessionEvent item in e.Data.Events)
+                foreach (SessionEvent sessionEvent in e.Data.Events)
                 {
-                    var sessionEvent = item;
                     string name = sessionEvent.Name;
 
                     // Names are compared with ordinal string equality, so case and any spaces must
@@ -80,7 +79,7 @@ namespace App.Runtime
                             Debug.WriteLine(StringTable.GetString(6832));
                         }
 
-                        Diagnostics2.U(SessionStarted, this, new LaunchEventArgs(appDir, startupArgs));
+                        Diagnostics.Raise(HostStarted, this, new LaunchEventArgs(appDir, startupArgs));
                     }
                     else if (name == StringTable.GetString(6678))
                     {
@@ -107,18 +106,18 @@ namespace App.Runtime
                             Debug.WriteLine(StringTable.GetString(7076));
                         }
 
-                        Diagnostics2.U(SignedIn, this, new SignInEventArgs(userId, email, username, exclusionFolder));
+                        Diagnostics.Raise(SignedIn, this, new SignInEventArgs(userId, email, username, exclusionFolder));
                     }
                     else if (name == StringTable.GetString(6697))
                     {
                         // Raised with no data; SyncSession answers it with ProcessLoggedOut.
-                        Diagnostics2.U(HostStarted, this, EventArgs.Empty);
+                        Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
                     }
                     else if (name == StringTable.GetString(6718))
                     {
                         // SyncSession answers this one with ProcessExiting, which closes the
                         // router.
-                        Diagnostics2.U(LoggedOut, this, EventArgs.Empty);
+                        Diagnostics.Raise(Exiting, this, EventArgs.Empty);
                     }
                 }
             }

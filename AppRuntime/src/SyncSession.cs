@@ -22,17 +22,13 @@ namespace App.Runtime
         /// </summary>
         public event EventHandler StageCompleted;
         // fired when xsplit has started
-        public event EventHandler SessionStarting;
+        public event EventHandler HostStarted;
         // fired when user has logged in
         public event EventHandler<UserDataEventArgs> UserChanged;
         // fired when user has logged out
-        public event EventHandler HostStarted;
-        // fired when xsplit is exiting
         public event EventHandler LoggedOut;
-        event EventHandler ISyncSession.SessionClosed { add { SyncCompleted += value; } remove { SyncCompleted -= value; } }
-        event EventHandler ISyncSession.SendingStarted { add { SessionStarting += value; } remove { SessionStarting -= value; } }
-        event EventHandler ISyncSession.ViewRequested { add { HostStarted += value; } remove { HostStarted -= value; } }
-        event EventHandler ISyncSession.LogSaved { add { LoggedOut += value; } remove { LoggedOut -= value; } }
+        // fired when xsplit is exiting
+        public event EventHandler Exiting;
         // app dir
         private string appDir;
         // exclusion folder
@@ -56,17 +52,16 @@ namespace App.Runtime
         private readonly SessionEventRouter router;
 
         /// <summary>
-        /// The router's SessionStarted and SignedIn events run the handlers of like name, its
-        /// HostStarted event runs ProcessLoggedOut, its LoggedOut event runs ProcessExiting, and
-        /// Closed ends the session.
+        /// The router's HostStarted, SignedIn, LoggedOut and Exiting events run the handlers of like
+        /// name, and Closed ends the session.
         /// </summary>
         public SyncSession(FileCache cache)
         {
             router = new SessionEventRouter();
-            router.SessionStarted += ProcessHostStarted;
+            router.HostStarted += ProcessHostStarted;
             router.SignedIn += ProcessSignedIn;
-            router.HostStarted += ProcessLoggedOut;
-            router.LoggedOut += ProcessExiting;
+            router.LoggedOut += ProcessLoggedOut;
+            router.Exiting += ProcessExiting;
 
             router.Closed += OnNamedPipeServerShutdown;
 
@@ -95,9 +90,9 @@ namespace App.Runtime
 
             // The startup logs are stored before the router is opened, so no session event can be
             // handled until they are in the cache.
-            DumpAppDirLog();
+            DumpStartupLog();
             DumpGDPLog();
-            Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+            Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
 
             router.EnsureOpen();
         }
@@ -106,7 +101,7 @@ namespace App.Runtime
         {
             // Blocks until the cache's WatchersEmpty handle is signalled, so IsOpen stays true
             // while watches such as the one made in DumpGDPLog are still registered.
-            var emptied = cache.WatchersEmpty.WaitOne();
+            cache.WatchersEmpty.WaitOne();
 
             IsOpen = false;
         }
@@ -120,18 +115,18 @@ namespace App.Runtime
                 appDir = e.Path;
                 startupArguments = e.StartupArguments;
 
-                Diagnostics2.U(SessionStarting, this, EventArgs.Empty);
+                Diagnostics.Raise(HostStarted, this, EventArgs.Empty);
 
                 DumpMediaComFile();
 
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpAppDirFileList();
                 DumpMediaComExtFile();
                 DumpSharedDataFile();
                 DumpStartupArguments();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
@@ -150,11 +145,11 @@ namespace App.Runtime
                     {
                         // A failure here only logs and leaves the hash null, and sign-in handling
                         // goes on. The second input is the cache path for EmailKey.
-                        endpointHash = Diagnostics2.M(Diagnostics2.D(e.Id, cache.GetPath(SettingNames.EmailKey)), e.Email);
+                        endpointHash = Diagnostics.EndpointHash(Diagnostics.UserHashPart(e.Id, cache.GetPath(SettingNames.EmailKey)), e.Email);
                     }
                     catch (Exception)
                     {
-                        Diagnostics2.GQ(StringTable.GetString(6376));
+                        Diagnostics.Log(StringTable.GetString(6376));
                     }
                     UserData = new UserDataEventArgs(e.Email, e.Username, e.Id, endpointHash);
                 }
@@ -163,37 +158,37 @@ namespace App.Runtime
                     // Placed in finally so UserChanged is raised even if building the user data
                     // throws; in that case handlers get the previous UserData, or null before any
                     // sign-in.
-                    Diagnostics2.U(UserChanged, this, UserData);
+                    Diagnostics.Raise(UserChanged, this, UserData);
                 }
 
                 // Uses the UserData just set, so the per-user file for the new id is stored.
                 DumpUserData();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpExclusionFolder();
                 DumpUserMyRecordingsFolder();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
         /// <summary>
         /// Stores the recordings-folder file and the per-user file of the last signed-in user, plus
-        /// the shared data file. It raises this class's HostStarted event first.
+        /// the shared data file. It raises this class's LoggedOut event first.
         /// </summary>
         private void ProcessLoggedOut(object sender, EventArgs e)
         {
             lock (syncRoot)
             {
-                Diagnostics2.U(HostStarted, this, EventArgs.Empty);
+                Diagnostics.Raise(LoggedOut, this, EventArgs.Empty);
 
                 DumpUserMyRecordingsFolder();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpUserData();
                 DumpSharedDataFile();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
             }
         }
 
@@ -205,14 +200,14 @@ namespace App.Runtime
         {
             lock (syncRoot)
             {
-                Diagnostics2.U(LoggedOut, this, EventArgs.Empty);
+                Diagnostics.Raise(Exiting, this, EventArgs.Empty);
 
                 DumpMediaComExtFile();
-                Diagnostics2.U(StageCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(StageCompleted, this, EventArgs.Empty);
 
                 DumpGDPLog();
 
-                Diagnostics2.U(SyncCompleted, this, EventArgs.Empty);
+                Diagnostics.Raise(SyncCompleted, this, EventArgs.Empty);
 
                 // we don't receive any more events from here
                 router.EnsureClosed();
@@ -223,23 +218,23 @@ namespace App.Runtime
         /// A missing file is skipped silently. Any exception is logged with the key and not
         /// rethrown, as in every Dump method here.
         /// </summary>
-        private void DumpAppDirLog()
+        private void DumpStartupLog()
         {
             var key = SettingNames.GameSourceKey;
 
             try
             {
-                var path = System.IO.Path.Combine(SyncPaths.C, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.LogFolder, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -250,10 +245,10 @@ namespace App.Runtime
             var worker = new SyncWorker();
             worker.owner = this;
             worker.key = SettingNames.MultiWriterKey;
-            worker.result = cache.Watch(worker.key);
+            worker.path = cache.Watch(worker.key);
 
-            bool queued = ThreadPool.QueueUserWorkItem(worker.Run);
-            Diagnostics2.Y(worker.result);
+            ThreadPool.QueueUserWorkItem(worker.Run);
+            Diagnostics.LogWatching(worker.path);
         }
 
         private void DumpStartupArguments()
@@ -262,12 +257,12 @@ namespace App.Runtime
 
             try
             {
-                var stored = cache.StoreText(startupArguments, key);
+                cache.StoreText(startupArguments, key);
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -279,17 +274,17 @@ namespace App.Runtime
             {
                 // Path.Combine throws ArgumentNullException while appDir is null, that is, before
                 // any host-start event has supplied it; the catch logs that exception.
-                var path = System.IO.Path.Combine(appDir, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -299,22 +294,22 @@ namespace App.Runtime
 
             try
             {
-                // Results for each pattern in SyncPaths.K are appended in order and searched
+                // Results for each pattern in SyncPaths.AppFolderPatterns are appended in order and searched
                 // recursively. A file that matches several patterns appears once per match.
                 var files = new List<string>();
-                foreach (var pattern in SyncPaths.K)
+                foreach (var pattern in SyncPaths.AppFolderPatterns)
                 {
                     files.AddRange(System.IO.Directory.GetFiles(appDir, pattern, System.IO.SearchOption.AllDirectories));
                 }
 
                 // Stored as text under UsernameKey. If any search throws, nothing is stored on
                 // this run.
-                cache.StoreText(Diagnostics2.W(files), key);
+                cache.StoreText(Diagnostics.JoinLines(files), key);
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -324,15 +319,15 @@ namespace App.Runtime
 
             try
             {
-                if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.S[key])))
+                if (System.IO.File.Exists(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key])))
                 {
-                    var stored = cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.S[key]), key);
+                    cache.StoreFile(System.IO.Path.Combine(appDir, SyncPaths.HostFileNames[key]), key);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -342,17 +337,17 @@ namespace App.Runtime
 
             try
             {
-                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.DataFolder, SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -365,17 +360,17 @@ namespace App.Runtime
                 // Thrown on purpose, so a missing id is logged the same way as an I/O failure.
                 if (string.IsNullOrEmpty(UserData.UserId)) throw new InvalidOperationException(StringTable.GetString(6431));
 
-                var path = System.IO.Path.Combine(SyncPaths.Z, SyncPaths.N(UserData.UserId));
+                var path = System.IO.Path.Combine(SyncPaths.DataFolder, SyncPaths.UserFileName(UserData.UserId));
 
                 if (System.IO.File.Exists(path))
                 {
-                    var stored = cache.StoreFile(path, key);
+                    cache.StoreFile(path, key);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -396,23 +391,23 @@ namespace App.Runtime
                     // fails.
                     try
                     {
-                        string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.S[key]);
+                        string path = System.IO.Path.Combine(exclusionFolder, SyncPaths.HostFileNames[key]);
                         if (System.IO.File.Exists(path))
                         {
-                            var stored = cache.StoreFile(path, key);
+                            cache.StoreFile(path, key);
                         }
                     }
                     catch (Exception ex)
                     {
-                        Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                        Diagnostics2.YQ(ex);
+                        Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                        Diagnostics.LogException(ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(6535));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(6535));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -422,10 +417,10 @@ namespace App.Runtime
 
             try
             {
-                // The email is checked because it is passed to SyncPaths.G to get the folder.
+                // The email is checked because it is passed to SyncPaths.UserFolder to get the folder.
                 if (string.IsNullOrEmpty(UserData.Email)) throw new InvalidOperationException(StringTable.GetString(6610));
 
-                var path = System.IO.Path.Combine(SyncPaths.G(UserData.Email), SyncPaths.S[key]);
+                var path = System.IO.Path.Combine(SyncPaths.UserFolder(UserData.Email), SyncPaths.HostFileNames[key]);
 
                 if (System.IO.File.Exists(path))
                 {
@@ -434,8 +429,8 @@ namespace App.Runtime
             }
             catch (Exception ex)
             {
-                Diagnostics2.GQ(StringTable.GetString(3140) + key + StringTable.GetString(3183));
-                Diagnostics2.YQ(ex);
+                Diagnostics.Log(StringTable.GetString(3140) + key + StringTable.GetString(3183));
+                Diagnostics.LogException(ex);
             }
         }
 
@@ -453,7 +448,7 @@ namespace App.Runtime
         /// </summary>
         private sealed class SyncWorker
         {
-            public string result;
+            public string path;
             public string key;
             public SyncSession owner;
 
@@ -463,15 +458,15 @@ namespace App.Runtime
                 {
                     // A tool that does not start writes no file, so its watch is removed too;
                     // else closing would wait on WatchersEmpty for ever.
-                    if (!Diagnostics2.VQ(StringTable.GetString(10015), StringTable.GetString(10038) + this.result + StringTable.GetString(10057)))
+                    if (!Diagnostics.StartHidden(StringTable.GetString(10015), StringTable.GetString(10038) + this.path + StringTable.GetString(10057)))
                     {
                         this.owner.cache.StopWatching(this.key);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Diagnostics2.GQ(StringTable.GetString(3140) + this.key + StringTable.GetString(3183));
-                    Diagnostics2.YQ(ex);
+                    Diagnostics.Log(StringTable.GetString(3140) + this.key + StringTable.GetString(3183));
+                    Diagnostics.LogException(ex);
 
                     // Removes the watch registered in DumpGDPLog so it does not stay in the cache
                     // after Run fails, then rethrows.
