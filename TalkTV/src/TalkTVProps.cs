@@ -142,15 +142,13 @@ namespace TalkTV
 
         private void txtPassword_Validating( object sender, System.ComponentModel.CancelEventArgs e )
         {
-            BorderlessTextField txtToValidate = txtPassword;
-
-            txtToValidate.Text = txtToValidate.Text.Trim();
+            txtPassword.Text = txtPassword.Text.Trim();
             // Tag holds the last password that passed validation. For example, with Tag "abc",
             // typing " abc " trims to "abc", matches, and triggers no fetch.
-            if (txtToValidate.Text != Convert.ToString( txtToValidate.Tag ))
+            if (txtPassword.Text != Convert.ToString( txtPassword.Tag ))
             {
                 fetchChannels = true;
-                txtToValidate.Tag = txtToValidate.Text;
+                txtPassword.Tag = txtPassword.Text;
                 if (FetchChannelsOnUsernameInput)
                     FetchChannels2();
             }
