@@ -766,7 +766,7 @@ namespace Sina
             // 
             // cboAudioCodec
             // 
-            ((System.Windows.Forms.Control)(this.cboAudioCodec)).Size = new System.Drawing.Size(193, 24);
+            cboAudioCodec.Size = new System.Drawing.Size(193, 24);
             // 
             // cboAudioBitrate
             // 
