@@ -1,257 +1,235 @@
 /*
- * Designer half of the FenvolorProps dialog: it moves, sizes and pads controls from the base form,
- * hides the ingest selector and sets the login and sign-up options. It also exposes the service's
- * name, menu label and icon as static fields.
+ * Customises the base channel properties form for this service. Construction hides the stream
+ * delay, sets the API timeout and installs a FenvolorAuth as the stream authenticator,
+ * whose allowed qualities later trim the video encoding dialog. When that dialog opens, it is kept
+ * in custVec for OnAfterInitFields, which sizes the buffer. Validation and bandwidth testing run a
+ * port check first.
  */
+#region
+
+using System;
+using System.Collections.Generic;
+using Fenvolor.ApiBase;
+using BriviRa.StreamingSdk;
+using XSplit.ControlLibrary;
+
+#endregion
+
 namespace Fenvolor
 {
-    partial class FenvolorProps
+    public partial class FenvolorProps : ChannelPropsForm1
     {
-        /// <summary> 
-        /// Required designer variable.
+        #region Fields
+
+        /// <summary>
+        /// Also handed to the base form as StreamAuth; its AllowedQualities drives
+        /// RemoveDisallowedQualities.
         /// </summary>
-        private System.ComponentModel.IContainer components = null;
+        private FenvolorAuth OAuth;
+        private VideoEncodingConfig custVec;
 
-        public static string ServiceName = "Fenvolor";
-        public static string MenuName = "Fenvolor Sports Network";
-        public static System.Drawing.Bitmap ServiceIcon = global::Fenvolor.Properties.Resources.Fenvolor_16x16;
+        #endregion
 
+        #region Constructors
 
-
-        /// <summary> 
-        /// Clean up any resources being used.
-        /// </summary>
-        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
-        protected override void Dispose(bool disposing)
+        public FenvolorProps()
         {
-            // The components container exists only when the designer added components; base
-            // disposal runs either way.
-            if (disposing && (components != null))
+            InitializeComponent();
+
+            // In the designer the form stops here, with no authenticator or defaults.
+            if (IsDesignerHosted)
             {
-                components.Dispose();
+                return;
             }
-            base.Dispose(disposing);
+            DisableStreamDelay(true);
+            Refresh();
+            _serviceName = ServiceName;
+
+            SetPluginDefaults();
+
+            OAuth = new FenvolorAuth(this);
+            if (!DesignMode)
+                base.StreamAuth = OAuth;
         }
 
-        #region Component Designer generated code
-
-        /// <summary> 
-        /// Required method for Designer support - do not modify 
-        /// the contents of this method with the code editor.
-        /// </summary>
-        private void InitializeComponent()
+        private void SetPluginDefaults()
         {
-            grpChannelCustom.SuspendLayout();
-            grpChannel.SuspendLayout();
-            grpVideoEncoding.SuspendLayout();
-            grpAudioEncoding.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox1)).BeginInit();
-            pnlBwTest.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(numMaxBitrate)).BeginInit();
-            pnlNConfigure.SuspendLayout();
-            pnlNExtra.SuspendLayout();
-            pnlNBuffer.SuspendLayout();
-            pnlNResolution.SuspendLayout();
-            pnlNPreset.SuspendLayout();
-            pnlNMaxKeyint.SuspendLayout();
-            pnlNQuality.SuspendLayout();
-            pnlStrictCBR.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(numMaxBitrate2)).BeginInit();
-            flpStreamDelay.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(numStreamDelay)).BeginInit();
-            pnlNFPS.SuspendLayout();
-            grpNetworkConnection.SuspendLayout();
-            SuspendLayout();
-            // 
-            // grpChannelCustom
-            // 
-            grpChannelCustom.Location = new System.Drawing.Point(95, 14);
-            grpChannelCustom.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            grpChannelCustom.Padding = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            // 
-            // cboFlashUserAgent2
-            // 
-            cboFlashUserAgent2.Size = new System.Drawing.Size(376, 24);
-            // 
-            // lblIngest
-            // 
-            lblIngest.Location = new System.Drawing.Point(0, 0);
-            lblIngest.Margin = new System.Windows.Forms.Padding(5, 0, 5, 0);
-            lblIngest.Size = new System.Drawing.Size(0, 0);
-            lblIngest.Visible = false;
-            // 
-            // cboIngest
-            // 
-            cboIngest.Location = new System.Drawing.Point(-119, 0);
-            cboIngest.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            cboIngest.Size = new System.Drawing.Size(75, 24);
-            cboIngest.Visible = false;
-            // 
-            // grpChannel
-            // 
-            grpChannel.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            grpChannel.Padding = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            grpChannel.Size = new System.Drawing.Size(692, 113);
-            // 
-            // chkRecordStream
-            // 
-            chkRecordStream.Checked = true;
-            chkRecordStream.CheckState = System.Windows.Forms.CheckState.Checked;
-            chkRecordStream.Location = new System.Drawing.Point(91, 364);
-            chkRecordStream.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            // 
-            // btnCancel
-            // 
-            btnCancel.Location = new System.Drawing.Point(691, 450);
-            btnCancel.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            btnCancel.TabIndex = 11;
-            // 
-            // btnOK
-            // 
-            btnOK.Location = new System.Drawing.Point(583, 450);
-            btnOK.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            btnOK.TabIndex = 10;
-            // 
-            // cboStreamChannel
-            // 
-            cboStreamChannel.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            cboStreamChannel.Size = new System.Drawing.Size(464, 24);
-            // 
-            // grpVideoEncoding
-            // 
-            grpVideoEncoding.Location = new System.Drawing.Point(95, 139);
-            grpVideoEncoding.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            grpVideoEncoding.Padding = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            // 
-            // grpAudioEncoding
-            // 
-            grpAudioEncoding.Location = new System.Drawing.Point(95, 236);
-            grpAudioEncoding.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            grpAudioEncoding.Padding = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            // 
-            // pictureBox1
-            // 
-            pictureBox1.Image = global::Fenvolor.Properties.Resources.Fenvolor_Vert;
-            pictureBox1.Location = new System.Drawing.Point(3, 15);
-            pictureBox1.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            pictureBox1.Size = new System.Drawing.Size(85, 82);
-            // 
-            // lnkSignUpHere
-            // 
-            lnkSignUpHere.LinkArea = new System.Windows.Forms.LinkArea(0, 33);
-            lnkSignUpHere.Location = new System.Drawing.Point(93, 423);
-            lnkSignUpHere.Margin = new System.Windows.Forms.Padding(7, 0, 7, 0);
-            lnkSignUpHere.Size = new System.Drawing.Size(225, 17);
-            lnkSignUpHere.Text = "No Fenvolor account? Sign up here.";
-            // 
-            // pnlBwTest
-            // 
-            pnlBwTest.Location = new System.Drawing.Point(564, 80);
-            // 
-            // txtnumBitrate
-            // 
-            txtnumBitrate.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            // 
-            // cboMode
-            // 
-            cboMode.Size = new System.Drawing.Size(116, 24);
-            // 
-            // cboAudioCodec
-            // 
-            cboAudioCodec.Size = new System.Drawing.Size(193, 24);
-            // 
-            // cboAudioBitrate
-            // 
-            cboAudioBitrate.Size = new System.Drawing.Size(97, 24);
-            // 
-            // cboAudioFormat
-            // 
-            cboAudioFormat.Size = new System.Drawing.Size(149, 24);
-            // 
-            // pnlMainBorder
-            // 
-            pnlMainBorder.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-            pnlMainBorder.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            pnlMainBorder.Size = new System.Drawing.Size(700, 345);
-            // 
-            // numMaxBitrate
-            // 
-            numMaxBitrate.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            // 
-            // numMaxBitrate2
-            // 
-            numMaxBitrate2.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            // 
-            // flpStreamDelay
-            // 
-            flpStreamDelay.Location = new System.Drawing.Point(87, 389);
-            flpStreamDelay.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            // 
-            // grpNetworkConnection
-            // 
-            grpNetworkConnection.Location = new System.Drawing.Point(95, 298);
-            grpNetworkConnection.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            grpNetworkConnection.Padding = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            // 
-            // cboAdapter
-            // 
-            cboAdapter.Size = new System.Drawing.Size(599, 24);
-            // 
-            // btnDeleteChannel
-            // 
-            btnDeleteChannel.Location = new System.Drawing.Point(93, 450);
-            btnDeleteChannel.TabIndex = 9;
-            // 
-            // FenvolorProps
-            // 
-            AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
-            ClientSize = new System.Drawing.Size(815, 499);
-            FetchChannelsOnUsernameInput = false;
-            Location = new System.Drawing.Point(0, 0);
-            Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
-            Name = "FenvolorProps";
-            RequiresLogin = true;
-            SelectFlashUserAgent = false;
-            SignUpLinkText = "No Fenvolor account? Sign up here.";
-            Text = "Fenvolor Sports Network Properties";
-            grpChannelCustom.ResumeLayout(false);
-            grpChannelCustom.PerformLayout();
-            grpChannel.ResumeLayout(false);
-            grpChannel.PerformLayout();
-            grpVideoEncoding.ResumeLayout(false);
-            grpVideoEncoding.PerformLayout();
-            grpAudioEncoding.ResumeLayout(false);
-            grpAudioEncoding.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox1)).EndInit();
-            pnlBwTest.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(numMaxBitrate)).EndInit();
-            pnlNConfigure.ResumeLayout(false);
-            pnlNExtra.ResumeLayout(false);
-            pnlNExtra.PerformLayout();
-            pnlNBuffer.ResumeLayout(false);
-            pnlNBuffer.PerformLayout();
-            pnlNResolution.ResumeLayout(false);
-            pnlNResolution.PerformLayout();
-            pnlNPreset.ResumeLayout(false);
-            pnlNPreset.PerformLayout();
-            pnlNMaxKeyint.ResumeLayout(false);
-            pnlNMaxKeyint.PerformLayout();
-            pnlNQuality.ResumeLayout(false);
-            pnlNQuality.PerformLayout();
-            pnlStrictCBR.ResumeLayout(false);
-            pnlStrictCBR.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(numMaxBitrate2)).EndInit();
-            flpStreamDelay.ResumeLayout(false);
-            flpStreamDelay.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(numStreamDelay)).EndInit();
-            pnlNFPS.ResumeLayout(false);
-            pnlNFPS.PerformLayout();
-            grpNetworkConnection.ResumeLayout(false);
-            grpNetworkConnection.PerformLayout();
-            ResumeLayout(false);
-            PerformLayout();
+            Api.Timeout = 6000;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public override Guid _serviceId
+        {
+            // A new Guid is built on every read, always with the same value.
+            get { return new Guid("4da163f1-d0fd-48a5-bc3b-1232f8b6a073"); }
+        }
+
+        protected override bool UseKbitAudioRate
+        {
+            get { return true; }
+        }
+
+        #endregion
+
+
+
+        public Guid mServiceId
+        {
+            get { return this.ServiceId; }
+        }
+
+        public string mServiceName
+        {
+
+            get { return ServiceName; }
+        }
+
+        #region Methods
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+
+            if (IsDesignerHosted)
+            {
+                return;
+            }
+
+            DisableStreamDelay(true);
+
+            Refresh();
+
+            if (string.IsNullOrEmpty(SignUpLinkUrl))
+            {
+                BeginInvoke(
+                    new Action(() => { SignUpLinkUrl = Api.RegisterUrl; }));
+            }
+        }
+
+        protected override VideoEncodingConfig GetVideoEncodingConfigDialog()
+        {
+            var vec = base.GetVideoEncodingConfigDialog();
+            OverrideDefaultValues(vec);
+
+            return vec;
+        }
+
+        private void OverrideDefaultValues(VideoEncodingConfig vec)
+        {
+            vec.d_param = ChannelDefaults2.CodecCommands;
+        }
+
+        protected override void OnVideoEncodingConfigBeforeShowDialog(VideoEncodingConfig vec)
+        {
+            RemoveDisallowedQualities(vec);
+
+            vec.AfterInitFields = OnAfterInitFields;
+
+            custVec = vec;
+        }
+
+        private void RemoveDisallowedQualities(VideoEncodingConfig vec)
+        {
+            IList<string> allowedQualities = OAuth.AllowedQualities;
+
+            // Items are copied so removals touch only the copy; iterating ToArray() avoids
+            // changing the list being enumerated.
+            var qualities = new System.Collections.ArrayList(vec.cboQuality.Items);
+
+            // Filtering happens whenever the account lists qualities: with 5 items and 3 allowed,
+            // at most 3 remain; an account that lists none keeps all 5.
+            if (allowedQualities != null && allowedQualities.Count > 0)
+            {
+                foreach (var obj in qualities.ToArray())
+                {
+                    if (!allowedQualities.Contains((string)obj))
+                    {
+                        qualities.Remove(obj);
+                    }
+                }
+
+                // If nothing matched, the combo keeps its full list instead of being emptied.
+                if (qualities.Count > 0)
+                {
+                    vec.cboQuality.Items.Clear();
+                    vec.cboQuality.Items.AddRange(qualities.ToArray());
+                }
+            }
+        }
+
+        protected override void OnBeforeFixChannelSettings(bool isEditing)
+        {
+            base.OnBeforeFixChannelSettings(isEditing);
+
+            // A missing channel starts as a clone of ChannelDefaults2; a pre-installed channel
+            // being edited is overwritten from the defaults; any other channel is kept.
+            if (Channel == null)
+            {
+                Channel = ChannelDefaults2.Clone();
+            }
+            else if (isEditing && Channel.IsPreInstalled)
+            {
+                Channel.CopyFrom2(ChannelDefaults2);
+            }
+        }
+
+        private void DisableStreamDelay(bool isEditing)
+        {
+            // The panel is hidden only when editing, but the delay is forced to 0 whenever a
+            // channel exists.
+            if (isEditing)
+            {
+                flpStreamDelay.Visible = false;
+            }
+
+            if (Channel != null)
+                Channel.Delay = 0;
+        }
+
+        internal string GetLocalizedText(StringKey key)
+        {
+            return base.GetLocalizedText(key.Value);
+        }
+
+        internal void ShowError(StringKey key)
+        {
+            frmMessageBox.Show(GetLocalizedText(key), Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+        }
+
+        internal void ShowError(string message)
+        {
+            frmMessageBox.Show(message, Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+        }
+
+        internal bool CheckPort443Int(bool showPromptIfClosed)
+        {
+            return CheckPort443(showPromptIfClosed);
+        }
+
+        protected override bool OnBeforeValidate()
+        {
+            // Short-circuit: if the port check fails, base validation never runs and false is
+            // returned.
+            return CheckPort443Int(true) && base.OnBeforeValidate();
+        }
+
+        protected override bool OnBeforeTestBandwidth2()
+        {
+            return CheckPort443Int(true) && base.OnBeforeTestBandwidth2();
+        }
+
+        private void OnAfterInitFields(bool reset)
+        {
+            if (reset)
+            {
+                // Only on reset do both buffer fields get max bitrate times the multiplier, e.g.
+                // 3000 with a multiplier of 2 gives 6000; custVec must already be set by
+                // OnVideoEncodingConfigBeforeShowDialog.
+                custVec.numBuffer.Value = custVec.numBuffer2.Value = numMaxBitrate2.Value * this.MaxBitrateToBufferSizeMultiplier; 
+            }
         }
 
         #endregion
