@@ -250,7 +250,7 @@ namespace BriviRa.Quamelix.AddIn
 		
 		/// <summary>
 		/// Returns null when there is no username or a bandwidth test is running. The channel is
-		/// looked up only once per distinct username, tracked in _docShowUserName. If that lookup
+		/// looked up only once per distinct username, tracked in _shareLinkUserName. If that lookup
 		/// fails, null is stored and no retry happens until the username changes.
 		/// </summary>
 		public override string ShareLink
@@ -260,9 +260,9 @@ namespace BriviRa.Quamelix.AddIn
 				if (string.IsNullOrEmpty(Username) || _isBwTesting)
 					return null;
 				string _shareLink;
-				if (!string.Equals(_docShowUserName, Username))
+				if (!string.Equals(_shareLinkUserName, Username))
 				{
-					_docShowUserName = Username;
+					_shareLinkUserName = Username;
 					var channelResult = GetChannel(Username);
 					_shareLink = channelResult == null ? null : channelResult.url;
 					base.ShareLink = _shareLink;
@@ -309,7 +309,7 @@ namespace BriviRa.Quamelix.AddIn
 		/// ".config.xml"; LoadIngestLocation caches downloaded locations there.
 		/// </summary>
 		private readonly string _configXmlFile = Path.ChangeExtension(Assembly.GetExecutingAssembly().Location, ".config.xml");
-		private string _docShowUserName;
+		private string _shareLinkUserName;
 
 		/// <summary>
 		/// Runs at stream start. After base.GetRtmp succeeds, it settles the RTMP URL (saved server
@@ -335,7 +335,7 @@ namespace BriviRa.Quamelix.AddIn
 					if (streamArgs.SuppressPrestreamDialog == false)
 					{
 						// check if ingest is out of the prev. used list - fallback to auto on failue
-						var telem = string.Format("{0}-{1}-{2}",
+						var ingestDataKey = string.Format("{0}-{1}-{2}",
 							jtvform != null ? jtvform.ServiceId : autosetup != null ? autosetup.ServiceId : _parent.ServiceId, 
 							"ingest",
 							streamArgs.Channel.Username);
@@ -343,7 +343,7 @@ namespace BriviRa.Quamelix.AddIn
 						// taken from the form, the auto-setup or the parent, in that order. For
 						// example, ServiceId "S" and user "bob" give "S-ingest-bob". Only the
 						// first saved entry's "Ingest Location" is read.
-						var loaded = ServicePropertiesList.Deserialize(_parent.Host.LoadShareServiceData(telem));
+						var loaded = ServicePropertiesList.Deserialize(_parent.Host.LoadShareServiceData(ingestDataKey));
 						var lastIngest = "";
 						if (loaded.Count > 0)
 							lastIngest = loaded[0].GetStringProperty("Ingest Location");
@@ -437,11 +437,11 @@ namespace BriviRa.Quamelix.AddIn
 					int.TryParse(ch.GetRtmpConfig("rtmp_delay"), NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out rtmpdelay);
 					if (rtmpdelay > 10000)
 					{
-						var ffp = _parent as frmTwitchProps;
-						if (ffp != null)
+						var twitchForm = _parent as frmTwitchProps;
+						if (twitchForm != null)
 						{
-							ch.SetRtmpConfig("rtmp_delayconn", ffp.ChannelDefaultsInt.GetRtmpConfig("rtmp_delayconn"));
-							ch.SetRtmpConfig("rtmp_delaydisconn", ffp.ChannelDefaultsInt.GetRtmpConfig("rtmp_delaydisconn"));
+							ch.SetRtmpConfig("rtmp_delayconn", twitchForm.ChannelDefaultsInt.GetRtmpConfig("rtmp_delayconn"));
+							ch.SetRtmpConfig("rtmp_delaydisconn", twitchForm.ChannelDefaultsInt.GetRtmpConfig("rtmp_delaydisconn"));
 						}
 					}
 					else

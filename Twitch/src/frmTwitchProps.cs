@@ -1895,7 +1895,7 @@ namespace BriviRa.Quamelix.AddIn
             if (rb == null || !rb.Checked) return;
             // Raised while this handler reverts the choice, so the revert does not run this logic
             // again.
-            if (rbAuthPC) return;
+            if (rbAuthProgrammaticChange) return;
 
             var chk = rbAuthToken.Checked;
 
@@ -1940,9 +1940,9 @@ namespace BriviRa.Quamelix.AddIn
                     if (res == DialogResult.OK) deauthorize();
                     else
                     {
-                        rbAuthPC = true;
+                        rbAuthProgrammaticChange = true;
                         rbAuthToken.Checked = true;
-                        rbAuthPC = false;
+                        rbAuthProgrammaticChange = false;
                         return;
                     }
                 }
@@ -2033,7 +2033,7 @@ namespace BriviRa.Quamelix.AddIn
         /// <summary>
         /// Guards rbAuth_CheckedChanged while it reverts the radio choice.
         /// </summary>
-        private bool rbAuthPC = false;
+        private bool rbAuthProgrammaticChange = false;
         /// <summary>
         /// Username kept from stream-key mode across a switch to token mode.
         /// </summary>
