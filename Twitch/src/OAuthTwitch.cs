@@ -888,11 +888,10 @@ namespace BriviRa.Quamelix.AddIn
 		/// </summary>
 		public override bool IsAutoSelectLocation(StartStreamArgs streamArgs)
 		{
-			bool ret = (string.IsNullOrEmpty(streamArgs.RtmpUrl) || string.Equals(streamArgs.RtmpUrl, DefaultRtmpUrl, 
+			return (string.IsNullOrEmpty(streamArgs.RtmpUrl) || string.Equals(streamArgs.RtmpUrl, DefaultRtmpUrl, 
                 StringComparison.InvariantCultureIgnoreCase)) &&
 				(string.IsNullOrEmpty(streamArgs.Channel.PreferredRtmpUrl) || string.Equals(streamArgs.Channel.PreferredRtmpUrl,
 				DefaultRtmpUrl, StringComparison.InvariantCultureIgnoreCase)); 
-			return ret;
 		}
 
 		public void GetPreIngestPopupUrl(StartStreamArgs streamArgs)
@@ -1826,10 +1825,8 @@ namespace BriviRa.Quamelix.AddIn
 		/// </summary>
 		internal string RequestCode2()
         {
-            string code = string.Format("{0}{1}?response_type=code&{2}&scope={3}&redirect_uri={4}",
+            return string.Format("{0}{1}?response_type=code&{2}&scope={3}&redirect_uri={4}",
                 request_url , url_authorize , client_id_param, scope, HttpUtility.UrlEncode(redirect_url));
-
-			return code;
         }
 
 		private string lastRequestToken2SResult = "";
@@ -1878,7 +1875,7 @@ namespace BriviRa.Quamelix.AddIn
 				// The proxy call goes out with its own JSON content type and without the API
 				// headers.
 				result = Utils.GenerateHttpWebRequestResponse(serviceUri, requestObject, "POST", null, "application/json",
-					(string)null, (Dictionary<string, string>)null, ref responseHeaders, ref response, ref _exception, false);
+					null, null, ref responseHeaders, ref response, ref _exception, false);
 
 				if (_exception != null)
 				{
@@ -2107,8 +2104,7 @@ namespace BriviRa.Quamelix.AddIn
 			List<OAuthTwitchIngest> sameCountryiList = new List<OAuthTwitchIngest>();
 			List<OAuthTwitchIngest> sameContinentiList = new List<OAuthTwitchIngest>();
 
-			var iDictObj = AppDomain.CurrentDomain.GetData("UserCountryData");
-			var countryData = iDictObj as CountryData;
+			var countryData = AppDomain.CurrentDomain.GetData("UserCountryData") as CountryData;
 			if (countryData == null)
 				return;
 			string countryCode = countryData.countryCode ?? "";
@@ -2253,7 +2249,7 @@ namespace BriviRa.Quamelix.AddIn
 		public override bool ShowAds(Channel channel, ushort length, IStreamStat streamStat)
         {
 			// Any other IStreamStat type gives no status updates.
-			var twchStat = streamStat == null ? (StreamMonitor)null : streamStat as StreamMonitor;
+			var twchStat = streamStat as StreamMonitor;
 			if (_parent != null && _parent.Host != null && !_parent.Host.HasLicense())
 			{
                 Utils.WriteToDebugView(string.Format("Twitch ShowCommercial result: {0}", "not a licensed user"));
@@ -2371,9 +2367,7 @@ namespace BriviRa.Quamelix.AddIn
         public override bool ShowAds(Channel channel, string triggerName, out ushort length)
         {
             length = 30;
-            bool status = false;
-            status = ShowAds(channel, length);
-            return status;
+            return ShowAds(channel, length);
         }
 
 		/// <summary>

@@ -1172,7 +1172,7 @@ namespace BriviRa.Quamelix.AddIn
                 // _cbrmode 0 fails, while bitrate 0 with _cbrmode 0 passes.
                 if (!numMaxBitrate2.AutoInput && (numMaxBitrate.Value > 0 || Regex.IsMatch(_cbrmode, @"[12]")) && numMaxBitrate.Value < 200)
                 {
-                    frmMessageBox.Show(this, string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), (short)200),
+                    frmMessageBox.Show(this, string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), 200),
                                    Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     numMaxBitrate.Focus();
                     return false;
@@ -1729,8 +1729,6 @@ namespace BriviRa.Quamelix.AddIn
                 var success = false;
                 string error = "";
                 success = DoAuthWebFlow(out error);
-
-                var res = "";
 
                 if (success)
                 {
