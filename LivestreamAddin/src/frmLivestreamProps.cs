@@ -98,12 +98,12 @@ namespace BriviRa.Quamelix.AddIn
             if (DesignMode)
                 return;
 
-            int tmp;
-            // TryParse leaves tmp at 0 when the value is missing or not numeric, so the box ends
+            int autoVod;
+            // TryParse leaves autoVod at 0 when the value is missing or not numeric, so the box ends
             // up unchecked; "1" checks it, and so does any other non-zero number such as "2".
-            int.TryParse(Channel.GetRtmpConfig("autoVOD"), NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tmp);
+            int.TryParse(Channel.GetRtmpConfig("autoVOD"), NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out autoVod);
 
-            chkAutoVod.Checked = (tmp != 0);
+            chkAutoVod.Checked = (autoVod != 0);
             // A null or empty buffer time shows as "0", which matches the designer default for
             // this label.
             lblNVBufferTime.Text = string.IsNullOrEmpty(Channel.BufferTime) ? "0" : Channel.BufferTime;
