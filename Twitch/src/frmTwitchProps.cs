@@ -1172,7 +1172,7 @@ namespace BriviRa.Quamelix.AddIn
                 // _cbrmode 0 fails, while bitrate 0 with _cbrmode 0 passes.
                 if (!numMaxBitrate2.AutoInput && (numMaxBitrate.Value > 0 || Regex.IsMatch(_cbrmode, @"[12]")) && numMaxBitrate.Value < 200)
                 {
-                    frmMessageBox.Show(this, string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), (short)200),
+                    frmMessageBox.Show(this, string.Format(GetLocalizedText("msgMaxBitrateIsTooLow_" + cboMode.Text), 200),
                                    Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     numMaxBitrate.Focus();
                     return false;
@@ -1730,8 +1730,6 @@ namespace BriviRa.Quamelix.AddIn
                 string error = "";
                 success = DoAuthWebFlow(out error);
 
-                var res = "";
-
                 if (success)
                 {
                     txtUsername.Text = Channel.Username = OAuthTwitch.Username;
@@ -1895,7 +1893,7 @@ namespace BriviRa.Quamelix.AddIn
             if (rb == null || !rb.Checked) return;
             // Raised while this handler reverts the choice, so the revert does not run this logic
             // again.
-            if (rbAuthPC) return;
+            if (rbAuthProgrammaticChange) return;
 
             var chk = rbAuthToken.Checked;
 
@@ -1940,9 +1938,9 @@ namespace BriviRa.Quamelix.AddIn
                     if (res == DialogResult.OK) deauthorize();
                     else
                     {
-                        rbAuthPC = true;
+                        rbAuthProgrammaticChange = true;
                         rbAuthToken.Checked = true;
-                        rbAuthPC = false;
+                        rbAuthProgrammaticChange = false;
                         return;
                     }
                 }
@@ -2033,7 +2031,7 @@ namespace BriviRa.Quamelix.AddIn
         /// <summary>
         /// Guards rbAuth_CheckedChanged while it reverts the radio choice.
         /// </summary>
-        private bool rbAuthPC = false;
+        private bool rbAuthProgrammaticChange = false;
         /// <summary>
         /// Username kept from stream-key mode across a switch to token mode.
         /// </summary>
