@@ -137,8 +137,7 @@ namespace CalvaLin
         internal void DestroyFlash()
         {
             //destroy swf
-            var b = _flashProxy == null;
-            if (!b)
+            if (_flashProxy != null)
             {
                 _flashProxy.ExternalInterfaceCall -= new Flash.External.ExternalInterfaceCallEventHandler
                 (
@@ -149,8 +148,7 @@ namespace CalvaLin
             }
             else
                 XSplit.ControlLibrary.Utils.WriteToDebugView("LLNW FP not present");
-            b = swfAuth == null;
-            if (!b)
+            if (swfAuth != null)
             {
                 swfAuth.Dispose();
                 swfAuth = null;
@@ -279,11 +277,10 @@ namespace CalvaLin
                     }
                 }
 
-                var saveParams = nodeparams;
-                if (saveParams != null)
+                if (nodeparams != null)
                 {
-                    BriviRa.Quamelix.AddinFramework.Utils.SetAttribute(doc, saveParams, "pushFmsUrl", _pushFmsUrl);
-                    BriviRa.Quamelix.AddinFramework.Utils.SetAttribute(doc, saveParams, "rtmp_2ch", null);
+                    BriviRa.Quamelix.AddinFramework.Utils.SetAttribute(doc, nodeparams, "pushFmsUrl", _pushFmsUrl);
+                    BriviRa.Quamelix.AddinFramework.Utils.SetAttribute(doc, nodeparams, "rtmp_2ch", null);
                 }
 
                 // After wrapping, the first child is the <extra> root, so the next GetExtraProps
