@@ -81,8 +81,7 @@ namespace ZENRATEC
 
                 if (programmaticChange)
                 {
-                    MethodInvoker mi = null;
-                    mi = () => { this.CheckPort443(true); };
+                    MethodInvoker mi = () => { this.CheckPort443(true); };
                     this.BeginInvoke(mi);
                 }
                 else
@@ -122,13 +121,13 @@ namespace ZENRATEC
 
         protected override bool OnBeforeValidate(bool isBwTesting)
         {
-            string ipaddrsss = txtName.Text.Trim();
+            string ipAddress = txtName.Text.Trim();
             string port = txtPort.Text.Trim();
             string username = txtUsername.Text.Trim();
             string pass = txtPassword.Text.Trim();
-            string url = string.Format("http://{0}:{1}", ipaddrsss, port);
+            string url = string.Format("http://{0}:{1}", ipAddress, port);
 
-            if (string.IsNullOrEmpty(ipaddrsss))
+            if (string.IsNullOrEmpty(ipAddress))
             {
                 frmMessageBox.Show(GetLocalizedText("msgIPAddressIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtName.Focus();
@@ -214,7 +213,7 @@ namespace ZENRATEC
 
             // Save Access Token
             this.oauth.AccessToken = at.data.token;
-            this.oauth.Address = ipaddrsss;
+            this.oauth.Address = ipAddress;
             this.oauth.Port = port;
 
             return true;
@@ -247,9 +246,7 @@ namespace ZENRATEC
 
             this.fetchChannels = true;
 
-            var r = base.ChannelIsValid2(isBwTesting);
-
-            return r;
+            return base.ChannelIsValid2(isBwTesting);
         }
 
         protected override string ChannelNameOverride
@@ -303,11 +300,11 @@ namespace ZENRATEC
         {
             if (OnBeforeValidate(true))
             {
-                string ipaddrsss = txtName.Text.Trim();
+                string ipAddress = txtName.Text.Trim();
                 string port = txtPort.Text.Trim();
                 string username = txtUsername.Text.Trim();
                 string pass = txtPassword.Text.Trim();
-                string url = string.Format("http://{0}:{1}", ipaddrsss, port);
+                string url = string.Format("http://{0}:{1}", ipAddress, port);
 
                 AuthToken at = null;
                 try
