@@ -20,7 +20,7 @@ namespace Tests
         /// <summary>Fills the form's own fields, untrimmed, and presses OK.</summary>
         private static void FillAndOk(AkamaiProps form, string url, string streamName)
         {
-            SetText(form, "txtPsuhFMSUrl", url);
+            SetText(form, "txtPushFMSUrl", url);
             SetText(form, "txtUsername", " bob ");
             SetText(form, "txtPassword", " pw ");
             SetText(form, "txtStreamName2", streamName);
@@ -41,7 +41,7 @@ namespace Tests
             using (var form = (AkamaiProps)NewHost().CreateForm(typeof(AkamaiProps), StoredChannel()))
             {
                 form.Show();
-                Assert.Equal("rtmp://127.0.0.1/live", Get<Control>(form, "txtPsuhFMSUrl").Text);
+                Assert.Equal("rtmp://127.0.0.1/live", Get<Control>(form, "txtPushFMSUrl").Text);
                 Assert.Equal("bob", Get<Control>(form, "txtUsername").Text);
                 Assert.Equal("pw", Get<Control>(form, "txtPassword").Text);
                 Assert.Equal("live1", Get<Control>(form, "txtStreamName2").Text);
@@ -49,7 +49,7 @@ namespace Tests
             using (var form = (AkamaiProps)NewHost().CreateForm(typeof(AkamaiProps), null))
             {
                 form.Show();
-                Assert.Equal("", Get<Control>(form, "txtPsuhFMSUrl").Text);
+                Assert.Equal("", Get<Control>(form, "txtPushFMSUrl").Text);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Tests
                 FillAndOk(form, "  rtmp://127.0.0.1/live  ", " live1 ");
                 auth = form.StreamAuth;
                 Assert.Equal("bob", Get<Control>(form, "txtUsername").Text);
-                Assert.Equal("rtmp://127.0.0.1/live", Get<Control>(form, "txtPsuhFMSUrl").Text);
+                Assert.Equal("rtmp://127.0.0.1/live", Get<Control>(form, "txtPushFMSUrl").Text);
             });
 
             Assert.True(host.EditChannel(null, typeof(AkamaiProps), null));

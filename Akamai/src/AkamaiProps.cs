@@ -53,7 +53,7 @@ namespace Akamai
             txtUsername.Text = Channel.Username;
             txtPassword.Text = Channel.Password;
             txtStreamName2.Text = Channel.StreamName;
-            txtPsuhFMSUrl.Text = Channel.RtmpUrl.IndexOf("?") <= 0 ? Channel.RtmpUrl : Channel.RtmpUrl.Split('?')[0];
+            txtPushFMSUrl.Text = Channel.RtmpUrl.IndexOf("?") <= 0 ? Channel.RtmpUrl : Channel.RtmpUrl.Split('?')[0];
         }
         protected override string ChannelNameOverride
         {
@@ -92,14 +92,12 @@ namespace Akamai
 
         protected override bool OnAfterValidate()
         {
-            var b = base.OnAfterValidate();
-
-            return b;
+            return base.OnAfterValidate();
         }
 
         protected override bool OnBeforeValidate()
         {
-            txtPsuhFMSUrl.Text = txtPsuhFMSUrl.Text.Trim();
+            txtPushFMSUrl.Text = txtPushFMSUrl.Text.Trim();
             txtStreamName2.Text = txtStreamName2.Text.Trim();
             txtUsername.Text = txtUsername.Text.Trim();
             txtPassword.Text = txtPassword.Text.Trim();
@@ -107,7 +105,7 @@ namespace Akamai
             // The visible fields are mirrored into the inherited txtStreamName and txtRtmpUrl,
             // which the checks and save steps below read.
             txtStreamName.Text = txtStreamName2.Text;
-            txtRtmpUrl.Text = Channel.RtmpUrl = txtPsuhFMSUrl.Text;
+            txtRtmpUrl.Text = Channel.RtmpUrl = txtPushFMSUrl.Text;
             _oAuth.Username = Channel.Username = txtUsername.Text;
             _oAuth.Password = Channel.Password = txtPassword.Text;
             _oAuth.StreamChannel = Channel.StreamName = Channel.StreamChannel = txtStreamName.Text;
@@ -136,40 +134,40 @@ namespace Akamai
 
             // The base check runs after the channel and auth fields are filled in. The checks
             // below can only turn its result to false, never back to true.
-            var b = base.OnBeforeValidate();
+            var valid = base.OnBeforeValidate();
 
-            if (string.IsNullOrEmpty(txtPsuhFMSUrl.Text))
+            if (string.IsNullOrEmpty(txtPushFMSUrl.Text))
             {
                 frmMessageBox.Show(this, GetLocalizedText("RtmpUrlIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                txtPsuhFMSUrl.Focus();
-                b = false;
+                txtPushFMSUrl.Focus();
+                valid = false;
             }
-            else if (!Regex.IsMatch(txtPsuhFMSUrl.Text, @"^(rtmp[ts]?)://[-A-Z0-9+&@#/%?=~_|$!:,.;]*[A-Z0-9+&@#/%=~_|$]", RegexOptions.IgnoreCase))
+            else if (!Regex.IsMatch(txtPushFMSUrl.Text, @"^(rtmp[ts]?)://[-A-Z0-9+&@#/%?=~_|$!:,.;]*[A-Z0-9+&@#/%=~_|$]", RegexOptions.IgnoreCase))
             {
                 frmMessageBox.Show(this, GetLocalizedText("RtmpUrlIsInvalid"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                txtPsuhFMSUrl.Focus();
-                b = false;
+                txtPushFMSUrl.Focus();
+                valid = false;
             }
             else if (txtUsername.Text.Length == 0)
             {
                 frmMessageBox.Show(this, GetLocalizedText("UsernameIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtUsername.Focus();
-                b = false;
+                valid = false;
             }
             else if (txtPassword.Text.Length == 0)
             {
                 frmMessageBox.Show(this, GetLocalizedText("PasswordIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtPassword.Focus();
-                b = false;
+                valid = false;
             }
             else if (txtStreamName.Text.Length == 0)
             {
                 frmMessageBox.Show(this, GetLocalizedText("StreamNameIsEmpty"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtStreamName2.Focus();
-                b = false;
+                valid = false;
             }
 
-            return b;
+            return valid;
         }
 
         protected override bool UseKbitAudioRate
@@ -181,7 +179,7 @@ namespace Akamai
         {
             base.OnVideoEncodingConfigBeforeShowDialog(vec);
 
-            vec.AfterInitFields = new Action<bool>(OnAfterInitFields);
+            vec.AfterInitFields = OnAfterInitFields;
             // The dialog is kept so that the AfterInitFields callback can reach its buffer
             // controls.
             custVec = vec;
@@ -218,7 +216,7 @@ namespace Akamai
         /// </summary>
         private VideoEncodingConfig custVec = null;
         private Label lblKeyIntNotice;
-        private BorderlessTextField txtPsuhFMSUrl;
+        private BorderlessTextField txtPushFMSUrl;
         private Label lblPushFMSUrl;
         private BorderlessTextField txtStreamName2;
         private Label lblStreamName2;
@@ -230,7 +228,7 @@ namespace Akamai
         /// </summary>
         private void InitializeComponent()
         {
-            this.txtPsuhFMSUrl = new XSplit.ControlLibrary.BorderlessTextField();
+            this.txtPushFMSUrl = new XSplit.ControlLibrary.BorderlessTextField();
             this.lblPushFMSUrl = new System.Windows.Forms.Label();
             this.txtStreamName2 = new XSplit.ControlLibrary.BorderlessTextField();
             this.lblStreamName2 = new System.Windows.Forms.Label();
@@ -314,7 +312,7 @@ namespace Akamai
             // 
             this.grpChannel.Controls.Add(this.txtStreamName2);
             this.grpChannel.Controls.Add(this.lblStreamName2);
-            this.grpChannel.Controls.Add(this.txtPsuhFMSUrl);
+            this.grpChannel.Controls.Add(this.txtPushFMSUrl);
             this.grpChannel.Controls.Add(this.lblPushFMSUrl);
             this.grpChannel.Margin = new System.Windows.Forms.Padding(7, 6, 7, 6);
             this.grpChannel.Padding = new System.Windows.Forms.Padding(7, 6, 7, 6);
@@ -322,7 +320,7 @@ namespace Akamai
             this.grpChannel.Controls.SetChildIndex(this.lblIngest, 0);
             this.grpChannel.Controls.SetChildIndex(this.cboIngest, 0);
             this.grpChannel.Controls.SetChildIndex(this.lblPushFMSUrl, 0);
-            this.grpChannel.Controls.SetChildIndex(this.txtPsuhFMSUrl, 0);
+            this.grpChannel.Controls.SetChildIndex(this.txtPushFMSUrl, 0);
             this.grpChannel.Controls.SetChildIndex(this.lblStreamName2, 0);
             this.grpChannel.Controls.SetChildIndex(this.txtStreamName2, 0);
             this.grpChannel.Controls.SetChildIndex(this.txtUsername, 0);
@@ -484,18 +482,18 @@ namespace Akamai
             this.btnDeleteChannel.Location = new System.Drawing.Point(93, 498);
             this.btnDeleteChannel.TabIndex = 9;
             // 
-            // txtPsuhFMSUrl
+            // txtPushFMSUrl
             // 
-            this.txtPsuhFMSUrl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-            this.txtPsuhFMSUrl.BackColor = System.Drawing.SystemColors.Window;
-            this.txtPsuhFMSUrl.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.txtPsuhFMSUrl.Location = new System.Drawing.Point(108, 25);
-            this.txtPsuhFMSUrl.Margin = new System.Windows.Forms.Padding(5);
-            this.txtPsuhFMSUrl.Name = "txtPsuhFMSUrl";
-            this.txtPsuhFMSUrl.PasswordChar = '\0';
-            this.txtPsuhFMSUrl.ReadOnly = false;
-            this.txtPsuhFMSUrl.Size = new System.Drawing.Size(578, 24);
-            this.txtPsuhFMSUrl.TabIndex = 1;
+            this.txtPushFMSUrl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+            this.txtPushFMSUrl.BackColor = System.Drawing.SystemColors.Window;
+            this.txtPushFMSUrl.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.txtPushFMSUrl.Location = new System.Drawing.Point(108, 25);
+            this.txtPushFMSUrl.Margin = new System.Windows.Forms.Padding(5);
+            this.txtPushFMSUrl.Name = "txtPushFMSUrl";
+            this.txtPushFMSUrl.PasswordChar = '\0';
+            this.txtPushFMSUrl.ReadOnly = false;
+            this.txtPushFMSUrl.Size = new System.Drawing.Size(578, 24);
+            this.txtPushFMSUrl.TabIndex = 1;
             // 
             // lblPushFMSUrl
             // 
