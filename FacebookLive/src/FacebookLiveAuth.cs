@@ -458,10 +458,10 @@ namespace FacebookLive
                     // Waits while popup.firstLoadEnd is true. On the UI thread it pumps messages
                     // with DoEvents each pass and stops early when DoEvents returns true. Off the
                     // UI thread it only polls the flag.
-                    bool _cr = Parent.InvokeRequired;
+                    bool invokeRequired = Parent.InvokeRequired;
                     while (popup.firstLoadEnd)
                     {
-                        if (!_cr && XSplit.ControlLibrary.Utils.DoEvents())
+                        if (!invokeRequired && XSplit.ControlLibrary.Utils.DoEvents())
                         {
                             break;
                         }
@@ -671,7 +671,7 @@ namespace FacebookLive
         /// </summary>
         private void AuthorizeAndSave()
         {
-            Action<Form, string, string, MessageBoxIcon?> error_d = (parent, message, title, icon) => Parent.BeginInvoke((Action)(() =>
+            Action<Form, string, string, MessageBoxIcon?> showError = (parent, message, title, icon) => Parent.BeginInvoke((Action)(() =>
             {
                 if (Parent.CheckPort443Int(true))
                     frmMessageBox.Show(parent, message, title ?? parent.Text, null, icon);
@@ -684,7 +684,7 @@ namespace FacebookLive
             // headers. The dialog then also exposes SetDialogResult and opens at a fixed size.
             var url = StaticClass.UseFbXsAuthUrl ? GetServiceAPIAuthUri(Api.WebServerAuthUrl, tokens.Length > 1 ? tokens[1] : null, out headers) : Api.WebServerAuthUrl;
 
-            using (var oAuth2 = new oAuth2(url, error_d, Parent.GetLocalizedText("msgAPIError"), this, headers))
+            using (var oAuth2 = new oAuth2(url, showError, Parent.GetLocalizedText("msgAPIError"), this, headers))
             {
                 if (StaticClass.UseFbXsAuthUrl)
                 {
@@ -903,10 +903,10 @@ namespace FacebookLive
 
             if (userId != UserId)
             {
-                var uu = CurrentUser;
+                var user = CurrentUser;
                 if (postOn == PostOnEnum.PAGE_WALL)
                 {
-                    var pageToken = uu.GetTokenFromPageId(userId);
+                    var pageToken = user.GetTokenFromPageId(userId);
                     if (string.IsNullOrEmpty(pageToken))
                     {
                         return false;
@@ -921,7 +921,7 @@ namespace FacebookLive
                 }
                 else if (postOn == PostOnEnum.EVENT)
                 {
-                    var pageToken = uu.GetTokenFromPageId(userId);
+                    var pageToken = user.GetTokenFromPageId(userId);
                     if (string.IsNullOrEmpty(pageToken))
                     {
                         return false;
@@ -953,7 +953,7 @@ namespace FacebookLive
             if (!string.IsNullOrEmpty(LiveVideoId))
             {
                 var scheduled = pbparams.type == "scheduled" ? true : false;
-                FacebookUpdateAction r2 = null;
+                FacebookUpdateAction updateResult = null;
 
                 // Saving a scheduled video with a custom image needs a multipart request, so the
                 // fields go into a dictionary instead of a query string.
@@ -1031,7 +1031,7 @@ namespace FacebookLive
                         param.Add("planned_start_time", pbparams.planned_start_time.Value);
 
                     param.Add("schedule_custom_profile_image", pbparams.customProfileImage);
-                    r2 = Api.UpdateFacebookObject(LiveVideoToken, LiveVideoId, param);
+                    updateResult = Api.UpdateFacebookObject(LiveVideoToken, LiveVideoId, param);
                 }
                 else
                 {
@@ -1039,7 +1039,7 @@ namespace FacebookLive
                     // the other values are inserted as they are. When starting, manual mode adds
                     // is_manual_mode=true, otherwise isLiveNow adds status=LIVE_NOW. A planned
                     // start time is sent only for scheduled videos.
-                    r2 = Api.UpdateFacebookObject(LiveVideoToken, LiveVideoId, string.Format("&title={0}&description={1}&place={2}&content_tags={3}&privacy={{\"value\":\"{4}\"}}{5}{6}{7}",
+                    updateResult = Api.UpdateFacebookObject(LiveVideoToken, LiveVideoId, string.Format("&title={0}&description={1}&place={2}&content_tags={3}&privacy={{\"value\":\"{4}\"}}{5}{6}{7}",
                         UrlEncode(title),
                         UrlEncode(description),
                         checkin,
@@ -1055,25 +1055,25 @@ namespace FacebookLive
                 // isContinuous is taken from the video.
                 if (pbparams.startBroadcast)
                 {
-                    liveVideo = GetLiveVideo(r2.id, false);
+                    liveVideo = GetLiveVideo(updateResult.id, false);
                     SetPlaceOfVideo(liveVideo, checkin);
 
                     isContinuous = liveVideo.IsContinuous;
 
                     const string _pattern = "/rtmp/";
-                    var r3 = (UseRtmps ? liveVideo.secure_stream_url : liveVideo.stream_url).Split(new string[] { _pattern }, StringSplitOptions.None);
+                    var urlParts = (UseRtmps ? liveVideo.secure_stream_url : liveVideo.stream_url).Split(new string[] { _pattern }, StringSplitOptions.None);
 
-                    if (r3.Length == 2)
+                    if (urlParts.Length == 2)
                     {
-                        FbStreamDetails.RtmpUrl = r3[0] + _pattern;
-                        FbStreamDetails.StreamName = r3[1];
+                        FbStreamDetails.RtmpUrl = urlParts[0] + _pattern;
+                        FbStreamDetails.StreamName = urlParts[1];
                         FbStreamDetails.ShareLink = "https://www.facebook.com" + liveVideo.permalink_url;
                         FbStreamDetails.TimeLimit = liveVideo.is_manual_mode ? int.MaxValue : liveVideo.seconds_left;
                     }
                 }
                 else
                 {
-                    liveVideo = GetLiveVideo(r2.id, false);
+                    liveVideo = GetLiveVideo(updateResult.id, false);
                     // Saving without starting cancels a prestream start. The updated video then
                     // replaces the cached entry with the same id, or is appended, so the next
                     // dialog shows the new values without fetching.
@@ -1118,12 +1118,12 @@ namespace FacebookLive
                 this.FbStreamDetails.Fill(LiveVideoToken, target, isPublish, title, description, privacy, livesupport, age_minimum, age_maximum, genders, countries, tags, checkin, out liveVideo, pbparams.planned_start_time, pbparams.customProfileImage);
                 const string _pattern = "/rtmp/";
 
-                var r3 = (UseRtmps ? liveVideo.secure_stream_url : liveVideo.stream_url).Split(new string[] { _pattern }, StringSplitOptions.None);
+                var urlParts = (UseRtmps ? liveVideo.secure_stream_url : liveVideo.stream_url).Split(new string[] { _pattern }, StringSplitOptions.None);
 
-                if (r3.Length == 2)
+                if (urlParts.Length == 2)
                 {
-                    FbStreamDetails.RtmpUrl = r3[0] + _pattern;
-                    FbStreamDetails.StreamName = r3[1];
+                    FbStreamDetails.RtmpUrl = urlParts[0] + _pattern;
+                    FbStreamDetails.StreamName = urlParts[1];
                 }
 
                 LiveVideoId = liveVideo.id;
@@ -1755,15 +1755,15 @@ namespace FacebookLive
 				}
                 else if (u.accounts != null && u.accounts.data != null && u.accounts.data.Count > 0)
 				{
-					var account = u.accounts.data;
-					if (account.Find(account1 => account1.id == target) != null) // page match
+					var accounts = u.accounts.data;
+					if (accounts.Find(a => a.id == target) != null) // page match
 					{
 						postOn = PostOnEnum.PAGE_WALL;
 					}
 
 					if (postOn == PostOnEnum.UNKNONWN)
 					{
-						if (account.Find(a => a.events != null && a.events.data.Find(e => e.id == target) != null) != null)
+						if (accounts.Find(a => a.events != null && a.events.data.Find(e => e.id == target) != null) != null)
 						{
 							postOn = PostOnEnum.EVENT; // Event Page
 						}
