@@ -952,7 +952,7 @@ namespace FacebookLive
             LiveVideoId = pbparams.id;
             if (!string.IsNullOrEmpty(LiveVideoId))
             {
-                var scheduled = pbparams.type == "scheduled" ? true : false;
+                var scheduled = pbparams.type == "scheduled";
                 FacebookUpdateAction updateResult = null;
 
                 // Saving a scheduled video with a custom image needs a multipart request, so the
