@@ -260,19 +260,19 @@ namespace FacebookLive
 
                 try
                 {
-                    bool test2 = true;
+                    bool portOpen = true;
                     // While the form is still loading, the port check is posted to run after load
-                    // and test2 stays true. Otherwise it runs inline and a failure stops the load
-                    // here.
+                    // and portOpen stays true. Otherwise it runs inline and a failure stops the
+                    // load here.
                     if (this.programmaticChange)
                     {
                         this.BeginInvoke(new MethodInvoker(() => { CheckPort443(true); }));
                     }
                     else
                     {
-                        test2 = CheckPort443(true);
+                        portOpen = CheckPort443(true);
                     }
-                    if (!test2)
+                    if (!portOpen)
                         return;
                     base.SetChannelToUi();
                     // The limits depend on the audio bitrate, so they are set before the saved max
@@ -354,15 +354,15 @@ namespace FacebookLive
                 // matched receives the preset row that was chosen. Index 2 is the height shown in
                 // the message and index 0 is the key into ResListByFps, so a match on the 720 row
                 // reads "720p @ 30".
-                decimal expectedMMBr = FacebookLiveAuth.GetNewMaxBitrate(detectRes ? mixerWidth : _videoWidth, detectRes ? mixerHeight : _videoHeight,
+                decimal expectedMinBitrate = FacebookLiveAuth.GetNewMaxBitrate(detectRes ? mixerWidth : _videoWidth, detectRes ? mixerHeight : _videoHeight,
                     numMaxBitrate2.Value, (decimal)kbitAudioRateRounded, false, true, closestFps, out matched);
 
                 // Falling below the expected rate only warns: OK accepts the value and Cancel
                 // returns focus to the bitrate box. The check is skipped during bandwidth tests.
-                if (numMaxBitrate2.Value < expectedMMBr)
+                if (numMaxBitrate2.Value < expectedMinBitrate)
                 {
                     DialogResult dr = frmMessageBox.Show(this, string.Format(GetLocalizedText("msgBelowMinBitrate"),
-                            numMaxBitrate2.Value, expectedMMBr, string.Format("{0}p @ {1}", matched[2], ResListByFps[matched[0]])), Text,
+                            numMaxBitrate2.Value, expectedMinBitrate, string.Format("{0}p @ {1}", matched[2], ResListByFps[matched[0]])), Text,
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                     retVal = dr == DialogResult.OK;
                     if (!retVal) numMaxBitrate2.Focus();
@@ -556,10 +556,10 @@ namespace FacebookLive
                 try
                 {
                     liveVideo = Api.CreateLiveVideo(access_token, pageId);
-                    var strW = "/rtmp/";
-                    this.Channel.RtmpUrl = liveVideo.stream_url.Split(new string[] { strW }, StringSplitOptions.None)[0] + strW;
+                    var rtmpMarker = "/rtmp/";
+                    this.Channel.RtmpUrl = liveVideo.stream_url.Split(new string[] { rtmpMarker }, StringSplitOptions.None)[0] + rtmpMarker;
                     this.BandwidthTestVideoId = liveVideo.id;
-                    this.Channel.StreamName = liveVideo.stream_url.Split(new string[] { strW }, StringSplitOptions.None)[1];
+                    this.Channel.StreamName = liveVideo.stream_url.Split(new string[] { rtmpMarker }, StringSplitOptions.None)[1];
                 }
                 catch (Exception ex2)
                 {
