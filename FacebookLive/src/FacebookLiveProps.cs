@@ -88,8 +88,8 @@ namespace FacebookLive
 
         public FacebookLiveProps()
         {
-            CurResJsonFlag = string.Empty;
-            CurFpsJsonFlag = 0;
+            tipResJson = string.Empty;
+            tipFps = 0;
 
             components = null;
             InitializeComponent();
@@ -1031,7 +1031,7 @@ namespace FacebookLive
             // framerate property.
             decimal curFps = !string.IsNullOrEmpty(_framerate) ? decimal.Parse(_framerate) : (mixerFps == 0 ? decimal.Parse(Host.GetProperty("framerate")) : mixerFps);
 
-            if (CurResJsonFlag != curResJson)
+            if (tipResJson != curResJson)
             {
                 var wei = Host.GetWeiScore();
                 mixerFps = Convert.ToDecimal(Host.GetProperty("framerate"));
@@ -1041,23 +1041,23 @@ namespace FacebookLive
                 var isAbleToPresent = wei.IsFpsCapable(closestFps, mixerWidth, mixerHeight);
                 // The first call creates the tip and subscribes to it. Later resolution changes
                 // only update the selection in the existing tip.
-                if (string.IsNullOrEmpty(CurResJsonFlag))
+                if (string.IsNullOrEmpty(tipResJson))
                 {
                     balloonTip = new fBalloontip(MenuName, curResJson, (int)kbitAudioRateRounded, isAbleToPresent, curFps, this);
-                    CurFpsJsonFlag = curFps;
+                    tipFps = curFps;
                     balloonTip.BeforeNavigation += balloonTip_BeforeNavigation;
                 }
                 else
                 {
                     balloonTip.cBalloonTip.SetSelectedResolution(curResJson);
                 }
-                CurResJsonFlag = curResJson;
+                tipResJson = curResJson;
             }
 
-            if (CurFpsJsonFlag != curFps)
+            if (tipFps != curFps)
             {
                 balloonTip.cBalloonTip.SetSelectedFramerate(curFps);
-                CurFpsJsonFlag = curFps;
+                tipFps = curFps;
             }
         }
 
@@ -1102,8 +1102,8 @@ namespace FacebookLive
         /// The last resolution key and frame rate sent to the balloon tip. An empty key means the
         /// tip hasn't been created yet.
         /// </summary>
-        private string CurResJsonFlag = string.Empty;
-        private decimal CurFpsJsonFlag = 0;
+        private string tipResJson = string.Empty;
+        private decimal tipFps = 0;
 
         private void SetVideoBitrateLimits(string sAudioRate)
         {
