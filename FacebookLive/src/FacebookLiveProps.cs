@@ -590,7 +590,7 @@ namespace FacebookLive
                 // The user id is stored with the channel so the channel can be tied back to the
                 // authorized account.
                 Channel.SetRtmpConfig("fb-uid", oauth.UserId);
-                ((ChannelProps)this).SetChannelDisplayName(MenuName, Channel, true);
+                SetChannelDisplayName(MenuName, Channel, true);
             }
             oauth.SaveUserData(null, false);
         }
