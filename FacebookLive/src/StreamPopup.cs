@@ -720,25 +720,25 @@ namespace FacebookLive
                     break;
 
                 case "link-clicked":
-                    NameValueCollection queryStringo = HttpUtility.ParseQueryString(param);
-                    string str = queryStringo["url"];
+                    NameValueCollection linkQueryString = HttpUtility.ParseQueryString(param);
+                    string url = linkQueryString["url"];
                     Uri linkUri;
                     // Only absolute http or https addresses are opened with the system shell;
                     // anything else is ignored.
-                    if (Uri.TryCreate(str, UriKind.Absolute, out linkUri)
+                    if (Uri.TryCreate(url, UriKind.Absolute, out linkUri)
                         && (linkUri.Scheme == Uri.UriSchemeHttp || linkUri.Scheme == Uri.UriSchemeHttps))
                     {
-                        System.Diagnostics.Process.Start(str);
+                        System.Diagnostics.Process.Start(url);
                     }
                     break;
                 case "live-video-lookup":
                     {
                         string json = String.Empty;
                         NameValueCollection queryString = HttpUtility.ParseQueryString(param);
-                        string scheduleTime = queryString["value"];
+                        string videoId = queryString["value"];
                         // "value" is passed to GetLiveVideo as is. A null result sends an empty
                         // string to the page.
-                        LiveVideo lv = _auth.GetLiveVideo(scheduleTime, false);
+                        LiveVideo lv = _auth.GetLiveVideo(videoId, false);
                         if (lv != null)
                         {
                             // This is the same object as _pbparams, not a copy, so every
@@ -785,8 +785,8 @@ namespace FacebookLive
                             // setting. When the poster is the default target, it counts as the
                             // user's wall if it matches the user id and as a page wall otherwise;
                             // in every other case both flags stay false.
-                            string xPostAs = _auth.Channel.GetRtmpConfig("live_video_post_as");
-                            _auth.ReadPostAsValues(xPostAs, out string asWho, out PostOnEnum postOn, out string defaultPostId);
+                            string channelPostAs = _auth.Channel.GetRtmpConfig("live_video_post_as");
+                            _auth.ReadPostAsValues(channelPostAs, out string asWho, out PostOnEnum postOn, out string defaultPostId);
                             if (asWho == defaultPostId)
                             {
                                 if (_auth.UserId == asWho)
@@ -830,11 +830,11 @@ namespace FacebookLive
                         }
                         else
                         {
-                            long tt;
-                            long.TryParse(queryString["value"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tt);
+                            long plannedStartMs;
+                            long.TryParse(queryString["value"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out plannedStartMs);
                             // Milliseconds become seconds with integer division, for example 90000
                             // becomes 90. A value that does not parse gives 0.
-                            _pbparams.planned_start_time = (int) (tt / 1000);
+                            _pbparams.planned_start_time = (int) (plannedStartMs / 1000);
                         }
                         // The copy leaves out the saved labels, the livesupport object and the
                         // mode before it is sent to the page.
