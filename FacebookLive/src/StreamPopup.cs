@@ -673,7 +673,6 @@ namespace FacebookLive
                     break;
                 case "content-lookup":
                     {
-                        Func<FacebookSearchResult, bool> linq = null;
                         string json = null;
                         NameValueCollection queryString = HttpUtility.ParseQueryString(param);
                         string q = queryString["q"];
@@ -688,10 +687,10 @@ namespace FacebookLive
                             json = new JavaScriptSerializer().Serialize(
                                 new CallbackJson()
                                 {
-                                    value = items.data.Where(linq ?? (linq = d =>
+                                    value = items.data.Where(d =>
                                         {
                                             return !ids.Contains(d.id);
-                                        })).OrderBy(d => d.name).ToDictionary(x => x.id, x => HttpUtility.HtmlEncode(x.name.Replace(",", "&#44;")))
+                                        }).OrderBy(d => d.name).ToDictionary(x => x.id, x => HttpUtility.HtmlEncode(x.name.Replace(",", "&#44;")))
                                 }
                             );
                             ProcessJSCallback("content-lookup-callback", json);
@@ -759,9 +758,8 @@ namespace FacebookLive
                             if (lv.video.content_tags != null && lv.video.content_tags.Count > 0)
                             {
                                 StringBuilder tags = new StringBuilder();
-                                foreach (string item in lv.video.content_tags)
+                                foreach (string id in lv.video.content_tags)
                                 {
-                                    string id = item;
                                     // The fixed id excluded in content-lookup is also skipped
                                     // here. The tag list is rebuilt from the ids that the lookup
                                     // actually found.
@@ -859,9 +857,8 @@ namespace FacebookLive
                                 if (!string.IsNullOrEmpty(pb.tags))
                                 {
                                     string[] tags = pb.tags.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                                    foreach (string item in tags)
+                                    foreach (string id in tags)
                                     {
-                                        string id = item;
                                         FacebookSearchResult result = _auth.SearchById(id, "tag");
                                         if (result != null)
                                         {
@@ -895,13 +892,13 @@ namespace FacebookLive
                     break;
                 case "delete-saved-live":
                     {
-                        var proceed = new { idForDeletion = HttpUtility.ParseQueryString(param)["value"] };
+                        string idForDeletion = HttpUtility.ParseQueryString(param)["value"];
                         // Leaves the method without any callback when no id is given.
-                        if (string.IsNullOrEmpty(proceed.idForDeletion)) return;
+                        if (string.IsNullOrEmpty(idForDeletion)) return;
 
                         // The video to delete is looked up in the list by its id and becomes
                         // selectedLive.
-                        LiveVideo live = _liveVideos != null ? (selectedLive = _liveVideos.Find(v => v.id == proceed.idForDeletion)) : null;
+                        LiveVideo live = _liveVideos != null ? (selectedLive = _liveVideos.Find(v => v.id == idForDeletion)) : null;
                         if (live != null)
                         {
                             bool delete = false;
@@ -938,11 +935,11 @@ namespace FacebookLive
                             {
                                 // Only when the delete succeeds is the video removed from the
                                 // shared list, and the page callback and the event follow.
-                                if (_auth.DeleteLiveVideo(proceed.idForDeletion))
+                                if (_auth.DeleteLiveVideo(idForDeletion))
                                 {
                                     _liveVideos.Remove(selectedLive);
-                                    this.ProcessJSCallback("delete-saved-live-callback", "value=" + proceed.idForDeletion);
-                                    FireOnLiveVideoDeleted(proceed.idForDeletion);
+                                    this.ProcessJSCallback("delete-saved-live-callback", "value=" + idForDeletion);
+                                    FireOnLiveVideoDeleted(idForDeletion);
                                 }
                             }
                         }
