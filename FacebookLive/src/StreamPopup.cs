@@ -35,11 +35,8 @@ using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
 using BriviRa.Quamelix.StreamingSdk;
 using BriviRa.Quamelix.StreamingSdk.Classes;
-using CefLiveLibrary = FacebookLive.CefLibrary;
 using CefLibrary = XSplit.ControlLibrary.CefLibrary;
 
-using FbVideo = FacebookLive.FacebookVideo;
-using Logger = FacebookLive.ApiBase.Logger;
 using Utils = XSplit.ControlLibrary.Utils;
 
 namespace FacebookLive
