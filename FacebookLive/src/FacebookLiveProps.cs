@@ -88,8 +88,8 @@ namespace FacebookLive
 
         public FacebookLiveProps()
         {
-            CurResJsonFlag = string.Empty;
-            CurFpsJsonFlag = 0;
+            tipResJson = string.Empty;
+            tipFps = 0;
 
             components = null;
             InitializeComponent();
@@ -260,19 +260,19 @@ namespace FacebookLive
 
                 try
                 {
-                    bool test2 = true;
+                    bool portOpen = true;
                     // While the form is still loading, the port check is posted to run after load
-                    // and test2 stays true. Otherwise it runs inline and a failure stops the load
-                    // here.
+                    // and portOpen stays true. Otherwise it runs inline and a failure stops the
+                    // load here.
                     if (this.programmaticChange)
                     {
                         this.BeginInvoke(new MethodInvoker(() => { CheckPort443(true); }));
                     }
                     else
                     {
-                        test2 = CheckPort443(true);
+                        portOpen = CheckPort443(true);
                     }
-                    if (!test2)
+                    if (!portOpen)
                         return;
                     base.SetChannelToUi();
                     // The limits depend on the audio bitrate, so they are set before the saved max
@@ -354,15 +354,15 @@ namespace FacebookLive
                 // matched receives the preset row that was chosen. Index 2 is the height shown in
                 // the message and index 0 is the key into ResListByFps, so a match on the 720 row
                 // reads "720p @ 30".
-                decimal expectedMMBr = FacebookLiveAuth.GetNewMaxBitrate(detectRes ? mixerWidth : _videoWidth, detectRes ? mixerHeight : _videoHeight,
+                decimal expectedMinBitrate = FacebookLiveAuth.GetNewMaxBitrate(detectRes ? mixerWidth : _videoWidth, detectRes ? mixerHeight : _videoHeight,
                     numMaxBitrate2.Value, (decimal)kbitAudioRateRounded, false, true, closestFps, out matched);
 
                 // Falling below the expected rate only warns: OK accepts the value and Cancel
                 // returns focus to the bitrate box. The check is skipped during bandwidth tests.
-                if (numMaxBitrate2.Value < expectedMMBr)
+                if (numMaxBitrate2.Value < expectedMinBitrate)
                 {
                     DialogResult dr = frmMessageBox.Show(this, string.Format(GetLocalizedText("msgBelowMinBitrate"),
-                            numMaxBitrate2.Value, expectedMMBr, string.Format("{0}p @ {1}", matched[2], ResListByFps[matched[0]])), Text,
+                            numMaxBitrate2.Value, expectedMinBitrate, string.Format("{0}p @ {1}", matched[2], ResListByFps[matched[0]])), Text,
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                     retVal = dr == DialogResult.OK;
                     if (!retVal) numMaxBitrate2.Focus();
@@ -556,10 +556,10 @@ namespace FacebookLive
                 try
                 {
                     liveVideo = Api.CreateLiveVideo(access_token, pageId);
-                    var strW = "/rtmp/";
-                    this.Channel.RtmpUrl = liveVideo.stream_url.Split(new string[] { strW }, StringSplitOptions.None)[0] + strW;
+                    var rtmpMarker = "/rtmp/";
+                    this.Channel.RtmpUrl = liveVideo.stream_url.Split(new string[] { rtmpMarker }, StringSplitOptions.None)[0] + rtmpMarker;
                     this.BandwidthTestVideoId = liveVideo.id;
-                    this.Channel.StreamName = liveVideo.stream_url.Split(new string[] { strW }, StringSplitOptions.None)[1];
+                    this.Channel.StreamName = liveVideo.stream_url.Split(new string[] { rtmpMarker }, StringSplitOptions.None)[1];
                 }
                 catch (Exception ex2)
                 {
@@ -590,7 +590,7 @@ namespace FacebookLive
                 // The user id is stored with the channel so the channel can be tied back to the
                 // authorized account.
                 Channel.SetRtmpConfig("fb-uid", oauth.UserId);
-                ((ChannelProps)this).SetChannelDisplayName(MenuName, Channel, true);
+                SetChannelDisplayName(MenuName, Channel, true);
             }
             oauth.SaveUserData(null, false);
         }
@@ -1031,7 +1031,7 @@ namespace FacebookLive
             // framerate property.
             decimal curFps = !string.IsNullOrEmpty(_framerate) ? decimal.Parse(_framerate) : (mixerFps == 0 ? decimal.Parse(Host.GetProperty("framerate")) : mixerFps);
 
-            if (CurResJsonFlag != curResJson)
+            if (tipResJson != curResJson)
             {
                 var wei = Host.GetWeiScore();
                 mixerFps = Convert.ToDecimal(Host.GetProperty("framerate"));
@@ -1041,23 +1041,23 @@ namespace FacebookLive
                 var isAbleToPresent = wei.IsFpsCapable(closestFps, mixerWidth, mixerHeight);
                 // The first call creates the tip and subscribes to it. Later resolution changes
                 // only update the selection in the existing tip.
-                if (string.IsNullOrEmpty(CurResJsonFlag))
+                if (string.IsNullOrEmpty(tipResJson))
                 {
                     balloonTip = new fBalloontip(MenuName, curResJson, (int)kbitAudioRateRounded, isAbleToPresent, curFps, this);
-                    CurFpsJsonFlag = curFps;
+                    tipFps = curFps;
                     balloonTip.BeforeNavigation += balloonTip_BeforeNavigation;
                 }
                 else
                 {
                     balloonTip.cBalloonTip.SetSelectedResolution(curResJson);
                 }
-                CurResJsonFlag = curResJson;
+                tipResJson = curResJson;
             }
 
-            if (CurFpsJsonFlag != curFps)
+            if (tipFps != curFps)
             {
                 balloonTip.cBalloonTip.SetSelectedFramerate(curFps);
-                CurFpsJsonFlag = curFps;
+                tipFps = curFps;
             }
         }
 
@@ -1102,8 +1102,8 @@ namespace FacebookLive
         /// The last resolution key and frame rate sent to the balloon tip. An empty key means the
         /// tip hasn't been created yet.
         /// </summary>
-        private string CurResJsonFlag = string.Empty;
-        private decimal CurFpsJsonFlag = 0;
+        private string tipResJson = string.Empty;
+        private decimal tipFps = 0;
 
         private void SetVideoBitrateLimits(string sAudioRate)
         {

@@ -35,11 +35,8 @@ using BriviRa.Quamelix.AddinFramework;
 using BriviRa.Quamelix.AddinFramework.Classes;
 using BriviRa.Quamelix.StreamingSdk;
 using BriviRa.Quamelix.StreamingSdk.Classes;
-using CefLiveLibrary = FacebookLive.CefLibrary;
 using CefLibrary = XSplit.ControlLibrary.CefLibrary;
 
-using FbVideo = FacebookLive.FacebookVideo;
-using Logger = FacebookLive.ApiBase.Logger;
 using Utils = XSplit.ControlLibrary.Utils;
 
 namespace FacebookLive
@@ -673,7 +670,6 @@ namespace FacebookLive
                     break;
                 case "content-lookup":
                     {
-                        Func<FacebookSearchResult, bool> linq = null;
                         string json = null;
                         NameValueCollection queryString = HttpUtility.ParseQueryString(param);
                         string q = queryString["q"];
@@ -688,10 +684,10 @@ namespace FacebookLive
                             json = new JavaScriptSerializer().Serialize(
                                 new CallbackJson()
                                 {
-                                    value = items.data.Where(linq ?? (linq = d =>
+                                    value = items.data.Where(d =>
                                         {
                                             return !ids.Contains(d.id);
-                                        })).OrderBy(d => d.name).ToDictionary(x => x.id, x => HttpUtility.HtmlEncode(x.name.Replace(",", "&#44;")))
+                                        }).OrderBy(d => d.name).ToDictionary(x => x.id, x => HttpUtility.HtmlEncode(x.name.Replace(",", "&#44;")))
                                 }
                             );
                             ProcessJSCallback("content-lookup-callback", json);
@@ -720,25 +716,25 @@ namespace FacebookLive
                     break;
 
                 case "link-clicked":
-                    NameValueCollection queryStringo = HttpUtility.ParseQueryString(param);
-                    string str = queryStringo["url"];
+                    NameValueCollection linkQueryString = HttpUtility.ParseQueryString(param);
+                    string url = linkQueryString["url"];
                     Uri linkUri;
                     // Only absolute http or https addresses are opened with the system shell;
                     // anything else is ignored.
-                    if (Uri.TryCreate(str, UriKind.Absolute, out linkUri)
+                    if (Uri.TryCreate(url, UriKind.Absolute, out linkUri)
                         && (linkUri.Scheme == Uri.UriSchemeHttp || linkUri.Scheme == Uri.UriSchemeHttps))
                     {
-                        System.Diagnostics.Process.Start(str);
+                        System.Diagnostics.Process.Start(url);
                     }
                     break;
                 case "live-video-lookup":
                     {
                         string json = String.Empty;
                         NameValueCollection queryString = HttpUtility.ParseQueryString(param);
-                        string scheduleTime = queryString["value"];
+                        string videoId = queryString["value"];
                         // "value" is passed to GetLiveVideo as is. A null result sends an empty
                         // string to the page.
-                        LiveVideo lv = _auth.GetLiveVideo(scheduleTime, false);
+                        LiveVideo lv = _auth.GetLiveVideo(videoId, false);
                         if (lv != null)
                         {
                             // This is the same object as _pbparams, not a copy, so every
@@ -759,9 +755,8 @@ namespace FacebookLive
                             if (lv.video.content_tags != null && lv.video.content_tags.Count > 0)
                             {
                                 StringBuilder tags = new StringBuilder();
-                                foreach (string item in lv.video.content_tags)
+                                foreach (string id in lv.video.content_tags)
                                 {
-                                    string id = item;
                                     // The fixed id excluded in content-lookup is also skipped
                                     // here. The tag list is rebuilt from the ids that the lookup
                                     // actually found.
@@ -785,8 +780,8 @@ namespace FacebookLive
                             // setting. When the poster is the default target, it counts as the
                             // user's wall if it matches the user id and as a page wall otherwise;
                             // in every other case both flags stay false.
-                            string xPostAs = _auth.Channel.GetRtmpConfig("live_video_post_as");
-                            _auth.ReadPostAsValues(xPostAs, out string asWho, out PostOnEnum postOn, out string defaultPostId);
+                            string channelPostAs = _auth.Channel.GetRtmpConfig("live_video_post_as");
+                            _auth.ReadPostAsValues(channelPostAs, out string asWho, out PostOnEnum postOn, out string defaultPostId);
                             if (asWho == defaultPostId)
                             {
                                 if (_auth.UserId == asWho)
@@ -830,11 +825,11 @@ namespace FacebookLive
                         }
                         else
                         {
-                            long tt;
-                            long.TryParse(queryString["value"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out tt);
+                            long plannedStartMs;
+                            long.TryParse(queryString["value"], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out plannedStartMs);
                             // Milliseconds become seconds with integer division, for example 90000
                             // becomes 90. A value that does not parse gives 0.
-                            _pbparams.planned_start_time = (int) (tt / 1000);
+                            _pbparams.planned_start_time = (int) (plannedStartMs / 1000);
                         }
                         // The copy leaves out the saved labels, the livesupport object and the
                         // mode before it is sent to the page.
@@ -859,9 +854,8 @@ namespace FacebookLive
                                 if (!string.IsNullOrEmpty(pb.tags))
                                 {
                                     string[] tags = pb.tags.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                                    foreach (string item in tags)
+                                    foreach (string id in tags)
                                     {
-                                        string id = item;
                                         FacebookSearchResult result = _auth.SearchById(id, "tag");
                                         if (result != null)
                                         {
@@ -895,13 +889,13 @@ namespace FacebookLive
                     break;
                 case "delete-saved-live":
                     {
-                        var proceed = new { idForDeletion = HttpUtility.ParseQueryString(param)["value"] };
+                        string idForDeletion = HttpUtility.ParseQueryString(param)["value"];
                         // Leaves the method without any callback when no id is given.
-                        if (string.IsNullOrEmpty(proceed.idForDeletion)) return;
+                        if (string.IsNullOrEmpty(idForDeletion)) return;
 
                         // The video to delete is looked up in the list by its id and becomes
                         // selectedLive.
-                        LiveVideo live = _liveVideos != null ? (selectedLive = _liveVideos.Find(v => v.id == proceed.idForDeletion)) : null;
+                        LiveVideo live = _liveVideos != null ? (selectedLive = _liveVideos.Find(v => v.id == idForDeletion)) : null;
                         if (live != null)
                         {
                             bool delete = false;
@@ -938,11 +932,11 @@ namespace FacebookLive
                             {
                                 // Only when the delete succeeds is the video removed from the
                                 // shared list, and the page callback and the event follow.
-                                if (_auth.DeleteLiveVideo(proceed.idForDeletion))
+                                if (_auth.DeleteLiveVideo(idForDeletion))
                                 {
                                     _liveVideos.Remove(selectedLive);
-                                    this.ProcessJSCallback("delete-saved-live-callback", "value=" + proceed.idForDeletion);
-                                    FireOnLiveVideoDeleted(proceed.idForDeletion);
+                                    this.ProcessJSCallback("delete-saved-live-callback", "value=" + idForDeletion);
+                                    FireOnLiveVideoDeleted(idForDeletion);
                                 }
                             }
                         }
