@@ -247,12 +247,10 @@ namespace UStreamAddIn
 
         protected override bool OnAfterValidate()
         {
-            bool ret = true;
-            
             if (!base.OnAfterValidate())
                 return false;
 
-            return ret;
+            return true;
         }
 
         protected internal override void Save()
@@ -318,7 +316,7 @@ namespace UStreamAddIn
             {
                 // The dialog's parent is this form when it is visible, otherwise its Owner, and
                 // when there is no owner the host's main form from "getmainform".
-                var parent = Visible ? (Form)this : Owner == null ? (Form)Host.CallFunction2("getmainform") : Owner;
+                var parent = Visible ? this : Owner == null ? (Form)Host.CallFunction2("getmainform") : Owner;
 
                 // The wizard copies the parent's topmost state so it is not hidden behind a
                 // topmost parent.
