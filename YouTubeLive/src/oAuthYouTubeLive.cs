@@ -529,7 +529,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
     bool isAdhoc = Convert.ToBoolean(Channel.GetRtmpConfig("isAdhoc")) || streamArgs.SuppressPrestreamDialog;
     bool isStreaming = Convert.ToBoolean(mParent.Host.GetProperty("isstreaming"));
     bool usebackupserver = Convert.ToBoolean(Channel.GetRtmpConfig("useBackupServer"));
-    bool showPopup = true;
+    bool bindStream = true;
     mStreamId = "";
     popup = null;
 
@@ -866,7 +866,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
                         }
                         // Set on this path whether or not the format lookup ran, so the later bind
                         // call is skipped and the existing binding is used directly.
-                        showPopup = false;
+                        bindStream = false;
                     }
                     catch (Exception reException)
                     {
@@ -1025,7 +1025,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
         Google.Apis.YouTube.v3.Data.LiveBroadcast bindLiveBroadcast = null;
         // Bind runs only when this method did not reuse an existing binding. A failed bind marks
         // the error for the alert.
-        if (showPopup)
+        if (bindStream)
         {
             try
             {
@@ -1035,7 +1035,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
             catch (Exception bbException) { requestIssueExists = true; showAlert = true; Utils.LogException(bbException, "", "", "retry later"); }
         }
 
-        if (bindLiveBroadcast != null || ! showPopup)
+        if (bindLiveBroadcast != null || ! bindStream)
         {
             mBroadcastId = liveBroadcast.Id;
             mStreamId = liveStream.Id;
@@ -1180,12 +1180,12 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
 
 
     //#3304
-    bool showPrompt = false;
+    bool completeBroadcast = false;
     // A start without the pre-stream dialog also ends without a prompt. Otherwise the user is
     // asked, and only Yes completes the broadcast.
     if (streamArgs.SuppressPrestreamDialog)
     {
-		showPrompt = true;
+		completeBroadcast = true;
     }
     else
     {
@@ -1201,11 +1201,11 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
                 if (Win32.IsWindowTopMost(mainform.Handle)) endPrompt.TopMost = true;
 				dr = endPrompt.ShowDialog(mainform);
             }
-			showPrompt = dr == DialogResult.Yes;
+			completeBroadcast = dr == DialogResult.Yes;
             endPrompt = null;
         }
     }
-    if (showPrompt)
+    if (completeBroadcast)
     {
         try
         {
