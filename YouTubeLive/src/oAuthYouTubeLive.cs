@@ -541,9 +541,9 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
 
     // The host reports resolution as "width,height". curRes keeps the original string so later
     // steps can tell whether it changed or restore it.
-    string[] resX = resolution.Split(',');
-    int mixerWidth = Convert.ToInt32(resX[0]);
-    int mixerHeight = Convert.ToInt32(resX[1]);
+    string[] curResParts = resolution.Split(',');
+    int mixerWidth = Convert.ToInt32(curResParts[0]);
+    int mixerHeight = Convert.ToInt32(curResParts[1]);
     decimal mixerFps = Convert.ToDecimal(mParent.Host.GetProperty("framerate"));
     List<decimal> supFps = frmYouTubeLive.SupportedFps;
     // #3195
@@ -950,29 +950,29 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
         {
             if (! isAver)	// #2483 #3461
             {
-                bool case1 = false, scaleProportionately = false;
-                int mx = Convert.ToInt32(resX[0]), my = Convert.ToInt32(resX[1]);
-                // case1 covers a target larger in area than the mixer. scaleProportionately covers
+                bool targetLarger = false, scaleProportionately = false;
+                int curWidth = Convert.ToInt32(curResParts[0]), curHeight = Convert.ToInt32(curResParts[1]);
+                // targetLarger covers a target larger in area than the mixer. scaleProportionately covers
                 // an aspect ratio, rounded to two places, that differs from the mixer's. For
                 // example, a 1280x1024 mixer (1.25) with a 1280x720 target (1.78) only scales the
                 // output.
-                if (mixerWidth * mixerHeight > mx * my)
-                    case1 = true;
-                if (!case1)
+                if (mixerWidth * mixerHeight > curWidth * curHeight)
+                    targetLarger = true;
+                if (!targetLarger)
                 {
-                    decimal mwdh = Math.Round((decimal)mixerWidth / (decimal)mixerHeight, 2);
-                    decimal yhdw = Math.Round((decimal)mx / (decimal)my, 2);
-                    if (mwdh != yhdw)
+                    decimal targetAspect = Math.Round((decimal)mixerWidth / mixerHeight, 2);
+                    decimal curAspect = Math.Round((decimal)curWidth / curHeight, 2);
+                    if (targetAspect != curAspect)
                         scaleProportionately = true;
                 }
-                bool b4 = channel.DontUseDefaultMixerResolution;
+                bool hadCustomSize = channel.DontUseDefaultMixerResolution;
                 // The output is always set to the target size. The stage itself is resized only
                 // when not streaming, the target is not larger, the aspect ratio matches, the
                 // resolution changed and no custom output size was set before.
                 channel.DontUseDefaultMixerResolution = true;
                 channel.VideoWidth = mixerWidth;
                 channel.VideoHeight = mixerHeight;
-                if (!isStreaming && !case1 && !scaleProportionately && !curRes.Equals(resolution) && !b4)
+                if (!isStreaming && !targetLarger && !scaleProportionately && !curRes.Equals(resolution) && !hadCustomSize)
                 {
                     mParent.Host.CallFunction2("setresolution", resolution);
                     if (isAdhoc) sbNotes.Append(GrowlSeparator + string.Format(mParent.GetLocalizedText("msgStageResolutionAdjusted"), mixerHeight));
