@@ -319,18 +319,18 @@ public bool UseKbitAudioRate { get; set; }
 		/// <returns>Load succesful?</returns>
 		internal bool YTClientLoadChannelDetails()
 		{
-			bool r = false;
+			bool loaded = false;
 			try
 			{
 				// Exceptions are logged and reported as false, so callers see only success or
 				// failure.
-				r = YTClient.LoadChannelDetails();
+				loaded = YTClient.LoadChannelDetails();
 			}
 			catch (Exception loadChannelDetailsException)
 			{
 				Utils.LogException(loadChannelDetailsException, "", "LoadChannelDetails failed", "retry later");
 			}
-			return r;
+			return loaded;
 		}
 
 		internal string getUsername()
@@ -1081,11 +1081,11 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
 
 internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, decimal closestFps)
 {
-	int[] r;
+	int[] matchedRow;
 	// Returns only the bitrate. getMinimum is false and the matched table row is discarded.
-	return GetNewMaxBitrate(width, height, maxBitrate, kbitAudioRateRounded, getSuggested, false, closestFps, out r);
+	return GetNewMaxBitrate(width, height, maxBitrate, kbitAudioRateRounded, getSuggested, false, closestFps, out matchedRow);
 }
-internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, bool getMinimum, decimal closestFps, out int[] ares)
+internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, bool getMinimum, decimal closestFps, out int[] matchedRow)
 {
 	decimal newMaxBitrate = maxBitrate;
 
@@ -1105,33 +1105,33 @@ internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitra
 		}
 
 	// Starts as all zeros, sized like a table row.
-	ares = new int[frmYouTubeLive.ResList[0].Count];
-	int r = width * height;
+	matchedRow = new int[frmYouTubeLive.ResList[0].Count];
+	int area = width * height;
 	// Scans from the last row to the first and takes the first row whose area fits within width
 	// times height, falling back to row 0. With rows in ascending area, this gives the largest row
 	// that fits.
 	for (int n = resList.Length - 1; n >= 0; n--)
 	{
-		int[] a = resList[n];
-		int b = a[2] * a[1];
+		int[] row = resList[n];
+		int rowArea = row[2] * row[1];
 
-		if (r >= b || n == 0)
+		if (area >= rowArea || n == 0)
 		{
 //#2618
-if (Math.Max(closestFps, frmYouTubeLive.ResListByFps.Values.Min()) < frmYouTubeLive.ResListByFps[a[0]])	// #3439
+if (Math.Max(closestFps, frmYouTubeLive.ResListByFps.Values.Min()) < frmYouTubeLive.ResListByFps[row[0]])	// #3439
 	continue;
-			if (getSuggested) newMaxBitrate = a[3] - kbitAudioRateRounded;
+			if (getSuggested) newMaxBitrate = row[3] - kbitAudioRateRounded;
 			// #3468
-			else if (getMinimum) newMaxBitrate = a[5] - kbitAudioRateRounded;
+			else if (getMinimum) newMaxBitrate = row[5] - kbitAudioRateRounded;
 			else
 			{
 				// The bitrate is clamped to the row's limits minus audio. For example, with limits
 				// 4000 and 1500 and audio 130, 5000 becomes 3870, 1000 becomes 1370 and 3000 is
 				// kept.
-				if (maxBitrate > a[4] - kbitAudioRateRounded) newMaxBitrate = a[4] - kbitAudioRateRounded;
-				else if (maxBitrate < a[5] - kbitAudioRateRounded) newMaxBitrate = a[5] - kbitAudioRateRounded;
+				if (maxBitrate > row[4] - kbitAudioRateRounded) newMaxBitrate = row[4] - kbitAudioRateRounded;
+				else if (maxBitrate < row[5] - kbitAudioRateRounded) newMaxBitrate = row[5] - kbitAudioRateRounded;
 			}
-			ares = a;
+			matchedRow = row;
 			break;
 		}
 	}
