@@ -913,7 +913,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
             // When the dialog was not confirmed and the stage resolution changed while it was
             // open, the original resolution is restored. This is not done while streaming or for
             // aver codecs.
-            if (!((string)mParent.Host.GetProperty("resolution")).Equals(curRes) && !isStreaming)
+            if (!mParent.Host.GetProperty("resolution").Equals(curRes) && !isStreaming)
             {
                 if (! isAver)	// #3471 #3478
                 {
@@ -1099,9 +1099,9 @@ internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitra
 			// maximum and minimum bitrates multiplied by (1 + FpsFactor). For example, 4000 with a
 			// factor of 0.5 gives 6000.
 			if (frmYouTubeLive.ResListByFps[resList[ri][0]] <= 30) continue;	// #3356
-			resList[ri][3] = (int)((decimal)resList[ri][3] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][3]);
-			resList[ri][4] = (int)((decimal)resList[ri][4] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][4]);
-			resList[ri][5] = (int)((decimal)resList[ri][5] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][5]);
+			resList[ri][3] = (int)(resList[ri][3] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][3]);
+			resList[ri][4] = (int)(resList[ri][4] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][4]);
+			resList[ri][5] = (int)(resList[ri][5] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][5]);
 		}
 
 	// Starts as all zeros, sized like a table row.
