@@ -73,9 +73,7 @@ namespace YouTubeLive
                     {
                         // A null result counts as a failed request, and the client's last
                         // exception is logged.
-                        var exc = ytClient.LastException;
-
-                        Utils.LogException(exc, "Possible error listing LiveBroadcasts for " + broadcastId);
+                        Utils.LogException(ytClient.LastException, "Possible error listing LiveBroadcasts for " + broadcastId);
                         Utils.WriteToDebugView("Possible error LiveBroadcasts for " + broadcastId);
                     }
                     

@@ -366,17 +366,16 @@ namespace YouTubeLive
             //Add a the stream now broadcast
             if (defaultBroadcast != null)
             {
-                var broadcast = defaultBroadcast;
                 // Without a snippet there is no title to show, so no entry is added and hasDefault
                 // stays false. The low-latency check below still runs.
-                if (broadcast.Snippet != null)
+                if (defaultBroadcast.Snippet != null)
                 {
                     cboEvents.Items.Add(new KeyValuePair<string, BroadcastObject>(LocalizerFunction(
-                        "lblStreamNow", broadcast.Snippet.Title),
-                        new BroadcastObject(broadcast, oauth.YTClient)));
+                        "lblStreamNow", defaultBroadcast.Snippet.Title),
+                        new BroadcastObject(defaultBroadcast, oauth.YTClient)));
                     hasDefault = true;
                 }
-                hasLowLatency = broadcast.ContentDetails != null && broadcast.ContentDetails.EnableLowLatency != null;
+                hasLowLatency = defaultBroadcast.ContentDetails != null && defaultBroadcast.ContentDetails.EnableLowLatency != null;
             }
 
             // Add a new broadcast
@@ -870,20 +869,17 @@ namespace YouTubeLive
             // item. Index -1, drawn when nothing is selected, makes the indexer throw; that is
             // swallowed and an empty string is drawn.
             e.DrawBackground();
-            BroadcastObject value = null;
             var key = "";
             try
             {
                 var kv = (KeyValuePair<string, BroadcastObject>) cboEvents.Items[e.Index];
-                value = kv.Value;
                 key = kv.Key;
             }
             catch(Exception)
             {
             }
 
-            var brush = Brushes.Black;
-            e.Graphics.DrawString(key, cboEvents.Font, brush, e.Bounds.X, e.Bounds.Y);
+            e.Graphics.DrawString(key, cboEvents.Font, Brushes.Black, e.Bounds.X, e.Bounds.Y);
         }
 
 	    private void cbManualTransition_Enter(object sender, EventArgs e)
