@@ -420,29 +420,29 @@ namespace YouTubeLive
 		/// <summary>
 		/// Determines whether the user can edit certain fields
 		/// </summary>
-		/// <param name="flag"></param>
-        private void EnableFields(bool flag, bool isDefault, bool canManualTransition = true)
+		/// <param name="isNewEvent"></param>
+        private void EnableFields(bool isNewEvent, bool isDefault, bool canManualTransition = true)
 		{
-            // flag is true for a new event and isDefault for the default stream. For the default
+            // isNewEvent is true for a new event and isDefault for the default stream. For the default
             // stream (false, true), text, category, privacy, embed and DVR stay editable, the
             // duration controls are hidden and the schedule box is shown. For a scheduled event
             // (false, false), all of them become read-only.
-            txtTitle.ReadOnly = !flag && !isDefault;
-            txtDescription.ReadOnly = !flag && !isDefault;
-            txtTags.ReadOnly = !flag && !isDefault;
-            cboCategory.Enabled = flag || isDefault;
-            cboPrivacy.Enabled = flag || isDefault;
-            cboDurationHr.Enabled = flag;
-            cboDurationMin.Enabled = flag;
-            cbAllowEmbed.Enabled = flag || isDefault;
-		    cbEnableDvr.Enabled = flag || isDefault;
-            lblStartDate.Visible = !flag;
-            txtStartDate.Visible = !flag;
-            lblDuration.Visible = flag;
-            cboDurationHr.Visible = flag;
-            lblHrs.Visible = flag;
-            cboDurationMin.Visible = flag;
-            lblMin.Visible = flag;
+            txtTitle.ReadOnly = !isNewEvent && !isDefault;
+            txtDescription.ReadOnly = !isNewEvent && !isDefault;
+            txtTags.ReadOnly = !isNewEvent && !isDefault;
+            cboCategory.Enabled = isNewEvent || isDefault;
+            cboPrivacy.Enabled = isNewEvent || isDefault;
+            cboDurationHr.Enabled = isNewEvent;
+            cboDurationMin.Enabled = isNewEvent;
+            cbAllowEmbed.Enabled = isNewEvent || isDefault;
+		    cbEnableDvr.Enabled = isNewEvent || isDefault;
+            lblStartDate.Visible = !isNewEvent;
+            txtStartDate.Visible = !isNewEvent;
+            lblDuration.Visible = isNewEvent;
+            cboDurationHr.Visible = isNewEvent;
+            lblHrs.Visible = isNewEvent;
+            cboDurationMin.Visible = isNewEvent;
+            lblMin.Visible = isNewEvent;
             // This only unchecks the box; it never rechecks it when the transition becomes allowed
             // again.
             if (!canManualTransition)
@@ -461,55 +461,55 @@ namespace YouTubeLive
 
 			// Checks run in a fixed order and stop at the first failure. Each failure shows a
 			// warning, focuses the offending field and returns false.
-			bool flag = true;
+			bool isValid = true;
             if (txtTitle.Text.Length == 0)
             {
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTitleIsEmpty"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-                flag = false;
+                isValid = false;
             }
 			else if (txtTitle.Text.Length > 100)
             {
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTitleMaxLength"), txtTitle.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-                flag = false;
+                isValid = false;
 			}
 			else if (txtTitle.Text.Contains("<") || txtTitle.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTitleHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtDescription.Text.Length > 5000)
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgDescriptionMaxLength"), txtDescription.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtDescription.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtDescription.Text.Contains("<") || txtDescription.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgDescriptionHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtDescription.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtTags.Text.Length > 500)
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTagsMaxLength"), txtTags.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTags.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtTags.Text.Contains("<") || txtTags.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTagsHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTags.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else
 			{
@@ -526,7 +526,7 @@ namespace YouTubeLive
 						XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTagMaxLength"), tags[i]),
                             Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         txtTags.Focus();
-						flag = false;
+						isValid = false;
 						break;
 					}
 				}
@@ -534,7 +534,7 @@ namespace YouTubeLive
 				// the first long tag, tags after it keep their original spacing.
 				txtTags.Text = String.Join(",", tags);
 			}
-			return flag;
+			return isValid;
 		}
 
 		/// <summary>
