@@ -134,7 +134,7 @@ namespace YouTubeLive
             this.btnCancel.TabIndex = 0;
             this.btnCancel.Text = "Cancel";
             this.btnCancel.UseVisualStyleBackColor = false;
-            this.btnCancel.Click += new System.EventHandler(this.lblCancel_Click);
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // pnlStartBroadcast
             // 
@@ -161,7 +161,7 @@ namespace YouTubeLive
             this.btnStartBroadcast.TabIndex = 0;
             this.btnStartBroadcast.Text = "Start Broadcast";
             this.btnStartBroadcast.UseVisualStyleBackColor = false;
-            this.btnStartBroadcast.Click += new System.EventHandler(this.lblStartBroadcast_Click);
+            this.btnStartBroadcast.Click += new System.EventHandler(this.btnStartBroadcast_Click);
             // 
             // grpMain
             // 

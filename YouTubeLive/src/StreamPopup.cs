@@ -687,7 +687,7 @@ namespace YouTubeLive
 		/// <summary>
 		/// Determines if the data on the form is valid, and sets the flag to go to the next stage
 		/// </summary>
-		private void lblStartBroadcast_Click(object sender, EventArgs e)
+		private void btnStartBroadcast_Click(object sender, EventArgs e)
 		{
 			// OK is set only after every check passes, so the caller reads the properties only
 			// when they hold valid input.
@@ -701,7 +701,7 @@ namespace YouTubeLive
 		/// <summary>
 		/// Cancels out for the user
 		/// </summary>
-		private void lblCancel_Click(object sender, EventArgs e)
+		private void btnCancel_Click(object sender, EventArgs e)
 		{
 			this.DialogResult = DialogResult.Cancel;
 			this.Close();
@@ -931,8 +931,8 @@ namespace YouTubeLive
             // and drops the localizer before the components container, which owns the tooltips, is
             // disposed.
             RemoveButtonTheme();
-            btnCancel.Click -= lblCancel_Click;
-            btnStartBroadcast.Click -= lblStartBroadcast_Click;
+            btnCancel.Click -= btnCancel_Click;
+            btnStartBroadcast.Click -= btnStartBroadcast_Click;
             cboDurationMin.SelectedIndexChanged -= cboDurationHr_SelectedIndexChanged;
             cboDurationMin.Leave -= cboDurationMin_Leave;
             cboDurationMin.Enter -= cboDurationMin_Enter;
