@@ -1167,12 +1167,12 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
     if (string.IsNullOrEmpty(mBroadcastId)) return;
     // #3297 - Once again in ->
     // Try to find out what the current status is
-    LiveBroadcastListResponse lblr = null;
+    LiveBroadcastListResponse broadcastList = null;
     // A failed lookup or an empty result leaves the broadcast as it is.
-    try { lblr = YTClient.ListLiveBroadcasts(mBroadcastId); }
+    try { broadcastList = YTClient.ListLiveBroadcasts(mBroadcastId); }
     catch (Exception lbException) { Utils.LogException(lbException, "", "", "retry later"); }
-    if (lblr == null || lblr.Items == null || lblr.Items.Count == 0) return;
-    LiveBroadcast broadcast = lblr.Items[0];
+    if (broadcastList == null || broadcastList.Items == null || broadcastList.Items.Count == 0) return;
+    LiveBroadcast broadcast = broadcastList.Items[0];
     if (broadcast == null) return;
     // Only broadcasts whose lifecycle text contains one of these states, such as ready,
     // liveStarting or testing, may be completed. Any other state is left alone.
