@@ -366,17 +366,16 @@ namespace YouTubeLive
             //Add a the stream now broadcast
             if (defaultBroadcast != null)
             {
-                var broadcast = defaultBroadcast;
                 // Without a snippet there is no title to show, so no entry is added and hasDefault
                 // stays false. The low-latency check below still runs.
-                if (broadcast.Snippet != null)
+                if (defaultBroadcast.Snippet != null)
                 {
                     cboEvents.Items.Add(new KeyValuePair<string, BroadcastObject>(LocalizerFunction(
-                        "lblStreamNow", broadcast.Snippet.Title),
-                        new BroadcastObject(broadcast, oauth.YTClient)));
+                        "lblStreamNow", defaultBroadcast.Snippet.Title),
+                        new BroadcastObject(defaultBroadcast, oauth.YTClient)));
                     hasDefault = true;
                 }
-                hasLowLatency = broadcast.ContentDetails != null && broadcast.ContentDetails.EnableLowLatency != null;
+                hasLowLatency = defaultBroadcast.ContentDetails != null && defaultBroadcast.ContentDetails.EnableLowLatency != null;
             }
 
             // Add a new broadcast
@@ -421,29 +420,29 @@ namespace YouTubeLive
 		/// <summary>
 		/// Determines whether the user can edit certain fields
 		/// </summary>
-		/// <param name="flag"></param>
-        private void EnableFields(bool flag, bool isDefault, bool canManualTransition = true)
+		/// <param name="isNewEvent"></param>
+        private void EnableFields(bool isNewEvent, bool isDefault, bool canManualTransition = true)
 		{
-            // flag is true for a new event and isDefault for the default stream. For the default
+            // isNewEvent is true for a new event and isDefault for the default stream. For the default
             // stream (false, true), text, category, privacy, embed and DVR stay editable, the
             // duration controls are hidden and the schedule box is shown. For a scheduled event
             // (false, false), all of them become read-only.
-            txtTitle.ReadOnly = !flag && !isDefault;
-            txtDescription.ReadOnly = !flag && !isDefault;
-            txtTags.ReadOnly = !flag && !isDefault;
-            cboCategory.Enabled = flag || isDefault;
-            cboPrivacy.Enabled = flag || isDefault;
-            cboDurationHr.Enabled = flag;
-            cboDurationMin.Enabled = flag;
-            cbAllowEmbed.Enabled = flag || isDefault;
-		    cbEnableDvr.Enabled = flag || isDefault;
-            lblStartDate.Visible = !flag;
-            txtStartDate.Visible = !flag;
-            lblDuration.Visible = flag;
-            cboDurationHr.Visible = flag;
-            lblHrs.Visible = flag;
-            cboDurationMin.Visible = flag;
-            lblMin.Visible = flag;
+            txtTitle.ReadOnly = !isNewEvent && !isDefault;
+            txtDescription.ReadOnly = !isNewEvent && !isDefault;
+            txtTags.ReadOnly = !isNewEvent && !isDefault;
+            cboCategory.Enabled = isNewEvent || isDefault;
+            cboPrivacy.Enabled = isNewEvent || isDefault;
+            cboDurationHr.Enabled = isNewEvent;
+            cboDurationMin.Enabled = isNewEvent;
+            cbAllowEmbed.Enabled = isNewEvent || isDefault;
+		    cbEnableDvr.Enabled = isNewEvent || isDefault;
+            lblStartDate.Visible = !isNewEvent;
+            txtStartDate.Visible = !isNewEvent;
+            lblDuration.Visible = isNewEvent;
+            cboDurationHr.Visible = isNewEvent;
+            lblHrs.Visible = isNewEvent;
+            cboDurationMin.Visible = isNewEvent;
+            lblMin.Visible = isNewEvent;
             // This only unchecks the box; it never rechecks it when the transition becomes allowed
             // again.
             if (!canManualTransition)
@@ -462,55 +461,55 @@ namespace YouTubeLive
 
 			// Checks run in a fixed order and stop at the first failure. Each failure shows a
 			// warning, focuses the offending field and returns false.
-			bool flag = true;
+			bool isValid = true;
             if (txtTitle.Text.Length == 0)
             {
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTitleIsEmpty"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-                flag = false;
+                isValid = false;
             }
 			else if (txtTitle.Text.Length > 100)
             {
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTitleMaxLength"), txtTitle.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-                flag = false;
+                isValid = false;
 			}
 			else if (txtTitle.Text.Contains("<") || txtTitle.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTitleHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTitle.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtDescription.Text.Length > 5000)
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgDescriptionMaxLength"), txtDescription.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtDescription.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtDescription.Text.Contains("<") || txtDescription.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgDescriptionHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtDescription.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtTags.Text.Length > 500)
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTagsMaxLength"), txtTags.Text.Length),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTags.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else if (txtTags.Text.Contains("<") || txtTags.Text.Contains(">"))
 			{
                 XSplit.ControlLibrary.frmMessageBox.Show(this, GetLocalizedText("msgTagsHasInvalidChars"),
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 txtTags.Focus();
-				flag = false;
+				isValid = false;
 			}
 			else
 			{
@@ -527,7 +526,7 @@ namespace YouTubeLive
 						XSplit.ControlLibrary.frmMessageBox.Show(this, string.Format(GetLocalizedText("msgTagMaxLength"), tags[i]),
                             Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         txtTags.Focus();
-						flag = false;
+						isValid = false;
 						break;
 					}
 				}
@@ -535,7 +534,7 @@ namespace YouTubeLive
 				// the first long tag, tags after it keep their original spacing.
 				txtTags.Text = String.Join(",", tags);
 			}
-			return flag;
+			return isValid;
 		}
 
 		/// <summary>
@@ -688,7 +687,7 @@ namespace YouTubeLive
 		/// <summary>
 		/// Determines if the data on the form is valid, and sets the flag to go to the next stage
 		/// </summary>
-		private void lblStartBroadcast_Click(object sender, EventArgs e)
+		private void btnStartBroadcast_Click(object sender, EventArgs e)
 		{
 			// OK is set only after every check passes, so the caller reads the properties only
 			// when they hold valid input.
@@ -702,7 +701,7 @@ namespace YouTubeLive
 		/// <summary>
 		/// Cancels out for the user
 		/// </summary>
-		private void lblCancel_Click(object sender, EventArgs e)
+		private void btnCancel_Click(object sender, EventArgs e)
 		{
 			this.DialogResult = DialogResult.Cancel;
 			this.Close();
@@ -870,20 +869,17 @@ namespace YouTubeLive
             // item. Index -1, drawn when nothing is selected, makes the indexer throw; that is
             // swallowed and an empty string is drawn.
             e.DrawBackground();
-            BroadcastObject value = null;
             var key = "";
             try
             {
                 var kv = (KeyValuePair<string, BroadcastObject>) cboEvents.Items[e.Index];
-                value = kv.Value;
                 key = kv.Key;
             }
             catch(Exception)
             {
             }
 
-            var brush = Brushes.Black;
-            e.Graphics.DrawString(key, cboEvents.Font, brush, e.Bounds.X, e.Bounds.Y);
+            e.Graphics.DrawString(key, cboEvents.Font, Brushes.Black, e.Bounds.X, e.Bounds.Y);
         }
 
 	    private void cbManualTransition_Enter(object sender, EventArgs e)
@@ -935,8 +931,8 @@ namespace YouTubeLive
             // and drops the localizer before the components container, which owns the tooltips, is
             // disposed.
             RemoveButtonTheme();
-            btnCancel.Click -= lblCancel_Click;
-            btnStartBroadcast.Click -= lblStartBroadcast_Click;
+            btnCancel.Click -= btnCancel_Click;
+            btnStartBroadcast.Click -= btnStartBroadcast_Click;
             cboDurationMin.SelectedIndexChanged -= cboDurationHr_SelectedIndexChanged;
             cboDurationMin.Leave -= cboDurationMin_Leave;
             cboDurationMin.Enter -= cboDurationMin_Enter;

@@ -319,18 +319,18 @@ public bool UseKbitAudioRate { get; set; }
 		/// <returns>Load succesful?</returns>
 		internal bool YTClientLoadChannelDetails()
 		{
-			bool r = false;
+			bool loaded = false;
 			try
 			{
 				// Exceptions are logged and reported as false, so callers see only success or
 				// failure.
-				r = YTClient.LoadChannelDetails();
+				loaded = YTClient.LoadChannelDetails();
 			}
 			catch (Exception loadChannelDetailsException)
 			{
 				Utils.LogException(loadChannelDetailsException, "", "LoadChannelDetails failed", "retry later");
 			}
-			return r;
+			return loaded;
 		}
 
 		internal string getUsername()
@@ -529,7 +529,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
     bool isAdhoc = Convert.ToBoolean(Channel.GetRtmpConfig("isAdhoc")) || streamArgs.SuppressPrestreamDialog;
     bool isStreaming = Convert.ToBoolean(mParent.Host.GetProperty("isstreaming"));
     bool usebackupserver = Convert.ToBoolean(Channel.GetRtmpConfig("useBackupServer"));
-    bool showPopup = true;
+    bool bindStream = true;
     mStreamId = "";
     popup = null;
 
@@ -541,9 +541,9 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
 
     // The host reports resolution as "width,height". curRes keeps the original string so later
     // steps can tell whether it changed or restore it.
-    string[] resX = resolution.Split(',');
-    int mixerWidth = Convert.ToInt32(resX[0]);
-    int mixerHeight = Convert.ToInt32(resX[1]);
+    string[] curResParts = resolution.Split(',');
+    int mixerWidth = Convert.ToInt32(curResParts[0]);
+    int mixerHeight = Convert.ToInt32(curResParts[1]);
     decimal mixerFps = Convert.ToDecimal(mParent.Host.GetProperty("framerate"));
     List<decimal> supFps = frmYouTubeLive.SupportedFps;
     // #3195
@@ -866,7 +866,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
                         }
                         // Set on this path whether or not the format lookup ran, so the later bind
                         // call is skipped and the existing binding is used directly.
-                        showPopup = false;
+                        bindStream = false;
                     }
                     catch (Exception reException)
                     {
@@ -913,7 +913,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
             // When the dialog was not confirmed and the stage resolution changed while it was
             // open, the original resolution is restored. This is not done while streaming or for
             // aver codecs.
-            if (!((string)mParent.Host.GetProperty("resolution")).Equals(curRes) && !isStreaming)
+            if (!mParent.Host.GetProperty("resolution").Equals(curRes) && !isStreaming)
             {
                 if (! isAver)	// #3471 #3478
                 {
@@ -950,29 +950,29 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
         {
             if (! isAver)	// #2483 #3461
             {
-                bool case1 = false, scaleProportionately = false;
-                int mx = Convert.ToInt32(resX[0]), my = Convert.ToInt32(resX[1]);
-                // case1 covers a target larger in area than the mixer. scaleProportionately covers
+                bool targetLarger = false, scaleProportionately = false;
+                int curWidth = Convert.ToInt32(curResParts[0]), curHeight = Convert.ToInt32(curResParts[1]);
+                // targetLarger covers a target larger in area than the mixer. scaleProportionately covers
                 // an aspect ratio, rounded to two places, that differs from the mixer's. For
                 // example, a 1280x1024 mixer (1.25) with a 1280x720 target (1.78) only scales the
                 // output.
-                if (mixerWidth * mixerHeight > mx * my)
-                    case1 = true;
-                if (!case1)
+                if (mixerWidth * mixerHeight > curWidth * curHeight)
+                    targetLarger = true;
+                if (!targetLarger)
                 {
-                    decimal mwdh = Math.Round((decimal)mixerWidth / (decimal)mixerHeight, 2);
-                    decimal yhdw = Math.Round((decimal)mx / (decimal)my, 2);
-                    if (mwdh != yhdw)
+                    decimal targetAspect = Math.Round((decimal)mixerWidth / mixerHeight, 2);
+                    decimal curAspect = Math.Round((decimal)curWidth / curHeight, 2);
+                    if (targetAspect != curAspect)
                         scaleProportionately = true;
                 }
-                bool b4 = channel.DontUseDefaultMixerResolution;
+                bool hadCustomSize = channel.DontUseDefaultMixerResolution;
                 // The output is always set to the target size. The stage itself is resized only
                 // when not streaming, the target is not larger, the aspect ratio matches, the
                 // resolution changed and no custom output size was set before.
                 channel.DontUseDefaultMixerResolution = true;
                 channel.VideoWidth = mixerWidth;
                 channel.VideoHeight = mixerHeight;
-                if (!isStreaming && !case1 && !scaleProportionately && !curRes.Equals(resolution) && !b4)
+                if (!isStreaming && !targetLarger && !scaleProportionately && !curRes.Equals(resolution) && !hadCustomSize)
                 {
                     mParent.Host.CallFunction2("setresolution", resolution);
                     if (isAdhoc) sbNotes.Append(GrowlSeparator + string.Format(mParent.GetLocalizedText("msgStageResolutionAdjusted"), mixerHeight));
@@ -1025,7 +1025,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
         Google.Apis.YouTube.v3.Data.LiveBroadcast bindLiveBroadcast = null;
         // Bind runs only when this method did not reuse an existing binding. A failed bind marks
         // the error for the alert.
-        if (showPopup)
+        if (bindStream)
         {
             try
             {
@@ -1035,7 +1035,7 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
             catch (Exception bbException) { requestIssueExists = true; showAlert = true; Utils.LogException(bbException, "", "", "retry later"); }
         }
 
-        if (bindLiveBroadcast != null || ! showPopup)
+        if (bindLiveBroadcast != null || ! bindStream)
         {
             mBroadcastId = liveBroadcast.Id;
             mStreamId = liveStream.Id;
@@ -1081,11 +1081,11 @@ public override void OnBeforeGetBestLocationAsync(StartStreamArgs streamArgs)
 
 internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, decimal closestFps)
 {
-	int[] r;
+	int[] matchedRow;
 	// Returns only the bitrate. getMinimum is false and the matched table row is discarded.
-	return GetNewMaxBitrate(width, height, maxBitrate, kbitAudioRateRounded, getSuggested, false, closestFps, out r);
+	return GetNewMaxBitrate(width, height, maxBitrate, kbitAudioRateRounded, getSuggested, false, closestFps, out matchedRow);
 }
-internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, bool getMinimum, decimal closestFps, out int[] ares)
+internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitrate, decimal kbitAudioRateRounded, bool getSuggested, bool getMinimum, decimal closestFps, out int[] matchedRow)
 {
 	decimal newMaxBitrate = maxBitrate;
 
@@ -1099,39 +1099,39 @@ internal static decimal GetNewMaxBitrate(int width, int height, decimal maxBitra
 			// maximum and minimum bitrates multiplied by (1 + FpsFactor). For example, 4000 with a
 			// factor of 0.5 gives 6000.
 			if (frmYouTubeLive.ResListByFps[resList[ri][0]] <= 30) continue;	// #3356
-			resList[ri][3] = (int)((decimal)resList[ri][3] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][3]);
-			resList[ri][4] = (int)((decimal)resList[ri][4] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][4]);
-			resList[ri][5] = (int)((decimal)resList[ri][5] / 30m * 30m * frmYouTubeLive.FpsFactor + (decimal)resList[ri][5]);
+			resList[ri][3] = (int)(resList[ri][3] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][3]);
+			resList[ri][4] = (int)(resList[ri][4] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][4]);
+			resList[ri][5] = (int)(resList[ri][5] / 30m * 30m * frmYouTubeLive.FpsFactor + resList[ri][5]);
 		}
 
 	// Starts as all zeros, sized like a table row.
-	ares = new int[frmYouTubeLive.ResList[0].Count];
-	int r = width * height;
+	matchedRow = new int[frmYouTubeLive.ResList[0].Count];
+	int area = width * height;
 	// Scans from the last row to the first and takes the first row whose area fits within width
 	// times height, falling back to row 0. With rows in ascending area, this gives the largest row
 	// that fits.
 	for (int n = resList.Length - 1; n >= 0; n--)
 	{
-		int[] a = resList[n];
-		int b = a[2] * a[1];
+		int[] row = resList[n];
+		int rowArea = row[2] * row[1];
 
-		if (r >= b || n == 0)
+		if (area >= rowArea || n == 0)
 		{
 //#2618
-if (Math.Max(closestFps, frmYouTubeLive.ResListByFps.Values.Min()) < frmYouTubeLive.ResListByFps[a[0]])	// #3439
+if (Math.Max(closestFps, frmYouTubeLive.ResListByFps.Values.Min()) < frmYouTubeLive.ResListByFps[row[0]])	// #3439
 	continue;
-			if (getSuggested) newMaxBitrate = a[3] - kbitAudioRateRounded;
+			if (getSuggested) newMaxBitrate = row[3] - kbitAudioRateRounded;
 			// #3468
-			else if (getMinimum) newMaxBitrate = a[5] - kbitAudioRateRounded;
+			else if (getMinimum) newMaxBitrate = row[5] - kbitAudioRateRounded;
 			else
 			{
 				// The bitrate is clamped to the row's limits minus audio. For example, with limits
 				// 4000 and 1500 and audio 130, 5000 becomes 3870, 1000 becomes 1370 and 3000 is
 				// kept.
-				if (maxBitrate > a[4] - kbitAudioRateRounded) newMaxBitrate = a[4] - kbitAudioRateRounded;
-				else if (maxBitrate < a[5] - kbitAudioRateRounded) newMaxBitrate = a[5] - kbitAudioRateRounded;
+				if (maxBitrate > row[4] - kbitAudioRateRounded) newMaxBitrate = row[4] - kbitAudioRateRounded;
+				else if (maxBitrate < row[5] - kbitAudioRateRounded) newMaxBitrate = row[5] - kbitAudioRateRounded;
 			}
-			ares = a;
+			matchedRow = row;
 			break;
 		}
 	}
@@ -1167,12 +1167,12 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
     if (string.IsNullOrEmpty(mBroadcastId)) return;
     // #3297 - Once again in ->
     // Try to find out what the current status is
-    LiveBroadcastListResponse lblr = null;
+    LiveBroadcastListResponse broadcastList = null;
     // A failed lookup or an empty result leaves the broadcast as it is.
-    try { lblr = YTClient.ListLiveBroadcasts(mBroadcastId); }
+    try { broadcastList = YTClient.ListLiveBroadcasts(mBroadcastId); }
     catch (Exception lbException) { Utils.LogException(lbException, "", "", "retry later"); }
-    if (lblr == null || lblr.Items == null || lblr.Items.Count == 0) return;
-    LiveBroadcast broadcast = lblr.Items[0];
+    if (broadcastList == null || broadcastList.Items == null || broadcastList.Items.Count == 0) return;
+    LiveBroadcast broadcast = broadcastList.Items[0];
     if (broadcast == null) return;
     // Only broadcasts whose lifecycle text contains one of these states, such as ready,
     // liveStarting or testing, may be completed. Any other state is left alone.
@@ -1180,12 +1180,12 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
 
 
     //#3304
-    bool showPrompt = false;
+    bool completeBroadcast = false;
     // A start without the pre-stream dialog also ends without a prompt. Otherwise the user is
     // asked, and only Yes completes the broadcast.
     if (streamArgs.SuppressPrestreamDialog)
     {
-		showPrompt = true;
+		completeBroadcast = true;
     }
     else
     {
@@ -1201,11 +1201,11 @@ public override void OnAfterStreamStop(StartStreamArgs streamArgs)
                 if (Win32.IsWindowTopMost(mainform.Handle)) endPrompt.TopMost = true;
 				dr = endPrompt.ShowDialog(mainform);
             }
-			showPrompt = dr == DialogResult.Yes;
+			completeBroadcast = dr == DialogResult.Yes;
             endPrompt = null;
         }
     }
-    if (showPrompt)
+    if (completeBroadcast)
     {
         try
         {
