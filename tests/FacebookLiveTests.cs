@@ -179,6 +179,8 @@ namespace Tests
         /// <summary>Picks the file in the next file dialog shown.</summary>
         private static void WhenFileDialogShown(string file)
         {
+            // Mono's dialog opens at the Desktop when its last folder is gone, and blocks on a message if that is missing too.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             EventHandler idle = null;
             idle = (s, e) =>
             {
