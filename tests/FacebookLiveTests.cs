@@ -128,10 +128,15 @@ namespace Tests
             }
         }
 
+        /// <summary>Set when the monitor of the last started broadcast has ended its own first poll.</summary>
+        private ManualResetEventSlim firstPolled;
+
         /// <summary>Starts the channel in the host; page acts on the pre-broadcast dialog.</summary>
         private Broadcast Start(Channel channel, Action<StreamPopup> page)
         {
             var broadcast = new Broadcast(host.CreateForm(typeof(FacebookLiveProps), channel), channel);
+            var polled = firstPolled = new ManualResetEventSlim();
+            broadcast.Polled += b => polled.Set();
             WhenShown(page);
             broadcast.Start();
             return broadcast;
@@ -161,9 +166,13 @@ namespace Tests
             return (Dictionary<string, object>)value;
         }
 
-        /// <summary>One poll of the broadcast's monitor, as the host's timer runs it; true when it stops the broadcast.</summary>
-        private static bool Poll(Broadcast broadcast)
+        /// <summary>
+        /// One poll of the broadcast's monitor, as the host's timer runs it, once the monitor's own
+        /// first poll has ended, so that no two polls overlap; true when it stops the broadcast.
+        /// </summary>
+        private bool Poll(Broadcast broadcast)
         {
+            Assert.True(firstPolled.Wait(10000));
             Get<Action>(broadcast.Monitor, "_fetchChannelMetrics")();
             bool stop;
             broadcast.Monitor.CheckStreamStatus(out stop);
